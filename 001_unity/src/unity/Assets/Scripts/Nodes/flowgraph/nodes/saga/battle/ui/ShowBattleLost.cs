@@ -1,0 +1,13 @@
+using UnityEngine;
+using FuncDouble = System.Func<double>;
+
+namespace flowgraph.nodes.saga.battle.ui
+{
+	[System.Serializable]
+	[FlowgraphInput("Sync", AnchorType.None)]
+	[FlowgraphOutput("OnRestart", AnchorType.Default)]
+	[FlowgraphOutput("OnOk", AnchorType.Default)]
+	public class ShowBattleLost : Node
+	{
+	}
+}

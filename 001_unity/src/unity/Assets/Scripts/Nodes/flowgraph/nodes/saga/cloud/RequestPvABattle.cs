@@ -1,0 +1,40 @@
+using UnityEngine;
+using Saga.Database.Entities;
+
+namespace flowgraph.nodes.saga.cloud
+{
+	[FlowgraphInput("Sync", AnchorType.None)]
+	[FlowgraphInput("playerId", AnchorType.Value)]
+	[FlowgraphOutput("OnFinished", AnchorType.Default)]
+	[FlowgraphOutput("OnFailed", AnchorType.Default)]
+	[FlowgraphOutput("battleInfo", AnchorType.Types)]
+	public class RequestPvABattle : Node
+	{
+		public void Sync()
+		{
+			start();
+		}
+
+		public override void start()
+		{
+
+			base.start();
+		}
+
+		private void OnRequestFinished(SagaRequest request)
+		{
+			if (isRunning)
+			{
+				end();
+				if (request.status != SagaRequest.Status.Success)
+				{
+					SyncVia("OnFailed");
+				}
+				else
+				{
+					SyncVia("OnFinished");
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using Saga.Database;
+using App42.Common.Game.Jigs.Data;
+using System.ComponentModel;
+using Saga.TypeConverters;
+using Saga.Database.Entities;
+
+public class RequestVaultItems
+{
+	[TypeConverter(typeof(JSONClassConverter<Data>))]
+	public class Data : DbBase
+	{
+		public Data()
+		{
+			items = new InventoryItemInfoList ();
+		}
+
+        [Db("vcost")]
+		public int VaultExpandCost { get; set; }
+
+		[Db("vsize")]
+		public int VaultSize { get; set; }
+
+		[Db("items")]
+		public InventoryItemInfoList items { get; set; }
+	}
+}

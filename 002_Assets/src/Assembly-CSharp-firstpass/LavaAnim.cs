@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LavaAnim : MonoBehaviour {
+
+	public GameObject lavaSample;
+	
+	void Awake () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

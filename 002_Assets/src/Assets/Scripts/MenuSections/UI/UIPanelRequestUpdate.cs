@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIPanelRequestUpdate : MonoBehaviour {
+	public Text textDescription;
+	
+	public Button buttonUpdate;
+	
+	public void OnEnable()
+	{
+		
+	}
+}

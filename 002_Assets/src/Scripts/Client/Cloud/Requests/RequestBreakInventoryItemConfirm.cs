@@ -1,0 +1,16 @@
+using System.ComponentModel;
+using Saga.Database;
+using Saga.MainGame.Models;
+
+public class RequestBreakInventoryItemConfirm
+{
+    [TypeConverter(typeof(JSONClassConverter<BreakInventoryItemConfirmResult>))]
+    public class BreakInventoryItemConfirmResult : DbBase
+    {
+        public BreakInventoryItemConfirmResult()
+        {
+        }
+        [Db("ditem")]
+        public InventoryItemInfo item { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using Saga.Database;
+using Saga.MainGame.Models;
+
+public class RequestInventoryForUnit
+{
+    [TypeConverter(typeof(JSONClassConverter<InventoryForUnitResult>))]
+    public class InventoryForUnitResult : DbBase
+    {
+        public InventoryForUnitResult()
+        {
+            items = new InventoryItemInfoList();
+        }
+        [Db("items")]
+        public InventoryItemInfoList items { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+using Saga.Database;
+using Saga.MainGame.Models;
+
+public class RequestPlayerUnits
+{
+    [TypeConverter(typeof(JSONClassConverter<PlayerUnitsResult>))]
+    public class PlayerUnitsResult : DbBase
+    {
+        public PlayerUnitsResult()
+        {
+            units = new UnitInfoList();
+        }
+        [Db("units")]
+        public UnitInfoList units { get; set; }
+        [Db("squadName")]
+        public string squadTitle { get; set; }
+    }
+}

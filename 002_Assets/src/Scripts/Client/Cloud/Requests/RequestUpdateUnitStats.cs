@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using Saga.Database;
+using Saga.MainGame.Models;
+
+public class RequestUpdateUnitStats
+{
+    [TypeConverter(typeof(JSONClassConverter<UnitInfoClass>))]
+    public class UnitInfoClass : DbBase
+    {
+        public UnitInfoClass()
+        {
+            units = new UnitInfoList();
+        }
+        [Db("units")]
+        public UnitInfoList units { get; set; }
+    }
+}

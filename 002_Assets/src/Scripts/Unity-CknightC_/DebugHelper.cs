@@ -1,0 +1,7 @@
+using UnityEngine;
+using AE;
+using TMPro;
+
+public class DebugHelper : MonoBehaviour
+{
+}

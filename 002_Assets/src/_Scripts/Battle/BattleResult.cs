@@ -1,0 +1,6 @@
+public class BattleResult
+{
+	public BattleInfo battleInfo;
+
+	public BattleCompletionState battleCompletionState;
+}

@@ -1,0 +1,7 @@
+using System.ComponentModel;
+using Saga.Database;
+
+[TypeConverter(typeof(JSONTableConverter<NotifyBattleUnitDataList, NotifyBattleUnitData>))]
+public class NotifyBattleUnitDataList : DbTable<NotifyBattleUnitData>
+{
+}
