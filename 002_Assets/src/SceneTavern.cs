@@ -4,7 +4,6 @@ using Saga;
 using AE;
 using Saga.Common;
 using Saga.Database.Entities;
-using Saga.Database.Entities.Database;
 using System.Collections.Generic;
 
 using TMPro;

@@ -4,16 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 
 using AE;
-using AE.WorldMap;
-using AESaga;
-using AESaga.EntityConfigs;
-using AESaga.Battle.StateMachines;
-using AESaga.Battle.Competitors.Players;
-using AESaga.Battle.Competitors.Players.AI;
-using AESaga.Battle.Arena;
-using AESaga.Battle.Arena.Cells;
-using AESaga.Battle.Arena.Cells.Points;
-using AESaga.Battle.Arena.Cells.Destructables;
 using Saga.Database;
 using Saga.Utils;
 

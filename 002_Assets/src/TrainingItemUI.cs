@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using AE;
-using AESaga;
 
 public class TrainingItemUI : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using AE;
 using System.Collections;
 using TMPro;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 public class AETopMenuNotifyItemUI : Button

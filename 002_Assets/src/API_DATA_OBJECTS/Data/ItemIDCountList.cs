@@ -1,6 +1,4 @@
-using App42.Common.Game.Jigs.Data;
 using Saga.Database;
-using Saga.Database.TypeConverters;
 using System.ComponentModel;
 
 [TypeConverter(typeof(JSONTableConverter<ItemIDCountList, ItemIDCount>))]

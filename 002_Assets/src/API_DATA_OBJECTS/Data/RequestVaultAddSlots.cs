@@ -1,7 +1,5 @@
 using Saga.Database;
-using App42.Common.Game.Jigs.Data;
 using Saga.Database.Entities;
-using Saga.TypeConverters;
 using System.ComponentModel;
 
 public class RequestVaultAddSlots

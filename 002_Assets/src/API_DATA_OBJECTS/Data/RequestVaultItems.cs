@@ -1,7 +1,5 @@
 using Saga.Database;
-using App42.Common.Game.Jigs.Data;
 using System.ComponentModel;
-using Saga.TypeConverters;
 using Saga.Database.Entities;
 
 public class RequestVaultItems

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using AE;
-using AE.Net;
-using AIAssist;
 using Saga;
-using Saga.BattleModule;
 using Saga.Common;
-using Saga.Common.Net.Requests;
-using Saga.Config;
 using Saga.Database;
 using Saga.Database.Entities;
 using UnityEngine;

@@ -3,11 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AE;
-using ABM;
-using SagaDBModel;
-using SagaMath;
-using SagaBFT;
-using Saga.Json;
 using Saga.Security;
 
 public class TutorialBehaviour : MonoBehaviour {

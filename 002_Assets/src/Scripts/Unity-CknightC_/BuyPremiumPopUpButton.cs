@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using AE;
-using AEVideoAdv;
 
 public class BuyPremiumPopUpButton : Button
 {

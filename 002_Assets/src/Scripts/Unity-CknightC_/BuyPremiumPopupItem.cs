@@ -3,7 +3,6 @@ using System.Collections;
 using TMPro;
 using AE;
 using Saga.Database;
-using AEVideoAdv;
 
 public class BuyPremiumPopupItem : MonoBehaviour 
 {

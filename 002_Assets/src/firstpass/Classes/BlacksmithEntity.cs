@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using AE;
-using Saga.Core;
 using Saga.Database;
 using Saga.Database.Entities;
 

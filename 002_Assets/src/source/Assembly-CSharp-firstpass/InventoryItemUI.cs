@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Ini;
 using UnityEngine;
 using TMPro;
-using DG.Tweening;
 
 public class InventoryItemUI : AE.Button
 {

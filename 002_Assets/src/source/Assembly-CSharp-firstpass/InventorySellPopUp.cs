@@ -1,5 +1,4 @@
 using System;
-using Ini;
 using TMPro;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ini;
 using UnityEngine;
 
 public class InventoryUnitAssambler : MonoBehaviour

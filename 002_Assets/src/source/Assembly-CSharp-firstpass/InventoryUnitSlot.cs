@@ -1,6 +1,4 @@
 using AE;
-using ES2;
-using Ini;
 using Saga.Common;
 using Saga.Database;
 using Saga.Database.Entities;

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using ALTEVEL;
 using Saga;
-using Saga.Special;
 using Saga.Database;
 using Saga.Database.Entities;
-using AEJSONSerializer;
 
 namespace ALTEVEL
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Saga.Common;
 using Saga.Database;
 using Saga;
-using Saga.Network;
 
 // battle control panel
 public class BattlePanel : MonoBehaviour {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Saga;
 using Saga.Common;
 using AE;
-using A;
-using Com;
 using TMPro;
 
 public class SceneTemple : Chamber

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using com.mansion.FendevanLibrary.Utils;
 using Saga.Database.Entities;
-using Saga.Calculation;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;

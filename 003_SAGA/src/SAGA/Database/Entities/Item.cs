@@ -4,7 +4,6 @@ namespace Saga.Database.Entities {
     using Saga.Security;
     using Saga.Common;
     using Saga.Database.Entities;
-    using JsonFx.Json;
 
     [TableDb("items", "Items")]
     [TypeConverter(typeof(JSONClassConverter<Item>))]

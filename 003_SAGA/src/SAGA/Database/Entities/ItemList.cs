@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Saga.Security;
 using Saga.Common;
 using Saga.Database.Entities;
-using JsonFx.Json;
 
 namespace Saga.Database.Entities
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Saga.Security;
-using JsonFx.Json;
 
 namespace Saga.Database.Entities
 {

@@ -2,7 +2,6 @@ namespace Saga.Database.Entities {
     using System.ComponentModel;
     using Saga.Common;
     using Saga.Security;
-    using JsonFx.Json;
 
     [TypeConverter(typeof(JSONClassConverter<MonsterRef>))]
     public class MonsterRef : DbBase {

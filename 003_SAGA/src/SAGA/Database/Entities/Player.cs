@@ -3,7 +3,6 @@ namespace Saga.Database.Entities {
     using System.ComponentModel;
     using Saga.Security;
     using UnityEngine;
-    using JsonFx.Json;
 
     [TableDb("players", "Players"), TypeConverter(typeof(JSONClassConverter<Player>))]
     public class Player : DbEntity {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using JsonFx.Json;
 using Saga.Security;
 
 namespace Saga.Database.Entities

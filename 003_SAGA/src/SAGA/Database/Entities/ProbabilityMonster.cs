@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using Saga.Security;
 
 namespace Saga.Database.Entities

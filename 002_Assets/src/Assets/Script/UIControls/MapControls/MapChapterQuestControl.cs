@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using E;
-using Puzzle;
 using AE;
 using Saga.Common;
 

@@ -1,18 +1,11 @@
 using PlayerItemRef = System.Int32;
-using CurvedUIForUGUI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Saga.Common;
 using Saga.Security;
-using Saga.Management;
-using Saga.UnityEditor;
 using TMPro;
-using AE.GA;
-using AE.Localization;
-using AE.Levelization;
-using AE.Rewarding;
 using StringPair = System.Collections.Generic.KeyValuePair<string, string>;
 
 public class VaultItemsAssambler : MonoBehaviour

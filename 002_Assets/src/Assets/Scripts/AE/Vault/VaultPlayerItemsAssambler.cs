@@ -4,12 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Saga.Common;
 using Saga.Security;
-using Saga.Management;
-using Saga.UnityEditor;
-using AE.GA;
-using AE.Localization;
-using AE.Levelization;
-using AE.Rewarding;
 using StringPair = System.Collections.Generic.KeyValuePair<string, string>;
 
 public class VaultPlayerItemsAssambler : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Timers;
 using System.Collections.Generic;
-using SagaUnity;
 using AE;
 using Saga;
 using Saga.Common;

@@ -2,7 +2,6 @@ using Saga.Common;
 using UnityEngine;
 using TMPro;
 using System;
-using SwipeTransform.Data;
 using AE;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using AE;
-using A;
-using Com.Pan;
 using SimpleJSON;
 using Saga;
 using Saga.Common;

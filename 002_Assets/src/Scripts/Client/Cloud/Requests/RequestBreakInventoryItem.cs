@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Saga.Database;
-using Saga.MainGame.Models;
 using Saga.Security;
 
 public class RequestBreakInventoryItem

@@ -3,7 +3,6 @@ using Saga;
 using Saga.Database;
 using SimpleJSON;
 using com.shephertz.app42.paas.sdk.csharp;
-using Saga.MainGame.Models;
 
 public class RequestEquipItem
 {

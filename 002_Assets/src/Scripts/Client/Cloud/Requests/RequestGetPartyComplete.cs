@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Saga.Database;
 using Saga.Database.Entities;
-using Saga.MainGame.Models;
 
 public class RequestPlayerParty
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Saga.Database;
-using Saga.MainGame.Models;
 
 public class RequestPlayerUnits
 {

@@ -4,7 +4,6 @@ using Saga.Database;
 using Saga.Database.Entities;
 using Saga.Common;
 using Saga;
-using Saga.Network;
 
 [System.ComponentModel.TypeConverter(typeof(JSONClassConverter<BattleInfo>))]
 public class BattleInfo: BattleInfoBase {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SagaUnity;
 
 public class InventoryUnitUI : MonoBehaviour {
 	public enum ItemIndex {

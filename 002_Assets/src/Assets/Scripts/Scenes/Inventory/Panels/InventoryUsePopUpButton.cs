@@ -1,5 +1,4 @@
 using UnityEngine;
-using SagaUnity;
 using AE;
 
 public class InventoryUsePopUpButton : AE.Button {

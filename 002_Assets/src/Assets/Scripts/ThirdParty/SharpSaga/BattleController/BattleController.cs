@@ -4,9 +4,6 @@ using Saga.Database;
 using Saga.Common;
 using System;
 using Saga;
-using Saga.Client.Scene;
-using Saga.Battle;
-using Kongregate.Event;
 
 public class BattleController : MonoBehaviour {
     //external data

@@ -1,12 +1,10 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using AE;
 using SimpleJSON;
 using Saga;
 using Saga.Common;
 using Saga.Security;
 using Saga.Database;
-using Saga.Services;
 using System.ComponentModel;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using FlowgraphRuntime;
 
 namespace flowgraph.nodes.timer {
     [System.Serializable]

@@ -1,0 +1,271 @@
+// Stand-in for UnityEngine's assets and their loading: Resources (art is a blank placeholder, a text asset is read from
+// the Resources folder beside the program, a prefab that is not there is null), Sprite, Texture, Material, Mesh,
+// AudioClip, TextAsset, AssetBundle and WWW (no network: a download fails with an error). SAGA_RESOURCES points the
+// Resources folder elsewhere.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+
+        public TextureFormat format { get; private set; }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.width = width;
+            this.height = height;
+            this.format = format;
+            pixels = new Color[width * height];
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            pixels[y * width + x] = color;
+        }
+
+        public Color[] GetPixels()
+        {
+            return (Color[])pixels.Clone();
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            pixels = (Color[])colors.Clone();
+        }
+
+        public void Apply()
+        {
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; }
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
+        }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
+        public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            color = source.color;
+            mainTexture = source.mainTexture;
+            foreach (KeyValuePair<string, object> kv in source.properties)
+                properties[kv.Key] = kv.Value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            properties[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return properties.TryGetValue(name, out object v) ? (float)v : 0f;
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            properties[name] = value;
+        }
+    }
+
+    public class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public int vertexCount { get { return vertices.Length; } }
+
+        public void Optimize()
+        {
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    public class TextAsset : Object
+    {
+        public string text { get; internal set; }
+        public byte[] bytes { get; internal set; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    public static class Resources
+    {
+        public static string Folder
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("SAGA_RESOURCES");
+                return string.IsNullOrEmpty(path) ? Path.Combine(AppContext.BaseDirectory, "Resources") : path;
+            }
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string name = Path.GetFileName(path);
+            if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
+            {
+                string dir = Path.GetDirectoryName(Path.Combine(Folder, path));
+                string file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
+                return file == null ? null : new TextAsset { name = name, text = File.ReadAllText(file), bytes = File.ReadAllBytes(file) };
+            }
+            Object placeholder = null;
+            if (systemTypeInstance == typeof(Sprite))
+                placeholder = new Sprite { texture = new Texture2D(1, 1) { name = name }, rect = new Rect(0, 0, 1, 1) };
+            else if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
+                placeholder = new Texture2D(1, 1);
+            else if (systemTypeInstance == typeof(Material))
+                placeholder = new Material((Shader)null);
+            else if (systemTypeInstance == typeof(AudioClip) || systemTypeInstance == typeof(Mesh))
+                placeholder = (Object)Activator.CreateInstance(systemTypeInstance);
+            if (placeholder != null)
+                placeholder.name = name;
+            return placeholder;
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object
+        {
+            return LoadAsync(path, typeof(T));
+        }
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var request = new ResourceRequest { asset = Load(path, type) };
+            request.Finish();
+            return request;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Finish();
+            return op;
+        }
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        public Object mainAsset { get; internal set; }
+
+        public string[] GetAllAssetNames()
+        {
+            return assets.Keys.ToArray();
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            return assets.TryGetValue(name, out Object o) ? o as T : Resources.Load<T>(name);
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            assets.Clear();
+        }
+    }
+
+    // There is no network here: every download ends at once with an error, as an offline device's would.
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        public string url { get; private set; }
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+        public string error { get; private set; }
+        public string text { get { return ""; } }
+        public byte[] bytes { get { return new byte[0]; } }
+        public AssetBundle assetBundle { get { return null; } }
+        public override bool keepWaiting { get { return false; } }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            error = "Cannot connect to destination host (no network)";
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, int version)
+        {
+            return new WWW(url);
+        }
+
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

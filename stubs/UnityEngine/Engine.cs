@@ -1,0 +1,498 @@
+// Stand-in for the Unity player itself (no Unity API): the build's scene list, the frame loop that calls the
+// lifecycle messages, resumes coroutines and runs Invoke, the destroy queue and scene loading. `Player` and the tests
+// drive it: Engine.AddScene(...), then Engine.LoadScene(0) and Engine.Run(frames).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        // one frame of game time; Time.deltaTime is this times Time.timeScale
+        public const float FrameStep = 1f / 30f;
+
+        internal static readonly List<GameObject> Objects = new List<GameObject>();
+        static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
+        static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly List<Invocation> invocations = new List<Invocation>();
+        static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
+
+        public static int SceneCount { get { return scenes.Count; } }
+        public static string ActiveSceneName { get; private set; } = "";
+        public static int ActiveSceneIndex { get; private set; } = -1;
+
+        class Invocation
+        {
+            public MonoBehaviour owner;
+            public string method;
+            public float time;
+            public float repeat;
+        }
+
+        // The build settings: scene `name` is made by `build` (which creates the scene's root objects).
+        public static void AddScene(string name, Action build)
+        {
+            scenes.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        // Back to an empty world with no scenes, time at zero (for a fresh start in the same process).
+        public static void Reset()
+        {
+            foreach (GameObject go in Objects.Where(g => g.transform.parent == null).ToArray())
+                DestroyNow(go);
+            Objects.Clear();
+            scenes.Clear();
+            coroutines.Clear();
+            invocations.Clear();
+            destroyQueue.Clear();
+            pendingLoads.Clear();
+            ActiveSceneName = "";
+            ActiveSceneIndex = -1;
+            Time.Reset();
+        }
+
+        public static void Run(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                Step();
+        }
+
+        public static void Step()
+        {
+            Time.Advance(FrameStep);
+            foreach (AsyncOperation op in pendingLoads.ToArray())
+                if (op.allowSceneActivation)
+                {
+                    pendingLoads.Remove(op);
+                    LoadNow(op.sceneIndex);
+                    op.Finish();
+                }
+            foreach (MonoBehaviour mb in Behaviours())
+                if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed)
+                {
+                    mb.started = true;
+                    SendMessage(mb, "Start");
+                }
+            foreach (MonoBehaviour mb in Behaviours())
+                if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
+                    SendMessage(mb, "Update");
+            RunInvocations();
+            ResumeCoroutines(false);
+            foreach (MonoBehaviour mb in Behaviours())
+                if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
+                    SendMessage(mb, "LateUpdate");
+            ResumeCoroutines(true);
+            foreach (KeyValuePair<Object, float> d in destroyQueue.ToArray())
+                if (d.Value <= Time.time)
+                {
+                    destroyQueue.Remove(d);
+                    if (!d.Key.destroyed)
+                        DestroyNow(d.Key);
+                }
+        }
+
+        static List<MonoBehaviour> Behaviours()
+        {
+            return Objects.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+        }
+
+        // Calls a message method (Awake, Start, Update, ...) by name, private ones too, as Unity does; a coroutine
+        // returned by it is started. An exception is logged and the frame goes on.
+        public static void SendMessage(object target, string method)
+        {
+            MethodInfo m = FindMessage(target.GetType(), method);
+            if (m == null)
+                return;
+            try
+            {
+                object result = m.Invoke(target, null);
+                if (result is IEnumerator routine && target is MonoBehaviour mb)
+                    StartCoroutine(mb, routine, method);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+        }
+
+        static MethodInfo FindMessage(Type type, string method)
+        {
+            string key = type.FullName + ":" + method;
+            if (messages.TryGetValue(key, out MethodInfo found))
+                return found;
+            for (Type t = type; t != null && found == null; t = t.BaseType)
+                found = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            messages[key] = found;
+            return found;
+        }
+
+        internal static void Awaken(MonoBehaviour mb)
+        {
+            if (!mb.awoken)
+            {
+                mb.awoken = true;
+                SendMessage(mb, "Awake");
+            }
+            if (mb.enabled && mb.go.activeInHierarchy && !mb.destroyed)
+                SendMessage(mb, "OnEnable");
+        }
+
+        // Awake and OnEnable for a hierarchy that has just become active (or was just made by Instantiate).
+        internal static void Wake(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+                return;
+            foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
+                Awaken(mb);
+            foreach (Transform child in go.transform.children.ToArray())
+                Wake(child.gameObject);
+        }
+
+        static void Sleep(GameObject go)
+        {
+            foreach (Transform child in go.transform.children.ToArray())
+                if (child.gameObject.activeSelf)
+                    Sleep(child.gameObject);
+            foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
+            {
+                StopCoroutines(c => c.owner == mb);
+                if (mb.awoken && mb.enabled)
+                    SendMessage(mb, "OnDisable");
+            }
+        }
+
+        internal static void ActiveChanged(GameObject go, bool wasActive)
+        {
+            bool active = go.activeInHierarchy;
+            if (active && !wasActive)
+                Wake(go);
+            else if (wasActive && !active)
+                Sleep(go);
+        }
+
+        internal static void QueueDestroy(Object obj, float delay)
+        {
+            destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj is GameObject go)
+            {
+                if (go.activeInHierarchy)
+                    Sleep(go);
+                DestroyTree(go);
+                go.transform.parent?.children.Remove(go.transform);
+            }
+            else if (obj is Component c && !(c is Transform))
+            {
+                if (c is MonoBehaviour mb)
+                {
+                    StopCoroutines(r => r.owner == mb);
+                    if (mb.awoken && mb.enabled && mb.go.activeInHierarchy)
+                        SendMessage(mb, "OnDisable");
+                    if (mb.awoken)
+                        SendMessage(mb, "OnDestroy");
+                }
+                c.destroyed = true;
+                c.go.components.Remove(c);
+            }
+            else if (!(obj is Component))
+            {
+                SendMessage(obj, "OnDestroy");
+                obj.destroyed = true;
+            }
+        }
+
+        static void DestroyTree(GameObject go)
+        {
+            foreach (Transform child in go.transform.children.ToArray())
+                DestroyTree(child.gameObject);
+            foreach (Component c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb && mb.awoken)
+                    SendMessage(mb, "OnDestroy");
+                c.destroyed = true;
+            }
+            invocations.RemoveAll(i => i.owner.go == go);
+            go.destroyed = true;
+            Objects.Remove(go);
+        }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            co.stack.Push(routine);
+            coroutines.Add(co);
+            Advance(co);
+            return co;
+        }
+
+        internal static void StopCoroutines(Func<Coroutine, bool> which)
+        {
+            foreach (Coroutine co in coroutines.Where(which).ToArray())
+            {
+                co.done = true;
+                coroutines.Remove(co);
+            }
+        }
+
+        // Runs a coroutine up to its next yield and notes what it waits for.
+        static void Advance(Coroutine co)
+        {
+            co.frame = Time.frameCount;
+            co.wait = null;
+            co.resumeAt = 0f;
+            co.endOfFrame = false;
+            while (co.stack.Count > 0 && !co.done)
+            {
+                IEnumerator top = co.stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    moved = false;
+                    co.stack.Clear();
+                    break;
+                }
+                if (!moved)
+                {
+                    co.stack.Pop();
+                    continue;
+                }
+                object current = top.Current;
+                if (current is IEnumerator nested)
+                {
+                    co.stack.Push(nested);
+                    continue;
+                }
+                if (current is WaitForSeconds w)
+                    co.resumeAt = Time.time + w.seconds;
+                else if (current is WaitForSecondsRealtime wr)
+                    co.resumeAt = Time.time + wr.seconds;
+                else if (current is WaitForEndOfFrame)
+                    co.endOfFrame = true;
+                else if (current is Coroutine || current is AsyncOperation || current is CustomYieldInstruction)
+                    co.wait = current;
+                return;
+            }
+            co.done = true;
+            coroutines.Remove(co);
+        }
+
+        static bool Waiting(object wait)
+        {
+            if (wait is Coroutine c)
+                return !c.done;
+            if (wait is AsyncOperation op)
+                return !op.isDone;
+            if (wait is CustomYieldInstruction y)
+                return y.keepWaiting;
+            return false;
+        }
+
+        static void ResumeCoroutines(bool endOfFrame)
+        {
+            foreach (Coroutine co in coroutines.ToArray())
+            {
+                if (co.done || co.owner.destroyed || !co.owner.go.activeInHierarchy || co.endOfFrame != endOfFrame)
+                    continue;
+                if (!endOfFrame && (co.frame == Time.frameCount || Time.time < co.resumeAt || Waiting(co.wait)))
+                    continue;
+                Advance(co);
+            }
+        }
+
+        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            invocations.Add(new Invocation { owner = owner, method = method, time = Time.time + time, repeat = repeat });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        {
+            invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return invocations.Any(i => i.owner == owner && (method == null || i.method == method));
+        }
+
+        static void RunInvocations()
+        {
+            foreach (Invocation i in invocations.Where(i => i.time <= Time.time).ToArray())
+            {
+                if (i.repeat > 0f)
+                    i.time += i.repeat;
+                else
+                    invocations.Remove(i);
+                if (!i.owner.destroyed && i.owner.go.activeInHierarchy)
+                    SendMessage(i.owner, i.method);
+            }
+        }
+
+        internal static int SceneIndex(string name)
+        {
+            return scenes.FindIndex(s => s.Key == name);
+        }
+
+        internal static string SceneName(int index)
+        {
+            return index >= 0 && index < scenes.Count ? scenes[index].Key : null;
+        }
+
+        // A scene load asked for during a frame takes place at the start of the next one, as in Unity.
+        internal static AsyncOperation RequestLoad(int index, string asked)
+        {
+            if (index < 0 || index >= scenes.Count)
+            {
+                Debug.LogError("Scene '" + asked + "' couldn't be loaded because it has not been added to the build settings.");
+                return null;
+            }
+            var op = new AsyncOperation { sceneIndex = index };
+            pendingLoads.Add(op);
+            return op;
+        }
+
+        public static void LoadScene(int index)
+        {
+            if (index >= 0 && index < scenes.Count)
+                LoadNow(index);
+            else
+                RequestLoad(index, index.ToString());
+        }
+
+        static void LoadNow(int index)
+        {
+            foreach (GameObject go in Objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
+                DestroyNow(go);
+            ActiveSceneIndex = index;
+            ActiveSceneName = scenes[index].Key;
+            Time.LevelLoaded();
+            Debug.Log("Loaded scene " + index + " '" + ActiveSceneName + "'");
+            scenes[index].Value();
+        }
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal string methodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object wait;
+        internal float resumeAt;
+        internal bool endOfFrame;
+        internal int frame;
+        internal bool done;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        internal float seconds;
+        readonly float until;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            seconds = time;
+            until = Time.realtimeSinceStartup + time;
+        }
+
+        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        internal int sceneIndex = -1;
+
+        public bool isDone { get; internal set; }
+        public float progress { get; internal set; }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+
+        internal void Finish()
+        {
+            progress = 1f;
+            isDone = true;
+        }
+    }
+
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeSinceLevelLoad { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            deltaTime = step * timeScale;
+            time += deltaTime;
+            timeSinceLevelLoad += deltaTime;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            realtimeSinceStartup += step;
+        }
+
+        internal static void LevelLoaded()
+        {
+            timeSinceLevelLoad = 0f;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+        }
+    }
+}
