@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class TutorialManager {
+public partial class TutorialManager {
 
 	static TutorialManager instance;
 	TutorialManager() {

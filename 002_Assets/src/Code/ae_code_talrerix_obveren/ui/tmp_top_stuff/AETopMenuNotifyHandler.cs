@@ -32,7 +32,7 @@ public class AETopMenuNotifyHandler : MonoBehaviour
     {
         List<Item> newItems = new List<Item>();
 
-        if (TutorialManager.Instance.CurrentStep >= TutorialManager.TutorialStep.BEGIN_MERCENARY_SELECT)
+        if (TutorialManager.Instance.CurrentStep >= TutorialManager.TutorialKey.BEGIN_MERCENARY_SELECT)
         {
             newItems.Add(new Item(AETopMenuNotifyItemUI.Action.Ranking, LocalLang.findTextWithStringId("rank").ToUpper(), texIcon0, 0, 0));
         }
@@ -41,7 +41,7 @@ public class AETopMenuNotifyHandler : MonoBehaviour
         newItems.Add(new Item(AETopMenuNotifyItemUI.Action.Mercenaries, LocalLang.findTextWithStringId("city_room_lb_mercs").ToUpper(), texIcon1, 
             AE.PlayerData.StatusBarInfo.mercsCount, AE.PlayerData.StatusBarInfo.mercsTimeLeft));
 
-        if (TutorialManager.Instance.CurrentStep >= TutorialManager.TutorialStep.BEGIN_MERCENARY_SELECT)
+        if (TutorialManager.Instance.CurrentStep >= TutorialManager.TutorialKey.BEGIN_MERCENARY_SELECT)
         {
             newItems.Add(new Item(AETopMenuNotifyItemUI.Action.GoblinChest, LocalLang.findTextWithStringId("lb_gc_title").ToUpper(), texIcon3, 0, 0));
         }

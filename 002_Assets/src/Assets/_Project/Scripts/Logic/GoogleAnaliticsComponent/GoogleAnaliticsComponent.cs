@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GoogleAnaliticsComponent : MonoBehaviour
+public partial class GoogleAnaliticsComponent : MonoBehaviour
 {
     private static GoogleAnaliticsComponent Current = null;
     public bool sendInDebug;
