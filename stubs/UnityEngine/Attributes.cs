@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
+    // Unity puts no target restriction on it (the game marks a property with it)
     public sealed class HideInInspector : Attribute
     {
     }

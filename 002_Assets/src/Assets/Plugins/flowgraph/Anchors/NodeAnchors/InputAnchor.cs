@@ -1,0 +1,45 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class InputAnchor : Anchor
+{
+    public OutputAnchor linkedOutput;
+
+    void OnEnable()
+    {
+        init();
+    }
+
+    public override void init()
+    {
+        base.init();
+        this.IsInput = true;
+        this.IsOutput = false;
+        FlowgraphInput fg = parentNode != null ? parentNode.getInputAttribute(title) : null;
+        anchorType = fg != null ? fg.Type : AnchorType.Default;
+    }
+
+    // a sync arriving through this input runs the parent node's method named after it
+    public void Sync()
+    {
+        if (parentNode != null)
+        {
+            parentNode.SyncFrom(title);
+        }
+        else
+        {
+            Debug.LogWarning(string.Format("Input {0} has no node to sync.", title));
+        }
+    }
+
+    // the value of the linked output; an input without a link holds its own value
+    public object getValue()
+    {
+        if (linkedOutput != null)
+        {
+            return linkedOutput.getValue();
+        }
+        return Value;
+    }
+}
