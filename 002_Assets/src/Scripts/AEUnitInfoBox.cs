@@ -103,11 +103,11 @@ public class AEUnitInfoBox : MonoBehaviour {
       sb.Append( "</color>          <#372B16>" );
       sb.Append( LocalLang.findTextWithStringId( "unit_inf_lb_race" ) );
       sb.Append( "</color>   <#923E1F>" );
-      sb.Append( R.UnitRaceLocString[(int)unit.Entity.Race] );
+      sb.Append( R.UnitRaceLocString[unit.Entity.Race] );
       sb.Append( "</color>          <#372B16>" );
       sb.Append( LocalLang.findTextWithStringId( "unit_inf_lb_class" ) );
       sb.Append( "</color>   <#923E1F>" );
-      sb.Append( R.UnitClassLocString[(int)unit.Entity.Class] );
+      sb.Append( R.UnitClassLocString[unit.Entity.Class] );
 
       var iMain = 0; var vMain = 0f;
       if( unit.Entity.Strength > vMain ){ iMain = 0; vMain = unit.Entity.Strength; }

@@ -124,7 +124,10 @@ namespace Saga.Common
     public enum CurrencyType
     {
         Coins = 0,
-        Gems = 1
+        Gems = 1,
+        Gold = Coins,
+        Gem = Gems,
+        Premium = Gems
     }
 
     public enum DungeonStatus

@@ -93,7 +93,13 @@ namespace Saga.Common
         Row2Left = 5,
         Row2Right = 6,
         Row3Left = 7,
-        Row3Right = 8
+        Row3Right = 8,
+        LEFT_0 = Row0Left,
+        RIGHT_0 = Row0Right,
+        LEFT_1 = Row1Left,
+        RIGHT_1 = Row1Right,
+        LEFT_2 = Row2Left,
+        RIGHT_2 = Row2Right
     }
 
     public enum MiscItemKeyType
@@ -101,7 +107,19 @@ namespace Saga.Common
         Bronze = 0,
         Silver = 1,
         Gold = 2,
-        Diamond = 3
+        Diamond = 3,
+        BronzeKey = Bronze,
+        SilverKey = Silver,
+        GoldKey = Gold,
+        DiamondKey = Diamond,
+        KEY_BRONZE = Bronze,
+        KEY_SILVER = Silver,
+        KEY_GOLD = Gold,
+        KEY_CRYSTAL = Diamond,
+        Class = Bronze,
+        Skill = Silver,
+        Enhancement = Gold,
+        Boss = Diamond
     }
 
     public enum MiscItemType

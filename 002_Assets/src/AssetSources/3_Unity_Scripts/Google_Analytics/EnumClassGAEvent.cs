@@ -58,6 +58,10 @@ public enum GAEvent
     EXITED_APP_AT_BATTLE,
 
     NOTIF_GOLD_SEEKER_CAMP_OPENED,
+
+    PurchaseOpenStore,
+    PurchaseStart,
+    PayingPlayer,
 }
 
 public class EnumClassGAEvent
@@ -120,6 +124,10 @@ public class EnumClassGAEvent
         { GAEvent.EXITED_APP_AT_BATTLE, "exited_app_at_battle" },
 
         { GAEvent.NOTIF_GOLD_SEEKER_CAMP_OPENED, "notif_gold_seeker_camp_opened" },
+
+        { GAEvent.PurchaseOpenStore, "purchase_open_store" },
+        { GAEvent.PurchaseStart, "purchase_start" },
+        { GAEvent.PayingPlayer, "paying_player" },
 	};
 
     public static string name(GAEvent unit)

@@ -8,7 +8,7 @@ using Saga.Database.Entities;
 using SimpleJSON;
 
 [TypeConverter(typeof(JSONClassConverter<UnitInfo>))]
-public class UnitInfo : DbBase
+public partial class UnitInfo : DbBase
 {
 	[Db("name")]		public string		Name			{ get; set; }
 	[Db("description")]	public string		Description		{ get; set; }

@@ -284,7 +284,7 @@ public class SceneInventory : Chamber {
 		var sellItem = self.itemInfoBox.GetCurrentItem();
 		var itemSellInfo = soldItems.Find( obj => obj.itemId.ToString().Equals( sellItem.Id.ToString() ) );
 		if ( itemSellInfo == null )  {
-			soldItems.Add( new InventoryItemSellInfo( ( string ) sellItem.Id, itemsCount ) );
+			soldItems.Add( new InventoryItemSellInfo( ( string ) sellItem.Id, itemsCount, false ) );
 			GoogleAnaliticsComponent.Instance.LogEvent ( "currency_gems", "given", sellItem.itemID, itemsCount * sellItem.costGems );
 		} else {
 			itemSellInfo.count += itemsCount;
