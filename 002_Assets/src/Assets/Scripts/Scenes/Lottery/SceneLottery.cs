@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using UnityEngine;
 
@@ -45,7 +46,7 @@ public class SceneLottery : Chamber
 
 	#region UI Parts
 
-	public System.Collections.Generic.List<LotteryItemUI> items;
+	public List<LotteryItemUI> items;
 
 	public TMPro.TextMeshPro lb_no_keys_title;
 	public TMPro.TextMeshPro lb_no_keys_desc;
