@@ -29,7 +29,8 @@ namespace Saga.Common
         None = 0,
         Adventure = 1,
         Dungeon = 2,
-        Encounter = 3
+        Encounter = 3,
+        Open = Adventure, Close = Dungeon,
     }
 
     public enum QuestDifficulty
@@ -38,7 +39,8 @@ namespace Saga.Common
         Easy = 1,
         Medium = 2,
         Hard = 3,
-        Custom = 4
+        Custom = 4,
+        Wild = Medium,
     }
 
     public enum QuestType
@@ -47,7 +49,8 @@ namespace Saga.Common
         Random = 1,
         Campaign = 2,
         Dungeon = 3,
-        Event = 4
+        Event = 4,
+        Main = Campaign,
     }
 
     public enum QuestStatus
@@ -56,7 +59,9 @@ namespace Saga.Common
         Appeared = 1,
         Started = 2,
         Completed = 3,
-        Failed = 4
+        Failed = 4,
+        NotReady = Invisible, NOT_AVAILABLE = Invisible, INACTIVE = Invisible, Ready = Appeared, available = Appeared, Available = Appeared, NEW = Appeared,
+        Active = Started, Checked = Started, Processing = Started, Complete = Completed, COMPLETE = Completed, COMPLETED = Completed, completed = Completed, DONE = Completed, Finished = Completed,
     }
 }
 

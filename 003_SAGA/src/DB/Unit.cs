@@ -292,6 +292,7 @@ namespace Saga.Common
         Loot = 1,
         Trap = 2,
         Monsters = 3,
-        Floor = 4
+        Floor = 4,
+        empty = None, Chest = Loot, treasure = Loot, trap = Trap, Monster = Monsters, battle = Monsters,
     }
 }

@@ -2,7 +2,7 @@ using Saga.Common;
 using System.ComponentModel;
 using Saga.Security;
 using SimpleJSON;
-using Saga.Database.Entities.Item;
+using static Saga.Database.Entities.Item;
 
 namespace Saga.Database.Entities
 {

@@ -24,7 +24,8 @@ namespace Saga.Common
         Monster = 0x45,
         Shade = 0x46,
         Spirit = 0x47,
-        Troll = 0x48
+        Troll = 0x48,
+        HUMAN = Human, DWARF = Dwarf, UNDEAD = Undead, SPIRIT = Spirit, MECHA = Golem,
     }
 
     public enum Classes
@@ -35,7 +36,8 @@ namespace Saga.Common
         Ranger = 0x4,
         Mage = 0x8,
         Cleric = 0x10,
-        Warlock = 0x20
+        Warlock = 0x20,
+        INVALID = None, FIGHTER = Fighter, ROGUE = Rogue, RANGER = Ranger, MAGE = Mage, CLERIC = Cleric, WARRIOR = Warlock,
     }
 
     [Flags]
@@ -66,7 +68,8 @@ namespace Saga.Common
         TenTurns,
         Permanent,
         Realtime,
-        WhileActive
+        WhileActive,
+        Dead, Special, RealTime = Realtime, PERMANENT_REALTIME = Realtime, PERPETUAL = Permanent, WHILE_ACTIVE = WhileActive,
     }
 
     public enum Elemental
@@ -213,14 +216,16 @@ namespace Saga.Common
         IsLess = 0,
         IsMore = 1,
         IsEqual = 2,
-        IsNot = 3
+        IsNot = 3,
+        Less = IsLess, Greater = IsMore, Equals = IsEqual, NotEquals = IsNot,
     }
 
     public enum BattleMode
     {
         PvE = 0,
         PvP = 1,
-        PvA = 2
+        PvA = 2,
+        INTERACTIVE = 3, NON_INTERACTIVE = 4, BATTLE = PvE, Single = PvE,
     }
 }
 

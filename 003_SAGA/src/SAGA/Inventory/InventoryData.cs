@@ -80,7 +80,8 @@ namespace Saga.Common
         TrinketGreaves = 23,
         TrinketGloves = 24,
         TrinketCollar = 25,
-        Random = 26
+        Random = 26,
+        NONE = None, NA = None,
     }
 
     public enum EquippmentSlot
@@ -93,7 +94,8 @@ namespace Saga.Common
         Row2Left = 5,
         Row2Right = 6,
         Row3Left = 7,
-        Row3Right = 8
+        Row3Right = 8,
+        LEFT_0 = Row0Left, RIGHT_0 = Row0Right, LEFT_1 = Row1Left, RIGHT_1 = Row1Right, LEFT_2 = Row2Left, RIGHT_2 = Row2Right,
     }
 
     public enum MiscItemKeyType
@@ -101,7 +103,8 @@ namespace Saga.Common
         Bronze = 0,
         Silver = 1,
         Gold = 2,
-        Diamond = 3
+        Diamond = 3,
+        Enhancement = 4, Class = 5, Skill = 6, Boss = 7, BronzeKey = Bronze, KEY_BRONZE = Bronze, SilverKey = Silver, KEY_SILVER = Silver, GoldKey = Gold, KEY_GOLD = Gold, DiamondKey = Diamond, KEY_CRYSTAL = Diamond,
     }
 
     public enum MiscItemType

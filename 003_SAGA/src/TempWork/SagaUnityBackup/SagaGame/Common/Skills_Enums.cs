@@ -2,8 +2,8 @@ using System;
 
 namespace Saga.Common
 {
-    public enum SkillTypes { None, Skill, Perk, Potion, Trap, Player, Equippment, Environment }
-    public enum SkillSubTypes { None, Strike, Spell, Technique, Curse, Blessing }
+    public enum SkillTypes { None, Skill, Perk, Potion, Trap, Player, Equippment, Environment, BERSERK, ALIMENT, Boost, Buff, DeBuff, Conditional, Focus, Global, LevelUp, BOOST = Boost, Active = Skill, ACTIVE_SKILL = Skill, PERK = Perk, Passive = Perk }
+    public enum SkillSubTypes { None, Strike, Spell, Technique, Curse, Blessing, Physical = Strike }
     public enum SkillStats
     {
         None, STR, INT, DEX, VIT,
@@ -12,12 +12,22 @@ namespace Saga.Common
         AbilityStrike,AbilitySpell,AbilityTechnique,AbilityCurse,AbilityBlessing,
         StrikeResistance, SpellResistance, TechniqueResistance, CurseResistance,
         Gold, Experience, Items, EvadeChance, BlockChance, StatsExceptVIT, AllResistances, EffectTrap,
+        Charge, AGIL, SPD, RechargeTime, Power, PhysicalDmgPercent, EndHealth, STATUS, TrapImmune, CooldownAdditionalBuff, CooldownAdditionalDebuff, Immunity_All, Immunity_Strike, Immunity_Spell, Immunity_Technique, Immunity_Curse, Immunity_Blessing, Immunity_Item,
+        Freeze_All, Freeze_Strike, Freeze_Spell, Freeze_Technique, Freeze_Curse, Freeze_Blessing, Remove_Blessing, Remove_Curse, Remove_Tech, Remove_Focus,
+        Empty = None, UNDEFINED = None, Health = HP, VITAL_POINTS = HP, Cool = Cooldown, CrCh = CritChance, CrMu = CritChanceMultiplier, MiCh = MissChance, EvCh = EvadeChance, BlCh = BlockChance, Speed = SPD,
+        Ability_All = AllAbilities, Ability_Strike = AbilityStrike, PhysicalDmg = AbilityStrike, Ability_Spell = AbilitySpell, MagicAbility = AbilitySpell, Ability_Technique = AbilityTechnique, Ability_Curse = AbilityCurse, Ability_Blessing = AbilityBlessing,
+        Resistance_Strike = StrikeResistance, Resistance_Physical = StrikeResistance, Resistance_Spell = SpellResistance, Resistance_Technique = TechniqueResistance, Resistance_Tech = TechniqueResistance, Resistance_Curse = CurseResistance,
+        AllResistance = AllResistances, Resistance_All = AllResistances, Immunity_Physical = Immunity_Strike, Immunity_Tech = Immunity_Technique, Coins = Gold, COIN_MODIFIER_BATTLE_END = Gold, EXPERIENCE_MODIFIER_BATTLE_END = Experience,
     }
     public enum SkillEffects
     {
         None, Restore, Damage, Increase, Decrease,
         FreezeAbilityType, ImmunityToAbilityType, Resurrect, MoveToFront, MoveToBack, MoveToSide,
         MoveToTargetsSide, Summon, Root, Remove, Reflect, Transform,
+        BackLeft, BackRight, ResurrectSlot7, SummonAll, Silence, EnableRage, RefreshSelfCharge, Instant, OTHER,
+        Empty = None, DAMAGE = Damage, DoDamage = Damage, DoHeal = Restore, DoHealHP = Restore, Regain = Restore, Gain = Increase, BUFF = Increase, DoBuff = Increase, boost = Increase,
+        Reduce = Decrease, DEBUFF = Decrease, DoDebuff = Decrease, IMPAIR = Decrease, REVIVE = Resurrect, Revive = Resurrect, DoRevive = Resurrect, RevivePotion = Resurrect,
+        Freezed = FreezeAbilityType, Immunity = ImmunityToAbilityType, DoRoot = Root, ChangeFront = MoveToFront, ChangeBack = MoveToBack, REMOVE_POSITIVE_EFFECTS = Remove, REMOVE_NEGATIVE_EFFECTS = Remove,
     }
     public enum SkillSpecial { None, Aimed, Piercing, TrueStrike, Traumatizing, Foccused, Eldritch, }
     public enum SkillVisualEffect

@@ -39,5 +39,6 @@ namespace Saga.Common {
         RandomDead = RandomExceptSelf | Dead,
         AllDead = AllExceptSelf | Dead,
         AnySelectedDead = AllExceptSelf | Selected | Dead,
+        Flangs = 4096, BackFlangs = 8192, SELF = Self, Select = Selected,
     }
 }
