@@ -8,8 +8,7 @@ using System.Collections.Generic;
 
 using TMPro;
 
-using R = Saga.R;
-using Level= Saga.Level;
+using R = global::R;
 
 public class SceneTavern : Chamber {
 

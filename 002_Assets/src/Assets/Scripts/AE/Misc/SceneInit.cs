@@ -47,7 +47,7 @@ public class SceneInit : MonoBehaviour
             if (obj != null)
             {
                 Debug.LogFormat("Obb Loaded In {0} ms!",(AE.Utils.Miliseconds - iniTime) ); 
-                SceneManager.LoadScene(1);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(1);
                 break;
             }
             yield return new WaitForSeconds(0.1f);

@@ -1,0 +1,12 @@
+using System;
+
+public static class ResourcesLoaderTypeHelper
+{
+	/// <summary>
+	/// Every kind of asset, in order: to reload all the asset bundles at once.
+	/// </summary>
+	public static ResourcesLoaderType[] Array()
+	{
+		return (ResourcesLoaderType[])Enum.GetValues(typeof(ResourcesLoaderType));
+	}
+}
