@@ -61,6 +61,10 @@ namespace UnityEngine
         public void Apply()
         {
         }
+
+        public void Apply(bool updateMipmaps)
+        {
+        }
     }
 
     public class Sprite : Object

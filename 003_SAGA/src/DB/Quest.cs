@@ -29,7 +29,9 @@ namespace Saga.Common
         None = 0,
         Adventure = 1,
         Dungeon = 2,
-        Encounter = 3
+        Encounter = 3,
+        Open = Adventure,
+        Close = Dungeon
     }
 
     public enum QuestDifficulty
@@ -38,7 +40,8 @@ namespace Saga.Common
         Easy = 1,
         Medium = 2,
         Hard = 3,
-        Custom = 4
+        Custom = 4,
+        Wild = 5
     }
 
     public enum QuestType
@@ -47,7 +50,8 @@ namespace Saga.Common
         Random = 1,
         Campaign = 2,
         Dungeon = 3,
-        Event = 4
+        Event = 4,
+        Main = Campaign
     }
 
     public enum QuestStatus

@@ -292,6 +292,12 @@ namespace Saga.Common
         Loot = 1,
         Trap = 2,
         Monsters = 3,
-        Floor = 4
+        Floor = 4,
+        Chest = Loot,
+        treasure = Loot,
+        Monster = Monsters,
+        battle = Monsters,
+        trap = Trap,
+        empty = None
     }
 }

@@ -17,6 +17,7 @@ public class FastMenuButton : Button
         Map,
         ShowCityCategoryButtons,
         LeaveQuestComplete,
+        LeaveQuestNotComplete = Leave,
     }
 
 	public Action action;
