@@ -40,7 +40,7 @@ namespace Saga.Common
         Medium = 2,
         Hard = 3,
         Custom = 4,
-        Wild = Medium,
+        Wild = 5,
     }
 
     public enum QuestType
