@@ -15,6 +15,8 @@ namespace UnityEngine
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
     public static class Application
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
@@ -23,6 +25,8 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0.0";
         public static string bundleIdentifier { get; set; } = "com.saga.game";
         public static StackTraceLogType stackTraceLogType { get; set; } = StackTraceLogType.ScriptOnly;
+        // the game server stand-in is in-process, so it is always reachable; a test may set it otherwise
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
@@ -314,6 +318,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return Environment.MachineName; } }
+        public static string deviceName { get { return Environment.MachineName; } }
         public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
         public static string processorType { get { return Environment.ProcessorCount + " cores"; } }

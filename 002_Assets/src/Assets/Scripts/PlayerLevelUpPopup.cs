@@ -73,7 +73,7 @@ public class PlayerLevelUpPopup : MonoBehaviour
 		if(Chamber.CurrentChamberID.Equals("Adventures"))
 			SceneAdventures.self.UpdateQuestProgress(true);
 
-		UnifiedRequest.Instance.Send((ALTEVEL.DBOutput d)=>{
+		UnifiedRequest.Instance.Send((AE.DBOutput d)=>{
 
 			UnifiedRequest.Instance.AppendRequest (RequestMode.ClaimLevelUpRewards);
 			UnifiedRequest.Instance.AppendInputField (InputParam.PlayerID, PlayerInfo.sharedInstance.playerId.ToString ());

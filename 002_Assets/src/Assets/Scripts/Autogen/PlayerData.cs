@@ -5,7 +5,7 @@ using Saga;
 using Saga.Database;
 using Saga.Database.Entities;
 
-namespace ALTEVEL
+namespace AE
 {
 	public static class PlayerData
 	{

@@ -18,6 +18,12 @@ public class SagaRequest : App42CallBack
 		Timeout = 2,
 		Repeat = 4,
 		GiveUp = 8,
+		Cache = 16,				// UnifiedRequest: keep the answer as UnifiedRequest.Data
+		ShowLoadingScreen = 32,	// UnifiedRequest: show the connecting screen while it runs
+		PauseScenePopup = 64,
+		IgnoreReconnect = 128,
+		SkipEvents = 256,		// UnifiedRequest: do not raise del_OnWillSendAnyRequest
+		Async = 512,			// UnifiedRequest: runs beside the others, UnifiedRequest.Requesting does not wait for it
 	}
 
 	public enum Status
@@ -26,7 +32,8 @@ public class SagaRequest : App42CallBack
 		Sent,
 		Received,
 		Failed,
-		Canceled
+		Canceled,
+		Success = Received
 	}
 
 	public Status status = Status.None;

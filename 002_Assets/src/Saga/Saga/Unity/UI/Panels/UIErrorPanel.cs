@@ -36,6 +36,8 @@ public class UIErrorPanel : MonoBehaviour
 		void Start () {
 				DontDestroyOnLoad (this);
 				Current = this;
+				SagaRequestHandler.Instance.OnRequestStarted += OnRequestStarted;
+				SagaRequestHandler.Instance.OnRequestFinished += OnRequestFinished;
 	
 				overlay.gameObject.SetActive (false);
 

@@ -1,0 +1,7 @@
+using System.ComponentModel;
+using Saga.Database;
+
+/// This represents the response given to you from the backend after opening a lottery chest
+[TypeConverter(typeof(JSONClassConverter<LotteryOpenChestResponse>))]
+public class LotteryOpenChestResponse : DbBase {
+}
