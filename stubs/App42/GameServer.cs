@@ -37,16 +37,6 @@ namespace SagaServer
             }
         }
 
-        // Forgets the calls and the answered ids (a fresh server).
-        public static void Reset()
-        {
-            lock (gate)
-            {
-                Calls.Clear();
-                answeredIds.Clear();
-            }
-        }
-
         public static JSONClass Run(string function, string body)
         {
             JSONClass request = JSON.Parse(string.IsNullOrEmpty(body) ? "{}" : body) as JSONClass ?? new JSONClass();
@@ -97,6 +87,7 @@ namespace SagaServer
                 string name = field.Value.Value;
                 JSONClass document = Document(name) as JSONClass ?? new JSONClass();
                 document.Add(field.Key, request[field.Key]);
+                Directory.CreateDirectory(DataPath);
                 File.WriteAllText(DocumentFile(name) ?? Path.Combine(DataPath, name + ".json"), document.ToString());
             }
         }

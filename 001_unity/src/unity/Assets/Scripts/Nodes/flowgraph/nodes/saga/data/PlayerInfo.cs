@@ -39,7 +39,14 @@ public class PlayerInfo
 	public SafeString userId;
 	public SafeString userName;
 	public SafeString userPass;
-	public SafeString playerId;
+
+	string _playerId = string.Empty;
+	/// <summary>the server's id of the player ("" when there is none yet); requests carry it as it is</summary>
+	public string playerId
+	{
+		get { return _playerId; }
+		set { _playerId = value ?? string.Empty; }
+	}
 
 	public Settings settings = new Settings();
 	public ClientInfo clientInfo = new ClientInfo();
