@@ -486,7 +486,7 @@ public class EffectList : List<Effect>
 		}
 	}
 
-	public void updateSingleEffect(Effect effect, BattleSlotBase selected, BattleSlots characters, bool canUpdateCooldown, bool canApply, bool canApplyConditions, BattleSlots allowedTargets = null)
+	public void updateSingleEffect(Effect effect, BattleSlotBase selected, BattleSlots characters, bool canUpdateCooldown, bool canApply, bool canApplyConditions = false, BattleSlots allowedTargets = null)
 	{
 		BattleSlots targets = null;
 		//if the effect come from an skill, then just update itself
@@ -733,7 +733,7 @@ public class EffectList : List<Effect>
 
 		}
 	}
-	public void updateEffect(BattleSlotBase target, bool canUpdateCooldown, bool canApply, bool canApplyConditions)
+	public void updateEffect(BattleSlotBase target, bool canUpdateCooldown, bool canApply, bool canApplyConditions = false)
 	{
 		updateEffect(target, BattleController.Instance.AllSlots.AllNotEmpty().Alive(), canUpdateCooldown, canApply, canApplyConditions);
 	}

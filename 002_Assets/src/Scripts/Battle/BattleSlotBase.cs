@@ -752,7 +752,7 @@ public class BattleSlotBase : MonoBehaviour, IPointerDownHandler,
             }
         }
 
-        public void startAnimationMoveBack(float k, bool callUnitDraggingEnded)
+        public void startAnimationMoveBack(float k, bool callUnitDraggingEnded = false)
         {
             if (!_animateMoveBack)
             {

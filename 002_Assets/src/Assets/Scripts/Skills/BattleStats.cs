@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utils;
+using AE;
 using Saga.Common;
 using Saga.Database.Entities;
 

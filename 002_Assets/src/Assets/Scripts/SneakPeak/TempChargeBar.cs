@@ -1,5 +1,6 @@
 using UnityEngine;
 using Saga.Common;
+using Saga.Database.Entities;
 
 public class TempChargeBar : MonoBehaviour
 {

@@ -1051,7 +1051,7 @@ public class BattleConditionsController : MonoBehaviour
             bool result = false;
             switch (o)
             {
-                case CompareOperator.Equals:
+                case CompareOperator.IsEqual:
                     result = (a == b);
                     break;
                 case CompareOperator.Less:

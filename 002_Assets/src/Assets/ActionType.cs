@@ -1,0 +1,11 @@
+// Where a battle effect comes from.
+public enum ActionType
+{
+    Skill,
+    Perk,
+    Equippment,
+    Global,
+    Persistent,
+    Damage,
+    Ongoing
+}
