@@ -5,11 +5,11 @@ public class MonsterSkinOptions : MonoBehaviour
 {
     public string animationIntro;
     public string animationIdle = "Idle";
-    public string animationAttackFront = "Attack";
-    public string animationAttackBack = "Attack";
-    public string animationAttackSuper = "Attack";
-    public string animationHit = "Hit";
-    public string animationDeath = "Death";
+    public string animationAttackFront;
+    public string animationAttackBack;
+    public string animationAttackSuper;
+    public string animationHit;
+    public string animationDeath;
 
     public Vector2 scale = Vector2.one;
     public Transform center;

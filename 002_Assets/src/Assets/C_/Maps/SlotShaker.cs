@@ -9,11 +9,9 @@ public class SlotShaker : MonoBehaviour {
     private float timeLeft;
     private Vector3 restPosition;
 
-    public bool IsShaking { get { return timeLeft > 0; } }
-
     public void startShaking()
     {
-        if (!IsShaking)
+        if (timeLeft <= 0)
         {
             restPosition = transform.localPosition;
         }

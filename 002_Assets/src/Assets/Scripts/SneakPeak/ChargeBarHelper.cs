@@ -6,25 +6,25 @@ public class ChargeBarHelper : MonoBehaviour
     public GameObject[] marks;
     public GameObject[] marksCharged;
 
-    public int Count { get; private set; }
-    public int ChargeCount { get; private set; }
+    private int count;
+    private int chargeCount;
 
-    public void setCount(int count)
+    public void setCount(int value)
     {
-        Count = Mathf.Clamp(count, 0, marks.Length);
+        count = Mathf.Clamp(value, 0, marks.Length);
         for (int i = 0; i < marks.Length; i++)
         {
-            marks[i].SetActive(i < Count);
+            marks[i].SetActive(i < count);
         }
-        setChargeCount(ChargeCount);
+        setChargeCount(chargeCount);
     }
 
-    public void setChargeCount(int count)
+    public void setChargeCount(int value)
     {
-        ChargeCount = Mathf.Clamp(count, 0, Count);
+        chargeCount = Mathf.Clamp(value, 0, count);
         for (int i = 0; i < marksCharged.Length; i++)
         {
-            marksCharged[i].SetActive(i < ChargeCount);
+            marksCharged[i].SetActive(i < chargeCount);
         }
     }
 }

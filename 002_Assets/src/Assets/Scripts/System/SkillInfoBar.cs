@@ -9,8 +9,8 @@ public class SkillInfoBar : MonoBehaviour {
   public Text textDescription;
   public float delay = 0.5f;
 
-  public SkillInfo skill { get; private set; }
-  public BattleSlotBase unit { get; private set; }
+  private SkillInfo skill;
+  private BattleSlotBase unit;
 
   public void wait(SkillInfo skill, BattleSlotBase unit) {
     cancel();

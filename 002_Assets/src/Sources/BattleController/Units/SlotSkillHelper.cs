@@ -9,7 +9,7 @@ public class SlotSkillHelper : MonoBehaviour
 
     private Sprite[] sprites = new Sprite[0];
 
-    public int ActiveIndex { get; private set; }
+    private int activeIndex;
 
     public void setSpritesCount(int count)
     {
@@ -19,7 +19,7 @@ public class SlotSkillHelper : MonoBehaviour
     public void setSprite(int index, Sprite sprite)
     {
         sprites[index] = sprite;
-        if (index == ActiveIndex)
+        if (index == activeIndex)
         {
             image.sprite = sprite;
         }
@@ -27,7 +27,7 @@ public class SlotSkillHelper : MonoBehaviour
 
     public void select(int index, bool isFrozen)
     {
-        ActiveIndex = index;
+        activeIndex = index;
         image.sprite = index >= 0 && index < sprites.Length ? sprites[index] : null;
         image.color = isFrozen ? colorFrozen : Color.white;
     }

@@ -7,7 +7,7 @@ public class BattlePackSelector : MonoBehaviour {
 
     public UIPack currentUIPack;
 
-    public string currentSkin { get; private set; }
+    private string currentSkin;
 
     public void changePack(string skin, Handler finished) {
         if (currentSkin != skin || currentUIPack == null) {

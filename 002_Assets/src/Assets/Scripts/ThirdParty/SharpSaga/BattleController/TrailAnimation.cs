@@ -3,15 +3,12 @@ using UnityEngine;
 // Flies a trail (a projectile) to a point along an arc, in a given time.
 public class TrailAnimation : MonoBehaviour {
 
-    public delegate void OnFinishedDelegate(GameObject go);
-    public event OnFinishedDelegate OnFinishedEvent;
-
     // the arc's height, as a part of the distance flown
-    public static float curveSize = 0.25f;
+    const float curveSize = 0.25f;
 
-    public float timeTotal = 0.5f;
-    public float curveSizeMultiplier = 1f;
-    public bool autoRemove;
+    private float timeTotal;
+    private float curveSizeMultiplier;
+    private bool autoRemove;
 
     private float timeElapsed;
     private bool animating;
@@ -30,17 +27,13 @@ public class TrailAnimation : MonoBehaviour {
             if (t == 1.0f) {
                 animating = false;
 
-                if (OnFinishedEvent != null)
-                    OnFinishedEvent(gameObject);
-                OnFinishedEvent = null;
-
                 if (autoRemove)
                     Destroy(this);
             }
         }
     }
 
-    public void startAnimation(Vector3 to, float time, float curveMultiplier, bool remove) {
+    void startAnimation(Vector3 to, float time, float curveMultiplier, bool remove) {
         p0 = transform.position;
         p1 = to;
         timeTotal = time;
