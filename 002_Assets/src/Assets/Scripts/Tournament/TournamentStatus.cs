@@ -1,7 +1,6 @@
-// The states of a tournament for the player, as the server sends them (TournamentResponse.status).
-public static class TournamentStatus
-{
-	public const string Available = "available";
-	public const string Joined = "joined";
-	public const string Closed = "closed";
+/// The state of the tournament for the player (TournamentResponse.status)
+public static class TournamentStatus {
+	public const int Available = 1;	//the player may join
+	public const int Joined = 2;	//the player plays in it
+	public const int Closed = 3;	//it is over
 }
