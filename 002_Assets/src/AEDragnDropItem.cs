@@ -10,6 +10,7 @@ public class AEDragnDropItem : MonoBehaviour {
 		Send = 1,
 		Receive = 2,
 		Bidirectional = 3,
+		Bi = Bidirectional,
 	}
 
 	public DragDir dragDir = DragDir.Bidirectional;

@@ -50,7 +50,7 @@ public class TrainingItemUI : MonoBehaviour
 			.WrapMode(TweenWrapMode.PingPongOnce)
 			.Start();
 		Tween.Create(unitLevel.transform, TweenParam.TextMeshProColor, 0.2f)
-			.RangeEnd( Mathg.ColorIntToFloat(45, 211, 255).toUnityColor() )
+			.RangeEnd( Mathg.ColorIntToFloat(45, 211, 255) )
 			.WrapMode(TweenWrapMode.PingPongOnce)
 			.Start();
 		SceneTraining.self.UpgradeSelectedUnit();

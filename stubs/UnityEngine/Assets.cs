@@ -61,6 +61,11 @@ namespace UnityEngine
         public void Apply()
         {
         }
+
+        public void Apply(bool updateMipmaps)
+        {
+            Apply();
+        }
     }
 
     public class Sprite : Object

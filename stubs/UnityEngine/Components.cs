@@ -252,10 +252,17 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool isPlaying { get; private set; }
+        // the last clip played over the current one with PlayOneShot
+        public AudioClip lastOneShot { get; private set; }
 
         public void Play()
         {
             isPlaying = clip != null;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            lastOneShot = clip;
         }
 
         public void Stop()

@@ -120,6 +120,28 @@ namespace UnityEngine
             }
         }
 
+        // A message with one argument (GameObject.SendMessage(name, value)): the first method of that name taking one
+        // parameter that the value fits.
+        public static void SendMessage(object target, string method, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != method || ps.Length != 1 || !(value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
+                        continue;
+                    try
+                    {
+                        m.Invoke(target, new[] { value });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
+                    return;
+                }
+        }
+
         static MethodInfo FindMessage(Type type, string method)
         {
             string key = type.FullName + ":" + method;

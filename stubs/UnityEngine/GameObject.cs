@@ -157,6 +157,13 @@ namespace UnityEngine
                     Engine.SendMessage(c, methodName);
         }
 
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour)
+                    Engine.SendMessage(c, methodName, value);
+        }
+
         public void BroadcastMessage(string methodName)
         {
             SendMessage(methodName);

@@ -216,8 +216,16 @@ namespace UnityEngine
         {
             for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(c) is Object o && map.TryGetValue(o, out Object copy))
+                {
+                    object value = f.GetValue(c);
+                    if (value is Object o && map.TryGetValue(o, out Object copy))
                         f.SetValue(c, copy);
+                    // delegates and runtime event listeners are not serialized, so a copy starts without them
+                    else if (value is Delegate)
+                        f.SetValue(c, null);
+                    else if (value is Events.UnityEvent)
+                        f.SetValue(c, Activator.CreateInstance(value.GetType()));
+                }
         }
     }
 

@@ -6,7 +6,7 @@ using System;
 
 #region DELEGATES
 public delegate int delItemsCount();
-public delegate void delSetItemAtRow(System.Object _newCell, int atRow);
+public delegate void delSetItemAtRow(GameObject _newCell, int atRow);
 public delegate void delMagnetizedAtRow(int atRow);
 public delegate void delNewCellRow(System.Object row); 
 #endregion

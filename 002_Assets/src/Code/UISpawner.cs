@@ -158,7 +158,7 @@ public class UISpawner : MonoBehaviour {
 		return items;
 	}
 	
-	public T spawn<T>(bool attach) where T : MonoBehaviour{
+	public T spawn<T>(bool attach = true) where T : MonoBehaviour{
 		GameObject o = spawn(attach);
 		
 		if(o){

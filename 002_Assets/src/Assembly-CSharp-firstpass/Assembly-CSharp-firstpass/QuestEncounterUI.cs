@@ -96,7 +96,7 @@ public class QuestEncounterUI : Button
 				if (icon.Playing) return true;
 				doRequest();
 				return false;
-			}, delta:0.04f);
+			}, delay:0.04f);
 		}
 		else doRequest();
 	}

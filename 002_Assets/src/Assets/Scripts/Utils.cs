@@ -126,7 +126,7 @@ namespace AE
 			IterateChildren(trans, t => t.gameObject.layer = LayerMask.NameToLayer(layer));
 		}
 		
-		public static void SetRarity(tk2dBaseSprite sprite, RewardItemType itemType, Rarity rarity)
+		public static void SetRarity(this tk2dBaseSprite sprite, RewardItemType itemType, Rarity rarity)
 		{
 			if (rarity == Rarity.NONE || 
 			    itemType != RewardItemType.EQUIPMENT && itemType != RewardItemType.BLUEPRINT &&
@@ -194,7 +194,7 @@ namespace AE
 			return null;
 		}
 		
-		public static void SetSplitSprite(Image sr, SpriteSplit ss)
+		public static void SetSplitSprite(this Image sr, SpriteSplit ss)
 		{
 			if (sr != null)
 			{
@@ -203,7 +203,7 @@ namespace AE
 			}
 		}
 		
-		public static void SetSplitSprite(SpriteRenderer sr, SpriteSplit ss)
+		public static void SetSplitSprite(this SpriteRenderer sr, SpriteSplit ss)
 		{
 			if (sr != null)
 			{
@@ -354,7 +354,7 @@ namespace AE
 			return GetSpriteIconByItemType(item.icon, item.itemType);
 		}
 		
-		public static SpriteSplit GetSpriteIconByItemType(string spriteName, RewardItemType type)
+		public static SpriteSplit GetSpriteIconByItemType(this string spriteName, RewardItemType type)
 		{
 			SpriteSplit ss = new SpriteSplit();
 			switch (type)
@@ -742,7 +742,7 @@ public static void IterateChildren(Transform t, voidTransform callback, int dept
 			IterateChildren(root, (t) => Fade(t, visible, animTime, delay, fromBegining) );
 		}
 		
-		public static void Fade(Transform t, bool visible, float animTime = .0f, float delay = .0f, bool fromBegining = true)
+		public static void Fade(this Transform t, bool visible, float animTime = .0f, float delay = .0f, bool fromBegining = true)
 		{
 			tk2dTextMesh textMesh; 
 			TMPro.TextMeshPro textMeshPro;

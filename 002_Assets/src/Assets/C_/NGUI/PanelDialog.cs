@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 using AE;
+using Button = UnityEngine.UI.Button;
 
 public class PanelDialog : PanelPopUpHelper
 {

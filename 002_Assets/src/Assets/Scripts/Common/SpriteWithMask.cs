@@ -7,7 +7,7 @@ public class SpriteWithMask : MonoBehaviour {
 	public Material material;
 	Image image;
 
-	public void setSprites(Sprite c, Sprite a){
+	public void setSprites(Sprite c, Sprite a = null){
 		if (image == null) {
 			image = GetComponent<Image>();
 		}

@@ -16,7 +16,7 @@ namespace AE {
 			return result;
 		}
 
-		public static Color ColorA(Color c, float a) {
+		public static Color ColorA(this Color c, float a) {
 			return new Color(c.r, c.g, c.b, a);
 		}
 
