@@ -67,12 +67,6 @@ namespace Spine
 
     public class Skeleton
     {
-        public Skeleton(SkeletonData data)
-        {
-            Data = data;
-        }
-
-        public SkeletonData Data { get; private set; }
         public float r = 1, g = 1, b = 1, a = 1;
     }
 
@@ -110,12 +104,6 @@ namespace Spine
         public TrackEntry GetCurrent(int trackIndex)
         {
             return trackIndex < tracks.Count ? tracks[trackIndex] : null;
-        }
-
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++)
-                ClearTrack(i);
         }
 
         public void ClearTrack(int trackIndex)
@@ -219,7 +207,6 @@ public class SkeletonAnimation : MonoBehaviour
 {
     public Spine.SkeletonData skeletonData = new Spine.SkeletonData();
     public bool loop;
-    public float timeScale = 1f;
 
     Spine.Skeleton skeletonInstance;
     Spine.AnimationState stateInstance;
@@ -244,7 +231,7 @@ public class SkeletonAnimation : MonoBehaviour
     {
         if (stateInstance != null)
             return;
-        skeletonInstance = new Spine.Skeleton(skeletonData);
+        skeletonInstance = new Spine.Skeleton();
         stateInstance = new Spine.AnimationState(skeletonData);
     }
 
@@ -280,6 +267,6 @@ public class SkeletonAnimation : MonoBehaviour
 
     public void Update(float deltaTime)
     {
-        state.Update(deltaTime * timeScale);
+        state.Update(deltaTime);
     }
 }

@@ -59,11 +59,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         get { return playing; }
     }
 
-    public tk2dSpriteAnimationClip CurrentClip
-    {
-        get { return currentClip; }
-    }
-
     public void Play(string name)
     {
         if (Library == null)
@@ -72,11 +67,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         clipTime = 0f;
         playing = true;
         ShowFrame(0);
-    }
-
-    public void Stop()
-    {
-        playing = false;
     }
 
     void Update()

@@ -53,12 +53,6 @@ public class tk2dBaseSprite : MonoBehaviour
         set { collection = value; }
     }
 
-    public int spriteId
-    {
-        get { return _spriteId; }
-        set { _spriteId = value; }
-    }
-
     public tk2dSpriteDefinition CurrentSprite
     {
         get { return Collection.spriteDefinitions.Count > _spriteId ? Collection.spriteDefinitions[_spriteId] : null; }

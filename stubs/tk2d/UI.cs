@@ -7,18 +7,12 @@ using UnityEngine;
 public struct tk2dUITouch
 {
     public TouchPhase phase;
-    public int fingerId;
     public Vector2 position;
-    public Vector2 deltaPosition;
-    public float deltaTime;
 
-    public tk2dUITouch(TouchPhase phase, int fingerId, Vector2 position, Vector2 deltaPosition, float deltaTime)
+    public tk2dUITouch(TouchPhase phase, Vector2 position)
     {
         this.phase = phase;
-        this.fingerId = fingerId;
         this.position = position;
-        this.deltaPosition = deltaPosition;
-        this.deltaTime = deltaTime;
     }
 }
 
@@ -102,13 +96,6 @@ public class tk2dUIItem : MonoBehaviour
             parentUIItem.Release();
     }
 
-    public void SimulateClick()
-    {
-        Press(new tk2dUITouch(TouchPhase.Began, 0, Vector2.zero, Vector2.zero, 0f));
-        UpdateClick();
-        Release();
-    }
-
     bool IsOverMe(tk2dUIItem over)
     {
         for (tk2dUIItem i = over; i != null; i = i.parentUIItem)
@@ -175,7 +162,7 @@ public class tk2dUIManager : MonoBehaviour
     {
         if (!inputEnabled || pressedUIItem != null)
             return;
-        touch = new tk2dUITouch(TouchPhase.Began, 0, screenPosition, Vector2.zero, Time.deltaTime);
+        touch = new tk2dUITouch(TouchPhase.Began, screenPosition);
         if (item != null && item.isActiveAndEnabled)
         {
             pressedUIItem = item;
@@ -188,7 +175,7 @@ public class tk2dUIManager : MonoBehaviour
     // the touch moves to a screen position, now over `over` (null: over no item)
     public void Move(Vector2 screenPosition, tk2dUIItem over)
     {
-        touch = new tk2dUITouch(TouchPhase.Moved, 0, screenPosition, screenPosition - touch.position, Time.deltaTime);
+        touch = new tk2dUITouch(TouchPhase.Moved, screenPosition);
         if (pressedUIItem == null)
             return;
         pressedUIItem.CurrentOverUIItem(over);
@@ -198,7 +185,7 @@ public class tk2dUIManager : MonoBehaviour
     // the touch ends at a screen position, over `over`: a click if the pressed item is still under it
     public void Release(Vector2 screenPosition, tk2dUIItem over)
     {
-        touch = new tk2dUITouch(TouchPhase.Ended, 0, screenPosition, screenPosition - touch.position, Time.deltaTime);
+        touch = new tk2dUITouch(TouchPhase.Ended, screenPosition);
         tk2dUIItem item = pressedUIItem;
         pressedUIItem = null;
         if (item == null)

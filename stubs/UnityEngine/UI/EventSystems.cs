@@ -54,10 +54,6 @@ namespace UnityEngine.EventSystems
         }
 
         public EventSystem currentInputModule { get; private set; }
-        public GameObject selectedObject
-        {
-            get { return currentInputModule == null ? null : currentInputModule.currentSelectedGameObject; }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -67,9 +63,7 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Camera pressEventCamera { get; set; }
     }
 
