@@ -64,6 +64,7 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps)
         {
+            Apply();
         }
     }
 
