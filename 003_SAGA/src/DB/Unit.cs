@@ -91,6 +91,7 @@ namespace Saga.Database.Entities
     [TypeConverter(typeof(JSONClassConverter<Unit>))]
     public class Unit : DbEntity
     {
+        public enum BossType { None = 0, Boss = 2 }    // as MonsterInfo.bossType holds it
         [Db("cid", "characters", false)]
         public string CharacterID { get; set; }
         [Db("exp")]

@@ -57,6 +57,9 @@ public class InventoryItemInfo : ItemRef
     [Db("currency")]
     public Item.CurrencyItemInfo currency { get; set; }
 
+    [Db("misc")]
+    public Item.MiscItemInfo misc { get; set; }
+
     [Db("equippment")]
     public EquippmentInfo equippmentInfo { get; set; }
 

@@ -63,7 +63,7 @@ public class TutorialBehaviour : MonoBehaviour {
     public AETopMenuButton bt_top;
     private tk2dBaseSprite glow;
     private AE.Button bt;
-    private Action OnClick;
+    private AE.voidEmpty OnClick;
     private BlacksmithButton bt_blsmth;
     private TemplePopupEffectAppliedButton tbpa;
     private List<AE.Button> bts;

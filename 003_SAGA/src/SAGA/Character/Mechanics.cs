@@ -51,7 +51,8 @@ namespace Saga.Common
         Friendly = 1,
         Hostile = 2,
         Self = 3,
-        Target = 4
+        Target = 4,
+        Allies = Friendly, Enemies = Hostile,
     }
 
     public enum ActionConditionTrigger
@@ -69,7 +70,8 @@ namespace Saga.Common
         OnElitness = 10,
         OnRace = 11,
         OnAttack = 12,
-        OnLocation = 13
+        OnLocation = 13,
+        OnOnEffectWithTarget = 14, OnCrit = OnCritical,
     }
 
     [Flags]
@@ -125,9 +127,7 @@ namespace Saga.Common
     {
         Coins = 0,
         Gems = 1,
-        Gold = Coins,
-        Gem = Gems,
-        Premium = Gems
+        Gold = Coins, Gem = Gems, Premium = Gems,
     }
 
     public enum DungeonStatus
@@ -165,7 +165,8 @@ namespace Saga.Common
         None = 0x0,
         Unit = 0x1,
         Monster = 0x2,
-        All = 0x3
+        All = 0x3,
+        UNDEFINED = None, Player = Unit, User = Unit, Character = Unit, DEFAULT = Unit, Enemy = Monster, Monsters = Monster, HOSTILE = Monster, Both = All,
     }
 
     [Flags]

@@ -80,7 +80,8 @@ namespace Saga.Common
         TrinketGreaves = 23,
         TrinketGloves = 24,
         TrinketCollar = 25,
-        Random = 26
+        Random = 26,
+        NONE = None, NA = None,
     }
 
     public enum EquippmentSlot
@@ -94,12 +95,7 @@ namespace Saga.Common
         Row2Right = 6,
         Row3Left = 7,
         Row3Right = 8,
-        LEFT_0 = Row0Left,
-        RIGHT_0 = Row0Right,
-        LEFT_1 = Row1Left,
-        RIGHT_1 = Row1Right,
-        LEFT_2 = Row2Left,
-        RIGHT_2 = Row2Right
+        LEFT_0 = Row0Left, RIGHT_0 = Row0Right, LEFT_1 = Row1Left, RIGHT_1 = Row1Right, LEFT_2 = Row2Left, RIGHT_2 = Row2Right,
     }
 
     public enum MiscItemKeyType
@@ -108,18 +104,8 @@ namespace Saga.Common
         Silver = 1,
         Gold = 2,
         Diamond = 3,
-        BronzeKey = Bronze,
-        SilverKey = Silver,
-        GoldKey = Gold,
-        DiamondKey = Diamond,
-        KEY_BRONZE = Bronze,
-        KEY_SILVER = Silver,
-        KEY_GOLD = Gold,
-        KEY_CRYSTAL = Diamond,
-        Class = Bronze,
-        Skill = Silver,
-        Enhancement = Gold,
-        Boss = Diamond
+        BronzeKey = Bronze, KEY_BRONZE = Bronze, SilverKey = Silver, KEY_SILVER = Silver, GoldKey = Gold, KEY_GOLD = Gold, DiamondKey = Diamond, KEY_CRYSTAL = Diamond,
+        Class = Bronze, Skill = Silver, Enhancement = Gold, Boss = Diamond,
     }
 
     public enum MiscItemType

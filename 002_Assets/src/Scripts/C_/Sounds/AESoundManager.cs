@@ -45,10 +45,11 @@ public class AESoundManager : MonoBehaviour
         music.loop = true;
     }
 
-    public void PlaySFX(string name, bool loop = false, float delay = 0f)
+    // the source playing the effect (a looping one is stopped through it), or null
+    public AudioSource PlaySFX(string name, bool loop = false, float delay = 0f)
     {
         if (!R.Sfx)
-            return;
+            return null;
         AudioSource source;
         if (!effects.TryGetValue(name, out source))
         {
@@ -56,7 +57,7 @@ public class AESoundManager : MonoBehaviour
             if (clip == null)
             {
                 Debug.LogWarning("AESoundManager: no sound '" + name + "'");
-                return;
+                return null;
             }
             source = gameObject.AddComponent<AudioSource>();
             source.clip = clip;
@@ -68,6 +69,7 @@ public class AESoundManager : MonoBehaviour
             StartCoroutine(coPlay(source, delay));
         else
             source.Play();
+        return source;
     }
 
     IEnumerator coPlay(AudioSource source, float delay)

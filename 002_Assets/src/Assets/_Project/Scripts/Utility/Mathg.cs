@@ -24,7 +24,7 @@ namespace AE {
 			return System.String.Join(",", new string[] { v.x.ToString(), v.y.ToString(), v.z.ToString() });
 		}
 
-		public static Vector3 Vector3FromString(string sv) {
+		public static Vector3 Vector3FromString(this string sv) {
 			string[] values = sv.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
 			return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
 		}

@@ -25,9 +25,10 @@ public class AdsManager
 
     public bool CanPlayVideoNow { get { return IsInitialized && IsReady; } }
 
-    public void ShowAd(Action<bool> onFinished)
+    // the video is asked for a reward (one of RewardingVideoType)
+    public void ShowAd(Action<bool> onFinished, int reward)
     {
-        Debug.Log("[Ads] no ad ready");
+        Debug.Log("[Ads] no ad ready for " + reward);
         if (onFinished != null)
             onFinished(false);
     }

@@ -35,7 +35,7 @@ public class BattleInfo: BattleInfoBase {
     {
       foreach (var action in PersistentPlayerActions) {
         // if PERSISTENT coin modifier
-        if (action.Target == Slots.COIN_MODIFIER) {
+        if (action.Target == Targets.COIN_MODIFIER) {
           if (action.Stats == SkillStats.COIN_MODIFIER_BATTLE_END) {
             if (action.Effect == SkillEffects.IMPAIR) {
               CoinsMult = Mathf.Max(0, CoinsMult - Mathf.RoundToInt(action.Power.fixedValue));
@@ -52,7 +52,7 @@ public class BattleInfo: BattleInfoBase {
             }
           }
         } else {
-          var actionTargets = playerSlots.WithTarget(action.Target, Relation.Self, action.Relation, Fractions.Enemy);
+          var actionTargets = playerSlots.WithTarget(action.Target, Relation.Self, action.Relation, Fractions.Enemy, Slots.Player);
           max_duration = Mathf.Max(max_duration, BattleSlotBase.applyActionForTargets(ApplyActionInfo.New(action, null, actionTargets, false, false, playerSlots, null, this.PlayerLevel, Relation.Player, Fractions.Player)));
         }
       }

@@ -41,7 +41,7 @@ public partial class GoogleAnaliticsComponent : MonoBehaviour
         }
     }
 
-    public void LogEvent(string category, string action, string label, long value)
+    public void LogEvent(string category, string action, string label = "", long value = 0)
     {
         if (GoogleAnalyticsV3.getInstance())
         {
