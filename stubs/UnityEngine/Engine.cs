@@ -153,6 +153,32 @@ namespace UnityEngine
             return found;
         }
 
+        // As Unity's serializer leaves them on a new component: a serialized string, array or list field (public or
+        // [SerializeField]) is empty rather than null, and a [Serializable] class field holds a new instance.
+        internal static void InitSerializedFields(object target, int depth)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(target) != null)
+                        continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                        f.SetValue(target, "");
+                    else if (ft.IsArray && ft.GetArrayRank() == 1)
+                        f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (depth < 7 && ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false)
+                        && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object value = Activator.CreateInstance(ft);
+                        InitSerializedFields(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+        }
+
         internal static void Awaken(MonoBehaviour mb)
         {
             if (!mb.awoken)

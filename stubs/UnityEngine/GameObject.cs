@@ -69,6 +69,7 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null)
                         AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerializedFields(c, 0);
             c.go = this;
             if (c is Transform t2)
             {

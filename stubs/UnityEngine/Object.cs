@@ -239,6 +239,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerializedFields(so, 0);
             so.name = "";
             Engine.SendMessage(so, "Awake");
             Engine.SendMessage(so, "OnEnable");
