@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's assets and their loading: Resources (art is a blank placeholder, a text asset is read from
-// the Resources folder beside the program, a prefab that is not there is null), Sprite, Texture, Material, Mesh,
+// the Resources folder beside the program, a prefab is one that Engine.AddPrefab registered, or null), Sprite, Texture, Material, Mesh,
 // AudioClip, TextAsset, AssetBundle and WWW (no network: a download fails with an error). SAGA_RESOURCES points the
 // Resources folder elsewhere.
 using System;
@@ -179,6 +179,9 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             string name = Path.GetFileName(path);
+            GameObject prefab;
+            if (Engine.Prefabs.TryGetValue(path, out prefab))
+                return systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object) ? prefab : prefab.GetComponent(systemTypeInstance);
             if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
             {
                 string dir = Path.GetDirectoryName(Path.Combine(Folder, path));

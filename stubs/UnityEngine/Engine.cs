@@ -21,6 +21,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
         static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
+        internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 
         public static int SceneCount { get { return scenes.Count; } }
         public static string ActiveSceneName { get; private set; } = "";
@@ -40,6 +41,47 @@ namespace UnityEngine
             scenes.Add(new KeyValuePair<string, Action>(name, build));
         }
 
+        // A prefab that Resources.Load finds at `path`: an object outside the scene (never active, never updated) that
+        // Instantiate copies, carrying `scripts`, in its plainest form (see AddViewChildren). Further children are
+        // parented to it before their components are added, so that they do not wake (a prefab wakes in its copies).
+        public static GameObject AddPrefab(string path, params Type[] scripts)
+        {
+            var prefab = new GameObject(System.IO.Path.GetFileName(path)) { asset = true };
+            foreach (Type script in scripts)
+                prefab.AddComponent(script);
+            AddViewChildren(prefab, 0);
+            Prefabs[path] = prefab;
+            return prefab;
+        }
+
+        // The plainest form of a view: for each object that its scripts' serialized fields point at and that is not
+        // there, one child object named after the field, carrying that component (itself made so, three levels deep).
+        public static void AddViewChildren(GameObject go, int depth)
+        {
+            if (depth >= 3)
+                return;
+            foreach (MonoBehaviour script in go.components.OfType<MonoBehaviour>().ToArray())
+                for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        Type ft = f.FieldType;
+                        bool component = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
+                        if (!(component || ft == typeof(GameObject)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)
+                            || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (Object)f.GetValue(script) != null)
+                            continue;
+                        var child = new GameObject(f.Name);
+                        child.transform.SetParent(go.transform, false);
+                        if (ft == typeof(GameObject))
+                        {
+                            f.SetValue(script, child);
+                            continue;
+                        }
+                        Component c = ft == typeof(Transform) ? child.transform : child.GetComponent(ft) ?? child.AddComponent(ft);
+                        f.SetValue(script, c);
+                        AddViewChildren(child, depth + 1);
+                    }
+        }
+
         // Back to an empty world with no scenes, time at zero (for a fresh start in the same process).
         public static void Reset()
         {
@@ -47,6 +89,7 @@ namespace UnityEngine
                 DestroyNow(go);
             Objects.Clear();
             scenes.Clear();
+            Prefabs.Clear();
             coroutines.Clear();
             invocations.Clear();
             destroyQueue.Clear();
@@ -421,7 +464,7 @@ namespace UnityEngine
 
         static void LoadNow(int index)
         {
-            foreach (GameObject go in Objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
+            foreach (GameObject go in Objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.asset).ToArray())
                 DestroyNow(go);
             ActiveSceneIndex = index;
             ActiveSceneName = scenes[index].Key;

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool dontDestroyOnLoad;
+        internal bool asset;
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -20,7 +21,7 @@ namespace UnityEngine
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy
         {
-            get { return !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return !destroyed && !asset && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
         public GameObject() : this("New Game Object")

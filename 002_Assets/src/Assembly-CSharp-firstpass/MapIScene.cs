@@ -25,6 +25,8 @@ public class MapIScene : MonoBehaviour
 
 	IEnumerator coOnEnable () {
 
+		if (!AE.PlayerData.Initialized)
+			AE.PlayerData.Init ();
 		while(!AE.PlayerData.Initialized) {
 			yield return new WaitForSeconds(0.1f);
 		}

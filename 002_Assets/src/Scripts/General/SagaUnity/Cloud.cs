@@ -7,6 +7,8 @@ using SimpleJSON;
 /// <summary>
 /// The game's connection to App42: the custom code service that every SagaRequest runs its server function on,
 /// and the storage service of the game database (the debug tools name the database, "game_db", in each call).
+/// The first request connects it with the app's keys (settings SAGA_APP42_API_KEY and SAGA_APP42_SECRET_KEY) unless
+/// the login graph's Init node connected App42 already.
 /// </summary>
 public static class Cloud
 {
@@ -27,9 +29,20 @@ public static class Cloud
 
 	public static void RunJavaCode(string name, JSONClass jsonBody, App42CallBack callBack)
 	{
+		if (!IsInitialized() && flowgraph.nodes.cloud.App42Cloud.codeService != null)
+		{
+			storageService = flowgraph.nodes.cloud.App42Cloud.storageService;
+			customCodeService = flowgraph.nodes.cloud.App42Cloud.codeService;
+		}
 		if (!IsInitialized())
-			throw new InvalidOperationException("Cloud is not initialized, the request '" + name + "' can not be sent");
+			initialize("game_db", Setting("SAGA_APP42_API_KEY", "YOUR_API_KEY"), Setting("SAGA_APP42_SECRET_KEY", "YOUR_SECRET_KEY"));
 
 		customCodeService.RunJavaCode(name, jsonBody, callBack);
+	}
+
+	static string Setting(string name, string byDefault)
+	{
+		string value = Environment.GetEnvironmentVariable(name);
+		return string.IsNullOrEmpty(value) ? byDefault : value;
 	}
 }

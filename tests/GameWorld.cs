@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+// What the tests share: a fresh world (engine, preferences and the game-server stand-in's data in folders of their own),
+// a scene that runs the request callbacks, and frames run until something has happened.
+public static class GameWorld
+{
+    static readonly string root = Path.Combine(Path.GetTempPath(), "saga-tests-" + Environment.ProcessId);
+
+    public static string ServerData { get { return Path.Combine(root, "server"); } }
+
+    // Empty world; the server answers from a copy of the sample player's data.
+    public static void Reset()
+    {
+        Engine.Reset();
+        if (Directory.Exists(root))
+            Directory.Delete(root, true);
+        Directory.CreateDirectory(ServerData);
+        foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "ServerData")))
+            File.Copy(file, Path.Combine(ServerData, Path.GetFileName(file)));
+        Environment.SetEnvironmentVariable("SAGA_DATA_PATH", Path.Combine(root, "prefs"));
+        Environment.SetEnvironmentVariable("SAGA_SERVER_DATA", ServerData);
+        PlayerPrefs.Reload();
+        GamePrefabs.Register();
+    }
+
+    // A document of the server's data: the answer to a mode ("1" for StatusBarInfo...) or server.json ("server").
+    public static void ServerDocument(string name, string json)
+    {
+        File.WriteAllText(Path.Combine(ServerData, name + ".json"), json);
+    }
+
+    // A running scene, so that request callbacks (IScene.ExecuteOnMainThread) are run.
+    public static IScene Scene()
+    {
+        return new GameObject("scene").AddComponent<IScene>();
+    }
+
+    // Runs frames until done (or maxFrames), giving the server's worker threads time to answer.
+    public static bool RunUntil(Func<bool> done, int maxFrames = 600)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (done())
+                return true;
+            Engine.Step();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+}
