@@ -1,39 +1,51 @@
-// The start, doing Unity's part: registers the build's scene list (one root object per scene, carrying that scene's
-// script once the script is in the build), loads scene 0 or the scene named on the command line, and runs the frame
-// loop for the frames asked.   dotnet run --project Player [scene] [frames]
+// The start, doing Unity's part: registers the build's scene list and the game's prefabs, loads scene 0 or the scene
+// named on the command line, and runs the frame loop for the frames asked.   dotnet run --project Player [scene] [frames]
+// A scene is its root objects, each carrying one of the scene's scripts in its plainest form (Engine.AddViewChildren);
+// there is no other scene content.
 using System;
 using UnityEngine;
 
 static class Program
 {
-    // build settings: scene name, the script on its root object
-    static readonly string[,] Scenes =
+    // build settings: scene name, then the scripts of its root objects
+    static readonly object[][] Scenes =
     {
-        { "Init", "SceneInit" },
-        { "scene_intro", "SceneIntro" },
-        { "Login", "LoginScene" },
-        { "Map", "MapIScene" },
-        { "scene_pve", "BattleScene" },
-        { "scene_cutscene", "SceneCutscene" },
+        new object[] { "Init", typeof(SceneInit) },
+        new object[] { "scene_intro", typeof(SceneIntro) },
+        new object[] { "Login", typeof(LoginScene) },
+        new object[] { "Map", typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
+            typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
+            // the chambers that Chamber switches
+            typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
+            typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
+            typeof(SceneTournament) },
+        new object[] { "scene_pve", typeof(BattleScene) },
+        new object[] { "scene_cutscene", typeof(SceneCutscene) },
     };
 
     static int Main(string[] args)
     {
-        for (int i = 0; i < Scenes.GetLength(0); i++)
+        GamePrefabs.Register();
+        int index = 0;
+        for (int i = 0; i < Scenes.Length; i++)
         {
-            string scene = Scenes[i, 0];
-            Type script = typeof(SceneIDs).Assembly.GetType(Scenes[i, 1]);
-            if (script == null)
-                Console.WriteLine("scene '" + scene + "': " + Scenes[i, 1] + " is not in the build yet");
-            Engine.AddScene(scene, () =>
+            object[] scene = Scenes[i];
+            if (args.Length > 0 && args[0] == (string)scene[0])
+                index = i;
+            Engine.AddScene((string)scene[0], () =>
             {
-                var root = new GameObject(scene);
-                if (script != null)
-                    root.AddComponent(script);
+                for (int s = 1; s < scene.Length; s++)
+                {
+                    // its fields are set before it wakes, as a scene's are when Unity loads it
+                    var root = new GameObject(((Type)scene[s]).Name);
+                    root.SetActive(false);
+                    root.AddComponent((Type)scene[s]);
+                    Engine.AddViewChildren(root, 0);
+                    root.SetActive(true);
+                }
             });
         }
-        int index = args.Length > 0 ? Array.FindIndex(Enumerable(), s => s == args[0]) : 0;
-        if (index < 0)
+        if (args.Length > 0 && args[0] != (string)Scenes[index][0])
         {
             Console.Error.WriteLine("no scene '" + args[0] + "' in the build settings");
             return 1;
@@ -43,13 +55,5 @@ static class Program
         Engine.Run(frames);
         Console.WriteLine("ran " + frames + " frames; active scene '" + Engine.ActiveSceneName + "'");
         return 0;
-    }
-
-    static string[] Enumerable()
-    {
-        var names = new string[Scenes.GetLength(0)];
-        for (int i = 0; i < names.Length; i++)
-            names[i] = Scenes[i, 0];
-        return names;
     }
 }

@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly HashSet<string> failures = new HashSet<string>();
         static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
         internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 
@@ -159,7 +160,12 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException);
+                // the same failure again in the same message is told in one line
+                string failure = target.GetType().Name + "." + method + ": " + e.InnerException.GetType().Name;
+                if (failures.Add(failure))
+                    Debug.LogException(e.InnerException);
+                else
+                    Debug.LogError(failure + " (again)");
             }
         }
 

@@ -19,6 +19,7 @@ public class SagaRequestComponent : MonoBehaviour
 
 	private void Update()
 	{
+		IScene.RunMainThreadCalls();
 		count = SagaRequestHandler.Instance.requests.Count;
 
         if (!dontCheckTimeOut)

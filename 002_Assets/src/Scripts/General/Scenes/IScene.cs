@@ -100,6 +100,15 @@ public class IScene : MonoBehaviour
 	/// </summary>
 	public virtual void update()
 	{
+		RunMainThreadCalls();
+	}
+
+	/// <summary>
+	/// Runs the request callbacks that wait for the main thread; the request component (SagaRequestComponent) runs
+	/// them too, for the map scene has no IScene.
+	/// </summary>
+	public static void RunMainThreadCalls()
+	{
 		KeyValuePair<Action<SagaRequest>, SagaRequest> call;
 		while (ExecuteOnMainThread.TryDequeue(out call))
 		{

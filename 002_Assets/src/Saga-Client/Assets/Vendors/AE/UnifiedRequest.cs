@@ -119,7 +119,8 @@ public class UnifiedRequest : SagaRequest
 		if ((options & SagaRequest.Options.ShowLoadingScreen) != 0)
 			LoadingScreen.Instance.Show(LoadingScreen.Mode.Connecting, LoadingScreen.TransitionMode.Fade);
 
-		start();
+		// through the handler, which brings up the request component (error panel, timeouts, main-thread callbacks)
+		SagaRequestHandler.Instance.sendRequest(this);
 	}
 
 	public override void restart()
