@@ -1,13 +1,282 @@
 using System;
 using System.IO;
+using flowgraph.nodes.common;
+using flowgraph.nodes.saga.scene;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Scenes and the boot chain (issue 6). Only the player preferences are in the build yet: the scenes, the loading
-// panel, the cutscenes, the language and the resource loading are in the knot and get their tests once it closes.
+// Scenes and the boot chain (issue 6): boot, scene changes through the loading panel, cutscenes, texts, preferences,
+// resources. A scene is its root object carrying the scene's script; what a scene or prefab holds beyond its plainest
+// form (intro frames, a login graph, a cutscene prefab) is content that the test makes.
 public class SceneTests
 {
+    // A scene of the build: its root carries the scene's script, whose fields `content` sets before it wakes (as a
+    // scene's serialized content is there before Awake); the rest in its plainest form.
+    static void AddScene<T>(string name, Action<T> content = null) where T : MonoBehaviour
+    {
+        Engine.AddScene(name, () =>
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            T script = root.AddComponent<T>();
+            if (content != null)
+                content(script);
+            Engine.AddViewChildren(root, 0);
+            root.SetActive(true);
+        });
+    }
+
+    static T Child<T>(Component parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    // The build's scenes in the order of Player/Program.cs, with the content their jobs need.
+    static void AddBuildScenes(Graph loginGraph = null)
+    {
+        AddScene<SceneInit>("Init");
+        AddScene<SceneIntro>("scene_intro", s =>
+        {
+            s.frames = new[] { Child<CanvasGroup>(s, "frame1"), Child<CanvasGroup>(s, "frame2") };
+            s.timePerFrame = 0.5f;
+        });
+        AddScene<LoginScene>("Login", s => s.graph = loginGraph ?? ScriptableObject.CreateInstance<Graph>());
+        AddScene<MapIScene>("Map");
+        AddScene<BattleScene>("scene_pve");
+        AddScene<SceneCutscene>("scene_cutscene", s =>
+        {
+            s.cutsceneText = Child<CutsceneText>(s, "cutsceneText");
+            s.cutsceneText.cutscene = s;
+            Engine.AddViewChildren(s.cutsceneText.gameObject, 1);
+        });
+    }
+
+    // A cutscene prefab that SceneCutscene loads, telling the text of textId (the table has no story texts: any serves)
+    static void AddCutscene(string path, string textId)
+    {
+        Engine.AddPrefab(path, typeof(Canvas), typeof(CutsceneHelper)).GetComponent<CutsceneHelper>().textStringId = textId;
+    }
+
+    // The cutscene scene, once it has loaded its cutscene
+    static SceneCutscene CutsceneShown()
+    {
+        var scene = IScene.CurrentScene as SceneCutscene;
+        return scene != null && scene.cutscene.GetComponent<CutsceneHelper>() != null ? scene : null;
+    }
+
+    // The loading panel's fade-in clip ends: its animation event
+    static void PanelFadedIn()
+    {
+        UILoadPanel.Current.OnFadeEnd();
+    }
+
+    [Fact]
+    public void BootGoesFromSceneZeroThroughTheIntroFramesToLogin()
+    {
+        GameWorld.Reset();
+        Graph loginGraph = ScriptableObject.CreateInstance<Graph>();
+        AddBuildScenes(loginGraph);
+        Engine.LoadScene(0);
+
+        Assert.True(GameWorld.RunUntil(() => UILoadPanel.IsVisible, 200));
+        var intro = (SceneIntro)IScene.CurrentScene;
+        Assert.InRange(intro.frames[1].alpha, 0f, 0.01f);
+        Engine.Run(5);
+        Assert.Equal("scene_intro", Engine.ActiveSceneName);
+
+        PanelFadedIn();
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "Login" && !UILoadPanel.IsVisible, 20));
+        Assert.IsType<LoginScene>(IScene.CurrentScene);
+        Assert.True(loginGraph.isRunning);
+    }
+
+    [Fact]
+    public void TheCutsceneNodeChangesSceneThroughTheLoadingPanelAndTheCutsceneSceneGetsItsData()
+    {
+        GameWorld.Reset();
+        AddCutscene("cutscene2/cutscene2", "lb_no_logged_in");
+        Graph graph = ScriptableObject.CreateInstance<Graph>();
+        var cutscene = graph.addNode<Cutscene>();
+        cutscene.cutsceneName = "cutscene2/cutscene2";
+        cutscene.nextSceneId = ESceneIDs.Map;
+        graph.addNode<Start>().Link(cutscene, "Sync", "Sync");
+        AddBuildScenes(graph);
+        Engine.LoadScene(2);
+
+        Assert.True(GameWorld.RunUntil(() => UILoadPanel.IsVisible, 20));
+        Engine.Run(5);
+        Assert.Equal("Login", Engine.ActiveSceneName);
+
+        PanelFadedIn();
+        Assert.True(GameWorld.RunUntil(() => CutsceneShown() != null, 20));
+        SceneCutscene scene = CutsceneShown();
+        Assert.Equal("scene_cutscene", Engine.ActiveSceneName);
+        Assert.False(UILoadPanel.IsVisible);
+        Assert.Equal("Map", ((SceneCutscene.SceneCutsceneData)SceneManager.sharedManager.userData).nextSceneName);
+        Assert.Equal("cutscene2(Clone)", scene.cutscene.name);
+        Assert.Equal("Not logged in", scene.cutsceneText.text.text);
+    }
+
+    [Fact]
+    public void TheFirstBattleGoesThroughItsCutsceneWhichEndsInTheBattleWithItsData()
+    {
+        GameWorld.Reset();
+        AddBuildScenes();
+        AddCutscene("cutscene1/cutscene1", "txt_tip_01");
+        GameWorld.Scene();
+        var battle = new BattleInfo { SubQuestId = "tutor_encounter_01" };
+        SceneManager.sharedManager.changeSceneAsyncEx(SceneIDs.PVE, battle);
+        PanelFadedIn();
+        Assert.True(GameWorld.RunUntil(() => CutsceneShown() != null, 20));
+        SceneCutscene scene = CutsceneShown();
+        Assert.Equal(LocalLang.findTextWithStringId("txt_tip_01"), scene.cutsceneText.text.text);
+
+        scene.cutsceneText.skipToNextLine();     // the last line goes
+        Assert.Equal("", scene.cutsceneText.text.text);
+        Assert.False(UILoadPanel.IsVisible);
+        scene.cutsceneText.skipToNextLine();     // then the cutscene ends
+        Assert.True(UILoadPanel.IsVisible);
+        Assert.True(UILoadPanel.Current.progressBarContinuous.activeSelf);
+        Assert.False(UILoadPanel.Current.overlay.gameObject.activeSelf);
+
+        PanelFadedIn();
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "scene_pve", 20));
+        Assert.Same(battle, SceneManager.sharedManager.userData);
+    }
+
+    [Fact]
+    public void ATextIsFoundByItsIdAndAnIdTheTableLacksGivesTheFallback()
+    {
+        Assert.Equal("Log in", LocalLang.findTextWithStringId("lb_login"));
+        Assert.Equal("Wrong string id", LocalLang.findTextWithStringId("lb_no_such_text"));
+        Assert.Equal("-", LocalLang.findTextWithStringId("lb_no_such_text", "-"));
+        Assert.Equal("Log in / Log out", LocalLang.findTextWithStringIdEx("lb_login;lb_logout", " / "));
+    }
+
+    [Fact]
+    public void ASpriteManagerIsLoadedOnceByItsTypeAndGivesItsSpritesOrItsErrorSprite()
+    {
+        GameWorld.Reset();
+        var prefab = Engine.AddPrefab("sprite_managers/equippment", typeof(SpriteManager)).GetComponent<SpriteManager>();
+        var sword = new Sprite { name = "sword" };
+        prefab.sprites.Add(sword);
+        prefab.errorSprite = new Sprite { name = "error" };
+
+        SpriteManager equipment = SpriteManager.Equippment;
+        Assert.Same(sword, equipment.findSpriteByName("sword"));
+        Assert.Same(prefab.errorSprite, equipment.findSpriteByName("axe"));
+        Assert.Same(equipment, SpriteManager.Equippment);
+        Assert.Same(SpriteManager.Root.transform, equipment.transform.parent);
+    }
+
+    [Fact]
+    public void TheLoadTypeOfASceneSaysWhenItsPanelGoes()
+    {
+        GameWorld.Reset();
+        AddScene<IScene>("A", s => { s.loadType = SceneLoadType.ShowOnInitAndExit; s.loadShowEnd = SceneLoadShowType.Lore; });
+        AddScene<IScene>("B", s => s.loadType = SceneLoadType.DontAutoHideOnInit);
+        Engine.LoadScene(0);
+
+        Assert.True(UILoadPanel.IsVisible);   // shown as A starts, with a hint
+        Assert.Contains(UILoadPanel.Current.itemInfo.textDescription.text, LanguageAsset.Instance.findMatchingKeysValues("txt_tip_"));
+        Engine.Run(3);
+        Assert.True(UILoadPanel.IsVisible);   // until A is ready
+
+        SceneManager.sharedManager.changeSceneAsync("B");   // the panel is up already: no fade to wait for
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "B", 3));
+        Engine.Run(3);
+        Assert.True(UILoadPanel.IsVisible);   // the panel stays over B
+        IScene.CurrentScene.setReady();
+        Assert.False(UILoadPanel.IsVisible);
+    }
+
+    [Fact]
+    public void TheShowTypeSetsUpThePanelAndAnImmediateOneDoesNotWaitForTheFade()
+    {
+        GameWorld.Reset();
+        AddScene<IScene>("A", s => s.loadShowEnd = SceneLoadShowType.ShowImmediate | SceneLoadShowType.Transparent | SceneLoadShowType.Logo);
+        AddScene<IScene>("B");
+        Engine.LoadScene(0);
+
+        SceneManager.sharedManager.changeSceneAsync("B");
+        UILoadPanel panel = UILoadPanel.Current;
+        Assert.True(panel.animator.GetBool("immediate"));
+        Assert.False(panel.overlay.gameObject.activeSelf);
+        Assert.True(panel.logo.activeSelf);
+        Assert.False(panel.version.activeSelf);
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "B" && !UILoadPanel.IsVisible, 5));
+
+        // a show type given for one change only; B's own waits for the fade
+        SceneManager.sharedManager.changeSceneAsyncEx("A", null, SceneLoadShowType.Version);
+        Assert.True(panel.overlay.gameObject.activeSelf);
+        Assert.False(panel.logo.activeSelf);
+        Assert.True(panel.version.activeSelf);
+        Engine.Run(5);
+        Assert.Equal("B", Engine.ActiveSceneName);
+        PanelFadedIn();
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "A", 3));
+        Assert.Equal(SceneLoadShowType.Undefined, IScene.overrideShowType);
+    }
+
+    [Fact]
+    public void TheTutorialSendsTheMapAndTheFirstBattleThroughTheirCutscenes()
+    {
+        GameWorld.Reset();
+        AddBuildScenes();
+        IScene scene = GameWorld.Scene();
+        SceneManager manager = SceneManager.sharedManager;
+        Func<SceneCutscene.SceneCutsceneData> detour = () => (SceneCutscene.SceneCutsceneData)manager.userData;
+
+        TutorialManager.Instance.SkipToStep(TutorialStep.State_05_00);
+        manager.changeSceneAsyncEx("Map", "map");
+        Assert.Equal(SceneIDs.Cutscene, scene.sceneNameForAsyncLoad);
+        Assert.Equal(("cutscene2/cutscene2", "Map", "map", true), (detour().cutsceneName, detour().nextSceneName, detour().nextSceneData, detour().useEx));
+        Assert.Equal(TutorialStep.State_05_01, TutorialManager.Instance.CurrentStep);
+
+        manager.changeSceneAsyncEx("Map", "map");
+        Assert.Equal("cutscene3/cutscene3", detour().cutsceneName);
+        Assert.Equal(TutorialStep.State_06_00, TutorialManager.Instance.CurrentStep);
+
+        manager.changeSceneAsyncEx("Map", "map");
+        Assert.Equal(("Map", "map"), (scene.sceneNameForAsyncLoad, manager.userData));
+
+        var battle = new BattleInfo { SubQuestId = "tutor_encounter_01" };
+        manager.changeSceneAsyncEx(SceneIDs.PVE, battle);
+        Assert.Equal(("cutscene1/cutscene1", SceneIDs.PVE, (object)battle, false), (detour().cutsceneName, detour().nextSceneName, detour().nextSceneData, detour().useEx));
+
+        battle = new BattleInfo { SubQuestId = "t01_encounter_02" };
+        manager.changeSceneAsyncEx(SceneIDs.PVE, battle);
+        Assert.Equal((SceneIDs.PVE, (object)battle), (scene.sceneNameForAsyncLoad, manager.userData));
+    }
+
+    [Fact]
+    public void PoppedScenesComeBackInReverseOrderWithTheirOwnData()
+    {
+        GameWorld.Reset();
+        AddScene<IScene>("A");
+        AddScene<IScene>("B");
+        AddScene<IScene>("C");
+        SceneManager manager = SceneManager.sharedManager;
+        manager.resetStack();
+        Func<(string, object)> now = () => { Engine.Step(); return (Engine.ActiveSceneName, manager.userData); };
+
+        manager.changeScene("A", "a");
+        now();
+        manager.pushScene("B", "b");
+        Assert.Equal(("B", "b"), now());
+        manager.pushScene("C", "c");
+        Assert.Equal(("C", "c"), now());
+        manager.popScene();
+        Assert.Equal(("B", "b"), now());
+        manager.popScene();
+        Assert.Equal(("A", "a"), now());
+        manager.popScene();
+        Assert.Equal(("A", "a"), now());
+    }
+
     // PlayerPrefs kept in a folder of the test's own, as a device of its own
     static void WithOwnDevice(Action test)
     {

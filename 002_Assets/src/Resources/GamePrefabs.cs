@@ -31,5 +31,10 @@ public static class GamePrefabs
 	{
 		for (int i = 0; i < prefabs.Length; i += 2)
 			Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]);
+
+		// the loading panel's hint and progress bar fade with animators of their own (UILoadPanel.showOnExit)
+		UILoadPanel loadPanel = Resources.Load<UILoadPanel>("_load-panel");
+		loadPanel.itemInfo.animator = loadPanel.itemInfo.gameObject.AddComponent<Animator>();
+		loadPanel.progressBar.gameObject.AddComponent<Animator>();
 	}
 }

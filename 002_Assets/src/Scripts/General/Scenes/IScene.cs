@@ -134,13 +134,14 @@ public class IScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first frame of the scene is done: a panel that only covered the change of scene goes.
+	/// The first frame of the scene is done: a panel that only covered the change of scene goes (not one that covers
+	/// a change the scene has started already).
 	/// </summary>
 	public virtual void OnFirstFrameDone()
 	{
 		GameConsole.Log("SCENE: " + GetType().Name + " first frame done");
 
-		if (loadType == SceneLoadType.ShowOnExit && UILoadPanel.IsVisible)
+		if (loadType == SceneLoadType.ShowOnExit && UILoadPanel.IsVisible && string.IsNullOrEmpty(sceneNameForAsyncLoad))
 		{
 			UILoadPanel.Hide();
 		}

@@ -197,7 +197,7 @@ public class SceneManager {
     public void pushScene(string sceneID, object data = null)
     {
         var currentId = Application.loadedLevelName;
-        var userData = data;
+        var userData = this.userData;
         var pair = new ScenePair(currentId, userData);
         sceneStack.Push(pair);
         changeScene(sceneID, data);
