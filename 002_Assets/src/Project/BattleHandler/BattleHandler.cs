@@ -94,11 +94,13 @@ public class BattleHandler : MonoBehaviour
         Instance = this;
     }
 
+    // A battle's hub hands the hub back to the one kept outside battles. Without one it stays the Instance (destroyed, so
+    // it compares to null): listeners leaving with the battle still unsubscribe from it, and calls made afterwards still work.
     void OnDestroy()
     {
-        if (Instance == this)
+        if ((object)Instance == this && BattleHandlerGenerator.self != null && BattleHandlerGenerator.self.gameObject != gameObject)
         {
-            Instance = null;
+            BattleHandlerGenerator.self.Regenerate();
         }
     }
 

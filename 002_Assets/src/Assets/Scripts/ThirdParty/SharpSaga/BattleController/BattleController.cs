@@ -73,7 +73,7 @@ public class BattleController : MonoBehaviour {
     [HideInInspector]
     public bool isGamePaused = true;
 
-    public Slots[] listSlots = new Slots[] { Slots.FIRST, Slots.SECOND, Slots.THIRD, Slots.FOURTH };
+    public Slots[] listSlots = new Slots[] { Slots.FIRST, Slots.SECOND, Slots.THIRD, Slots.FOURTH, Slots.EXTRA };
 
 
 

@@ -1,0 +1,268 @@
+using System.Collections.Generic;
+using Saga.Common;
+using UnityEngine;
+using Xunit;
+
+// Issue 8: the fight (D2, D3): slots set up from a BattleInfo, skills performed on targets, the rules behind them,
+// every step told through BattleHandler. Randomness is driven through the data (chances of 0 or 1), never seeded.
+public class BattleTests
+{
+    // Balance: stat totals of 100, so a unit's str/dex/int/vit are its stats; 100 STR always blocks, 100 DEX always
+    // evades, 100 INT always crits; 10 VIT gives 100 health and a damage reduction of 25% (50% on a block).
+    static readonly string[] Rows = { "UnitBaseTotalStats", "100", "OptimumTotalStats", "100", "STRtoBlock", "1", "DEXtoEvade", "1",
+        "INTtoCrit", "1", "VITtoHPUnits", "10", "VITtoHPMonsters", "10", "VITtoDR", "0.4" };
+
+    // A strike of power 40 on the selected enemy (30 after a 25% reduction).
+    const string Strike = "{'type':'Skill','stype':'Strike','eff':'Damage','sta':'HP','rate':'UNDEFINED','target':'Selected','relation':'Enemy','power':{'fix':true,'val':40}}";
+
+    static string Skill(string action)
+    {
+        string skill = "{'name':'skill','rate':'UNDEFINED','actions':[" + action + "]}";
+        return skill + "," + skill + "," + skill;
+    }
+
+    static string Entity(string name, string slot, string more, string action)
+    {
+        return "{'name':'" + name + "','uid':'" + name + "','slot':'" + slot + "','vit':10" + more + ",'skills':[" + Skill(action) + "]}";
+    }
+
+    static string Unit(string name, string slot, string more = "", string action = Strike)
+    {
+        return Entity(name, slot, ",'fract':'Unit','skin':'" + name + "'" + more, action);
+    }
+
+    static string Monster(string name, string slot, string more = "", string action = Strike)
+    {
+        return Entity(name, slot, ",'fract':'Monster','cid':'" + name + "','skin':'orc'" + more, action);
+    }
+
+    static GameObject[] Places(GameObject root, string name, int count)
+    {
+        var places = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            places[i] = new GameObject(name + i);
+            places[i].transform.SetParent(root.transform, false);
+        }
+        return places;
+    }
+
+    // The battle root as the battle prefab holds it, set up from the BattleInfo: units at the player's slots, monsters of the first wave.
+    static BattleController NewBattle(string units, string monsters)
+    {
+        GameWorld.Reset();
+        var balance = ScriptableObject.CreateInstance<BalanceAsset>();
+        for (int i = 0; i < Rows.Length; i += 2)
+        {
+            var row = ScriptableObject.CreateInstance<RowAsset>();
+            row.name = Rows[i];
+            row.values.Add(float.Parse(Rows[i + 1], System.Globalization.CultureInfo.InvariantCulture));
+            balance.rows.Add(row);
+        }
+        Engine.AddPrefab("monsters/orc/orc", typeof(SkeletonAnimation), typeof(MonsterSkinOptions));
+
+        var root = new GameObject("battle");
+        root.AddComponent<BattleHandler>();
+        root.AddComponent<BattleConditionsController>();
+        var battle = root.AddComponent<BattleController>();
+        new GameObject("pack").AddComponent<BattlePackSelector>().transform.SetParent(root.transform, false);
+        battle.slotPrefab = Engine.AddPrefab("battle/slot-unit", typeof(RectTransform), typeof(BattleSlotUnit));
+        SlotHelper view = battle.slotPrefab.GetComponent<BattleSlotUnit>().helper;
+        view.imageSelection.gameObject.AddComponent<BattleSlotSelector>().image = view.imageSelection;
+        battle.slotMonster = Engine.AddPrefab("battle/slot-monster", typeof(BattleSlotMonster));
+        MonsterSlotHelper bars = battle.slotMonster.GetComponent<BattleSlotMonster>().helper;
+        bars.monsterBar.AddComponent<RectTransform>();
+        bars.baloon.gameObject.AddComponent<RectTransform>();
+        bars.groupIsCharged.AddComponent<RendererOptionsAll>();
+        battle.friendlyUnitsSlots = Places(root, "unit", 4);
+        battle.hostileUnitsSlots = Places(root, "enemy", 4);
+        battle.hostileMonstersSlots = Places(root, "monster", 5);
+        Engine.Step();
+
+        var info = new BattleInfo();
+        Assert.True(info.Parse(("{'playerUnits':[" + units + "],'firstWave':{'monsters':[" + monsters + "]}}").Replace('\'', '"')));
+        bool loaded = false;
+        battle.setBattleInfo(info, () => loaded = true);
+        Assert.True(loaded);
+        Assert.True(battle.InitializePlayerUnits());
+        Assert.True(battle.InitializeEnemies(info.WaveInfo.Monsters));
+        return battle;
+    }
+
+    static BattleSlotBase At(Relation relation, Slots slot)
+    {
+        return BattleController.Instance.AllSlots.WithRelation(relation).AtSlot(slot);
+    }
+
+    // The caster performs its active skill on the target; frames run until the skill is over.
+    static void Perform(BattleSlotBase caster, BattleSlotBase target)
+    {
+        bool done = false;
+        BattleSkillCallback performed = (c, t, s) => done |= c == caster;
+        BattleHandler.Instance.OnSkillPerformed += performed;
+        caster.performSkill(caster.ActiveSkill, BattleSlots.WithSlots(target), target);
+        Assert.True(GameWorld.RunUntil(() => done, 300));
+        BattleHandler.Instance.OnSkillPerformed -= performed;
+    }
+
+    // An action applied by the caster on the target, as a skill's main action is.
+    static void Apply(BattleSlotBase caster, BattleSlotBase target, string json)
+    {
+        var action = new Saga.Database.Entities.Action();
+        Assert.True(action.Parse(json.Replace('\'', '"')));
+        BattleSlotBase.applyActionForTargets(ApplyActionInfo.New(action, caster, BattleSlots.WithSlots(target), true, false,
+            BattleController.Instance.AllSlots, null, caster.Entity.Level, caster.Relation, caster.Fraction));
+    }
+
+    [Fact]
+    public void TwoUnitsAgainstTwoMonstersAHeroStrikesAnOrcUntilItDiesAndTheListenerHearsEveryHitTheKillAndTheDeath()
+    {
+        BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("mage", "FrontLeft"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft"));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), orc = At(Relation.Enemy, Slots.Front);
+        Assert.Equal(2, battle.AllSlots.AllNotEmpty().WithRelation(Relation.Player).Count);
+        Assert.Equal(2, battle.AllSlots.AllNotEmpty().WithFraction(Fractions.Monster).Count);
+        Assert.Equal(100f, orc.ActiveHealth);
+
+        var damage = new List<float>();
+        var killed = new List<string>();
+        var died = new List<string>();
+        BattleHandler.Instance.OnDamageReceived += (c, t, a, f, value) => damage.Add(value);
+        BattleHandler.Instance.OnUnitKilled += (c, t) => killed.Add(c.Entity.Name + ">" + t.Entity.Name);
+        BattleHandler.Instance.OnUnitDied += u => died.Add(u.Entity.Name);
+
+        for (int i = 0; i < 4 && orc.Alive; i++)
+            Perform(hero, orc);
+
+        Assert.Equal(new[] { -30f, -30f, -30f, -30f }, damage);
+        Assert.False(orc.Alive);
+        Assert.Equal(0f, orc.ActiveHealth);
+        Assert.Equal(new[] { "hero>orc" }, killed);
+        GameWorld.RunUntil(() => died.Count > 0, 60);
+        Assert.Equal(new[] { "orc" }, died);
+        Assert.True(At(Relation.Enemy, Slots.FrontLeft).Alive);
+    }
+
+    [Fact]
+    public void DamageIsCutByVitalityHalvedOnABlockDoubledOnACritAndNoneWhenEvadedResistedOrNotProcced()
+    {
+        NewBattle(Unit("hero", "Front", ",'int':100") + "," + Unit("mage", "FrontLeft"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft", ",'str':100") + "," + Monster("bat", "FrontRight", ",'dex':100"));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), mage = At(Relation.Player, Slots.FrontLeft);
+        BattleSlotBase orc = At(Relation.Enemy, Slots.Front), imp = At(Relation.Enemy, Slots.FrontLeft), bat = At(Relation.Enemy, Slots.FrontRight);
+        var heard = new List<(string, float, SkillPerformFlag)>();
+        const SkillPerformFlag outcome = SkillPerformFlag.Crit | SkillPerformFlag.Blocked | SkillPerformFlag.Evaded | SkillPerformFlag.Resisted | SkillPerformFlag.Proc;
+        BattleHandler.Instance.OnActionPerformed += (c, t, a, flag, value) => heard.Add((t.Entity.Name, value, flag & outcome));
+
+        Apply(mage, orc, Strike);
+        Apply(hero, orc, Strike);
+        Apply(mage, imp, Strike);
+        Apply(mage, bat, Strike);
+        Apply(mage, orc, Strike.Replace("'power'", "'prch':0,'power'"));
+        Apply(imp, orc, "{'stype':'Blessing','eff':'Immunity','sta':'Immunity_Strike','rate':'UNDEFINED','duration':'TwoTurns','acp':'ApplyImmediate','target':'Selected','relation':'Friendly'}");
+        Apply(hero, orc, Strike);
+
+        Assert.Equal(new[] { ("orc", -30f, SkillPerformFlag.None), ("orc", -60f, SkillPerformFlag.Crit), ("imp", -20f, SkillPerformFlag.Blocked),
+            ("bat", 0f, SkillPerformFlag.Evaded), ("orc", 0f, SkillPerformFlag.Proc), ("orc", 0f, SkillPerformFlag.None), ("orc", 0f, SkillPerformFlag.Resisted) }, heard);
+        Assert.Equal(10f, orc.ActiveHealth);
+        Assert.Equal(80f, imp.ActiveHealth);
+        Assert.Equal(100f, bat.ActiveHealth);
+    }
+
+    [Fact]
+    public void APoisonIsAddedThenHurtsOnEachOfItsTwoTurnsAndIsRemovedWhenItsDurationEnds()
+    {
+        NewBattle(Unit("hero", "Front"), Monster("orc", "Front"));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), orc = At(Relation.Enemy, Slots.Front);
+        var heard = new List<string>();
+        BattleHandler.Instance.OnEffectAdded += (e, t) => heard.Add("added to " + t.Entity.Name);
+        BattleHandler.Instance.OnEffectPerformed += e => heard.Add("performed");
+        BattleHandler.Instance.OnEffectRemoved += (e, t) => heard.Add("removed from " + t.Entity.Name);
+
+        Apply(hero, orc, Strike.Replace("Strike", "Curse").Replace("'power'", "'duration':'TwoTurns','power'"));
+        Assert.Equal(100f, orc.ActiveHealth);
+        Assert.Single(orc.effects);
+
+        var health = new List<float>();
+        for (int turn = 0; turn < 3; turn++)
+        {
+            orc.updateTurns();
+            health.Add(orc.ActiveHealth);
+        }
+        Assert.Equal(new[] { 70f, 40f, 40f }, health);
+        Assert.Empty(orc.effects);
+        Assert.Equal(new[] { "added to orc", "performed", "performed", "removed from orc" }, heard);
+    }
+
+    [Fact]
+    public void AMonstersOnDeathPerkStrikesEveryUnitWhenAnAllyDiesButNotBefore()
+    {
+        const string rage = "{'type':'Perk','stype':'Strike','eff':'Damage','sta':'HP','rate':'UNDEFINED','target':'All','relation':'Enemy','power':{'fix':true,'val':40},"
+            + "'accl':[{'trigger':'OnDeath','tgt':'Allies'}]}";
+        NewBattle(Unit("hero", "Front") + "," + Unit("mage", "FrontLeft"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft", ",'perks':[{'name':'rage','actions':[" + rage + "]}]"));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), mage = At(Relation.Player, Slots.FrontLeft), orc = At(Relation.Enemy, Slots.Front);
+        var conditional = new List<string>();
+        BattleHandler.Instance.OnActionPerformed += (c, t, a, flag, value) => {
+            if ((flag & SkillPerformFlag.Conditional) != 0) conditional.Add(c.Entity.Name + ">" + t.Entity.Name);
+        };
+
+        Apply(hero, orc, Strike);
+        Assert.Empty(conditional);
+        Assert.Equal(100f, hero.ActiveHealth);
+
+        Apply(hero, orc, Strike.Replace("40", "400"));
+        Assert.False(orc.Alive);
+        Assert.Equal(new[] { "imp>hero", "imp>mage" }, conditional);
+        Assert.Equal(70f, hero.ActiveHealth);
+        Assert.Equal(70f, mage.ActiveHealth);
+    }
+
+    [Fact]
+    public void AMonsterCastsOnlyOnceCooledDownAndItsWeakStrikeFromTheLeftFlankNeverReachesTheRightFlank()
+    {
+        string flankStrike = Strike.Replace("'Selected'", "'AllFrontWeak'");
+        BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("ranger", "FrontRight"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft", "", flankStrike));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), ranger = At(Relation.Player, Slots.FrontRight);
+        BattleSlotBase orc = At(Relation.Enemy, Slots.Front), imp = At(Relation.Enemy, Slots.FrontLeft);
+        Assert.Null(battle.AllSlots.FindCaster(Relation.Enemy));
+
+        imp.updateTurns();
+        for (int i = 0; i < 20; i++)
+        {
+            Assert.Same(imp, battle.AllSlots.FindCaster(Relation.Enemy));
+            Assert.Same(hero, battle.AllSlots.FindSelectedTarget(imp));
+        }
+
+        Apply(orc, hero, Strike.Replace("40", "400"));
+        Assert.Same(ranger, battle.AllSlots.FindSelectedTarget(imp));
+    }
+
+    [Fact]
+    public void AFallenHeroAndAFallenOrcRiseAgainWithFullHealth()
+    {
+        const string raise = "{'stype':'Blessing','eff':'ResurrectSlot7','rate':'UNDEFINED','target':'Selected','relation':'Friendly'}";
+        BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("cleric", "FrontLeft", "", raise),
+            Monster("orc", "Front") + "," + Monster("shaman", "FrontLeft", "", raise));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), cleric = At(Relation.Player, Slots.FrontLeft);
+        BattleSlotBase orc = At(Relation.Enemy, Slots.Front), shaman = At(Relation.Enemy, Slots.FrontLeft);
+        var revived = new List<string>();
+        BattleHandler.Instance.OnUnitRevived += u => revived.Add(u.Entity.Name);
+        Apply(orc, hero, Strike.Replace("40", "400"));
+        Apply(hero, orc, Strike.Replace("40", "400"));
+        Assert.False(hero.Alive);
+        Assert.False(orc.Alive);
+
+        Perform(cleric, hero);
+        Perform(shaman, orc);
+
+        Assert.True(hero.Alive);
+        Assert.Equal(100f, hero.ActiveHealth);
+        Assert.True(orc.Alive);
+        Assert.Equal(100f, orc.ActiveHealth);
+        Assert.Same(orc, battle.AllSlots.WithRelation(Relation.Enemy).AtSlot(Slots.Front));
+        Assert.Contains("hero", revived);
+        Assert.Contains("orc", revived);
+    }
+}
