@@ -6,7 +6,7 @@ namespace Saga.Common {
     // (target | Targets.Dead) will give current target + any dead units (regardless of their current slot)
     public enum Targets
     {
-        None = 0, Front = 1, Back = 2, Selected = 4, Random = 8, Self = 16, Weak = 32, Free = 64, Previous = 128, NotPrevious = 256, Player = 512, Dead = 1024, Tank = 2048, COIN_MODIFIER = 4096,
+        None = 0, Front = 1, Back = 2, Selected = 4, Random = 8, Self = 16, Weak = 32, Free = 64, Previous = 128, NotPrevious = 256, Player = 512, Dead = 1024, Tank = 2048, COIN_MODIFIER = 16384,
 
         AnySelected = All | Selected,
         All = Self | Front | Back,
