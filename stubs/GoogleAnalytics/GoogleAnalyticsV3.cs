@@ -1,9 +1,14 @@
-// Stand-in for the GoogleAnalyticsV3 Unity plugin: with no analytics service here, it prints each hit it would send.
+// Stand-in for the GoogleAnalyticsV3 Unity plugin: with no analytics service here, it prints each hit it would send
+// and keeps it (Hits) for the tests to read.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class GoogleAnalyticsV3 : Object
 {
     static GoogleAnalyticsV3 instance;
+
+    // the hits sent, oldest first, as printed
+    public readonly List<string> Hits = new List<string>();
 
     public static GoogleAnalyticsV3 getInstance()
     {
@@ -12,23 +17,29 @@ public class GoogleAnalyticsV3 : Object
         return instance;
     }
 
+    void Send(string hit)
+    {
+        Hits.Add(hit);
+        Debug.Log("[GoogleAnalyticsV3] " + hit);
+    }
+
     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
     {
-        Debug.Log("[GoogleAnalyticsV3] event " + eventCategory + "/" + eventAction + "/" + eventLabel + " = " + value);
+        Send("event " + eventCategory + "/" + eventAction + "/" + eventLabel + " = " + value);
     }
 
     public void LogScreen(string title)
     {
-        Debug.Log("[GoogleAnalyticsV3] screen " + title);
+        Send("screen " + title);
     }
 
     public void LogTransaction(string transID, string affiliation, double revenue, double tax, double shipping)
     {
-        Debug.Log("[GoogleAnalyticsV3] transaction " + transID + " " + affiliation + " " + revenue);
+        Send("transaction " + transID + " " + affiliation + " " + revenue);
     }
 
     public void LogTiming(string timingCategory, long timingInterval, string timingName, string timingLabel)
     {
-        Debug.Log("[GoogleAnalyticsV3] timing " + timingCategory + "/" + timingName + " " + timingInterval);
+        Send("timing " + timingCategory + "/" + timingName + " " + timingInterval);
     }
 }

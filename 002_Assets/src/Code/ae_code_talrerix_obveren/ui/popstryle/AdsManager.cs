@@ -1,12 +1,15 @@
 using System;
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 /// <summary>
-/// The game's wrapper of its rewarded-video ad service. Stand-in: there is no ad network here, so the service is up
-/// but never has an ad ready, and a request to show one ends at once unwatched.
+/// The game's wrapper of its rewarded-video ads (Unity Ads): whether a video can be watched now, and watching one
+/// for a reward (one of RewardingVideoType), told back as watched to its end or not.
 /// </summary>
 public class AdsManager
 {
+    public const string RewardedPlacement = "rewardedVideo";
+
     private static AdsManager instance;
 
     public static AdsManager Instance
@@ -19,17 +22,22 @@ public class AdsManager
         }
     }
 
-    public bool IsInitialized { get { return true; } }
+    public bool IsInitialized { get { return Advertisement.isInitialized; } }
 
-    public bool IsReady { get { return false; } }
+    public bool IsReady { get { return IsInitialized && Advertisement.IsReady(RewardedPlacement); } }
 
-    public bool CanPlayVideoNow { get { return IsInitialized && IsReady; } }
+    public bool CanPlayVideoNow { get { return IsReady; } }
 
-    // the video is asked for a reward (one of RewardingVideoType)
     public void ShowAd(Action<bool> onFinished, int reward)
     {
-        Debug.Log("[Ads] no ad ready for " + reward);
-        if (onFinished != null)
-            onFinished(false);
+        Debug.Log("[Ads] rewarded video for " + reward);
+        Advertisement.Show(RewardedPlacement, new ShowOptions
+        {
+            resultCallback = result =>
+            {
+                if (onFinished != null)
+                    onFinished(result == ShowResult.Finished);
+            }
+        });
     }
 }
