@@ -459,6 +459,23 @@ public class MenuTests
     }
 
     [Fact]
+    public void OnlyTheFirstGemSpendingAfterAGemsPurchaseIsLoggedAsFirst()
+    {
+        GameWorld.Reset();
+        var logged = new System.Collections.Generic.List<string>();
+        Action<string, string, LogType> log = (text, stack, type) => { if (text.StartsWith("[GA] design")) logged.Add(text); };
+        Application.logMessageReceived += log;
+        GA.FirstPurchaseForGemsAndAfterGemsPurchase("service_stamina", 5);
+        GA.EventBusiness("USD", 100, "gems", "gems100", "gempack", "receipt", "signature");
+        GA.FirstPurchaseForGemsAndAfterGemsPurchase("service_stamina", 5);
+        GA.FirstPurchaseForGemsAndAfterGemsPurchase("service_stamina", 5);
+        Application.logMessageReceived -= log;
+
+        Assert.Equal(new[] { "[GA] design purchase_item_service_stamina = 5", "[GA] design purchase_item_first_service_stamina = 5",
+            "[GA] design purchase_item_service_stamina = 5" }, logged);
+    }
+
+    [Fact]
     public void ARankCoversTenLevelsAndChangesWhenTheLevelLeavesThem()
     {
         Assert.Equal(1, Ranking.RankByLevel(1).rank);

@@ -16,9 +16,11 @@ public static class GA
         Debug.LogFormat("[GA] design {0} = {1}", eventName, value);
     }
 
+    // a purchase with real money; the next purchase with gems is the first after it
     public static void EventBusiness(string currency, int amount, string itemType, string itemId, string cartType, string receipt, string signature)
     {
         Debug.LogFormat("[GA] business {0} {1} {2}:{3} cart {4}", currency, amount, itemType, itemId, cartType);
+        UserPrefs.SetBoolWithKey(UserPrefsKey.key_first_purchase_for_gems_after_buy_gems, true);
     }
 
     // A purchase with gems: the first one after the player bought gems is told apart from the others.
