@@ -24,6 +24,11 @@ public static class GameWorld
         Environment.SetEnvironmentVariable("SAGA_SERVER_DATA", ServerData);
         PlayerPrefs.Reload();
         GamePrefabs.Register();
+        // request handling as a fresh start finds it: no listeners or callbacks left by the last world, an error panel
+        SagaRequestHandler.Instance.OnRequestStarted = null;
+        SagaRequestHandler.Instance.OnRequestFinished = null;
+        IScene.ExecuteOnMainThread.Clear();
+        SagaRequestHandler.Instance.reset();
     }
 
     // A document of the server's data: the answer to a mode ("1" for StatusBarInfo...) or server.json ("server").
@@ -32,9 +37,11 @@ public static class GameWorld
         File.WriteAllText(Path.Combine(ServerData, name + ".json"), json);
     }
 
-    // A running scene, so that request callbacks (IScene.ExecuteOnMainThread) are run.
+    // A running scene, so that request callbacks (IScene.ExecuteOnMainThread) are run; the game reaches each of its
+    // scenes through the loading panel, so it is there (hidden).
     public static IScene Scene()
     {
+        UILoadPanel.CreateSelf();
         return new GameObject("scene").AddComponent<IScene>();
     }
 

@@ -31,5 +31,10 @@ public static class GamePrefabs
 	{
 		for (int i = 0; i < prefabs.Length; i += 2)
 			Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]);
+
+		// saved hidden: the request panel shows its error panel when a request fails, its update panel when the build is old
+		UIErrorPanel requestPanel = Resources.Load<GameObject>("_SagaRequestComponent").GetComponent<UIErrorPanel>();
+		requestPanel.panelNetworkError.gameObject.SetActive(false);
+		requestPanel.panelNetworkUpdate.gameObject.SetActive(false);
 	}
 }

@@ -1,0 +1,166 @@
+using System;
+using System.Threading;
+using AE;
+using flowgraph.nodes.common;
+using flowgraph.nodes.data;
+using flowgraph.nodes.saga.data;
+using SagaServer;
+using UnityEngine;
+using Xunit;
+
+// Issue 7: talking to the game server (UnifiedRequest, SagaRequest retries, the error panel), player-state sync, login data.
+public class ServerTests
+{
+    [Fact]
+    public void AUnifiedRequestCarriesItsModesAndFieldsInOneCallAndHandsTheParsedAnswerToItsCallbackOnTheMainThread()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        int mainThread = Thread.CurrentThread.ManagedThreadId;
+        DBOutput answer = null;
+        int callbackThread = 0;
+        int calls = GameServer.Calls.Count;
+
+        UnifiedRequest.Instance.AppendInputField(InputParam.PlayerID, "p42");
+        UnifiedRequest.Instance.AppendInputField(InputParam.CountryCode, "DE");
+        UnifiedRequest.Instance.AppendRequest(RequestMode.StatusBarInfo, RequestMode.MapInfo);
+        UnifiedRequest.Instance.Send(data => { answer = data; callbackThread = Thread.CurrentThread.ManagedThreadId; });
+
+        Assert.True(GameWorld.RunUntil(() => answer != null));
+        Assert.Equal(mainThread, callbackThread);
+        Assert.Equal(calls + 1, GameServer.Calls.Count);
+        var body = GameServer.Calls[calls].Value;
+        Assert.Equal("1,2", body["mode"].Value);
+        Assert.Equal("p42", body["pid"].Value);
+        Assert.Equal("DE", body["ccode"].Value);
+        Assert.Equal("Wanderer", answer.StatusBarInfo.name.ToString());
+        Assert.Equal(20f, answer.StatusBarInfo.StaminaCurrent);
+        Assert.Equal("t01_tutor_00", answer.MapInfo.LastQuestID);
+        Assert.False(UnifiedRequest.Requesting);
+    }
+
+    [Fact]
+    public void PlayerDataInitFillsThePlayerStateAndTheTopMenuStaminaThenSetsInitialized()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        var go = new GameObject("top");
+        go.SetActive(false);
+        var stamina = go.AddComponent<AETopMenuStamina>();
+        Engine.AddViewChildren(go, 0);
+        go.SetActive(true);
+        PlayerInfo.sharedInstance.playerId = "p42";
+        TutorialManager.Instance.SkipToStep(TutorialManager.TutorialKey.CONTROLLER_MAP);
+
+        PlayerData.Init();
+        Assert.False(PlayerData.Initialized);
+        Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
+
+        Assert.Equal(50, (int)PlayerData.StatusBarInfo.gems);
+        Assert.Equal(2, PlayerData.Inventory.items.Count);
+        Assert.Equal(2, PlayerData.Squad.units.Count);
+        Assert.Equal("t01_tutor_00", PlayerData.MapInfo.LastQuestID);
+        Assert.NotNull(PlayerData.GoblinChest);
+        Assert.Equal(20f, StaminaManager.Instance.StaminaMax);
+        Assert.True(GameWorld.RunUntil(() => stamina.lb_stamina.text == "20/20"));
+    }
+
+    [Fact]
+    public void TheLoginNodesKeepTheUserAndPlayerIdsInThePlayersPrefsAndReadThemBack()
+    {
+        GameWorld.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var start = graph.addNode<Start>();
+        var user = graph.addNode<StringMy>();
+        user.value = "u7";
+        var player = graph.addNode<StringMy>();
+        player.value = "p7";
+        var setUser = graph.addNode<SetUserId>();
+        var setPlayer = graph.addNode<SetPlayerId>();
+        start.Link(setUser, "Sync", "Sync");
+        user.Link(setUser, "Value", "userId");
+        setUser.Link(setPlayer, "Sync", "Sync");
+        player.Link(setPlayer, "Value", "playerId");
+        var readUser = graph.addNode<GetUser>("Read");
+        var getUserId = graph.addNode<GetUserId>();
+        var getPlayerId = graph.addNode<GetPlayerId>();
+        readUser.Link(getUserId, "Sync", "Sync");
+        getUserId.Link(getPlayerId, "OnSuccess", "Sync");
+
+        graph.syncNodes("Read", "Sync");                    // a new device: no user, so no player is looked for
+        Assert.Null(getUserId.getValue("userId"));
+
+        graph.startGraph("Sync");
+        PlayerPrefs.Reload();                               // the next start
+        PlayerInfo.sharedInstance.userId = "";
+        PlayerInfo.sharedInstance.playerId = "";
+        graph.syncNodes("Read", "Sync");
+        Assert.Equal("u7", readUser.getValue("userId"));
+        Assert.Equal("u7", getUserId.getValue("userId"));
+        Assert.Equal("p7", getPlayerId.getValue("playerId"));
+    }
+
+    static UnifiedRequest SendStaminaRequest(Action<DBOutput> callback)
+    {
+        UnifiedRequest request = UnifiedRequest.Instance;
+        request.AppendInputField(InputParam.PlayerID, "p42");
+        request.AppendRequest(RequestMode.GetStamina);
+        request.Send(callback);
+        return request;
+    }
+
+    [Fact]
+    public void AFailedRequestIsTriedThreeTimesThenTheErrorPanelOffersARetryThatSendsItAgain()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        GameWorld.ServerDocument("server", "{\"errors\": {\"70\": 401}}");
+        int calls = GameServer.Calls.Count;
+        DBOutput answer = null;
+
+        SendStaminaRequest(data => answer = data);
+        UIErrorPanel panel = UIErrorPanel.Current;
+        Assert.True(GameWorld.RunUntil(() => panel.panelNetworkError.gameObject.activeSelf));
+        Engine.Run(5);
+        Assert.Equal(calls + 3, GameServer.Calls.Count);
+        Assert.Null(answer);
+        Assert.Equal(LocalLang.findTextWithStringId("txt_msg_request_failure"), panel.panelNetworkError.textDescription.text);
+        Assert.True(panel.panelNetworkError.buttonRetry.gameObject.activeSelf);
+
+        GameWorld.ServerDocument("server", "{}");
+        panel.OnErrorPanelRetry();
+        Assert.True(GameWorld.RunUntil(() => answer != null));
+        Assert.Equal(20f, answer.Stamina.staminaCurrent);
+        Assert.False(panel.panelNetworkError.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MaintenanceEndsInTheErrorPanelWithoutRetry()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        GameWorld.ServerDocument("server", "{\"errors\": {\"70\": 880}}");
+        UIErrorPanel panel = UIErrorPanel.Current;
+
+        SendStaminaRequest(null);
+        Assert.True(GameWorld.RunUntil(() => panel.panelNetworkError.gameObject.activeSelf));
+        Assert.Equal(LocalLang.findTextWithStringId("txt_msg_server_maintenance"), panel.panelNetworkError.textDescription.text);
+        Assert.False(panel.panelNetworkError.buttonRetry.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARequestSentAgainAfterItWasAnsweredIsRefusedAsRepeatedAndTheGameMustRestart()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        UIErrorPanel panel = UIErrorPanel.Current;
+        DBOutput answer = null;
+        UnifiedRequest request = SendStaminaRequest(data => answer = data);
+        Assert.True(GameWorld.RunUntil(() => answer != null));
+
+        request.restart();                                  // its id goes again: the server has answered it
+        Assert.True(GameWorld.RunUntil(() => panel.panelNetworkError.gameObject.activeSelf));
+        Assert.Equal(LocalLang.findTextWithStringId("txt_msg_request_restart"), panel.panelNetworkError.textDescription.text);
+        Assert.False(panel.panelNetworkError.buttonRetry.gameObject.activeSelf);
+    }
+}
