@@ -36,5 +36,10 @@ public static class GamePrefabs
 		UILoadPanel loadPanel = Resources.Load<UILoadPanel>("_load-panel");
 		loadPanel.itemInfo.animator = loadPanel.itemInfo.gameObject.AddComponent<Animator>();
 		loadPanel.progressBar.gameObject.AddComponent<Animator>();
+
+		// saved hidden: the request panel shows its error panel when a request fails, its update panel when the build is old
+		UIErrorPanel requestPanel = Resources.Load<GameObject>("_SagaRequestComponent").GetComponent<UIErrorPanel>();
+		requestPanel.panelNetworkError.gameObject.SetActive(false);
+		requestPanel.panelNetworkUpdate.gameObject.SetActive(false);
 	}
 }
