@@ -1,9 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using flowgraph.nodes.analitics;
 using flowgraph.nodes.common;
+using flowgraph.nodes.console;
 using flowgraph.nodes.data;
 using flowgraph.nodes.logic;
 using flowgraph.nodes.text;
+using flowgraph.nodes.saga.scene;
+using flowgraph.nodes.saga.tutorial;
 using flowgraph.nodes.unity;
 using Xunit;
 
@@ -174,5 +178,299 @@ public class FlowgraphTests
         Assert.False(delay.isRunning);
         Run(graph, 5);
         Assert.Null(later.getValue("Value"));
+    }
+
+    // a SetActive node that shows `target` when synced
+    static SetActive Shows(Graph graph, GameObject target)
+    {
+        var data = graph.addNode<Prefab>();
+        data.value = target;
+        var show = graph.addNode<SetActive>();
+        data.Link(show, "Value", "Object");
+        return show;
+    }
+
+    static GameObject Hidden(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    [Fact]
+    public void AFlowgraphSceneStartsItsGraphOnItsFirstFrameRunsItEachFrameAndStopsItWhenLeft()
+    {
+        Engine.Reset();
+        GameObject title = Hidden("Title"), menu = Hidden("Menu");
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var start = graph.addNode<Start>();
+        var wait = graph.addNode<Delay>();
+        wait.Time = 0.2f;
+        var waitMore = graph.addNode<Delay>();
+        waitMore.Time = 1f;
+        SetActive showTitle = Shows(graph, title), showMenu = Shows(graph, menu);
+        start.Link(wait, "Sync", "Sync");
+        wait.Link(showTitle, "Sync", "Sync");
+        showTitle.Link(waitMore, "Sync", "Sync");
+        waitMore.Link(showMenu, "Sync", "Sync");
+        GameObject root = Hidden("scene");
+        root.AddComponent<FlowgraphScene>().graph = graph;
+        root.SetActive(true);
+        Assert.False(graph.isRunning);
+
+        Engine.Run(8);
+        Assert.True(title.activeSelf);
+        Assert.True(waitMore.isRunning);
+
+        root.SetActive(false);
+        Assert.False(graph.isRunning);
+        Assert.False(waitMore.isRunning);
+        Engine.Run(40);
+        Assert.False(menu.activeSelf);
+    }
+
+    [Fact]
+    public void AnExecuteNodeRunsItsChildGraphAndGoesOnWhenTheChildReachesItsEnd()
+    {
+        Engine.Reset();
+        GameObject done = Hidden("Done");
+        var child = ScriptableObject.CreateInstance<Graph>();
+        var childStart = child.addNode<Start>();
+        var childWait = child.addNode<Delay>();
+        childWait.Time = 0.3f;
+        childStart.Link(childWait, "Sync", "Sync");
+        childWait.Link(child.addNode<End>(), "Sync", "Sync");
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var execute = graph.addNode<Execute>();
+        execute.childGraph = child;
+        SetActive showDone = Shows(graph, done);
+        graph.addNode<Start>().Link(execute, "Sync", "Sync");
+        execute.Link(showDone, "Sync", "Sync");
+
+        graph.startGraph("Sync");
+        Assert.True(child.isRunning);
+        Run(graph, 2);
+        Assert.False(done.activeSelf);
+
+        Run(graph, 1);
+        Assert.True(done.activeSelf);
+        Assert.False(child.isRunning);
+        Assert.False(execute.isRunning);
+        Assert.True(graph.isRunning);
+    }
+
+    [Fact]
+    public void AnEndThatDoesNotSyncStopsTheChildAndItsNodeAndAnEndOfTheMainGraphStopsIt()
+    {
+        Engine.Reset();
+        GameObject after = Hidden("After");
+        var child = ScriptableObject.CreateInstance<Graph>();
+        var end = child.addNode<End>();
+        end.SyncNode = false;
+        var childWait = child.addNode<Delay>();
+        childWait.Time = 5f;
+        var childStart = child.addNode<Start>();
+        childStart.Link(childWait, "Sync", "Sync");
+        childStart.Link(end, "Sync", "Sync");
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var start = graph.addNode<Start>();
+        var execute = graph.addNode<Execute>();
+        execute.childGraph = child;
+        var wait = graph.addNode<Delay>();
+        wait.Time = 5f;
+        var soon = graph.addNode<Delay>();
+        soon.Time = 0.15f;
+        start.Link(execute, "Sync", "Sync");
+        start.Link(wait, "Sync", "Sync");
+        start.Link(soon, "Sync", "Sync");
+        soon.Link(graph.addNode<End>(), "Sync", "Sync");
+        execute.Link(Shows(graph, after), "Sync", "Sync");
+
+        graph.startGraph("Sync");
+        Assert.False(child.isRunning);
+        Assert.False(childWait.isRunning);
+        Assert.False(execute.isRunning);
+        Assert.False(after.activeSelf);
+        Assert.True(wait.isRunning);
+
+        Run(graph, 2);
+        Assert.False(graph.isRunning);
+        Assert.False(wait.isRunning);
+    }
+
+    [Fact]
+    public void ConsoleLogWritesItsTextToTheLogAndGoesOn()
+    {
+        Engine.Reset();
+        GameObject next = Hidden("Next");
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var text = graph.addNode<StringMy>();
+        text.value = "entering the dungeon";
+        var log = graph.addNode<ConsoleLog>();
+        text.Link(log, "Value", "text");
+        graph.addNode<Start>().Link(log, "Sync", "Sync");
+        log.Link(Shows(graph, next), "Sync", "Sync");
+        var logged = new List<string>();
+        System.Action<string, string, LogType> listen = (message, stack, type) => logged.Add(message);
+        Application.logMessageReceived += listen;
+        GameConsole.isDebugOn = true;
+        try
+        {
+            graph.startGraph("Sync");
+        }
+        finally
+        {
+            GameConsole.isDebugOn = false;
+            Application.logMessageReceived -= listen;
+        }
+
+        Assert.Contains("entering the dungeon", logged);
+        Assert.True(next.activeSelf);
+    }
+
+    static List<string> AnalyticsEvents(Graph graph)
+    {
+        var sent = new List<string>();
+        System.Action<string, string, LogType> listen = (message, stack, type) =>
+        {
+            if (message.StartsWith("GoogleAnalyticsV3.LogEvent"))
+                sent.Add(message);
+        };
+        Application.logMessageReceived += listen;
+        try
+        {
+            graph.startGraph("Sync");
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+        }
+        return sent;
+    }
+
+    [Fact]
+    public void LogEventSendsItsFieldsWithTheLinkedInputsInTheirPlace()
+    {
+        GameWorld.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var logEvent = graph.addNode<LogEvent>();
+        logEvent.category = "battle";
+        logEvent.action = "unset";
+        var action = graph.addNode<StringMy>();
+        action.value = "won";
+        var value = graph.addNode<Number>();
+        value.value = 3;
+        action.Link(logEvent, "Value", "action");
+        value.Link(logEvent, "Value", "value");
+        graph.addNode<Start>().Link(logEvent, "Sync", "Sync");
+
+        Assert.Equal(new[] { "GoogleAnalyticsV3.LogEvent(battle, won, , 3)" }, AnalyticsEvents(graph));
+    }
+
+    [Fact]
+    public void LogEventOnceSendsItsEventOnlyTheFirstTimeEvenAfterARestart()
+    {
+        GameWorld.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var logEvent = graph.addNode<LogEventOnce>();
+        logEvent.category = "tutorial";
+        logEvent.action = "first_battle";
+        graph.addNode<Start>().Link(logEvent, "Sync", "Sync");
+
+        Assert.Single(AnalyticsEvents(graph));
+        PlayerPrefs.Reload();
+        Assert.Empty(AnalyticsEvents(graph));
+    }
+
+    // the scene list "Login" (a FlowgraphScene whose graph syncs `node` at its start), "Map" and "scene_cutscene"; Login loaded
+    static void LoginSceneSyncing(Node node)
+    {
+        Graph graph = node.graph;
+        graph.addNode<Start>().Link(node, "Sync", "Sync");
+        Engine.AddScene("Login", () =>
+        {
+            GameObject root = Hidden("login");
+            root.AddComponent<FlowgraphScene>().graph = graph;
+            root.SetActive(true);
+        });
+        Engine.AddScene("Map", () => new GameObject("map"));
+        Engine.AddScene("scene_cutscene", () => new GameObject("cutscene"));
+        Engine.LoadScene(0);
+    }
+
+    [Fact]
+    public void AChangeSceneNodeLeavesTheSceneOfItsGraphForTheChosenOne()
+    {
+        Engine.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var change = graph.addNode<ChangeScene>();
+        change.sceneId = ESceneIDs.Map;
+        LoginSceneSyncing(change);
+
+        Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Map", 120));
+        Assert.NotNull(GameObject.Find("map"));
+        Assert.Null(GameObject.Find("login"));
+    }
+
+    [Fact]
+    public void ACutsceneNodePlaysItsCutsceneSceneAndHandsItTheSceneToGoToNextWithItsData()
+    {
+        Engine.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var cutscene = graph.addNode<Cutscene>();
+        cutscene.cutsceneName = "cutscene1/cutscene1";
+        cutscene.nextSceneId = ESceneIDs.PVE;
+        var data = graph.addNode<StringMy>();
+        data.value = "tutor_encounter_01";
+        data.Link(cutscene, "Value", "data");
+        LoginSceneSyncing(cutscene);
+
+        Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "scene_cutscene", 120));
+        var next = Assert.IsType<SceneCutscene.SceneCutsceneData>(SceneManager.sharedManager.userData);
+        Assert.Equal("cutscene1/cutscene1", next.cutsceneName);
+        Assert.Equal("scene_pve", next.nextSceneName);
+        Assert.Equal("tutor_encounter_01", next.nextSceneData);
+    }
+
+    [Fact]
+    public void ACutsceneNodeLeadingToASceneThatIsNotThereSyncsOnSceneNotFoundAndStays()
+    {
+        Engine.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var cutscene = graph.addNode<Cutscene>();
+        cutscene.nextSceneId = (ESceneIDs)99;
+        var notFound = graph.addNode<Format>();
+        notFound.format = "no such scene";
+        cutscene.Link(notFound, "OnSceneNotFound", "Sync");
+        LoginSceneSyncing(cutscene);
+
+        Engine.Run(10);
+        Assert.Equal("no such scene", notFound.getValue("Value"));
+        Assert.Equal("Login", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void CheckTutorialStateSyncsOnActiveWhileTheCurrentStepIsInItsRangeElseOnInactive()
+    {
+        GameWorld.Reset();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var check = graph.addNode<CheckTutorialState>();
+        check.from = TutorialStep.State_05_00;
+        check.to = TutorialStep.State_06_00;
+        var active = graph.addNode<Format>("active");
+        var inactive = graph.addNode<Format>("inactive");
+        active.format = inactive.format = "synced";
+        check.Link(active, "OnActive", "Sync");
+        check.Link(inactive, "OnInactive", "Sync");
+        graph.addNode<Start>().Link(check, "Sync", "Sync");
+
+        TutorialManager.Instance.SkipToStep(TutorialStep.State_06_00);
+        graph.startGraph("Sync");
+        Assert.Equal("synced", active.getValue("Value"));
+        Assert.Null(inactive.getValue("Value"));
+
+        TutorialManager.Instance.SkipToStep(TutorialStep.State_06_01);
+        graph.startGraph("Sync");
+        Assert.Equal("synced", inactive.getValue("Value"));
     }
 }
