@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AE;
 using UnityEngine;
 using Xunit;
@@ -209,5 +210,177 @@ public class UiFrameworkTests
         Assert.False(from.dragItem.gameObject.activeSelf);
         Assert.Equal(new[] { source }, from.calls);
         Assert.Equal(target == null ? new string[0] : new[] { target }, to.calls);
+    }
+
+    // a popup as the screens hold one: a dark background that takes clicks, and the content it shows
+    static AEPopup NewPopup(string id)
+    {
+        var go = new GameObject("popup_" + id);
+        go.SetActive(false);
+        var pop = go.AddComponent<AEPopup>();
+        pop.id = id;
+        pop.backgroud = new GameObject("background");
+        pop.backgroud.transform.SetParent(go.transform, false);
+        pop.backgroud.AddComponent<tk2dSprite>();
+        pop.backgroud.AddComponent<BoxCollider2D>();
+        pop.backgroud.AddComponent<tk2dUIItem>();
+        pop.content = new GameObject("content").transform;
+        pop.content.SetParent(go.transform, false);
+        go.SetActive(true);
+        Engine.Run(1);
+        return pop;
+    }
+
+    [Fact]
+    public void APopupGrowsIntoViewOverItsDarkenedBackgroundThenShrinksAwayAndCallsBackAtEachEnd()
+    {
+        GameWorld.Reset();
+        AEPopup pop = NewPopup("craft");
+        var calls = new List<string>();
+        pop.OnDidShow += () => calls.Add("shown");
+        pop.OnDidHide += () => calls.Add("hidden");
+        var background = pop.backgroud.GetComponent<tk2dSprite>();
+        Assert.False(pop.content.gameObject.activeSelf);
+
+        AEPopup.GetPopUpByID("craft").Show();
+        Assert.True(pop.content.gameObject.activeSelf);
+        Assert.False(tk2dUIManager.Instance.InputEnabled);
+        Engine.Run(2);
+        Assert.InRange(pop.content.localScale.x, 0.26f, 0.99f);
+        Engine.Run(5);
+        Assert.Equal(1f, pop.content.localScale.x, 3);
+        Assert.Equal(0.75f, background.color.a, 3);
+        Assert.Equal(new[] { "shown" }, calls);
+        Assert.True(tk2dUIManager.Instance.InputEnabled);
+        Assert.True(AEPopup.AnyVisible);
+
+        pop.Hide();
+        Engine.Run(7);
+        Assert.Equal(0f, background.color.a, 3);
+        Assert.False(pop.content.gameObject.activeSelf);
+        Assert.False(pop.backgroud.activeSelf);
+        Assert.Equal(new[] { "shown", "hidden" }, calls);
+        Assert.False(AEPopup.AnyVisible);
+    }
+
+    [Theory]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void AClickBesideThePopupHidesItUnlessItIsNotHideableSo(bool hideable, bool staysVisible)
+    {
+        GameWorld.Reset();
+        AEPopup pop = NewPopup("inv_full");
+        pop.HideableByVoidClick = hideable;
+        pop.Show();
+        Engine.Run(6);
+
+        tk2dUIManager.Instance.Click(pop.backgroud.GetComponent<tk2dUIItem>());
+        Engine.Run(6);
+        Assert.Equal(staysVisible, pop.Visible);
+        Assert.Equal(staysVisible, pop.content.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void NavigationShowsAPushedPopupOnceTheCurrentOneHasGoneAndAPullBringsThePreviousBack()
+    {
+        GameWorld.Reset();
+        AEPopup first = NewPopup("unit_info"), second = NewPopup("buy_unit");
+        var nav = new AEPopupNavigation();
+
+        nav.Push("unit_info");
+        Engine.Run(6);
+        nav.Push("buy_unit");
+        Assert.False(second.Visible);
+        Engine.Run(6);
+        Assert.False(first.content.gameObject.activeSelf);
+        Assert.True(second.content.gameObject.activeSelf);
+        Assert.Equal("buy_unit", nav.GetPopUpByIndex(1));
+
+        Engine.Run(6);
+        nav.Pull();
+        Engine.Run(12);
+        Assert.True(first.Visible);
+        Assert.False(second.Visible);
+        Assert.Null(nav.GetPopUpByIndex(1));
+    }
+
+    // a vertical list 10 units high (y 0 to -10) whose rows, 2 units each, show "item <row>" of a list of `count` items
+    static AEScrollViewHandler NewList(System.Func<int> count, List<int> filled)
+    {
+        var go = new GameObject("list");
+        go.SetActive(false);
+        go.AddComponent<BoxCollider2D>();
+        go.AddComponent<tk2dUIItem>();
+        var layout = go.AddComponent<tk2dUILayout>();
+        layout.bMin = new Vector3(0f, -10f, 0f);
+        layout.bMax = new Vector3(4f, 0f, 0f);
+        var area = go.AddComponent<tk2dUIScrollableArea>();
+        area.contentContainer = new GameObject("content");
+        area.contentContainer.transform.SetParent(go.transform, false);
+        var list = go.AddComponent<AEScrollViewHandler>();
+        list.itemExtend = 1f;
+        list.rowSpacing = 0f;
+        list.scrollViewItemSample = new GameObject("row");
+        list.scrollViewItemSample.AddComponent<TMPro.TextMeshPro>();
+        list.del_ItemsCount = () => count();
+        list.del_SetItemAtRow = (cell, row) =>
+        {
+            cell.GetComponent<TMPro.TextMeshPro>().text = "item " + row;
+            filled.Add(row);
+        };
+        go.SetActive(true);
+        Engine.Run(1);
+        return list;
+    }
+
+    static List<string> RowsOnScreen(AEScrollViewHandler list)
+    {
+        var rows = new List<string>();
+        foreach (TMPro.TextMeshPro label in list.ScrollView.contentContainer.GetComponentsInChildren<TMPro.TextMeshPro>())
+        {
+            Vector3 at = label.transform.position;
+            if (at.y < 0f && at.y > -10f && at.z < 100f)   // put-away rows go far behind the camera
+                rows.Add(label.text);
+        }
+        rows.Sort((a, b) => int.Parse(a.Substring(5)).CompareTo(int.Parse(b.Substring(5))));
+        return rows;
+    }
+
+    [Fact]
+    public void AListFillsTheRowsInViewThroughItsScreensHandlerAndRefillsThemAsItScrolls()
+    {
+        Engine.Reset();
+        var filled = new List<int>();
+        AEScrollViewHandler list = NewList(() => 20, filled);
+        Assert.Equal(new[] { "item 0", "item 1", "item 2", "item 3", "item 4" }, RowsOnScreen(list));
+        Assert.Equal(6, list.ScrollView.contentContainer.transform.childCount);
+
+        filled.Clear();
+        list.SetScrollToItem(10);
+        Engine.Run(1);
+        Assert.Equal(new[] { "item 10", "item 11", "item 12", "item 13", "item 14" }, RowsOnScreen(list));
+        Assert.Equal(new[] { 10, 11, 12, 13, 14, 15 }, filled.OrderBy(r => r));
+        Assert.Equal(6, list.ScrollView.contentContainer.transform.childCount);
+    }
+
+    [Fact]
+    public void WhenItsItemsDwindleAListPutsItsSpareRowsAwayAndComesBackWithinItsLength()
+    {
+        Engine.Reset();
+        int count = 20;
+        AEScrollViewHandler list = NewList(() => count, new List<int>());
+        list.SetScrollToItem(10);
+        Engine.Run(1);
+
+        count = 3;
+        Engine.Run(1);
+        Assert.Equal(new[] { "item 0", "item 1", "item 2" }, RowsOnScreen(list));
+        Assert.Equal(0f, list.ContentPosition);
+        Assert.True(list.scrollViewItemSample.activeSelf);
+
+        count = 0;
+        Engine.Run(1);
+        Assert.Empty(RowsOnScreen(list));
+        Assert.False(list.scrollViewItemSample.activeSelf);
     }
 }
