@@ -6,10 +6,24 @@ using Xunit;
 
 public class UiFrameworkTests
 {
-    static Vector2 ScreenAt(float worldX)
+    static Vector2 ScreenAt(float worldX, float worldY = 0f)
     {
         // the test camera sits at the origin: 5 world units are half the screen's height
-        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f);
+        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f + worldY / 5f * (Screen.height / 2f));
+    }
+
+    // a tap of the mouse at a world point under the test camera, over three frames (down, held, up)
+    static void Tap(float worldX, float worldY)
+    {
+        Input.mousePosition = ScreenAt(worldX, worldY);
+        Input.MouseButtonsDown[0] = Input.MouseButtons[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsDown[0] = false;
+        Engine.Run(1);
+        Input.MouseButtons[0] = false;
+        Input.MouseButtonsUp[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsUp[0] = false;
     }
 
     [Fact]
@@ -382,5 +396,61 @@ public class UiFrameworkTests
         Engine.Run(1);
         Assert.Empty(RowsOnScreen(list));
         Assert.False(list.scrollViewItemSample.activeSelf);
+    }
+
+    // a list of difficulties under the test camera: rows 1.2 units high, their centres at y -1, -2.2 and -3.4
+    static AEDropDownList NewDropDown(List<int> chosen)
+    {
+        var cam = new GameObject("camera").AddComponent<Camera>();
+        var go = new GameObject("difficulty");
+        go.SetActive(false);
+        go.transform.SetParent(cam.transform, false);
+        go.AddComponent<BoxCollider2D>();
+        var list = go.AddComponent<AEDropDownList>();
+        list.background = go.AddComponent<tk2dSlicedSprite>();
+        list.itemSample = new GameObject("label").AddComponent<TMPro.TextMeshPro>();
+        list.size_pixels = new Vector2(200f, 50f);
+        list.margins_pixels = new Vector2(10f, 10f);
+        list.del_OnSelectedIndexChanged = i => chosen.Add(i);
+        go.SetActive(true);
+        list.SetItems(new[] { "Easy", "Normal", "Hard" });
+        return list;
+    }
+
+    static List<string> Labels(AEDropDownList list)
+    {
+        return list.GetComponentsInChildren<TMPro.TextMeshPro>().Where(t => t.GetComponent<Renderer>().enabled).Select(t => t.text).ToList();
+    }
+
+    [Fact]
+    public void ADropDownListUnfoldsOnATapAndATapOnAnEntryChoosesItAndFoldsItBack()
+    {
+        Engine.Reset();
+        var chosen = new List<int>();
+        AEDropDownList list = NewDropDown(chosen);
+        Assert.Equal(new[] { "Easy" }, Labels(list));
+
+        Tap(0f, -1f);
+        Assert.Equal(new[] { "Easy", "Normal", "Hard" }, Labels(list));
+        Assert.Equal(list.color_selected, list.GetComponentsInChildren<TMPro.TextMeshPro>()[0].color);
+
+        Tap(0f, -3.4f);
+        Assert.Equal(new[] { "Hard" }, Labels(list));
+        Assert.Equal("Hard", list.SelectedValue);
+        Assert.Equal(new[] { 2 }, chosen);
+    }
+
+    [Fact]
+    public void ATapBesideAnUnfoldedDropDownListFoldsItBackWithItsChoiceKept()
+    {
+        Engine.Reset();
+        var chosen = new List<int>();
+        AEDropDownList list = NewDropDown(chosen);
+        Tap(0f, -1f);
+        Assert.Equal(3, Labels(list).Count);
+
+        Tap(4.5f, 3f);
+        Assert.Equal(new[] { "Easy" }, Labels(list));
+        Assert.Empty(chosen);
     }
 }

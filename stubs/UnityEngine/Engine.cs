@@ -94,6 +94,7 @@ namespace UnityEngine
             invocations.Clear();
             destroyQueue.Clear();
             pendingLoads.Clear();
+            mouseDownOn = null;
             ActiveSceneName = "";
             ActiveSceneIndex = -1;
             Time.Reset();
@@ -121,6 +122,7 @@ namespace UnityEngine
                     mb.started = true;
                     SendMessage(mb, "Start");
                 }
+            SendMouseEvents();
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
                     SendMessage(mb, "Update");
@@ -137,6 +139,45 @@ namespace UnityEngine
                     if (!d.Key.destroyed)
                         DestroyNow(d.Key);
                 }
+        }
+
+        // Unity's mouse messages, before Update: OnMouseDown to the scripts of the 2D collider under the mouse when the
+        // left button goes down, OnMouseUp to them when it goes up, and OnMouseUpAsButton if it is still over that collider.
+        static GameObject mouseDownOn;
+
+        static GameObject ColliderUnderMouse()
+        {
+            foreach (Camera cam in Objects.SelectMany(g => g.components).OfType<Camera>().Where(c => c.isActiveAndEnabled).ToList())
+            {
+                Vector3 p = cam.ScreenToWorldPoint(Input.mousePosition);
+                foreach (Collider2D c in Objects.SelectMany(g => g.components).OfType<Collider2D>().ToList())
+                    if (c.isActiveAndEnabled && c.OverlapPoint(p))
+                        return c.gameObject;
+            }
+            return null;
+        }
+
+        static void SendMouseEvents()
+        {
+            if (Input.MouseButtonsDown[0])
+            {
+                mouseDownOn = ColliderUnderMouse();
+                if (mouseDownOn != null)
+                    foreach (MonoBehaviour mb in mouseDownOn.components.OfType<MonoBehaviour>().ToList())
+                        SendMessage(mb, "OnMouseDown");
+            }
+            if (Input.MouseButtonsUp[0] && mouseDownOn != null)
+            {
+                GameObject on = mouseDownOn;
+                mouseDownOn = null;
+                bool over = ColliderUnderMouse() == on;
+                foreach (MonoBehaviour mb in on.components.OfType<MonoBehaviour>().ToList())
+                {
+                    SendMessage(mb, "OnMouseUp");
+                    if (over)
+                        SendMessage(mb, "OnMouseUpAsButton");
+                }
+            }
         }
 
         static List<MonoBehaviour> Behaviours()
