@@ -453,4 +453,123 @@ public class UiFrameworkTests
         Assert.Equal(new[] { "Easy" }, Labels(list));
         Assert.Empty(chosen);
     }
+
+    // a bar 260 pixels wide with margins of 5: its fill is 250 pixels wide when full
+    static AEProgressBar NewBar(bool clipped)
+    {
+        var go = new GameObject("xp_bar");
+        go.SetActive(false);
+        var bar = go.AddComponent<AEProgressBar>();
+        go.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(260f, 30f);
+        bar.pixelsBMarginLeft = bar.pixelsBMarginRight = 5;
+        if (clipped)
+            bar.foregroundClipped = new GameObject("fill").AddComponent<tk2dClippedSprite>();
+        else
+        {
+            bar.foreground = new GameObject("fill").AddComponent<tk2dSlicedSprite>();
+            bar.foreground.SetSprite("bar_fill");
+        }
+        go.SetActive(true);
+        return bar;
+    }
+
+    [Fact]
+    public void AProgressBarFillsOverFramesToWhereItIsAnimatedAndCallsBackAtTheStartAndTheEnd()
+    {
+        Engine.Reset();
+        AEProgressBar bar = NewBar(false);
+        var calls = new List<string>();
+        bar.del_OnStartAnimProgress = () => calls.Add("start");
+        bar.del_OnEndAnimProgress = () => calls.Add("end");
+        Assert.False(bar.foreground.gameObject.activeSelf);
+
+        bar.AnimateProgress(0f, 0.8f, 0.5f);
+        Engine.Run(7);
+        Assert.True(bar.foreground.gameObject.activeSelf);
+        Assert.InRange(bar.foreground.dimensions.x, 20f, 180f);
+        Assert.Equal(new[] { "start" }, calls);
+
+        Engine.Run(10);
+        Assert.Equal(200f, bar.foreground.dimensions.x, 2);
+        Assert.Equal(new[] { "start", "end" }, calls);
+    }
+
+    [Fact]
+    public void AProgressIsKeptBetweenEmptyAndFullAndAnEmptyBarShowsNoFill()
+    {
+        Engine.Reset();
+        AEProgressBar sliced = NewBar(false), clipped = NewBar(true);
+
+        sliced.Progress = clipped.Progress = 1.7f;
+        Assert.Equal(1f, sliced.Progress);
+        Assert.Equal(250f, sliced.foreground.dimensions.x, 2);
+        Assert.Equal(1f, clipped.foregroundClipped.clipTopRight.x);
+
+        sliced.Progress = clipped.Progress = -0.2f;
+        Assert.False(sliced.foreground.gameObject.activeSelf);
+        Assert.Equal(0f, clipped.foregroundClipped.clipTopRight.x);
+    }
+
+    static Tooltip NewTooltip(string id, string text)
+    {
+        var go = new GameObject("tooltip_" + id);
+        go.SetActive(false);
+        var tip = go.AddComponent<Tooltip>();
+        tip.id = id;
+        Engine.AddViewChildren(go, 0);
+        tip.Text = text;
+        go.SetActive(true);     // awake once (so FindByID knows it), then hidden until shown
+        go.SetActive(false);
+        return tip;
+    }
+
+    [Fact]
+    public void ATooltipFadesInWithItsTextAndATapAnywhereFadesItAway()
+    {
+        Engine.Reset();
+        Tooltip tip = NewTooltip("trap", "Traps hurt the whole squad");
+
+        Tooltip.FindByID("trap").Show(Tooltip.Mode.Info);
+        Engine.Run(3);
+        Assert.True(tip.gameObject.activeSelf);
+        Assert.InRange(tip.lb_desc.color.a, 0.01f, 0.99f);
+        Engine.Run(10);
+        Assert.Equal(1f, tip.lb_desc.color.a, 3);
+        Assert.Equal(1f, tip.transform.localScale.x, 3);
+        Assert.Equal("a155", tip.icon.CurrentSprite.name);
+        Assert.Equal("Traps hurt the whole squad", tip.lb_desc.text);
+
+        Input.MouseButtonsDown[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsDown[0] = false;
+        Assert.False(tip.Active);
+        Engine.Run(4);
+        Assert.InRange(tip.lb_desc.color.a, 0.01f, 0.99f);
+        Engine.Run(10);
+        Assert.False(tip.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ATooltipDismissesItselfAfterItsTimeAndATapOnItCallsItsHandlerFirst()
+    {
+        Engine.Reset();
+        Tooltip tip = NewTooltip("dungeon", "Enter the dungeon");
+        tip.autoDismissTime = 1f;
+        int clicks = 0;
+        tip.del_OnClick = () => clicks++;
+
+        tip.Show(Tooltip.Mode.Tap);
+        Engine.Run(25);
+        Assert.True(tip.Active);
+        Engine.Run(10);
+        Assert.False(tip.Active);
+        Engine.Run(15);
+        Assert.False(tip.gameObject.activeSelf);
+
+        tip.Show(Tooltip.Mode.Tap);
+        Engine.Run(2);
+        tk2dUIManager.Instance.Click(tip.uiItem);
+        Assert.Equal(1, clicks);
+        Assert.False(tip.Active);
+    }
 }
