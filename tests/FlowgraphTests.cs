@@ -198,7 +198,7 @@ public class FlowgraphTests
     }
 
     [Fact]
-    public void AFlowgraphSceneStartsItsGraphOnItsFirstFrameRunsItEachFrameAndStopsItWhenLeft()
+    public void AFlowgraphSceneStartsItsGraphOnItsFirstFrameRunsItEachFrameAndStopsItWhenTheSceneGoes()
     {
         Engine.Reset();
         GameObject title = Hidden("Title"), menu = Hidden("Menu");
@@ -222,7 +222,8 @@ public class FlowgraphTests
         Assert.True(title.activeSelf);
         Assert.True(waitMore.isRunning);
 
-        root.SetActive(false);
+        Object.Destroy(root);
+        Engine.Run(1);
         Assert.False(graph.isRunning);
         Assert.False(waitMore.isRunning);
         Engine.Run(40);
