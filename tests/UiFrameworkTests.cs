@@ -1,14 +1,29 @@
 using System.Collections.Generic;
+using System.Linq;
 using AE;
 using UnityEngine;
 using Xunit;
 
 public class UiFrameworkTests
 {
-    static Vector2 ScreenAt(float worldX)
+    static Vector2 ScreenAt(float worldX, float worldY = 0f)
     {
         // the test camera sits at the origin: 5 world units are half the screen's height
-        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f);
+        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f + worldY / 5f * (Screen.height / 2f));
+    }
+
+    // a tap of the mouse at a world point under the test camera, over three frames (down, held, up)
+    static void Tap(float worldX, float worldY)
+    {
+        Input.mousePosition = ScreenAt(worldX, worldY);
+        Input.MouseButtonsDown[0] = Input.MouseButtons[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsDown[0] = false;
+        Engine.Run(1);
+        Input.MouseButtons[0] = false;
+        Input.MouseButtonsUp[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsUp[0] = false;
     }
 
     [Fact]
@@ -209,5 +224,352 @@ public class UiFrameworkTests
         Assert.False(from.dragItem.gameObject.activeSelf);
         Assert.Equal(new[] { source }, from.calls);
         Assert.Equal(target == null ? new string[0] : new[] { target }, to.calls);
+    }
+
+    // a popup as the screens hold one: a dark background that takes clicks, and the content it shows
+    static AEPopup NewPopup(string id)
+    {
+        var go = new GameObject("popup_" + id);
+        go.SetActive(false);
+        var pop = go.AddComponent<AEPopup>();
+        pop.id = id;
+        pop.backgroud = new GameObject("background");
+        pop.backgroud.transform.SetParent(go.transform, false);
+        pop.backgroud.AddComponent<tk2dSprite>();
+        pop.backgroud.AddComponent<BoxCollider2D>();
+        pop.backgroud.AddComponent<tk2dUIItem>();
+        pop.content = new GameObject("content").transform;
+        pop.content.SetParent(go.transform, false);
+        go.SetActive(true);
+        Engine.Run(1);
+        return pop;
+    }
+
+    [Fact]
+    public void APopupGrowsIntoViewOverItsDarkenedBackgroundThenShrinksAwayAndCallsBackAtEachEnd()
+    {
+        GameWorld.Reset();
+        AEPopup pop = NewPopup("craft");
+        var calls = new List<string>();
+        pop.OnDidShow += () => calls.Add("shown");
+        pop.OnDidHide += () => calls.Add("hidden");
+        var background = pop.backgroud.GetComponent<tk2dSprite>();
+        Assert.False(pop.content.gameObject.activeSelf);
+
+        AEPopup.GetPopUpByID("craft").Show();
+        Assert.True(pop.content.gameObject.activeSelf);
+        Assert.False(tk2dUIManager.Instance.InputEnabled);
+        Engine.Run(2);
+        Assert.InRange(pop.content.localScale.x, 0.26f, 0.99f);
+        Engine.Run(5);
+        Assert.Equal(1f, pop.content.localScale.x, 3);
+        Assert.Equal(0.75f, background.color.a, 3);
+        Assert.Equal(new[] { "shown" }, calls);
+        Assert.True(tk2dUIManager.Instance.InputEnabled);
+        Assert.True(AEPopup.AnyVisible);
+
+        pop.Hide();
+        Engine.Run(7);
+        Assert.Equal(0f, background.color.a, 3);
+        Assert.False(pop.content.gameObject.activeSelf);
+        Assert.False(pop.backgroud.activeSelf);
+        Assert.Equal(new[] { "shown", "hidden" }, calls);
+        Assert.False(AEPopup.AnyVisible);
+    }
+
+    [Theory]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void AClickBesideThePopupHidesItUnlessItIsNotHideableSo(bool hideable, bool staysVisible)
+    {
+        GameWorld.Reset();
+        AEPopup pop = NewPopup("inv_full");
+        pop.HideableByVoidClick = hideable;
+        pop.Show();
+        Engine.Run(6);
+
+        tk2dUIManager.Instance.Click(pop.backgroud.GetComponent<tk2dUIItem>());
+        Engine.Run(6);
+        Assert.Equal(staysVisible, pop.Visible);
+        Assert.Equal(staysVisible, pop.content.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void NavigationShowsAPushedPopupOnceTheCurrentOneHasGoneAndAPullBringsThePreviousBack()
+    {
+        GameWorld.Reset();
+        AEPopup first = NewPopup("unit_info"), second = NewPopup("buy_unit");
+        var nav = new AEPopupNavigation();
+
+        nav.Push("unit_info");
+        Engine.Run(6);
+        nav.Push("buy_unit");
+        Assert.False(second.Visible);
+        Engine.Run(6);
+        Assert.False(first.content.gameObject.activeSelf);
+        Assert.True(second.content.gameObject.activeSelf);
+        Assert.Equal("buy_unit", nav.GetPopUpByIndex(1));
+
+        Engine.Run(6);
+        nav.Pull();
+        Engine.Run(12);
+        Assert.True(first.Visible);
+        Assert.False(second.Visible);
+        Assert.Null(nav.GetPopUpByIndex(1));
+    }
+
+    // a vertical list 10 units high (y 0 to -10) whose rows, 2 units each, show "item <row>" of a list of `count` items
+    static AEScrollViewHandler NewList(System.Func<int> count, List<int> filled)
+    {
+        var go = new GameObject("list");
+        go.SetActive(false);
+        go.AddComponent<BoxCollider2D>();
+        go.AddComponent<tk2dUIItem>();
+        var layout = go.AddComponent<tk2dUILayout>();
+        layout.bMin = new Vector3(0f, -10f, 0f);
+        layout.bMax = new Vector3(4f, 0f, 0f);
+        var area = go.AddComponent<tk2dUIScrollableArea>();
+        area.contentContainer = new GameObject("content");
+        area.contentContainer.transform.SetParent(go.transform, false);
+        var list = go.AddComponent<AEScrollViewHandler>();
+        list.itemExtend = 1f;
+        list.rowSpacing = 0f;
+        list.scrollViewItemSample = new GameObject("row");
+        list.scrollViewItemSample.AddComponent<TMPro.TextMeshPro>();
+        list.del_ItemsCount = () => count();
+        list.del_SetItemAtRow = (cell, row) =>
+        {
+            cell.GetComponent<TMPro.TextMeshPro>().text = "item " + row;
+            filled.Add(row);
+        };
+        go.SetActive(true);
+        Engine.Run(1);
+        return list;
+    }
+
+    static List<string> RowsOnScreen(AEScrollViewHandler list)
+    {
+        var rows = new List<string>();
+        foreach (TMPro.TextMeshPro label in list.ScrollView.contentContainer.GetComponentsInChildren<TMPro.TextMeshPro>())
+        {
+            Vector3 at = label.transform.position;
+            if (at.y < 0f && at.y > -10f && at.z < 100f)   // put-away rows go far behind the camera
+                rows.Add(label.text);
+        }
+        rows.Sort((a, b) => int.Parse(a.Substring(5)).CompareTo(int.Parse(b.Substring(5))));
+        return rows;
+    }
+
+    [Fact]
+    public void AListFillsTheRowsInViewThroughItsScreensHandlerAndRefillsThemAsItScrolls()
+    {
+        Engine.Reset();
+        var filled = new List<int>();
+        AEScrollViewHandler list = NewList(() => 20, filled);
+        Assert.Equal(new[] { "item 0", "item 1", "item 2", "item 3", "item 4" }, RowsOnScreen(list));
+        Assert.Equal(6, list.ScrollView.contentContainer.transform.childCount);
+
+        filled.Clear();
+        list.SetScrollToItem(10);
+        Engine.Run(1);
+        Assert.Equal(new[] { "item 10", "item 11", "item 12", "item 13", "item 14" }, RowsOnScreen(list));
+        Assert.Equal(new[] { 10, 11, 12, 13, 14, 15 }, filled.OrderBy(r => r));
+        Assert.Equal(6, list.ScrollView.contentContainer.transform.childCount);
+    }
+
+    [Fact]
+    public void WhenItsItemsDwindleAListPutsItsSpareRowsAwayAndComesBackWithinItsLength()
+    {
+        Engine.Reset();
+        int count = 20;
+        AEScrollViewHandler list = NewList(() => count, new List<int>());
+        list.SetScrollToItem(10);
+        Engine.Run(1);
+
+        count = 3;
+        Engine.Run(1);
+        Assert.Equal(new[] { "item 0", "item 1", "item 2" }, RowsOnScreen(list));
+        Assert.Equal(0f, list.ContentPosition);
+        Assert.True(list.scrollViewItemSample.activeSelf);
+
+        count = 0;
+        Engine.Run(1);
+        Assert.Empty(RowsOnScreen(list));
+        Assert.False(list.scrollViewItemSample.activeSelf);
+    }
+
+    // a list of difficulties under the test camera: rows 1.2 units high, their centres at y -1, -2.2 and -3.4
+    static AEDropDownList NewDropDown(List<int> chosen)
+    {
+        var cam = new GameObject("camera").AddComponent<Camera>();
+        var go = new GameObject("difficulty");
+        go.SetActive(false);
+        go.transform.SetParent(cam.transform, false);
+        go.AddComponent<BoxCollider2D>();
+        var list = go.AddComponent<AEDropDownList>();
+        list.background = go.AddComponent<tk2dSlicedSprite>();
+        list.itemSample = new GameObject("label").AddComponent<TMPro.TextMeshPro>();
+        list.size_pixels = new Vector2(200f, 50f);
+        list.margins_pixels = new Vector2(10f, 10f);
+        list.del_OnSelectedIndexChanged = i => chosen.Add(i);
+        go.SetActive(true);
+        list.SetItems(new[] { "Easy", "Normal", "Hard" });
+        return list;
+    }
+
+    static List<string> Labels(AEDropDownList list)
+    {
+        return list.GetComponentsInChildren<TMPro.TextMeshPro>().Where(t => t.GetComponent<Renderer>().enabled).Select(t => t.text).ToList();
+    }
+
+    [Fact]
+    public void ADropDownListUnfoldsOnATapAndATapOnAnEntryChoosesItAndFoldsItBack()
+    {
+        Engine.Reset();
+        var chosen = new List<int>();
+        AEDropDownList list = NewDropDown(chosen);
+        Assert.Equal(new[] { "Easy" }, Labels(list));
+
+        Tap(0f, -1f);
+        Assert.Equal(new[] { "Easy", "Normal", "Hard" }, Labels(list));
+        Assert.Equal(list.color_selected, list.GetComponentsInChildren<TMPro.TextMeshPro>()[0].color);
+
+        Tap(0f, -3.4f);
+        Assert.Equal(new[] { "Hard" }, Labels(list));
+        Assert.Equal("Hard", list.SelectedValue);
+        Assert.Equal(new[] { 2 }, chosen);
+    }
+
+    [Fact]
+    public void ATapBesideAnUnfoldedDropDownListFoldsItBackWithItsChoiceKept()
+    {
+        Engine.Reset();
+        var chosen = new List<int>();
+        AEDropDownList list = NewDropDown(chosen);
+        Tap(0f, -1f);
+        Assert.Equal(3, Labels(list).Count);
+
+        Tap(4.5f, 3f);
+        Assert.Equal(new[] { "Easy" }, Labels(list));
+        Assert.Empty(chosen);
+    }
+
+    // a bar 260 pixels wide with margins of 5: its fill is 250 pixels wide when full
+    static AEProgressBar NewBar(bool clipped)
+    {
+        var go = new GameObject("xp_bar");
+        go.SetActive(false);
+        var bar = go.AddComponent<AEProgressBar>();
+        go.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(260f, 30f);
+        bar.pixelsBMarginLeft = bar.pixelsBMarginRight = 5;
+        if (clipped)
+            bar.foregroundClipped = new GameObject("fill").AddComponent<tk2dClippedSprite>();
+        else
+        {
+            bar.foreground = new GameObject("fill").AddComponent<tk2dSlicedSprite>();
+            bar.foreground.SetSprite("bar_fill");
+        }
+        go.SetActive(true);
+        return bar;
+    }
+
+    [Fact]
+    public void AProgressBarFillsOverFramesToWhereItIsAnimatedAndCallsBackAtTheStartAndTheEnd()
+    {
+        Engine.Reset();
+        AEProgressBar bar = NewBar(false);
+        var calls = new List<string>();
+        bar.del_OnStartAnimProgress = () => calls.Add("start");
+        bar.del_OnEndAnimProgress = () => calls.Add("end");
+        Assert.False(bar.foreground.gameObject.activeSelf);
+
+        bar.AnimateProgress(0f, 0.8f, 0.5f);
+        Engine.Run(7);
+        Assert.True(bar.foreground.gameObject.activeSelf);
+        Assert.InRange(bar.foreground.dimensions.x, 20f, 180f);
+        Assert.Equal(new[] { "start" }, calls);
+
+        Engine.Run(10);
+        Assert.Equal(200f, bar.foreground.dimensions.x, 2);
+        Assert.Equal(new[] { "start", "end" }, calls);
+    }
+
+    [Fact]
+    public void AProgressIsKeptBetweenEmptyAndFullAndAnEmptyBarShowsNoFill()
+    {
+        Engine.Reset();
+        AEProgressBar sliced = NewBar(false), clipped = NewBar(true);
+
+        sliced.Progress = clipped.Progress = 1.7f;
+        Assert.Equal(1f, sliced.Progress);
+        Assert.Equal(250f, sliced.foreground.dimensions.x, 2);
+        Assert.Equal(1f, clipped.foregroundClipped.clipTopRight.x);
+
+        sliced.Progress = clipped.Progress = -0.2f;
+        Assert.False(sliced.foreground.gameObject.activeSelf);
+        Assert.Equal(0f, clipped.foregroundClipped.clipTopRight.x);
+    }
+
+    static Tooltip NewTooltip(string id, string text)
+    {
+        var go = new GameObject("tooltip_" + id);
+        go.SetActive(false);
+        var tip = go.AddComponent<Tooltip>();
+        tip.id = id;
+        Engine.AddViewChildren(go, 0);
+        tip.Text = text;
+        go.SetActive(true);     // awake once (so FindByID knows it), then hidden until shown
+        go.SetActive(false);
+        return tip;
+    }
+
+    [Fact]
+    public void ATooltipFadesInWithItsTextAndATapAnywhereFadesItAway()
+    {
+        Engine.Reset();
+        Tooltip tip = NewTooltip("trap", "Traps hurt the whole squad");
+
+        Tooltip.FindByID("trap").Show(Tooltip.Mode.Info);
+        Engine.Run(3);
+        Assert.True(tip.gameObject.activeSelf);
+        Assert.InRange(tip.lb_desc.color.a, 0.01f, 0.99f);
+        Engine.Run(10);
+        Assert.Equal(1f, tip.lb_desc.color.a, 3);
+        Assert.Equal(1f, tip.transform.localScale.x, 3);
+        Assert.Equal("a155", tip.icon.CurrentSprite.name);
+        Assert.Equal("Traps hurt the whole squad", tip.lb_desc.text);
+
+        Input.MouseButtonsDown[0] = true;
+        Engine.Run(1);
+        Input.MouseButtonsDown[0] = false;
+        Assert.False(tip.Active);
+        Engine.Run(4);
+        Assert.InRange(tip.lb_desc.color.a, 0.01f, 0.99f);
+        Engine.Run(10);
+        Assert.False(tip.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ATooltipDismissesItselfAfterItsTimeAndATapOnItCallsItsHandlerFirst()
+    {
+        Engine.Reset();
+        Tooltip tip = NewTooltip("dungeon", "Enter the dungeon");
+        tip.autoDismissTime = 1f;
+        int clicks = 0;
+        tip.del_OnClick = () => clicks++;
+
+        tip.Show(Tooltip.Mode.Tap);
+        Engine.Run(25);
+        Assert.True(tip.Active);
+        Engine.Run(10);
+        Assert.False(tip.Active);
+        Engine.Run(15);
+        Assert.False(tip.gameObject.activeSelf);
+
+        tip.Show(Tooltip.Mode.Tap);
+        Engine.Run(2);
+        tk2dUIManager.Instance.Click(tip.uiItem);
+        Assert.Equal(1, clicks);
+        Assert.False(tip.Active);
     }
 }
