@@ -12,7 +12,7 @@ public static class GamePrefabs
 	{
 		"_SagaRequestComponent", new[] { typeof(UIErrorPanel), typeof(SagaRequestComponent) },
 		"_google-analitics", new[] { typeof(GoogleAnaliticsComponent) },
-		"_load-panel", new[] { typeof(UILoadPanel) },
+		"_load-panel", new[] { typeof(UILoadPanel), typeof(LoadPanelFade) },
 		"EventSystem", new[] { typeof(UnityEngine.EventSystems.EventSystem) },
 		"tutorial_hand", new[] { typeof(TutorialHandControl) },
 		"tutorial_fade", new[] { typeof(TutorialFade) },
@@ -41,5 +41,45 @@ public static class GamePrefabs
 		UIErrorPanel requestPanel = Resources.Load<GameObject>("_SagaRequestComponent").GetComponent<UIErrorPanel>();
 		requestPanel.panelNetworkError.gameObject.SetActive(false);
 		requestPanel.panelNetworkUpdate.gameObject.SetActive(false);
+	}
+}
+
+/// <summary>
+/// The loading panel's fade clips, in their plainest form: once the panel's animator is set visible, the fade in takes
+/// fadeTime (none when set immediate) and ends with the clip's event OnFadeEnd; once set hidden, the fade out ends with
+/// OnHidden, as the animation events of the prefab call them in Unity.
+/// </summary>
+public class LoadPanelFade : MonoBehaviour
+{
+	public float fadeTime = 0.25f;
+
+	UILoadPanel panel;
+	bool visible;
+	float elapsed = -1f;
+
+	void Awake()
+	{
+		panel = GetComponent<UILoadPanel>();
+	}
+
+	void Update()
+	{
+		bool nowVisible = panel.animator.GetBool("visible");
+		if (nowVisible != visible)
+		{
+			visible = nowVisible;
+			elapsed = 0f;
+		}
+		if (elapsed < 0f)
+			return;
+		elapsed += Time.unscaledDeltaTime;
+		if (elapsed >= fadeTime || panel.animator.GetBool("immediate"))
+		{
+			elapsed = -1f;
+			if (visible)
+				panel.OnFadeEnd();
+			else
+				panel.OnHidden();
+		}
 	}
 }
