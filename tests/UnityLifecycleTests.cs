@@ -37,4 +37,25 @@ public class UnityLifecycleTests
         Assert.False(go.activeSelf);
         Assert.Equal("hint", parent.transform.GetChild(0).name);
     }
+
+    [Fact]
+    public void LockAnimUnlocksThroughItsCoroutineAndHidesAtItsEnd()
+    {
+        Engine.Reset();
+        var go = new GameObject("lock");
+        go.SetActive(false);
+        var anim = go.AddComponent<LockAnim>();
+        anim.lockTop = new GameObject("top").AddComponent<tk2dSprite>();
+        anim.lockTop.transform.SetParent(go.transform);
+        go.SetActive(true);
+
+        anim.Show(true, 0.2f);
+        Engine.Run(15);
+        Assert.True(go.activeSelf);
+        Assert.True(anim.lockTop.transform.localEulerAngles == Vector3.zero);
+
+        Engine.Run(60);
+        Assert.False(go.activeSelf);
+        Assert.InRange(anim.lockTop.transform.localEulerAngles.z, 329f, 331f);
+    }
 }
