@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using AE;
+using UnityEngine;
+using Xunit;
+
+// Issue 10: the chambers of the city (E1-E11).
+public class ShopTests
+{
+    // A screen in its plainest form: its script, one child object per object it points at, woken once built.
+    static T View<T>(string name, Action<GameObject> build = null, params Type[] with) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        foreach (Type t in with)
+            go.AddComponent(t);
+        Engine.AddViewChildren(go, 0);
+        if (build != null) build(go);
+        Dress(go);
+        go.SetActive(true);
+        return c;
+    }
+
+    // What the scene's prefabs carry beside the scripts' fields: the scroll views' layout and touch item, the popups'
+    // background sprite and collider, the drop-down lists' collider.
+    static void Dress(GameObject root)
+    {
+        foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
+            Add<tk2dUILayout>(s.gameObject).gameObject.AddComponent<tk2dUIItem>();
+        foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
+        {
+            Add<tk2dSprite>(p.backgroud);
+            Add<BoxCollider2D>(p.backgroud);
+            Add<tk2dUIItem>(p.backgroud);
+        }
+        foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
+            Add<BoxCollider2D>(d.gameObject);
+    }
+
+    static T Add<T>(GameObject go) where T : Component
+    {
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    // Objects found by path under `parent` (made where missing).
+    static GameObject Child(GameObject parent, string path)
+    {
+        Transform t = parent.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform c = t.Find(name);
+            if (c == null)
+            {
+                c = new GameObject(name).transform;
+                c.SetParent(t, false);
+            }
+            t = c;
+        }
+        return t.gameObject;
+    }
+
+    // The sample row of a scroll view carries the row's script.
+    static T Cell<T>(AEScrollViewHandler scroll) where T : Component
+    {
+        T c = scroll.scrollViewItemSample.AddComponent<T>();
+        Engine.AddViewChildren(scroll.scrollViewItemSample, 0);
+        return c;
+    }
+
+    // The sample player signed in and loaded, with the map scene's shell: top menu, background, fast menu, unit info.
+    static void City()
+    {
+        GameWorld.Reset();
+        Engine.AddScene("Map", () => { });
+        Engine.LoadScene(0);
+        Utils.sceneBackStack.Clear();
+        GameWorld.Scene();
+        Dress(Resources.Load<GameObject>("OpenIABEventManager"));
+        PlayerInfo.sharedInstance.playerId = "p1";
+        UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        View<AETopMenu>("top", go =>
+        {
+            GameObject item = Child(go, "notifyHandler/item");
+            item.AddComponent<AETopMenuNotifyItemUI>();
+            item.AddComponent<GCBehaviour>();
+            Engine.AddViewChildren(item, 0);
+            go.GetComponent<AETopMenu>().notifyHandler.items.Add(item.GetComponent<AETopMenuNotifyItemUI>());
+        });
+        View<AETopMenuGems>("gems");
+        View<AETopMenuLevel>("level");
+        View<AETopMenuStamina>("stamina");
+        View<SceneBackgroundController>("background");
+        View<FastMenu>("fast", go =>
+        {
+            GameObject bt = Cell<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
+            Child(bt, "icon").AddComponent<tk2dSprite>();
+            Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
+        });
+        View<AEUnitInfo>("unit_info");
+        View<CameraManager>("cameras");
+        View<SceneMap>("Map");
+        View<MapCityPopup>("city", null, typeof(AEPopup));
+        UILoadPanel.CreateSelf();
+        PlayerData.Init();
+        Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
+        Chamber.EnterChamber("Map");
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
+    }
+
+    // The last call that carried `mode`, as the server received it.
+    static SimpleJSON.JSONClass Sent(RequestMode mode)
+    {
+        string m = ((int)mode).ToString();
+        return SagaServer.GameServer.Calls.Select(c => c.Value).Last(b => b["mode"].Value.Split(',').Contains(m));
+    }
+
+    // The player opens a chamber from the map, as the city's rooms do.
+    static T Go<T>(string id) where T : Chamber
+    {
+        Utils.LoadLevelAsync(id);
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == id && Chamber.FindByType(typeof(T)).Active));
+        return (T)Chamber.FindByType(typeof(T));
+    }
+
+    // The player leaves for the map: the chamber's save requests go out with the map's.
+    static void Leave()
+    {
+        int calls = SagaServer.GameServer.Calls.Count;
+        AETopMenu.OnLeaveSceneDelegated();
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && SagaServer.GameServer.Calls.Count > calls));
+    }
+
+    [Fact]
+    public void ShopSellsEssencesForGemsAndSavesTheBoughtItemsOnLeaving()
+    {
+        City();
+        GameWorld.ServerDocument("29", "{\"items\":[{\"itemId\":\"itm_ess_01_fire\",\"type\":\"Material\",\"rarity\":\"Common\",\"gems\":4,\"name\":\"n\",\"desc\":\"d\"}]}");
+        View<ShopBuyItemPopup>("buy_item", go => go.GetComponent<AEPopup>().id = "buy_item", typeof(AEPopup));
+        View<SceneShop>("Shop", go =>
+        {
+            SceneShop shop = go.GetComponent<SceneShop>();
+            Cell<ShopItemUI>(shop.scrollViewConsumables);
+            Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
+            shop.lb_ess_count = new[] { "fire", "ice", "wind", "stone", "spirit" }.Select(e => Label(go, e)).ToArray();
+        });
+        SceneShop shop = Go<SceneShop>("Shop");
+        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
+
+        row.ButtonClick(ShopItemUIButton.Action.CountAdd);
+        row.ButtonClick(ShopItemUIButton.Action.Buy);
+        Assert.Equal("8", ShopBuyItemPopup.self.lb_price.text);
+        shop.ButtonClick(ShopButton.Action.BuyItem);
+
+        Assert.Equal(42, AETopMenuGems.self.Gems);
+        Assert.Equal("4", shop.lb_ess_count[0].text);
+        Leave();
+        SimpleJSON.JSONNode bought = Sent(RequestMode.ShopSave)["bitems"][0];
+        Assert.Equal("itm_ess_01_fire", bought["id"].Value);
+        Assert.Equal(2, bought["cnt"].AsInt);
+    }
+
+    static TMPro.TextMeshPro Label(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        Child(go, "icon").AddComponent<SpriteRenderer>();
+        return go.AddComponent<TMPro.TextMeshPro>();
+    }
+}
