@@ -36,6 +36,9 @@ public class ShopTests
         }
         foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
             Add<BoxCollider2D>(d.gameObject);
+        foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
+            if (b.foreground != null)
+                b.foreground.SetSprite("bar");
     }
 
     static T Add<T>(GameObject go) where T : Component
@@ -65,6 +68,7 @@ public class ShopTests
     {
         T c = scroll.scrollViewItemSample.AddComponent<T>();
         Engine.AddViewChildren(scroll.scrollViewItemSample, 0);
+        Dress(scroll.scrollViewItemSample);
         return c;
     }
 
@@ -76,7 +80,10 @@ public class ShopTests
         Engine.LoadScene(0);
         Utils.sceneBackStack.Clear();
         GameWorld.Scene();
-        Dress(Resources.Load<GameObject>("OpenIABEventManager"));
+        GameObject store = Resources.Load<GameObject>("OpenIABEventManager");
+        Dress(store);
+        Cell<BuyPremiumPopupItem>(store.GetComponent<BuyPremiumPopUp>().scrollView);
+        store.GetComponent<BuyPremiumPopUp>().scrollView.gameObject.AddComponent<AEFitScreenLayoutAddon>();
         PlayerInfo.sharedInstance.playerId = "p1";
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         View<AETopMenu>("top", go =>
@@ -99,6 +106,10 @@ public class ShopTests
         });
         View<AEUnitInfo>("unit_info");
         View<CameraManager>("cameras");
+        View<SceneBattle>("battle");
+        View<UnlockHanlder>("unlock", null, typeof(AEPopup));
+        View<SceneAdventures>("Adventures");
+        View<LootPopup>("loot", null, typeof(AEPopup));
         View<SceneMap>("Map");
         View<MapCityPopup>("city", null, typeof(AEPopup));
         UILoadPanel.CreateSelf();
@@ -165,5 +176,42 @@ public class ShopTests
         GameObject go = Child(parent, name);
         Child(go, "icon").AddComponent<SpriteRenderer>();
         return go.AddComponent<TMPro.TextMeshPro>();
+    }
+
+    [Fact]
+    public void PremiumStoreAddsGemsOnlyForAPurchasePaidInTheStoreAndValidatedByTheServer()
+    {
+        City();
+        Application.platform = RuntimePlatform.Android;
+        try
+        {
+            OnePF.OpenIAB.Reset();
+            GameWorld.ServerDocument("39", "{\"packs\":[{\"sku\":\"gems01\",\"gems\":100,\"cost\":0.99,\"currency\":\"USD\"}],\"inapr1\":true}");
+            GameWorld.ServerDocument("40", "{\"valid\":true}");
+            View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
+            View<BuyPremiumPopUpLoadingScreen>("iap_loading", null, typeof(AEPopup));
+            AEPopup thanks = View<AEPopup>("thx_purchase", go => go.GetComponent<AEPopup>().id = "thx_purchase");
+            BuyPremiumPopUp store = BuyPremiumPopUp.Instance;
+            store.Show();
+            Assert.True(GameWorld.RunUntil(() => store.Popup.Visible));
+
+            store.PurchaseAndValidateForIndex(0);
+            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Engine.Run(30);
+            Assert.Equal(50, AETopMenuGems.self.Gems);
+            Assert.DoesNotContain(SagaServer.GameServer.Calls, c => c.Value["mode"].Value == "40");
+
+            OnePF.OpenIAB.PayNextPurchase = true;
+            store.PurchaseAndValidateForIndex(0);
+            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 150));
+            Assert.Contains("gems01", Sent(RequestMode.GemPackValidate)["pf1"].Value);
+            Assert.Empty(OnePF.OpenIAB.OwnedPurchases);
+            Assert.True(thanks.Visible);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+        }
     }
 }

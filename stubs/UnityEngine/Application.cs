@@ -19,7 +19,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        // the desktop player; a test may set it to play the game as on a device
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static string version { get; set; } = "1.0.0";
