@@ -73,9 +73,11 @@ public class ShopTests
     }
 
     // The sample player signed in and loaded, with the map scene's shell: top menu, background, fast menu, unit info.
-    static void City()
+    static void City(params string[] documents)
     {
         GameWorld.Reset();
+        for (int i = 0; i < documents.Length; i += 2)
+            GameWorld.ServerDocument(documents[i], documents[i + 1]);
         Engine.AddScene("Map", () => { });
         Engine.LoadScene(0);
         Utils.sceneBackStack.Clear();
@@ -153,7 +155,7 @@ public class ShopTests
             SceneShop shop = go.GetComponent<SceneShop>();
             Cell<ShopItemUI>(shop.scrollViewConsumables);
             Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
-            shop.lb_ess_count = new[] { "fire", "ice", "wind", "stone", "spirit" }.Select(e => Label(go, e)).ToArray();
+            shop.lb_ess_count = Labels(go, "ess", 5);
         });
         SceneShop shop = Go<SceneShop>("Shop");
         ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
@@ -171,11 +173,20 @@ public class ShopTests
         Assert.Equal(2, bought["cnt"].AsInt);
     }
 
-    static TMPro.TextMeshPro Label(GameObject parent, string name)
+    // Labels with an icon under each (the essence counters), and icons under a parent each.
+    static TMPro.TextMeshPro[] Labels(GameObject parent, string name, int count)
     {
-        GameObject go = Child(parent, name);
-        Child(go, "icon").AddComponent<SpriteRenderer>();
-        return go.AddComponent<TMPro.TextMeshPro>();
+        return Enumerable.Range(0, count).Select(i =>
+        {
+            GameObject go = Child(parent, name + i);
+            Child(go, "icon").AddComponent<SpriteRenderer>();
+            return go.AddComponent<TMPro.TextMeshPro>();
+        }).ToArray();
+    }
+
+    static SpriteRenderer[] Icons(GameObject parent, string name, int count)
+    {
+        return Enumerable.Range(0, count).Select(i => Child(parent, name + i + "/icon").AddComponent<SpriteRenderer>()).ToArray();
     }
 
     [Fact]
@@ -213,5 +224,41 @@ public class ShopTests
         {
             Application.platform = RuntimePlatform.LinuxPlayer;
         }
+    }
+
+    const string SchematicInventory = "{\"items\":[{\"id\":\"inv-2\",\"itemId\":\"itm_ess_01_fire\",\"count\":2,\"type\":\"Material\"},"
+        + "{\"id\":\"sch-1\",\"itemId\":\"itm_sch_sword\",\"count\":1,\"type\":\"MegaEquipment\",\"craft\":10,"
+        + "\"items\":[{\"id\":\"itm_ess_01_fire\",\"ccount\":2,\"type\":\"Material\"}]}],\"size\":30}";
+
+    [Fact]
+    public void BlacksmithCraftsFromASchematicAndItsEssencesForGems()
+    {
+        City("3", SchematicInventory,
+            "17", "{\"citems\":[{\"id\":\"eq-1\",\"itemId\":\"itm_sword\",\"count\":1,\"type\":\"Equipment\"}]}");
+        View<BlacksmithPopupCraft>("craft", go =>
+        {
+            go.GetComponent<AEPopup>().id = "craft";
+            go.GetComponent<BlacksmithPopupCraft>().comp_icon = Icons(go, "comp", 5);
+            go.GetComponent<BlacksmithPopupCraft>().lb_comp_count = Labels(go, "count", 5);
+        }, typeof(AEPopup));
+        AEPopup received = View<AEPopup>("receive_item", go => go.GetComponent<AEPopup>().id = "receive_item", typeof(LootPopupItemUI));
+        View<SceneBlacksmith>("Blacksmith", go =>
+        {
+            Cell<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
+            go.GetComponent<SceneBlacksmith>().lb_ess_count = Labels(go, "ess", 5);
+        });
+        SceneBlacksmith smith = Go<SceneBlacksmith>("Blacksmith");
+        BlacksmithCollectionUI row = smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>();
+        Assert.Equal("2", smith.lb_ess_count[0].text);
+
+        row.ButtonClick(BlacksmithCollectionUIButton.Action.Craft);
+        smith.ButtonClick(BlacksmithButton.Action.Craft);
+        Assert.True(GameWorld.RunUntil(() => received.Visible));
+
+        Assert.Equal("sch-1", Sent(RequestMode.BlacksmithCraft)["ciid"].Value);
+        Assert.Equal(40, AETopMenuGems.self.Gems);
+        Assert.Equal("0", smith.lb_ess_count[0].text);
+        Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
+        Assert.DoesNotContain(PlayerData.Inventory.items, i => i.itemID == "itm_sch_sword");
     }
 }

@@ -25,6 +25,8 @@ public static class GamePrefabs
 		"PortalAnim", new[] { typeof(TeleportAnimHandler) },
 		"LevelUpAnim", new[] { typeof(LevelUpAnimHandler) },
 		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler) },
+		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
+		"temple_animation", new[] { typeof(TempleAnimation) },
 	};
 
 	public static void Register()
