@@ -112,6 +112,7 @@ public class ShopTests
         View<UnlockHanlder>("unlock", null, typeof(AEPopup));
         View<SceneAdventures>("Adventures");
         View<LootPopup>("loot", null, typeof(AEPopup));
+        View<SplashOverlay>("splash");
         View<SceneMap>("Map");
         View<MapCityPopup>("city", null, typeof(AEPopup));
         UILoadPanel.CreateSelf();
@@ -260,5 +261,35 @@ public class ShopTests
         Assert.Equal("0", smith.lb_ess_count[0].text);
         Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
         Assert.DoesNotContain(PlayerData.Inventory.items, i => i.itemID == "itm_sch_sword");
+    }
+
+    [Fact]
+    public void MercenariesHireAUnitForGemsAndTheServerGivesItsIdOnLeaving()
+    {
+        City("33", "{\"units\":[{\"uid\":\"merc-1\",\"cid\":\"char_t1_knight\",\"skin\":\"T011M-Knight\",\"tier\":\"MERCENARY_1\",\"price\":20,\"price_max\":40}],\"tl\":60000}",
+            "34", "[{\"cid\":\"char_t1_knight\",\"uid\":\"unit-9\"}]");
+        View<AEPopup>("buy_unit", go => go.GetComponent<AEPopup>().id = "buy_unit");
+        View<SceneMercenaries>("ShopUnits", go =>
+        {
+            GameObject row = Cell<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView).gameObject;
+            GameObject bt = Child(row, "bt_hire2");
+            bt.AddComponent<MercenariesUIItemButton>();
+            row.GetComponent<MercenariesUIItem>().bt_hire2 = Child(bt, "label").AddComponent<TMPro.TextMeshPro>();
+            for (int i = 0; i < 5; i++)
+                Child(go, "tier" + i).AddComponent<MercenariesButton>().action = MercenariesButton.Action.ShowTier1 + i;
+        });
+        SceneMercenaries mercs = Go<SceneMercenaries>("ShopUnits");
+        MercenariesUIItem row = mercs.scrollView.scrollViewItemSample.GetComponent<MercenariesUIItem>();
+        Assert.Equal("20", row.unitPrice.text);
+
+        row.ButtonClick(MercenariesUIItemButton.Action.Hire);
+        mercs.ButtonClick(MercenariesButton.Action.DoHire);
+        Assert.Equal(30, AETopMenuGems.self.Gems);
+        UnitInfo hired = PlayerData.PlayerUnits.units.Last();
+        Assert.Equal("char_t1_knight", hired.CharacterID);
+
+        Leave();
+        Assert.Equal("merc-1", Sent(RequestMode.MercenariesSave)["bunits"][0]["id"].Value);
+        Assert.Equal("unit-9", hired.UnitID);
     }
 }
