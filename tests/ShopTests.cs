@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AE;
 using UnityEngine;
@@ -113,12 +115,22 @@ public class ShopTests
         View<SceneAdventures>("Adventures");
         View<LootPopup>("loot", null, typeof(AEPopup));
         View<SplashOverlay>("splash");
+        View<SceneTournament>("Tournament");
+        View<BattleHandlerGenerator>("battle_calc");
+        BalanceAsset balance = ScriptableObject.CreateInstance<BalanceAsset>();
+        foreach (string row in new[] { "UnitBaseTotalStats", "OptimumTotalStats", "VITtoHPUnits", "VITtoHPMonsters", "STRtoBlock", "DEXtoEvade", "INTtoCrit", "VITtoDR" })
+        {
+            RowAsset r = ScriptableObject.CreateInstance<RowAsset>();
+            r.name = row;
+            r.values.Add(row.EndsWith("TotalStats") ? 100f : 1f);
+            balance.rows.Add(r);
+        }
         View<SceneMap>("Map");
         View<MapCityPopup>("city", null, typeof(AEPopup));
         UILoadPanel.CreateSelf();
         PlayerData.Init();
         Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
-        Chamber.EnterChamber("Map");
+        Chamber.EnterMap();
         Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
     }
 
@@ -291,5 +303,68 @@ public class ShopTests
         Leave();
         Assert.Equal("merc-1", Sent(RequestMode.MercenariesSave)["bunits"][0]["id"].Value);
         Assert.Equal("unit-9", hired.UnitID);
+    }
+
+    // The sample player's units (gnome in front, archer behind) and more out of the squad, each with its three skills
+    // (base, utility, special).
+    static string Units(params string[] more)
+    {
+        SimpleJSON.JSONNode doc = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "20.PlayerUnits.json")));
+        foreach (string unit in more)
+            doc["units"].Add(SimpleJSON.JSON.Parse(unit));
+        for (int i = 0; i < doc["units"].Count; i++)
+            doc["units"][i]["skills"] = SimpleJSON.JSON.Parse("[{\"sid\":\"base\",\"actions\":[{}]},{\"sid\":\"utility\",\"actions\":[{}]},{\"sid\":\"special\",\"actions\":[{}]}]");
+        return doc.ToString();
+    }
+
+    const string Monk = "{\"uid\":\"unit-0003\",\"cid\":\"char_t1_monk\",\"skin\":\"T012M-Monk\",\"class\":\"Fighter\",\"race\":\"Human\",\"fract\":\"Unit\",\"tier\":\"Tier1\",\"lvl\":2,\"hp\":100,\"alive\":true}";
+
+    // A unit card of the tavern that drags to (or takes) another.
+    static TavernUnitUI TavernCard(GameObject go, bool squad, float x)
+    {
+        go.transform.position = new Vector3(x, 0f, 0f);
+        go.AddComponent<tk2dSlicedSprite>();
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        TavernUnitUI card = go.AddComponent<TavernUnitUI>();
+        card.squadMember = squad;
+        TavernUnitUIDnD dnd = go.AddComponent<TavernUnitUIDnD>();
+        Engine.AddViewChildren(go, 0);
+        dnd.camera = Camera.main ?? new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        dnd.targets = new List<AEDragnDropItem>();
+        dnd.dragItem.gameObject.AddComponent<SpriteRenderer>();
+        return card;
+    }
+
+    static Vector2 ScreenAt(float worldX)
+    {
+        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f);
+    }
+
+    [Fact]
+    public void TavernPutsAUnitDraggedOntoASquadSlotInTheSquadAndSavesTheSlotsOnLeaving()
+    {
+        City("20", Units(Monk));
+        View<SceneTavern>("Tavern", go =>
+        {
+            SceneTavern tavern = go.GetComponent<SceneTavern>();
+            tavern.squadUI = Enumerable.Range(0, 4).Select(i => TavernCard(Child(go, "squad" + i), true, 10f + 3f * i)).ToArray();
+            TavernUnitUIDnD roster = TavernCard(tavern.scrollUnits.scrollViewItemSample, false, 0f).GetComponent<TavernUnitUIDnD>();
+            roster.targets.AddRange(tavern.squadUI.Select(c => c.GetComponent<AEDragnDropItem>()));
+        });
+        SceneTavern tavern = Go<SceneTavern>("Tavern");
+        TavernUnitUI card = tavern.scrollUnits.scrollViewItemSample.GetComponent<TavernUnitUI>();
+        Assert.Equal("unit-0003", card.unit.UnitID);
+
+        tk2dUIManager.Instance.Press(card.GetComponent<tk2dUIItem>(), ScreenAt(0f));
+        Engine.Run(6);
+        tk2dUIManager.Instance.Move(ScreenAt(10f), null);
+        Engine.Run(1);
+        tk2dUIManager.Instance.Release(ScreenAt(10f), null);
+        Assert.Equal("unit-0003", tavern.squadUI[0].unit.UnitID);
+        Assert.Equal("unit-0001", card.unit.UnitID);
+
+        Leave();
+        SimpleJSON.JSONNode slots = Sent(RequestMode.TavernUpdateParty)["uslots"];
+        Assert.Equal(new[] { "unit-0003", "unit-0002" }, Enumerable.Range(0, slots.Count).Select(i => slots[i]["unitId"].Value));
     }
 }

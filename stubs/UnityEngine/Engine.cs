@@ -85,8 +85,11 @@ namespace UnityEngine
         // Back to an empty world with no scenes, time at zero (for a fresh start in the same process).
         public static void Reset()
         {
-            foreach (GameObject go in Objects.Where(g => g.transform.parent == null).ToArray())
-                DestroyNow(go);
+            // what the old world's OnDisable/OnDestroy make while it goes (a singleton asked for again) goes too
+            GameObject[] roots;
+            for (int round = 0; round < 10 && (roots = Objects.Where(g => g.transform.parent == null && !g.destroyed).ToArray()).Length > 0; round++)
+                foreach (GameObject go in roots)
+                    DestroyNow(go);
             Objects.Clear();
             scenes.Clear();
             Prefabs.Clear();

@@ -27,6 +27,7 @@ public static class GamePrefabs
 		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler) },
 		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
 		"temple_animation", new[] { typeof(TempleAnimation) },
+		"ToolTip", new[] { typeof(Tooltip) },
 	};
 
 	public static void Register()
