@@ -29,7 +29,12 @@ public class ShopTests
     static void Dress(GameObject root)
     {
         foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
+        {
             Add<tk2dUILayout>(s.gameObject).gameObject.AddComponent<tk2dUIItem>();
+            tk2dUIScrollableArea area = s.GetComponent<tk2dUIScrollableArea>();
+            if (area.contentContainer == null)
+                area.contentContainer = Child(s.gameObject, "content");
+        }
         foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
         {
             Add<tk2dSprite>(p.backgroud);
@@ -38,6 +43,9 @@ public class ShopTests
         }
         foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
             Add<BoxCollider2D>(d.gameObject);
+        foreach (HPBarHandler h in root.GetComponentsInChildren<HPBarHandler>(true))
+            if (h.fill == null)
+                h.fill = Child(h.gameObject, "fill").transform;
         foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
             if (b.foreground != null)
                 b.foreground.SetSprite("bar");
@@ -108,7 +116,11 @@ public class ShopTests
             Child(bt, "icon").AddComponent<tk2dSprite>();
             Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
         });
-        View<AEUnitInfo>("unit_info");
+        View<AEUnitInfo>("unit_info", go =>
+        {
+            foreach (AEUnitInfoButton.Action a in Enum.GetValues(typeof(AEUnitInfoButton.Action)))
+                Child(go, "bt_" + a).AddComponent<AEUnitInfoButton>().action = a;
+        });
         View<CameraManager>("cameras");
         View<SceneBattle>("battle");
         View<UnlockHanlder>("unlock", null, typeof(AEPopup));
@@ -366,5 +378,40 @@ public class ShopTests
         Leave();
         SimpleJSON.JSONNode slots = Sent(RequestMode.TavernUpdateParty)["uslots"];
         Assert.Equal(new[] { "unit-0003", "unit-0002" }, Enumerable.Range(0, slots.Count).Select(i => slots[i]["unitId"].Value));
+    }
+
+    // The squad answer of the server (PlayerParty): the sample player's squad units.
+    static string Party()
+    {
+        SimpleJSON.JSONNode units = SimpleJSON.JSON.Parse(Units())["units"];
+        return "{\"units\":" + units.ToString() + ",\"pal\":[]}";
+    }
+
+    [Fact]
+    public void SquadShowsItsUnitsAndLeavingTheUnitInfoGoesBackToTheSquad()
+    {
+        City("20", Units(), "4", Party());
+        View<SceneSquad>("Squad", go =>
+        {
+            go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i =>
+            {
+                GameObject slot = Child(go, "slot" + i);
+                SquadSlotUI ui = slot.AddComponent<SquadSlotUI>();
+                Engine.AddViewChildren(slot, 0);
+                Dress(slot);
+                return ui;
+            }).ToArray();
+            Cell<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
+        });
+        SceneSquad squad = Go<SceneSquad>("Squad");
+        Assert.Contains("Elf", squad.unitSlots[1].unitRace.text);
+        Assert.False(squad.unitSlots[2].gameObject.activeSelf);
+
+        squad.unitSlots[1].ButtonClick(SquadSlotUIButton.Action.GoUnitInfo);
+        Assert.True(GameWorld.RunUntil(() => AEUnitInfo.self.gameObject.activeSelf && !squad.squadNode.activeSelf));
+        AETopMenu.OnLeaveSceneDelegated();
+        Assert.True(GameWorld.RunUntil(() => squad.squadNode.activeSelf));
+        Assert.Equal("Squad", Chamber.CurrentChamberID);
+        Leave();
     }
 }
