@@ -317,11 +317,17 @@ public class ShopTests
         Assert.Equal("unit-9", hired.UnitID);
     }
 
+    // A document of the sample player's data.
+    static SimpleJSON.JSONNode Sample(string name)
+    {
+        return SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", name + ".json")));
+    }
+
     // The sample player's units (gnome in front, archer behind) and more out of the squad, each with its three skills
     // (base, utility, special).
     static string Units(params string[] more)
     {
-        SimpleJSON.JSONNode doc = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "20.PlayerUnits.json")));
+        SimpleJSON.JSONNode doc = Sample("20.PlayerUnits");
         foreach (string unit in more)
             doc["units"].Add(SimpleJSON.JSON.Parse(unit));
         for (int i = 0; i < doc["units"].Count; i++)
@@ -413,5 +419,32 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => squad.squadNode.activeSelf));
         Assert.Equal("Squad", Chamber.CurrentChamberID);
         Leave();
+    }
+
+    [Fact]
+    public void TrainingLevelsAUnitUpForGemsUpToThePlayersLevelAndSavesItOnLeaving()
+    {
+        SimpleJSON.JSONNode status = Sample("1.StatusBarInfo");
+        status["level"] = "2";
+        City("1", status.ToString(), "20", Units(),
+            "31", "{\"costCoins\":[{\"ul\":1,\"e\":10},{\"ul\":2,\"e\":20}],\"costExp\":[{\"ul\":1,\"e\":100},{\"ul\":2,\"e\":250}]}");
+        View<AEPopup>("level_up", go => go.GetComponent<AEPopup>().id = "level_up");
+        View<SceneTraining>("Training", go => Cell<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
+        SceneTraining training = Go<SceneTraining>("Training");
+        TrainingItemUI row = training.scrollView.scrollViewItemSample.GetComponent<TrainingItemUI>();
+        Assert.Equal("10", row.lb_cost.text);
+
+        row.OnButtonClick(TrainingItemUIButton.Action.UnitUpgrade);
+        training.ButtonClick(TrainingButton.Action.LevelUpYes);
+        Assert.True(GameWorld.RunUntil(() => row.unit.Level == 2));
+        Assert.Equal(40, AETopMenuGems.self.Gems);
+        Engine.Run(5);
+        Assert.False(row.block_buy.activeSelf);
+
+        Leave();
+        SimpleJSON.JSONClass sent = Sent(RequestMode.TrainingSaveUnitsLevelUp);
+        Assert.Equal(row.unit.UnitID, sent["tdata"][0]["id"].Value);
+        Assert.Equal(2, sent["tdata"][0]["lvl"].AsInt);
+        Assert.Equal(10, sent["spentGems"].AsInt);
     }
 }
