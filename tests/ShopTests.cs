@@ -317,6 +317,12 @@ public class ShopTests
         Assert.Equal("unit-9", hired.UnitID);
     }
 
+    // JSON written with single quotes.
+    static string J(string json)
+    {
+        return json.Replace('\'', '"');
+    }
+
     // A document of the sample player's data.
     static SimpleJSON.JSONNode Sample(string name)
     {
@@ -446,5 +452,65 @@ public class ShopTests
         Assert.Equal(row.unit.UnitID, sent["tdata"][0]["id"].Value);
         Assert.Equal(2, sent["tdata"][0]["lvl"].AsInt);
         Assert.Equal(10, sent["spentGems"].AsInt);
+    }
+
+    // The vault with its two grids (bag and vault) of five items a row, the player's bag holding one potion.
+    static SceneVault Vault(string vault)
+    {
+        City("3", J("{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2}],'size':30}"), "24", J(vault));
+        View<AENoFunds>("no_funds", null, typeof(AEPopup));
+        View<AEPopup>("add_vault_slots", go => go.GetComponent<AEPopup>().id = "add_vault_slots");
+        View<SceneVault>("Vault", go =>
+        {
+            foreach (VaultButton.Action a in Enum.GetValues(typeof(VaultButton.Action)))
+                Child(go, "bt_" + a).AddComponent<VaultButton>().action = a;
+            go.GetComponent<SceneVault>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
+            foreach (Type t in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
+            {
+                GameObject grid = Child(go, t.Name);
+                grid.AddComponent(t);
+                Engine.AddViewChildren(grid, 0);
+                GameObject row = grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample;
+                for (int i = 0; i < 5; i++)
+                {
+                    GameObject cell = Child(row, "item" + i);
+                    cell.AddComponent<VaultItemUI>().isVault = t == typeof(VaultItemsAssambler);
+                    Engine.AddViewChildren(cell, 0);
+                }
+            }
+        });
+        return Go<SceneVault>("Vault");
+    }
+
+    [Fact]
+    public void VaultTakesAnItemDoubleClickedInTheBagAndSavesBothOnLeaving()
+    {
+        Vault("{'vcost':20,'vsize':10,'items':[]}");
+        VaultItemUI potion = VaultItemUI.FindByIndex(0);
+        potion.allowDoubleClick = true;
+        tk2dUIManager.Instance.Click(potion.uiItem);
+        tk2dUIManager.Instance.Click(potion.uiItem);
+        Assert.Equal("1/10", VaultItemsAssambler.self.lb_slots.text);
+        Assert.Equal("itm_pot_hp_01", VaultItemUI.FindVaultByIndex(0).Item.itemID);
+
+        Leave();
+        SimpleJSON.JSONClass sent = Sent(RequestMode.VaultUpdate);
+        Assert.Equal(J("[{'id':'inv-1','cnt':'0','vlt':'False'}]"), sent["pitems"].ToString());
+        Assert.Equal("1", sent["vitems"][0]["cnt"].Value);
+    }
+
+    [Fact]
+    public void VaultExpandsForItsCostInGemsOnlyWhenThePlayerHasThem()
+    {
+        SceneVault vault = Vault("{'vcost':60,'vsize':10,'items':[]}");
+        vault.ButtonClick(VaultButton.Action.DoExpand);
+        Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
+        Assert.False(UnifiedRequest.Instance.ContainsRequest(RequestMode.VaultAddSlots));
+
+        GameWorld.ServerDocument("25", "{\"sc\":15}");
+        AETopMenuGems.self.AddGems(10);
+        vault.ButtonClick(VaultButton.Action.DoExpand);
+        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 0));
+        Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
     }
 }
