@@ -513,4 +513,31 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 0));
         Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
     }
+
+    [Fact]
+    public void TempleHealsTheSquadForItsPriceInGemsAndSavesTheServiceOnLeaving()
+    {
+        City("22", J("{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}"), "20", Units());
+        View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
+        View<TemplePopupEffectApplied>("effect_applied", null, typeof(AEPopup));
+        View<SceneTemple>("Temple", go =>
+        {
+            GameObject item = Child(go, "item0");
+            go.GetComponent<SceneTemple>().items.Add(item.AddComponent<TempleItemUI>());
+            Engine.AddViewChildren(item, 0);
+        });
+        SceneTemple temple = Go<SceneTemple>("Temple");
+        Assert.Equal("15", temple.items[0].lb_price.text);
+
+        temple.items[0].ButtonClick(TempleItemUIButton.Action.Apply);
+        PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+        Assert.True(GameWorld.RunUntil(() => TemplePopupEffectApplied.self.Popup.Visible));
+        temple.ButtonClick(TempleButton.Action.DismissAppliedPopup);
+        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 35));
+
+        Leave();
+        SimpleJSON.JSONClass sent = Sent(RequestMode.TempleUpdateUnits);
+        Assert.Equal("team_ressurect", sent["tserv"].Value);
+        Assert.Equal(2, sent["tunits"].Count);
+    }
 }
