@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AE;
+using Saga.Common;
 using UnityEngine;
 using Xunit;
 
@@ -539,5 +540,27 @@ public class ShopTests
         SimpleJSON.JSONClass sent = Sent(RequestMode.TempleUpdateUnits);
         Assert.Equal("team_ressurect", sent["tserv"].Value);
         Assert.Equal(2, sent["tunits"].Count);
+    }
+
+    [Fact]
+    public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBag()
+    {
+        City("49", J("{'chests':[{'ktype':'Bronze','price':1,'icon':'chest_b'}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}"),
+            "50", J("{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}"));
+        View<AEPopup>("lottery_open_chest", go => go.GetComponent<AEPopup>().id = "lottery_open_chest");
+        View<SceneLottery>("Lottery", go =>
+        {
+            GameObject item = Child(go, "chest0");
+            go.GetComponent<SceneLottery>().items.Add(item.AddComponent<LotteryItemUI>());
+            Engine.AddViewChildren(item, 0);
+        });
+        SceneLottery lottery = Go<SceneLottery>("Lottery");
+        Assert.Equal("x1", lottery.items[0].bt_txt_count.text);
+
+        lottery.items[0].ButtonClick(LotteryItemUIButton.Action.OpenChest);
+        lottery.ButtonClick(LotteryButton.Action.OpenChest);
+        Assert.True(GameWorld.RunUntil(() => lottery.KeysCount(MiscItemKeyType.Bronze) == 1));
+        Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
+        Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
     }
 }

@@ -24,7 +24,7 @@ public static class GamePrefabs
 		"PopUp-LotteryLoot", new[] { typeof(LotteryPopupLoot) },
 		"PortalAnim", new[] { typeof(TeleportAnimHandler) },
 		"LevelUpAnim", new[] { typeof(LevelUpAnimHandler) },
-		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler) },
+		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler), typeof(BoxCollider2D) },
 		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
 		"temple_animation", new[] { typeof(TempleAnimation) },
 		"ToolTip", new[] { typeof(Tooltip) },
