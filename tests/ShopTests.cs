@@ -4,13 +4,14 @@ using System.IO;
 using System.Linq;
 using AE;
 using Saga.Common;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the chambers of the city (E1-E11).
+// Issue 10: the chambers of the city (jobs E1-E11), entered from the map and left for it, as the player does.
 public class ShopTests
 {
-    // A screen in its plainest form: its script, one child object per object it points at, woken once built.
+    // A screen in its plainest form: its scripts, one child object per object they point at, woken once built.
     static T View<T>(string name, Action<GameObject> build = null, params Type[] with) where T : Component
     {
         var go = new GameObject(name);
@@ -25,16 +26,40 @@ public class ShopTests
         return c;
     }
 
-    // What the scene's prefabs carry beside the scripts' fields: the scroll views' layout and touch item, the popups'
-    // background sprite and collider, the drop-down lists' collider.
+    // A popup found by its id.
+    static T Pop<T>(string id, Action<GameObject> build = null) where T : Component
+    {
+        return View<T>(id, go => { go.GetComponent<AEPopup>().id = id; if (build != null) build(go); },
+            typeof(T) == typeof(AEPopup) ? new Type[0] : new[] { typeof(AEPopup) });
+    }
+
+    // A part of a screen at `path` under `parent` (before the screen wakes).
+    static T Part<T>(GameObject parent, string path) where T : Component
+    {
+        GameObject go = path == null ? parent : Child(parent, path);
+        T c = go.AddComponent<T>();
+        Engine.AddViewChildren(go, 0);
+        Dress(go);
+        return c;
+    }
+
+    // The sample row of a scroll view carries the row's script.
+    static T Cell<T>(AEScrollViewHandler scroll) where T : Component
+    {
+        return Part<T>(scroll.scrollViewItemSample, null);
+    }
+
+    // What the prefabs carry beside the scripts' fields: scroll views' layout, touch item, collider and content, popups'
+    // background, drop-down lists' collider, bars' fill.
     static void Dress(GameObject root)
     {
         foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
         {
-            Add<tk2dUILayout>(s.gameObject).gameObject.AddComponent<tk2dUIItem>();
+            Add<tk2dUILayout>(s.gameObject);
+            Add<tk2dUIItem>(s.gameObject);
+            Add<BoxCollider2D>(s.gameObject);
             tk2dUIScrollableArea area = s.GetComponent<tk2dUIScrollableArea>();
-            if (area.contentContainer == null)
-                area.contentContainer = Child(s.gameObject, "content");
+            area.contentContainer = area.contentContainer ?? Child(s.gameObject, "content");
         }
         foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
         {
@@ -45,8 +70,7 @@ public class ShopTests
         foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
             Add<BoxCollider2D>(d.gameObject);
         foreach (HPBarHandler h in root.GetComponentsInChildren<HPBarHandler>(true))
-            if (h.fill == null)
-                h.fill = Child(h.gameObject, "fill").transform;
+            h.fill = h.fill ?? Child(h.gameObject, "fill").transform;
         foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
             if (b.foreground != null)
                 b.foreground.SetSprite("bar");
@@ -57,7 +81,7 @@ public class ShopTests
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    // Objects found by path under `parent` (made where missing).
+    // The object at `path` under `parent` (made where missing).
     static GameObject Child(GameObject parent, string path)
     {
         Transform t = parent.transform;
@@ -74,21 +98,29 @@ public class ShopTests
         return t.gameObject;
     }
 
-    // The sample row of a scroll view carries the row's script.
-    static T Cell<T>(AEScrollViewHandler scroll) where T : Component
+    // Labels with an icon under each (the essence counters).
+    static TMPro.TextMeshPro[] Labels(GameObject parent, string name, int count)
     {
-        T c = scroll.scrollViewItemSample.AddComponent<T>();
-        Engine.AddViewChildren(scroll.scrollViewItemSample, 0);
-        Dress(scroll.scrollViewItemSample);
-        return c;
+        return Enumerable.Range(0, count).Select(i =>
+        {
+            Child(parent, name + i + "/icon").AddComponent<SpriteRenderer>();
+            return Child(parent, name + i).AddComponent<TMPro.TextMeshPro>();
+        }).ToArray();
     }
 
-    // The sample player signed in and loaded, with the map scene's shell: top menu, background, fast menu, unit info.
+    static void Buttons<TButton, TAction>(GameObject parent, Action<TButton, TAction> set) where TButton : Component
+    {
+        foreach (TAction a in Enum.GetValues(typeof(TAction)))
+            set(Child(parent, "bt_" + a).AddComponent<TButton>(), a);
+    }
+
+    // The sample player signed in, loaded and on the map, whose scene holds the shell the chambers use (top menu,
+    // fast menu, unit info, popups, the battle stats and their balance table). `documents`: server answers by mode.
     static void City(params string[] documents)
     {
         GameWorld.Reset();
         for (int i = 0; i < documents.Length; i += 2)
-            GameWorld.ServerDocument(documents[i], documents[i + 1]);
+            GameWorld.ServerDocument(documents[i], J(documents[i + 1]));
         Engine.AddScene("Map", () => { });
         Engine.LoadScene(0);
         Utils.sceneBackStack.Clear();
@@ -101,11 +133,8 @@ public class ShopTests
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         View<AETopMenu>("top", go =>
         {
-            GameObject item = Child(go, "notifyHandler/item");
-            item.AddComponent<AETopMenuNotifyItemUI>();
-            item.AddComponent<GCBehaviour>();
-            Engine.AddViewChildren(item, 0);
-            go.GetComponent<AETopMenu>().notifyHandler.items.Add(item.GetComponent<AETopMenuNotifyItemUI>());
+            go.GetComponent<AETopMenu>().notifyHandler.items.Add(Part<AETopMenuNotifyItemUI>(go, "notifyHandler/item"));
+            go.GetComponentInChildren<AETopMenuNotifyItemUI>(true).gameObject.AddComponent<GCBehaviour>();
         });
         View<AETopMenuGems>("gems");
         View<AETopMenuLevel>("level");
@@ -117,16 +146,12 @@ public class ShopTests
             Child(bt, "icon").AddComponent<tk2dSprite>();
             Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
         });
-        View<AEUnitInfo>("unit_info", go =>
-        {
-            foreach (AEUnitInfoButton.Action a in Enum.GetValues(typeof(AEUnitInfoButton.Action)))
-                Child(go, "bt_" + a).AddComponent<AEUnitInfoButton>().action = a;
-        });
+        View<AEUnitInfo>("unit_info", go => Buttons<AEUnitInfoButton, AEUnitInfoButton.Action>(go, (b, a) => b.action = a));
         View<CameraManager>("cameras");
         View<SceneBattle>("battle");
         View<UnlockHanlder>("unlock", null, typeof(AEPopup));
         View<SceneAdventures>("Adventures");
-        View<LootPopup>("loot", null, typeof(AEPopup));
+        View<LootPopup>("loot", go => Cell<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll), typeof(AEPopup));
         View<SplashOverlay>("splash");
         View<SceneTournament>("Tournament");
         View<BattleHandlerGenerator>("battle_calc");
@@ -148,7 +173,7 @@ public class ShopTests
     }
 
     // The last call that carried `mode`, as the server received it.
-    static SimpleJSON.JSONClass Sent(RequestMode mode)
+    static JSONClass Sent(RequestMode mode)
     {
         string m = ((int)mode).ToString();
         return SagaServer.GameServer.Calls.Select(c => c.Value).Last(b => b["mode"].Value.Split(',').Contains(m));
@@ -170,64 +195,82 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && SagaServer.GameServer.Calls.Count > calls));
     }
 
+    // JSON written with single quotes.
+    static string J(string json)
+    {
+        return json.Replace('\'', '"');
+    }
+
+    static JSONNode Sample(string name)
+    {
+        return JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", name + ".json")));
+    }
+
+    // The sample player's units (gnome in front, archer behind) and more out of the squad, each with its three skills.
+    static string Units(params string[] more)
+    {
+        JSONNode doc = Sample("20.PlayerUnits");
+        foreach (string unit in more)
+            doc["units"].Add(JSON.Parse(J(unit)));
+        for (int i = 0; i < doc["units"].Count; i++)
+            doc["units"][i]["skills"] = JSON.Parse(J("[{'sid':'base','actions':[{}]},{'sid':'utility','actions':[{}]},{'sid':'special','actions':[{}]}]"));
+        return doc.ToString();
+    }
+
+    static SceneShop Shop()
+    {
+        City("29", "{'items':[{'itemId':'itm_ess_01_fire','type':'Material','gems':4}]}");
+        View<AENoFunds>("no_funds", null, typeof(AEPopup));
+        Pop<ShopBuyItemPopup>("buy_item");
+        View<SceneShop>("Shop", go =>
+        {
+            Cell<ShopItemUI>(go.GetComponent<SceneShop>().scrollViewConsumables);
+            Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
+            go.GetComponent<SceneShop>().lb_ess_count = Labels(go, "ess", 5);
+        });
+        return Go<SceneShop>("Shop");
+    }
+
     [Fact]
     public void ShopSellsEssencesForGemsAndSavesTheBoughtItemsOnLeaving()
     {
-        City();
-        GameWorld.ServerDocument("29", "{\"items\":[{\"itemId\":\"itm_ess_01_fire\",\"type\":\"Material\",\"rarity\":\"Common\",\"gems\":4,\"name\":\"n\",\"desc\":\"d\"}]}");
-        View<ShopBuyItemPopup>("buy_item", go => go.GetComponent<AEPopup>().id = "buy_item", typeof(AEPopup));
-        View<SceneShop>("Shop", go =>
-        {
-            SceneShop shop = go.GetComponent<SceneShop>();
-            Cell<ShopItemUI>(shop.scrollViewConsumables);
-            Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
-            shop.lb_ess_count = Labels(go, "ess", 5);
-        });
-        SceneShop shop = Go<SceneShop>("Shop");
+        SceneShop shop = Shop();
         ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
-
         row.ButtonClick(ShopItemUIButton.Action.CountAdd);
         row.ButtonClick(ShopItemUIButton.Action.Buy);
         Assert.Equal("8", ShopBuyItemPopup.self.lb_price.text);
         shop.ButtonClick(ShopButton.Action.BuyItem);
-
         Assert.Equal(42, AETopMenuGems.self.Gems);
         Assert.Equal("4", shop.lb_ess_count[0].text);
+
         Leave();
-        SimpleJSON.JSONNode bought = Sent(RequestMode.ShopSave)["bitems"][0];
-        Assert.Equal("itm_ess_01_fire", bought["id"].Value);
-        Assert.Equal(2, bought["cnt"].AsInt);
+        Assert.Equal(J("[{'id':'itm_ess_01_fire','cnt':'2','vlt':'False'}]"), Sent(RequestMode.ShopSave)["bitems"].ToString());
     }
 
-    // Labels with an icon under each (the essence counters), and icons under a parent each.
-    static TMPro.TextMeshPro[] Labels(GameObject parent, string name, int count)
+    [Fact]
+    public void ShopRefusesWhatCostsMoreGemsThanThePlayerHas()
     {
-        return Enumerable.Range(0, count).Select(i =>
-        {
-            GameObject go = Child(parent, name + i);
-            Child(go, "icon").AddComponent<SpriteRenderer>();
-            return go.AddComponent<TMPro.TextMeshPro>();
-        }).ToArray();
-    }
-
-    static SpriteRenderer[] Icons(GameObject parent, string name, int count)
-    {
-        return Enumerable.Range(0, count).Select(i => Child(parent, name + i + "/icon").AddComponent<SpriteRenderer>()).ToArray();
+        SceneShop shop = Shop();
+        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
+        for (int i = 0; i < 12; i++)
+            row.ButtonClick(ShopItemUIButton.Action.CountAdd);
+        row.ButtonClick(ShopItemUIButton.Action.Buy);
+        Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
+        Assert.False(ShopBuyItemPopup.self.pop.Visible);
+        Assert.Equal(50, AETopMenuGems.self.Gems);
     }
 
     [Fact]
     public void PremiumStoreAddsGemsOnlyForAPurchasePaidInTheStoreAndValidatedByTheServer()
     {
-        City();
+        City("39", "{'packs':[{'sku':'gems01','gems':100,'cost':0.99,'currency':'USD'}],'inapr1':true}", "40", "{'valid':true}");
         Application.platform = RuntimePlatform.Android;
         try
         {
             OnePF.OpenIAB.Reset();
-            GameWorld.ServerDocument("39", "{\"packs\":[{\"sku\":\"gems01\",\"gems\":100,\"cost\":0.99,\"currency\":\"USD\"}],\"inapr1\":true}");
-            GameWorld.ServerDocument("40", "{\"valid\":true}");
             View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
             View<BuyPremiumPopUpLoadingScreen>("iap_loading", null, typeof(AEPopup));
-            AEPopup thanks = View<AEPopup>("thx_purchase", go => go.GetComponent<AEPopup>().id = "thx_purchase");
+            AEPopup thanks = Pop<AEPopup>("thx_purchase");
             BuyPremiumPopUp store = BuyPremiumPopUp.Instance;
             store.Show();
             Assert.True(GameWorld.RunUntil(() => store.Popup.Visible));
@@ -252,35 +295,29 @@ public class ShopTests
         }
     }
 
-    const string SchematicInventory = "{\"items\":[{\"id\":\"inv-2\",\"itemId\":\"itm_ess_01_fire\",\"count\":2,\"type\":\"Material\"},"
-        + "{\"id\":\"sch-1\",\"itemId\":\"itm_sch_sword\",\"count\":1,\"type\":\"MegaEquipment\",\"craft\":10,"
-        + "\"items\":[{\"id\":\"itm_ess_01_fire\",\"ccount\":2,\"type\":\"Material\"}]}],\"size\":30}";
-
     [Fact]
     public void BlacksmithCraftsFromASchematicAndItsEssencesForGems()
     {
-        City("3", SchematicInventory,
-            "17", "{\"citems\":[{\"id\":\"eq-1\",\"itemId\":\"itm_sword\",\"count\":1,\"type\":\"Equipment\"}]}");
-        View<BlacksmithPopupCraft>("craft", go =>
+        City("3", "{'items':[{'id':'inv-2','itemId':'itm_ess_01_fire','count':2,'type':'Material'},{'id':'sch-1','itemId':'itm_sch_sword',"
+            + "'count':1,'type':'MegaEquipment','craft':10,'items':[{'id':'itm_ess_01_fire','ccount':2,'type':'Material'}]}],'size':30}",
+            "17", "{'citems':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment'}]}");
+        Pop<BlacksmithPopupCraft>("craft", go =>
         {
-            go.GetComponent<AEPopup>().id = "craft";
-            go.GetComponent<BlacksmithPopupCraft>().comp_icon = Icons(go, "comp", 5);
+            go.GetComponent<BlacksmithPopupCraft>().comp_icon = Enumerable.Range(0, 5).Select(i => Child(go, "comp" + i + "/icon").AddComponent<SpriteRenderer>()).ToArray();
             go.GetComponent<BlacksmithPopupCraft>().lb_comp_count = Labels(go, "count", 5);
-        }, typeof(AEPopup));
-        AEPopup received = View<AEPopup>("receive_item", go => go.GetComponent<AEPopup>().id = "receive_item", typeof(LootPopupItemUI));
+        });
+        AEPopup received = Pop<AEPopup>("receive_item", go => Part<LootPopupItemUI>(go, "item"));
         View<SceneBlacksmith>("Blacksmith", go =>
         {
             Cell<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
             go.GetComponent<SceneBlacksmith>().lb_ess_count = Labels(go, "ess", 5);
         });
         SceneBlacksmith smith = Go<SceneBlacksmith>("Blacksmith");
-        BlacksmithCollectionUI row = smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>();
         Assert.Equal("2", smith.lb_ess_count[0].text);
 
-        row.ButtonClick(BlacksmithCollectionUIButton.Action.Craft);
+        smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().ButtonClick(BlacksmithCollectionUIButton.Action.Craft);
         smith.ButtonClick(BlacksmithButton.Action.Craft);
         Assert.True(GameWorld.RunUntil(() => received.Visible));
-
         Assert.Equal("sch-1", Sent(RequestMode.BlacksmithCraft)["ciid"].Value);
         Assert.Equal(40, AETopMenuGems.self.Gems);
         Assert.Equal("0", smith.lb_ess_count[0].text);
@@ -291,15 +328,13 @@ public class ShopTests
     [Fact]
     public void MercenariesHireAUnitForGemsAndTheServerGivesItsIdOnLeaving()
     {
-        City("33", "{\"units\":[{\"uid\":\"merc-1\",\"cid\":\"char_t1_knight\",\"skin\":\"T011M-Knight\",\"tier\":\"MERCENARY_1\",\"price\":20,\"price_max\":40}],\"tl\":60000}",
-            "34", "[{\"cid\":\"char_t1_knight\",\"uid\":\"unit-9\"}]");
-        View<AEPopup>("buy_unit", go => go.GetComponent<AEPopup>().id = "buy_unit");
+        City("33", "{'units':[{'uid':'merc-1','cid':'char_t1_knight','skin':'T011M-Knight','tier':'MERCENARY_1','price':20,'price_max':40}],'tl':60000}",
+            "34", "[{'cid':'char_t1_knight','uid':'unit-9'}]");
+        Pop<AEPopup>("buy_unit");
         View<SceneMercenaries>("ShopUnits", go =>
         {
-            GameObject row = Cell<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView).gameObject;
-            GameObject bt = Child(row, "bt_hire2");
-            bt.AddComponent<MercenariesUIItemButton>();
-            row.GetComponent<MercenariesUIItem>().bt_hire2 = Child(bt, "label").AddComponent<TMPro.TextMeshPro>();
+            MercenariesUIItem row = Cell<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView);
+            row.bt_hire2 = Child(Part<MercenariesUIItemButton>(row.gameObject, "bt_hire2").gameObject, "label").AddComponent<TMPro.TextMeshPro>();
             for (int i = 0; i < 5; i++)
                 Child(go, "tier" + i).AddComponent<MercenariesButton>().action = MercenariesButton.Action.ShowTier1 + i;
         });
@@ -318,32 +353,6 @@ public class ShopTests
         Assert.Equal("unit-9", hired.UnitID);
     }
 
-    // JSON written with single quotes.
-    static string J(string json)
-    {
-        return json.Replace('\'', '"');
-    }
-
-    // A document of the sample player's data.
-    static SimpleJSON.JSONNode Sample(string name)
-    {
-        return SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", name + ".json")));
-    }
-
-    // The sample player's units (gnome in front, archer behind) and more out of the squad, each with its three skills
-    // (base, utility, special).
-    static string Units(params string[] more)
-    {
-        SimpleJSON.JSONNode doc = Sample("20.PlayerUnits");
-        foreach (string unit in more)
-            doc["units"].Add(SimpleJSON.JSON.Parse(unit));
-        for (int i = 0; i < doc["units"].Count; i++)
-            doc["units"][i]["skills"] = SimpleJSON.JSON.Parse("[{\"sid\":\"base\",\"actions\":[{}]},{\"sid\":\"utility\",\"actions\":[{}]},{\"sid\":\"special\",\"actions\":[{}]}]");
-        return doc.ToString();
-    }
-
-    const string Monk = "{\"uid\":\"unit-0003\",\"cid\":\"char_t1_monk\",\"skin\":\"T012M-Monk\",\"class\":\"Fighter\",\"race\":\"Human\",\"fract\":\"Unit\",\"tier\":\"Tier1\",\"lvl\":2,\"hp\":100,\"alive\":true}";
-
     // A unit card of the tavern that drags to (or takes) another.
     static TavernUnitUI TavernCard(GameObject go, bool squad, float x)
     {
@@ -352,8 +361,7 @@ public class ShopTests
         go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
         TavernUnitUI card = go.AddComponent<TavernUnitUI>();
         card.squadMember = squad;
-        TavernUnitUIDnD dnd = go.AddComponent<TavernUnitUIDnD>();
-        Engine.AddViewChildren(go, 0);
+        TavernUnitUIDnD dnd = Part<TavernUnitUIDnD>(go, null);
         dnd.camera = Camera.main ?? new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
         dnd.targets = new List<AEDragnDropItem>();
         dnd.dragItem.gameObject.AddComponent<SpriteRenderer>();
@@ -368,13 +376,12 @@ public class ShopTests
     [Fact]
     public void TavernPutsAUnitDraggedOntoASquadSlotInTheSquadAndSavesTheSlotsOnLeaving()
     {
-        City("20", Units(Monk));
+        City("20", Units("{'uid':'unit-0003','cid':'char_t1_monk','skin':'T012M-Monk','class':'Fighter','race':'Human','fract':'Unit','tier':'Tier1','lvl':2,'alive':true}"));
         View<SceneTavern>("Tavern", go =>
         {
-            SceneTavern tavern = go.GetComponent<SceneTavern>();
-            tavern.squadUI = Enumerable.Range(0, 4).Select(i => TavernCard(Child(go, "squad" + i), true, 10f + 3f * i)).ToArray();
-            TavernUnitUIDnD roster = TavernCard(tavern.scrollUnits.scrollViewItemSample, false, 0f).GetComponent<TavernUnitUIDnD>();
-            roster.targets.AddRange(tavern.squadUI.Select(c => c.GetComponent<AEDragnDropItem>()));
+            SceneTavern t = go.GetComponent<SceneTavern>();
+            t.squadUI = Enumerable.Range(0, 4).Select(i => TavernCard(Child(go, "squad" + i), true, 10f + 3f * i)).ToArray();
+            TavernCard(t.scrollUnits.scrollViewItemSample, false, 0f).GetComponent<TavernUnitUIDnD>().targets.AddRange(t.squadUI.Select(c => c.GetComponent<AEDragnDropItem>()));
         });
         SceneTavern tavern = Go<SceneTavern>("Tavern");
         TavernUnitUI card = tavern.scrollUnits.scrollViewItemSample.GetComponent<TavernUnitUI>();
@@ -389,31 +396,17 @@ public class ShopTests
         Assert.Equal("unit-0001", card.unit.UnitID);
 
         Leave();
-        SimpleJSON.JSONNode slots = Sent(RequestMode.TavernUpdateParty)["uslots"];
+        JSONNode slots = Sent(RequestMode.TavernUpdateParty)["uslots"];
         Assert.Equal(new[] { "unit-0003", "unit-0002" }, Enumerable.Range(0, slots.Count).Select(i => slots[i]["unitId"].Value));
-    }
-
-    // The squad answer of the server (PlayerParty): the sample player's squad units.
-    static string Party()
-    {
-        SimpleJSON.JSONNode units = SimpleJSON.JSON.Parse(Units())["units"];
-        return "{\"units\":" + units.ToString() + ",\"pal\":[]}";
     }
 
     [Fact]
     public void SquadShowsItsUnitsAndLeavingTheUnitInfoGoesBackToTheSquad()
     {
-        City("20", Units(), "4", Party());
+        City("20", Units(), "4", "{'units':" + JSON.Parse(Units())["units"] + ",'pal':[]}");
         View<SceneSquad>("Squad", go =>
         {
-            go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i =>
-            {
-                GameObject slot = Child(go, "slot" + i);
-                SquadSlotUI ui = slot.AddComponent<SquadSlotUI>();
-                Engine.AddViewChildren(slot, 0);
-                Dress(slot);
-                return ui;
-            }).ToArray();
+            go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i => Part<SquadSlotUI>(go, "slot" + i)).ToArray();
             Cell<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
         });
         SceneSquad squad = Go<SceneSquad>("Squad");
@@ -431,11 +424,10 @@ public class ShopTests
     [Fact]
     public void TrainingLevelsAUnitUpForGemsUpToThePlayersLevelAndSavesItOnLeaving()
     {
-        SimpleJSON.JSONNode status = Sample("1.StatusBarInfo");
+        JSONNode status = Sample("1.StatusBarInfo");
         status["level"] = "2";
-        City("1", status.ToString(), "20", Units(),
-            "31", "{\"costCoins\":[{\"ul\":1,\"e\":10},{\"ul\":2,\"e\":20}],\"costExp\":[{\"ul\":1,\"e\":100},{\"ul\":2,\"e\":250}]}");
-        View<AEPopup>("level_up", go => go.GetComponent<AEPopup>().id = "level_up");
+        City("1", status.ToString(), "20", Units(), "31", "{'costCoins':[{'ul':1,'e':10},{'ul':2,'e':20}],'costExp':[{'ul':1,'e':100},{'ul':2,'e':250},{'ul':3,'e':450}]}");
+        Pop<AEPopup>("level_up");
         View<SceneTraining>("Training", go => Cell<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
         SceneTraining training = Go<SceneTraining>("Training");
         TrainingItemUI row = training.scrollView.scrollViewItemSample.GetComponent<TrainingItemUI>();
@@ -449,22 +441,21 @@ public class ShopTests
         Assert.False(row.block_buy.activeSelf);
 
         Leave();
-        SimpleJSON.JSONClass sent = Sent(RequestMode.TrainingSaveUnitsLevelUp);
-        Assert.Equal(row.unit.UnitID, sent["tdata"][0]["id"].Value);
-        Assert.Equal(2, sent["tdata"][0]["lvl"].AsInt);
+        JSONClass sent = Sent(RequestMode.TrainingSaveUnitsLevelUp);
+        Assert.Equal(J("[{'id':'unit-0001','lvl':'2','exp':'0'}]"), sent["tdata"].ToString());
         Assert.Equal(10, sent["spentGems"].AsInt);
     }
 
     // The vault with its two grids (bag and vault) of five items a row, the player's bag holding one potion.
     static SceneVault Vault(string vault)
     {
-        City("3", J("{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2}],'size':30}"), "24", J(vault));
+        City("3", "{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2,'items':[{'id':'itm_ess_01_fire','count':1}]}],'size':30}", "24", vault);
         View<AENoFunds>("no_funds", null, typeof(AEPopup));
-        View<AEPopup>("add_vault_slots", go => go.GetComponent<AEPopup>().id = "add_vault_slots");
+        View<InventoryBreakPopUp>("break", null, typeof(AEPopup));
+        Pop<AEPopup>("add_vault_slots");
         View<SceneVault>("Vault", go =>
         {
-            foreach (VaultButton.Action a in Enum.GetValues(typeof(VaultButton.Action)))
-                Child(go, "bt_" + a).AddComponent<VaultButton>().action = a;
+            Buttons<VaultButton, VaultButton.Action>(go, (b, a) => b.action = a);
             go.GetComponent<SceneVault>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
             foreach (Type t in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
             {
@@ -473,11 +464,7 @@ public class ShopTests
                 Engine.AddViewChildren(grid, 0);
                 GameObject row = grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample;
                 for (int i = 0; i < 5; i++)
-                {
-                    GameObject cell = Child(row, "item" + i);
-                    cell.AddComponent<VaultItemUI>().isVault = t == typeof(VaultItemsAssambler);
-                    Engine.AddViewChildren(cell, 0);
-                }
+                    Part<VaultItemUI>(row, "item" + i).isVault = t == typeof(VaultItemsAssambler);
             }
         });
         return Go<SceneVault>("Vault");
@@ -495,7 +482,7 @@ public class ShopTests
         Assert.Equal("itm_pot_hp_01", VaultItemUI.FindVaultByIndex(0).Item.itemID);
 
         Leave();
-        SimpleJSON.JSONClass sent = Sent(RequestMode.VaultUpdate);
+        JSONClass sent = Sent(RequestMode.VaultUpdate);
         Assert.Equal(J("[{'id':'inv-1','cnt':'0','vlt':'False'}]"), sent["pitems"].ToString());
         Assert.Equal("1", sent["vitems"][0]["cnt"].Value);
     }
@@ -508,7 +495,7 @@ public class ShopTests
         Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
         Assert.False(UnifiedRequest.Instance.ContainsRequest(RequestMode.VaultAddSlots));
 
-        GameWorld.ServerDocument("25", "{\"sc\":15}");
+        GameWorld.ServerDocument("25", J("{'sc':15}"));
         AETopMenuGems.self.AddGems(10);
         vault.ButtonClick(VaultButton.Action.DoExpand);
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 0));
@@ -516,17 +503,24 @@ public class ShopTests
     }
 
     [Fact]
+    public void VaultSendsTheItemsBrokenThereOnLeaving()
+    {
+        SceneVault vault = Vault("{'vcost':20,'vsize':10,'items':[]}");
+        tk2dUIManager.Instance.Click(VaultItemUI.FindByIndex(0).uiItem);
+        vault.ButtonClick(VaultButton.Action.ItemBreak);
+        InventoryBreakPopUp.self.ButtonClick(InventoryBreakPopUp.Action.Ok);
+
+        Leave();
+        Assert.Equal("inv-1", Sent(RequestMode.BreakItems)["breakItems"][0]["id"].Value);
+    }
+
+    [Fact]
     public void TempleHealsTheSquadForItsPriceInGemsAndSavesTheServiceOnLeaving()
     {
-        City("22", J("{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}"), "20", Units());
+        City("22", "{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}", "20", Units());
         View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
         View<TemplePopupEffectApplied>("effect_applied", null, typeof(AEPopup));
-        View<SceneTemple>("Temple", go =>
-        {
-            GameObject item = Child(go, "item0");
-            go.GetComponent<SceneTemple>().items.Add(item.AddComponent<TempleItemUI>());
-            Engine.AddViewChildren(item, 0);
-        });
+        View<SceneTemple>("Temple", go => go.GetComponent<SceneTemple>().items.Add(Part<TempleItemUI>(go, "item0")));
         SceneTemple temple = Go<SceneTemple>("Temple");
         Assert.Equal("15", temple.items[0].lb_price.text);
 
@@ -537,7 +531,7 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 35));
 
         Leave();
-        SimpleJSON.JSONClass sent = Sent(RequestMode.TempleUpdateUnits);
+        JSONClass sent = Sent(RequestMode.TempleUpdateUnits);
         Assert.Equal("team_ressurect", sent["tserv"].Value);
         Assert.Equal(2, sent["tunits"].Count);
     }
@@ -545,15 +539,10 @@ public class ShopTests
     [Fact]
     public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBag()
     {
-        City("49", J("{'chests':[{'ktype':'Bronze','price':1,'icon':'chest_b'}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}"),
-            "50", J("{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}"));
-        View<AEPopup>("lottery_open_chest", go => go.GetComponent<AEPopup>().id = "lottery_open_chest");
-        View<SceneLottery>("Lottery", go =>
-        {
-            GameObject item = Child(go, "chest0");
-            go.GetComponent<SceneLottery>().items.Add(item.AddComponent<LotteryItemUI>());
-            Engine.AddViewChildren(item, 0);
-        });
+        City("49", "{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}",
+            "50", "{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}");
+        Pop<AEPopup>("lottery_open_chest");
+        View<SceneLottery>("Lottery", go => go.GetComponent<SceneLottery>().items.Add(Part<LotteryItemUI>(go, "chest0")));
         SceneLottery lottery = Go<SceneLottery>("Lottery");
         Assert.Equal("x1", lottery.items[0].bt_txt_count.text);
 

@@ -98,6 +98,7 @@ public class SceneVault : Chamber
 
         AETopMenu.OnLeaveSceneDelegated = () => {
             SellItems();
+            BreakItems();
             UpdateVault();
             Utils.LoadLastLevel();
         };
