@@ -1,0 +1,555 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AE;
+using Saga.Common;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+// Issue 10: the chambers of the city (jobs E1-E11), entered from the map and left for it, as the player does.
+public class ShopTests
+{
+    // A screen in its plainest form: its scripts, one child object per object they point at, woken once built.
+    static T View<T>(string name, Action<GameObject> build = null, params Type[] with) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        foreach (Type t in with)
+            go.AddComponent(t);
+        Engine.AddViewChildren(go, 0);
+        if (build != null) build(go);
+        Dress(go);
+        go.SetActive(true);
+        return c;
+    }
+
+    // A popup found by its id.
+    static T Pop<T>(string id, Action<GameObject> build = null) where T : Component
+    {
+        return View<T>(id, go => { go.GetComponent<AEPopup>().id = id; if (build != null) build(go); },
+            typeof(T) == typeof(AEPopup) ? new Type[0] : new[] { typeof(AEPopup) });
+    }
+
+    // A part of a screen at `path` under `parent` (before the screen wakes).
+    static T Part<T>(GameObject parent, string path) where T : Component
+    {
+        GameObject go = path == null ? parent : Child(parent, path);
+        T c = go.AddComponent<T>();
+        Engine.AddViewChildren(go, 0);
+        Dress(go);
+        return c;
+    }
+
+    // The sample row of a scroll view carries the row's script.
+    static T Cell<T>(AEScrollViewHandler scroll) where T : Component
+    {
+        return Part<T>(scroll.scrollViewItemSample, null);
+    }
+
+    // What the prefabs carry beside the scripts' fields: scroll views' layout, touch item, collider and content, popups'
+    // background, drop-down lists' collider, bars' fill.
+    static void Dress(GameObject root)
+    {
+        foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
+        {
+            Add<tk2dUILayout>(s.gameObject);
+            Add<tk2dUIItem>(s.gameObject);
+            Add<BoxCollider2D>(s.gameObject);
+            tk2dUIScrollableArea area = s.GetComponent<tk2dUIScrollableArea>();
+            area.contentContainer = area.contentContainer ?? Child(s.gameObject, "content");
+        }
+        foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
+        {
+            Add<tk2dSprite>(p.backgroud);
+            Add<BoxCollider2D>(p.backgroud);
+            Add<tk2dUIItem>(p.backgroud);
+        }
+        foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
+            Add<BoxCollider2D>(d.gameObject);
+        foreach (HPBarHandler h in root.GetComponentsInChildren<HPBarHandler>(true))
+            h.fill = h.fill ?? Child(h.gameObject, "fill").transform;
+        foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
+            if (b.foreground != null)
+                b.foreground.SetSprite("bar");
+    }
+
+    static T Add<T>(GameObject go) where T : Component
+    {
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    // The object at `path` under `parent` (made where missing).
+    static GameObject Child(GameObject parent, string path)
+    {
+        Transform t = parent.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform c = t.Find(name);
+            if (c == null)
+            {
+                c = new GameObject(name).transform;
+                c.SetParent(t, false);
+            }
+            t = c;
+        }
+        return t.gameObject;
+    }
+
+    // Labels with an icon under each (the essence counters).
+    static TMPro.TextMeshPro[] Labels(GameObject parent, string name, int count)
+    {
+        return Enumerable.Range(0, count).Select(i =>
+        {
+            Child(parent, name + i + "/icon").AddComponent<SpriteRenderer>();
+            return Child(parent, name + i).AddComponent<TMPro.TextMeshPro>();
+        }).ToArray();
+    }
+
+    static void Buttons<TButton, TAction>(GameObject parent, Action<TButton, TAction> set) where TButton : Component
+    {
+        foreach (TAction a in Enum.GetValues(typeof(TAction)))
+            set(Child(parent, "bt_" + a).AddComponent<TButton>(), a);
+    }
+
+    // The sample player signed in, loaded and on the map, whose scene holds the shell the chambers use (top menu,
+    // fast menu, unit info, popups, the battle stats and their balance table). `documents`: server answers by mode.
+    static void City(params string[] documents)
+    {
+        GameWorld.Reset();
+        for (int i = 0; i < documents.Length; i += 2)
+            GameWorld.ServerDocument(documents[i], J(documents[i + 1]));
+        Engine.AddScene("Map", () => { });
+        Engine.LoadScene(0);
+        Utils.sceneBackStack.Clear();
+        GameWorld.Scene();
+        GameObject store = Resources.Load<GameObject>("OpenIABEventManager");
+        Dress(store);
+        Cell<BuyPremiumPopupItem>(store.GetComponent<BuyPremiumPopUp>().scrollView);
+        store.GetComponent<BuyPremiumPopUp>().scrollView.gameObject.AddComponent<AEFitScreenLayoutAddon>();
+        PlayerInfo.sharedInstance.playerId = "p1";
+        UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        View<AETopMenu>("top", go =>
+        {
+            go.GetComponent<AETopMenu>().notifyHandler.items.Add(Part<AETopMenuNotifyItemUI>(go, "notifyHandler/item"));
+            go.GetComponentInChildren<AETopMenuNotifyItemUI>(true).gameObject.AddComponent<GCBehaviour>();
+        });
+        View<AETopMenuGems>("gems");
+        View<AETopMenuLevel>("level");
+        View<AETopMenuStamina>("stamina");
+        View<SceneBackgroundController>("background");
+        View<FastMenu>("fast", go =>
+        {
+            GameObject bt = Cell<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
+            Child(bt, "icon").AddComponent<tk2dSprite>();
+            Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
+        });
+        View<AEUnitInfo>("unit_info", go => Buttons<AEUnitInfoButton, AEUnitInfoButton.Action>(go, (b, a) => b.action = a));
+        View<CameraManager>("cameras");
+        View<SceneBattle>("battle");
+        View<UnlockHanlder>("unlock", null, typeof(AEPopup));
+        View<SceneAdventures>("Adventures");
+        View<LootPopup>("loot", go => Cell<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll), typeof(AEPopup));
+        View<SplashOverlay>("splash");
+        View<SceneTournament>("Tournament");
+        View<BattleHandlerGenerator>("battle_calc");
+        BalanceAsset balance = ScriptableObject.CreateInstance<BalanceAsset>();
+        foreach (string row in new[] { "UnitBaseTotalStats", "OptimumTotalStats", "VITtoHPUnits", "VITtoHPMonsters", "STRtoBlock", "DEXtoEvade", "INTtoCrit", "VITtoDR" })
+        {
+            RowAsset r = ScriptableObject.CreateInstance<RowAsset>();
+            r.name = row;
+            r.values.Add(row.EndsWith("TotalStats") ? 100f : 1f);
+            balance.rows.Add(r);
+        }
+        View<SceneMap>("Map");
+        View<MapCityPopup>("city", null, typeof(AEPopup));
+        UILoadPanel.CreateSelf();
+        PlayerData.Init();
+        Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
+        Chamber.EnterMap();
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
+    }
+
+    // The last call that carried `mode`, as the server received it.
+    static JSONClass Sent(RequestMode mode)
+    {
+        string m = ((int)mode).ToString();
+        return SagaServer.GameServer.Calls.Select(c => c.Value).Last(b => b["mode"].Value.Split(',').Contains(m));
+    }
+
+    // The player opens a chamber from the map, as the city's rooms do.
+    static T Go<T>(string id) where T : Chamber
+    {
+        Utils.LoadLevelAsync(id);
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == id && Chamber.FindByType(typeof(T)).Active));
+        return (T)Chamber.FindByType(typeof(T));
+    }
+
+    // The player leaves for the map: the chamber's save requests go out with the map's.
+    static void Leave()
+    {
+        int calls = SagaServer.GameServer.Calls.Count;
+        AETopMenu.OnLeaveSceneDelegated();
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && SagaServer.GameServer.Calls.Count > calls));
+    }
+
+    // JSON written with single quotes.
+    static string J(string json)
+    {
+        return json.Replace('\'', '"');
+    }
+
+    static JSONNode Sample(string name)
+    {
+        return JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", name + ".json")));
+    }
+
+    // The sample player's units (gnome in front, archer behind) and more out of the squad, each with its three skills.
+    static string Units(params string[] more)
+    {
+        JSONNode doc = Sample("20.PlayerUnits");
+        foreach (string unit in more)
+            doc["units"].Add(JSON.Parse(J(unit)));
+        for (int i = 0; i < doc["units"].Count; i++)
+            doc["units"][i]["skills"] = JSON.Parse(J("[{'sid':'base','actions':[{}]},{'sid':'utility','actions':[{}]},{'sid':'special','actions':[{}]}]"));
+        return doc.ToString();
+    }
+
+    static SceneShop Shop()
+    {
+        City("29", "{'items':[{'itemId':'itm_ess_01_fire','type':'Material','gems':4}]}");
+        View<AENoFunds>("no_funds", null, typeof(AEPopup));
+        Pop<ShopBuyItemPopup>("buy_item");
+        View<SceneShop>("Shop", go =>
+        {
+            Cell<ShopItemUI>(go.GetComponent<SceneShop>().scrollViewConsumables);
+            Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
+            go.GetComponent<SceneShop>().lb_ess_count = Labels(go, "ess", 5);
+        });
+        return Go<SceneShop>("Shop");
+    }
+
+    [Fact]
+    public void ShopSellsEssencesForGemsAndSavesTheBoughtItemsOnLeaving()
+    {
+        SceneShop shop = Shop();
+        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
+        row.ButtonClick(ShopItemUIButton.Action.CountAdd);
+        row.ButtonClick(ShopItemUIButton.Action.Buy);
+        Assert.Equal("8", ShopBuyItemPopup.self.lb_price.text);
+        shop.ButtonClick(ShopButton.Action.BuyItem);
+        Assert.Equal(42, AETopMenuGems.self.Gems);
+        Assert.Equal("4", shop.lb_ess_count[0].text);
+
+        Leave();
+        Assert.Equal(J("[{'id':'itm_ess_01_fire','cnt':'2','vlt':'False'}]"), Sent(RequestMode.ShopSave)["bitems"].ToString());
+    }
+
+    [Fact]
+    public void ShopRefusesWhatCostsMoreGemsThanThePlayerHas()
+    {
+        SceneShop shop = Shop();
+        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
+        for (int i = 0; i < 12; i++)
+            row.ButtonClick(ShopItemUIButton.Action.CountAdd);
+        row.ButtonClick(ShopItemUIButton.Action.Buy);
+        Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
+        Assert.False(ShopBuyItemPopup.self.pop.Visible);
+        Assert.Equal(50, AETopMenuGems.self.Gems);
+    }
+
+    [Fact]
+    public void PremiumStoreAddsGemsOnlyForAPurchasePaidInTheStoreAndValidatedByTheServer()
+    {
+        City("39", "{'packs':[{'sku':'gems01','gems':100,'cost':0.99,'currency':'USD'}],'inapr1':true}", "40", "{'valid':true}");
+        Application.platform = RuntimePlatform.Android;
+        try
+        {
+            OnePF.OpenIAB.Reset();
+            View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
+            View<BuyPremiumPopUpLoadingScreen>("iap_loading", null, typeof(AEPopup));
+            AEPopup thanks = Pop<AEPopup>("thx_purchase");
+            BuyPremiumPopUp store = BuyPremiumPopUp.Instance;
+            store.Show();
+            Assert.True(GameWorld.RunUntil(() => store.Popup.Visible));
+
+            store.PurchaseAndValidateForIndex(0);
+            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Engine.Run(30);
+            Assert.Equal(50, AETopMenuGems.self.Gems);
+            Assert.DoesNotContain(SagaServer.GameServer.Calls, c => c.Value["mode"].Value == "40");
+
+            OnePF.OpenIAB.PayNextPurchase = true;
+            store.PurchaseAndValidateForIndex(0);
+            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 150));
+            Assert.Contains("gems01", Sent(RequestMode.GemPackValidate)["pf1"].Value);
+            Assert.Empty(OnePF.OpenIAB.OwnedPurchases);
+            Assert.True(thanks.Visible);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+        }
+    }
+
+    [Fact]
+    public void BlacksmithCraftsFromASchematicAndItsEssencesForGems()
+    {
+        City("3", "{'items':[{'id':'inv-2','itemId':'itm_ess_01_fire','count':2,'type':'Material'},{'id':'sch-1','itemId':'itm_sch_sword',"
+            + "'count':1,'type':'MegaEquipment','craft':10,'items':[{'id':'itm_ess_01_fire','ccount':2,'type':'Material'}]}],'size':30}",
+            "17", "{'citems':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment'}]}");
+        Pop<BlacksmithPopupCraft>("craft", go =>
+        {
+            go.GetComponent<BlacksmithPopupCraft>().comp_icon = Enumerable.Range(0, 5).Select(i => Child(go, "comp" + i + "/icon").AddComponent<SpriteRenderer>()).ToArray();
+            go.GetComponent<BlacksmithPopupCraft>().lb_comp_count = Labels(go, "count", 5);
+        });
+        AEPopup received = Pop<AEPopup>("receive_item", go => Part<LootPopupItemUI>(go, "item"));
+        View<SceneBlacksmith>("Blacksmith", go =>
+        {
+            Cell<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
+            go.GetComponent<SceneBlacksmith>().lb_ess_count = Labels(go, "ess", 5);
+        });
+        SceneBlacksmith smith = Go<SceneBlacksmith>("Blacksmith");
+        Assert.Equal("2", smith.lb_ess_count[0].text);
+
+        smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().ButtonClick(BlacksmithCollectionUIButton.Action.Craft);
+        smith.ButtonClick(BlacksmithButton.Action.Craft);
+        Assert.True(GameWorld.RunUntil(() => received.Visible));
+        Assert.Equal("sch-1", Sent(RequestMode.BlacksmithCraft)["ciid"].Value);
+        Assert.Equal(40, AETopMenuGems.self.Gems);
+        Assert.Equal("0", smith.lb_ess_count[0].text);
+        Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
+        Assert.DoesNotContain(PlayerData.Inventory.items, i => i.itemID == "itm_sch_sword");
+    }
+
+    [Fact]
+    public void MercenariesHireAUnitForGemsAndTheServerGivesItsIdOnLeaving()
+    {
+        City("33", "{'units':[{'uid':'merc-1','cid':'char_t1_knight','skin':'T011M-Knight','tier':'MERCENARY_1','price':20,'price_max':40}],'tl':60000}",
+            "34", "[{'cid':'char_t1_knight','uid':'unit-9'}]");
+        Pop<AEPopup>("buy_unit");
+        View<SceneMercenaries>("ShopUnits", go =>
+        {
+            MercenariesUIItem row = Cell<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView);
+            row.bt_hire2 = Child(Part<MercenariesUIItemButton>(row.gameObject, "bt_hire2").gameObject, "label").AddComponent<TMPro.TextMeshPro>();
+            for (int i = 0; i < 5; i++)
+                Child(go, "tier" + i).AddComponent<MercenariesButton>().action = MercenariesButton.Action.ShowTier1 + i;
+        });
+        SceneMercenaries mercs = Go<SceneMercenaries>("ShopUnits");
+        MercenariesUIItem row = mercs.scrollView.scrollViewItemSample.GetComponent<MercenariesUIItem>();
+        Assert.Equal("20", row.unitPrice.text);
+
+        row.ButtonClick(MercenariesUIItemButton.Action.Hire);
+        mercs.ButtonClick(MercenariesButton.Action.DoHire);
+        Assert.Equal(30, AETopMenuGems.self.Gems);
+        UnitInfo hired = PlayerData.PlayerUnits.units.Last();
+        Assert.Equal("char_t1_knight", hired.CharacterID);
+
+        Leave();
+        Assert.Equal("merc-1", Sent(RequestMode.MercenariesSave)["bunits"][0]["id"].Value);
+        Assert.Equal("unit-9", hired.UnitID);
+    }
+
+    // A unit card of the tavern that drags to (or takes) another.
+    static TavernUnitUI TavernCard(GameObject go, bool squad, float x)
+    {
+        go.transform.position = new Vector3(x, 0f, 0f);
+        go.AddComponent<tk2dSlicedSprite>();
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        TavernUnitUI card = go.AddComponent<TavernUnitUI>();
+        card.squadMember = squad;
+        TavernUnitUIDnD dnd = Part<TavernUnitUIDnD>(go, null);
+        dnd.camera = Camera.main ?? new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        dnd.targets = new List<AEDragnDropItem>();
+        dnd.dragItem.gameObject.AddComponent<SpriteRenderer>();
+        return card;
+    }
+
+    static Vector2 ScreenAt(float worldX)
+    {
+        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f);
+    }
+
+    [Fact]
+    public void TavernPutsAUnitDraggedOntoASquadSlotInTheSquadAndSavesTheSlotsOnLeaving()
+    {
+        City("20", Units("{'uid':'unit-0003','cid':'char_t1_monk','skin':'T012M-Monk','class':'Fighter','race':'Human','fract':'Unit','tier':'Tier1','lvl':2,'alive':true}"));
+        View<SceneTavern>("Tavern", go =>
+        {
+            SceneTavern t = go.GetComponent<SceneTavern>();
+            t.squadUI = Enumerable.Range(0, 4).Select(i => TavernCard(Child(go, "squad" + i), true, 10f + 3f * i)).ToArray();
+            TavernCard(t.scrollUnits.scrollViewItemSample, false, 0f).GetComponent<TavernUnitUIDnD>().targets.AddRange(t.squadUI.Select(c => c.GetComponent<AEDragnDropItem>()));
+        });
+        SceneTavern tavern = Go<SceneTavern>("Tavern");
+        TavernUnitUI card = tavern.scrollUnits.scrollViewItemSample.GetComponent<TavernUnitUI>();
+        Assert.Equal("unit-0003", card.unit.UnitID);
+
+        tk2dUIManager.Instance.Press(card.GetComponent<tk2dUIItem>(), ScreenAt(0f));
+        Engine.Run(6);
+        tk2dUIManager.Instance.Move(ScreenAt(10f), null);
+        Engine.Run(1);
+        tk2dUIManager.Instance.Release(ScreenAt(10f), null);
+        Assert.Equal("unit-0003", tavern.squadUI[0].unit.UnitID);
+        Assert.Equal("unit-0001", card.unit.UnitID);
+
+        Leave();
+        JSONNode slots = Sent(RequestMode.TavernUpdateParty)["uslots"];
+        Assert.Equal(new[] { "unit-0003", "unit-0002" }, Enumerable.Range(0, slots.Count).Select(i => slots[i]["unitId"].Value));
+    }
+
+    [Fact]
+    public void SquadShowsItsUnitsAndLeavingTheUnitInfoGoesBackToTheSquad()
+    {
+        City("20", Units(), "4", "{'units':" + JSON.Parse(Units())["units"] + ",'pal':[]}");
+        View<SceneSquad>("Squad", go =>
+        {
+            go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i => Part<SquadSlotUI>(go, "slot" + i)).ToArray();
+            Cell<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
+        });
+        SceneSquad squad = Go<SceneSquad>("Squad");
+        Assert.Contains("Elf", squad.unitSlots[1].unitRace.text);
+        Assert.False(squad.unitSlots[2].gameObject.activeSelf);
+
+        squad.unitSlots[1].ButtonClick(SquadSlotUIButton.Action.GoUnitInfo);
+        Assert.True(GameWorld.RunUntil(() => AEUnitInfo.self.gameObject.activeSelf && !squad.squadNode.activeSelf));
+        AETopMenu.OnLeaveSceneDelegated();
+        Assert.True(GameWorld.RunUntil(() => squad.squadNode.activeSelf));
+        Assert.Equal("Squad", Chamber.CurrentChamberID);
+        Leave();
+    }
+
+    [Fact]
+    public void TrainingLevelsAUnitUpForGemsUpToThePlayersLevelAndSavesItOnLeaving()
+    {
+        JSONNode status = Sample("1.StatusBarInfo");
+        status["level"] = "2";
+        City("1", status.ToString(), "20", Units(), "31", "{'costCoins':[{'ul':1,'e':10},{'ul':2,'e':20}],'costExp':[{'ul':1,'e':100},{'ul':2,'e':250},{'ul':3,'e':450}]}");
+        Pop<AEPopup>("level_up");
+        View<SceneTraining>("Training", go => Cell<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
+        SceneTraining training = Go<SceneTraining>("Training");
+        TrainingItemUI row = training.scrollView.scrollViewItemSample.GetComponent<TrainingItemUI>();
+        Assert.Equal("10", row.lb_cost.text);
+
+        row.OnButtonClick(TrainingItemUIButton.Action.UnitUpgrade);
+        training.ButtonClick(TrainingButton.Action.LevelUpYes);
+        Assert.True(GameWorld.RunUntil(() => row.unit.Level == 2));
+        Assert.Equal(40, AETopMenuGems.self.Gems);
+        Engine.Run(5);
+        Assert.False(row.block_buy.activeSelf);
+
+        Leave();
+        JSONClass sent = Sent(RequestMode.TrainingSaveUnitsLevelUp);
+        Assert.Equal(J("[{'id':'unit-0001','lvl':'2','exp':'0'}]"), sent["tdata"].ToString());
+        Assert.Equal(10, sent["spentGems"].AsInt);
+    }
+
+    // The vault with its two grids (bag and vault) of five items a row, the player's bag holding one potion.
+    static SceneVault Vault(string vault)
+    {
+        City("3", "{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2,'items':[{'id':'itm_ess_01_fire','count':1}]}],'size':30}", "24", vault);
+        View<AENoFunds>("no_funds", null, typeof(AEPopup));
+        View<InventoryBreakPopUp>("break", null, typeof(AEPopup));
+        Pop<AEPopup>("add_vault_slots");
+        View<SceneVault>("Vault", go =>
+        {
+            Buttons<VaultButton, VaultButton.Action>(go, (b, a) => b.action = a);
+            go.GetComponent<SceneVault>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
+            foreach (Type t in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
+            {
+                GameObject grid = Child(go, t.Name);
+                grid.AddComponent(t);
+                Engine.AddViewChildren(grid, 0);
+                GameObject row = grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample;
+                for (int i = 0; i < 5; i++)
+                    Part<VaultItemUI>(row, "item" + i).isVault = t == typeof(VaultItemsAssambler);
+            }
+        });
+        return Go<SceneVault>("Vault");
+    }
+
+    [Fact]
+    public void VaultTakesAnItemDoubleClickedInTheBagAndSavesBothOnLeaving()
+    {
+        Vault("{'vcost':20,'vsize':10,'items':[]}");
+        VaultItemUI potion = VaultItemUI.FindByIndex(0);
+        potion.allowDoubleClick = true;
+        tk2dUIManager.Instance.Click(potion.uiItem);
+        tk2dUIManager.Instance.Click(potion.uiItem);
+        Assert.Equal("1/10", VaultItemsAssambler.self.lb_slots.text);
+        Assert.Equal("itm_pot_hp_01", VaultItemUI.FindVaultByIndex(0).Item.itemID);
+
+        Leave();
+        JSONClass sent = Sent(RequestMode.VaultUpdate);
+        Assert.Equal(J("[{'id':'inv-1','cnt':'0','vlt':'False'}]"), sent["pitems"].ToString());
+        Assert.Equal("1", sent["vitems"][0]["cnt"].Value);
+    }
+
+    [Fact]
+    public void VaultExpandsForItsCostInGemsOnlyWhenThePlayerHasThem()
+    {
+        SceneVault vault = Vault("{'vcost':60,'vsize':10,'items':[]}");
+        vault.ButtonClick(VaultButton.Action.DoExpand);
+        Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
+        Assert.False(UnifiedRequest.Instance.ContainsRequest(RequestMode.VaultAddSlots));
+
+        GameWorld.ServerDocument("25", J("{'sc':15}"));
+        AETopMenuGems.self.AddGems(10);
+        vault.ButtonClick(VaultButton.Action.DoExpand);
+        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 0));
+        Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
+    }
+
+    [Fact]
+    public void VaultSendsTheItemsBrokenThereOnLeaving()
+    {
+        SceneVault vault = Vault("{'vcost':20,'vsize':10,'items':[]}");
+        tk2dUIManager.Instance.Click(VaultItemUI.FindByIndex(0).uiItem);
+        vault.ButtonClick(VaultButton.Action.ItemBreak);
+        InventoryBreakPopUp.self.ButtonClick(InventoryBreakPopUp.Action.Ok);
+
+        Leave();
+        Assert.Equal("inv-1", Sent(RequestMode.BreakItems)["breakItems"][0]["id"].Value);
+    }
+
+    [Fact]
+    public void TempleHealsTheSquadForItsPriceInGemsAndSavesTheServiceOnLeaving()
+    {
+        City("22", "{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}", "20", Units());
+        View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
+        View<TemplePopupEffectApplied>("effect_applied", null, typeof(AEPopup));
+        View<SceneTemple>("Temple", go => go.GetComponent<SceneTemple>().items.Add(Part<TempleItemUI>(go, "item0")));
+        SceneTemple temple = Go<SceneTemple>("Temple");
+        Assert.Equal("15", temple.items[0].lb_price.text);
+
+        temple.items[0].ButtonClick(TempleItemUIButton.Action.Apply);
+        PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+        Assert.True(GameWorld.RunUntil(() => TemplePopupEffectApplied.self.Popup.Visible));
+        temple.ButtonClick(TempleButton.Action.DismissAppliedPopup);
+        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 35));
+
+        Leave();
+        JSONClass sent = Sent(RequestMode.TempleUpdateUnits);
+        Assert.Equal("team_ressurect", sent["tserv"].Value);
+        Assert.Equal(2, sent["tunits"].Count);
+    }
+
+    [Fact]
+    public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBag()
+    {
+        City("49", "{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}",
+            "50", "{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}");
+        Pop<AEPopup>("lottery_open_chest");
+        View<SceneLottery>("Lottery", go => go.GetComponent<SceneLottery>().items.Add(Part<LotteryItemUI>(go, "chest0")));
+        SceneLottery lottery = Go<SceneLottery>("Lottery");
+        Assert.Equal("x1", lottery.items[0].bt_txt_count.text);
+
+        lottery.items[0].ButtonClick(LotteryItemUIButton.Action.OpenChest);
+        lottery.ButtonClick(LotteryButton.Action.OpenChest);
+        Assert.True(GameWorld.RunUntil(() => lottery.KeysCount(MiscItemKeyType.Bronze) == 1));
+        Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
+        Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
+    }
+}
