@@ -1,12 +1,250 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using AE;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the world map (B1) and the city (B2), as far as their files are in the build.
+// Issue 9: the world map (B1), the city (B2), starting a quest (B3) and the adventures (C1), through the map scene's own
+// start (MapIScene syncs the player state and enters the map or the started quest).
 public class MapTests
 {
+    static readonly List<GameObject> built = new List<GameObject>();
+    static int callsBefore;
+
+    // an object carrying the scripts in their plainest view, still asleep (the scene wakes it)
+    static GameObject Obj(string name, params Type[] scripts)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        foreach (Type t in scripts)
+            go.AddComponent(t);
+        return View(go);
+    }
+
+    // its view children, with the parts that the widgets among them need
+    static GameObject View(GameObject go)
+    {
+        Engine.AddViewChildren(go, 0);
+        foreach (AEScrollViewHandler sv in go.GetComponentsInChildren<AEScrollViewHandler>(true))
+        {
+            var area = sv.GetComponent<tk2dUIScrollableArea>();
+            if (area.contentContainer == null)
+                area.contentContainer = Child<Transform>(sv, "content").gameObject;
+            var layout = sv.gameObject.AddComponent<tk2dUILayout>();
+            layout.bMin = new Vector3(-50, -50, 0);       // room for every row
+            layout.bMax = new Vector3(50, 50, 0);
+            sv.gameObject.AddComponent<tk2dUIItem>();
+            sv.gameObject.AddComponent<BoxCollider2D>();
+        }
+        foreach (AEPopup pop in go.GetComponentsInChildren<AEPopup>(true))
+        {
+            pop.backgroud.AddComponent<tk2dSprite>();
+            pop.backgroud.AddComponent<BoxCollider2D>();
+            pop.backgroud.AddComponent<tk2dUIItem>();
+        }
+        return go;
+    }
+
+    static T Child<T>(Component parent, string name, params Type[] more) where T : Component
+    {
+        GameObject go = Obj(name, new[] { typeof(T) }.Concat(more).ToArray());
+        go.transform.SetParent(parent.transform, false);
+        go.SetActive(true);
+        return go.GetComponent<T>();
+    }
+
+    // the row that a scroll view copies for each item
+    static GameObject Rows<T>(AEScrollViewHandler sv) where T : Component
+    {
+        UnityEngine.Object.DestroyImmediate(sv.scrollViewItemSample);
+        return sv.scrollViewItemSample = Child<T>(sv, "row").gameObject;
+    }
+
+    static T Add<T>(params Type[] more) where T : Component
+    {
+        GameObject go = Obj(typeof(T).Name, new[] { typeof(T) }.Concat(more).ToArray());
+        built.Add(go);
+        return go.GetComponent<T>();
+    }
+
+    static T Popup<T>(string id) where T : Component
+    {
+        var go = new GameObject(id);
+        go.SetActive(false);
+        go.AddComponent<AEPopup>().id = id;
+        T script = go.GetComponent<T>() ?? go.AddComponent<T>();
+        built.Add(View(go));
+        return script;
+    }
+
+    // the map scene: shell (top and fast menus, popups), the map and adventure chambers, and MapIScene that starts them
+    static void MapScene()
+    {
+        UILoadPanel.CreateSelf();       // left by the login scene
+        var balance = ScriptableObject.CreateInstance<BalanceAsset>();
+        foreach (string name in new[] { "UnitBaseTotalStats", "VITtoHPUnits" })
+        {
+            var row = ScriptableObject.CreateInstance<RowAsset>();
+            row.name = name;
+            row.values.Add(10f);
+            balance.rows.Add(row);
+        }
+        built.Clear();
+        AETopMenu top = Add<AETopMenu>();
+        top.notifyHandler.items = new List<AETopMenuNotifyItemUI> { Child<AETopMenuNotifyItemUI>(top.notifyHandler, "item", typeof(GCBehaviour)) };
+        foreach (AETopMenuButton.Action a in Enum.GetValues(typeof(AETopMenuButton.Action)))
+            Child<AETopMenuButton>(top, "bt").action = a;
+        Add<AETopMenuStamina>(); Add<AETopMenuLevel>(); Add<AETopMenuGems>();
+        GameObject fastItem = Rows<FastMenuButton>(Add<FastMenu>().scrollView);
+        Child<tk2dSprite>(fastItem.transform, "icon");
+        Child<TMPro.TextMeshPro>(fastItem.transform, "txt");
+        Add<CameraManager>(); Add<AEUnitInfo>(); Add<SceneBackgroundController>(); Add<SplashOverlay>();
+        Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>();
+        Add<StaminaRefillPopup>(); Add<LootPopup>();
+
+        SceneMap map = Add<SceneMap>();
+        map.bt_quests_to_chapters.action = MapButton.Action.QuestsToChapters;
+        MapChapterQuestControl cc = map.chaptersControl;
+        foreach (Component sample in new Component[] { cc.bt_sample_chapter, cc.bt_sample_quest, cc.linkSample, cc.trailSample })
+            sample.gameObject.SetActive(false);
+        cc.bt_sample_chapter.gameObject.AddComponent<tk2dSprite>();
+        cc.bt_sample_chapter.matsIcon = cc.bt_sample_chapter.matsIconGrayscale = new Material[1];
+        MapQuestButton q = cc.bt_sample_quest;
+        q.gameObject.AddComponent<BoxCollider2D>();
+        for (int i = 0; i < 4; i++)
+            Child<tk2dSprite>(Child<Transform>(q.n_rotor, "arm"), "dot");
+        q.b_crystals = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+            Child<tk2dSprite>(Child<tk2dSprite>(Child<Transform>(q.big.transform, "crystal"), "gem"), "done");
+        for (int i = 0; i < 3; i++)
+            q.b_crystals[i] = q.big.transform.GetChild(i).gameObject;
+
+        SceneAdventures adv = Add<SceneAdventures>();
+        QuestEncounterUI tile = adv.encounterSample;
+        tile.gameObject.SetActive(false);
+        tile.gameObject.AddComponent<tk2dSprite>();
+        UnityEngine.Object.DestroyImmediate(tile.bt_cover.encUI.gameObject);
+        tile.bt_cover.encUI = tile;
+        tile.bt_cover.gameObject.AddComponent<tk2dSprite>();
+        GameObject crack = Engine.AddPrefab("test/crack");
+        new GameObject("ps").transform.SetParent(crack.transform, false);
+        crack.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
+        tile.bt_cover.crack_samples = new[] { crack };
+        adv.squadUnits = new AdventureSquadUnit[4];
+        for (int i = 0; i < 4; i++)
+            adv.squadUnits[i] = Child<AdventureSquadUnit>(adv.squad.transform, "unit");
+
+        MapCityPopup city = Popup<MapCityPopup>("city");
+        Rows<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics); Popup<UnlockHanlder>("unlock"); Popup<MapDungeonInfoPopUp>("dungeon_info");
+        MapQuestInfoPopUp info = Popup<MapQuestInfoPopUp>("quest_info");
+        Popup<AdventureQuestCompletePopUp>("quest_complete"); Popup<AdventureTeleportPopup>("teleport"); Popup<SquadUsePotionPopUp>("potion");
+        foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "descend", "inv_full", "floor_cleared", "quest_complete_not_clear", "receive_item" })
+            Popup<AEPopup>(id);
+        Add<MapIScene>();
+        info.bt_temple.action = MapButton.Action.MapQuestTemple;
+        info.bt_shop.action = MapButton.Action.MapQuestPotions;
+        Child<MapButton>(info, "bt_go").action = MapButton.Action.GoQuest;
+        Child<MapCityPopupButton>(city, "bt_go").action = MapCityPopupButton.Action.Go;
+        foreach (GameObject go in built)
+            go.SetActive(true);
+    }
+
+    static string J(string json)
+    {
+        return json.Replace('\'', '"');
+    }
+
+    const string Skill = "{'actions':[{}]}";
+    static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
+    static readonly string Chapters = J("{'chapters':[{'chapterID':'reg_01','titleID':'ch1','status':2,'chapterType':1,'questsTotal':3,'questsComplete':2,'x':10,'y':10}," +
+        "{'chapterID':'reg_02','titleID':'ch2','status':0,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':40,'y':10}]}");
+    static readonly string Quests = J("{'quests':[{'qid':'reg_01_qst_main','title':'q0','status':0,'type':2,'topo':1,'x':0,'y':0,'info':{'minLvl':3}}," +
+        "{'qid':'reg_01_qst_1','title':'q1','status':3,'type':1,'topo':1,'dif':1,'x':100,'y':0,'info':{'minLvl':1}}," +
+        "{'qid':'reg_01_qst_2','title':'q2','status':2,'type':1,'topo':1,'dif':1,'x':200,'y':0,'info':{'minLvl':2}}]}");
+
+    // a fresh device whose player finished the tutorial, logged in (the player state sync started) and opens the map scene
+    static void Start(Action data = null)
+    {
+        GameWorld.Reset();
+        UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        GameWorld.ServerDocument("20", Squad);
+        GameWorld.ServerDocument("56", Chapters);
+        GameWorld.ServerDocument("57", Quests);
+        if (data != null)
+            data();
+        callsBefore = SagaServer.GameServer.Calls.Count;
+        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || m.Contains("LOAD LEVEL")) File.AppendAllText("/tmp/scratch9/log.txt", m + "\n" + st + Environment.StackTrace + "\n----\n"); };
+        PlayerData.Init();
+        Engine.AddScene("Map", MapScene);
+        Engine.LoadScene(0);
+        GameWorld.Scene();
+    }
+
+    static bool Sent(RequestMode mode)
+    {
+        return SagaServer.GameServer.Calls.Skip(callsBefore).Any(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString()));
+    }
+
+    static T[] Shown<T>(Transform under) where T : Component
+    {
+        return under.GetComponentsInChildren<T>();
+    }
+
+    // a tap, then the frames its animations take
+    static void Tap(AE.Button bt)
+    {
+        tk2dUIManager.Instance.Click(bt.uiItem);
+        Engine.Run(15);
+    }
+
+    [Fact]
+    public void TheMapShowsTheChaptersFromTheServerAndTheQuestsOfATappedChapter()
+    {
+        Start();
+        Transform chapters = null;
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && (chapters = SceneMap.self.chaptersControl.parentC) != null
+            && Shown<MapChapterButton>(chapters).Length == 2 && Shown<MapChapterButton>(chapters)[0].lb_count.text == "2/3"));
+        MapChapterButton[] bts = Shown<MapChapterButton>(chapters);
+        Assert.True(bts[0].ring_red.activeSelf);
+        Assert.True(bts[1].ring_gray.activeSelf);
+        Assert.False(bts[1].Active);
+
+        Tap(bts[0]);
+        Transform quests = SceneMap.self.chaptersControl.parentQ;
+        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(quests).Length == 3));
+        Assert.True(Sent(RequestMode.ChapterQuests));
+        Func<string, MapQuestButton> quest = id => Shown<MapQuestButton>(quests).First(b => b.Quest.QuestID.ToString() == id);
+        Assert.True(quest("reg_01_qst_main").big.activeSelf);
+        Assert.False(quest("reg_01_qst_main").Active);       // opens once the others are done
+        Assert.False(quest("reg_01_qst_1").Active);          // done
+        Assert.True(quest("reg_01_qst_2").Active);
+
+        Tap(quest("reg_01_qst_2"));
+        Assert.True(GameWorld.RunUntil(() => MapQuestInfoPopUp.self.pop.Visible));
+        Assert.Equal("reg_01_qst_2", MapQuestInfoPopUp.self.quest.QuestID.ToString());
+    }
+
+    [Fact]
+    public void TheCityMenuOpensAnUnlockedRoomAndKeepsALockedOneShut()
+    {
+        Start(() => AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockBlacksmith));
+        Assert.True(GameWorld.RunUntil(() => FastMenuButton.GetByAction(FastMenuButton.Action.City) != null));
+
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City));
+        Assert.True(MapCityPopup.self.pop.Visible);
+        Tap(MapCityItemUI.FindByAction(MapCityItemUI.Action.Temple));
+        Assert.False(MapCityPopupButton.bt_go.Active);
+        Tap(MapCityItemUI.FindByAction(MapCityItemUI.Action.Blacksmith));
+        Assert.True(MapCityPopupButton.bt_go.Active);
+
+        Tap(MapCityPopupButton.bt_go);
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Blacksmith"));
+        Assert.False(MapCityPopup.self.pop.Visible);
+        Assert.Equal("Map", Utils.BackScene());
+    }
+
     static MapCloudsControl MakeClouds()
     {
         Engine.Reset();

@@ -27,6 +27,12 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        // a new sprite renderer draws with Unity's default sprite material
+        public SpriteRenderer()
+        {
+            material = new Material(Shader.Find("Sprites/Default"));
+        }
+
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }

@@ -230,7 +230,17 @@ namespace UnityEngine
                 SendMessage(mb, "Awake");
             }
             if (mb.enabled && mb.go.activeInHierarchy && !mb.destroyed)
-                SendMessage(mb, "OnEnable");
+                SendEnabled(mb, true);
+        }
+
+        // OnEnable or OnDisable, each only when the behaviour changes between enabled and disabled (a hierarchy woken while
+        // one of its scripts' Awake adds to it does not enable the new parts twice)
+        internal static void SendEnabled(MonoBehaviour mb, bool enabled)
+        {
+            if (mb.enableSent == enabled)
+                return;
+            mb.enableSent = enabled;
+            SendMessage(mb, enabled ? "OnEnable" : "OnDisable");
         }
 
         // Awake and OnEnable for a hierarchy that has just become active (or was just made by Instantiate).
@@ -253,7 +263,7 @@ namespace UnityEngine
             {
                 StopCoroutines(c => c.owner == mb);
                 if (mb.awoken && mb.enabled)
-                    SendMessage(mb, "OnDisable");
+                    SendEnabled(mb, false);
             }
         }
 
@@ -286,7 +296,7 @@ namespace UnityEngine
                 {
                     StopCoroutines(r => r.owner == mb);
                     if (mb.awoken && mb.enabled && mb.go.activeInHierarchy)
-                        SendMessage(mb, "OnDisable");
+                        SendEnabled(mb, false);
                     if (mb.awoken)
                         SendMessage(mb, "OnDestroy");
                 }

@@ -294,7 +294,7 @@ namespace UnityEngine
                     return;
                 enabledFlag = value;
                 if (this is MonoBehaviour mb && mb.awoken && go.activeInHierarchy)
-                    Engine.SendMessage(this, value ? "OnEnable" : "OnDisable");
+                    Engine.SendEnabled(mb, value);
             }
         }
 
@@ -305,11 +305,13 @@ namespace UnityEngine
     {
         internal bool awoken;
         internal bool started;
+        internal bool enableSent;       // OnEnable was its last message of the two
 
         internal void ResetState()
         {
             awoken = false;
             started = false;
+            enableSent = false;
         }
 
         public bool useGUILayout { get; set; } = true;

@@ -25,6 +25,7 @@ public static class GamePrefabs
 		"PortalAnim", new[] { typeof(TeleportAnimHandler) },
 		"LevelUpAnim", new[] { typeof(LevelUpAnimHandler) },
 		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler) },
+		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
 	};
 
 	public static void Register()
