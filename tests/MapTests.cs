@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using AE;
 using UnityEngine;
 using Xunit;
@@ -84,11 +85,11 @@ public class MapTests
     {
         UILoadPanel.CreateSelf();       // left by the login scene
         var balance = ScriptableObject.CreateInstance<BalanceAsset>();
-        foreach (string name in new[] { "UnitBaseTotalStats", "VITtoHPUnits" })
+        foreach (string name in new[] { "UnitBaseTotalStats", "VITtoHPUnits", "VITtoDR", "STRtoBlock", "DEXtoEvade", "INTtoCrit" })
         {
             var row = ScriptableObject.CreateInstance<RowAsset>();
             row.name = name;
-            row.values.Add(10f);
+            row.values.Add(name.StartsWith("VITtoH") || name.StartsWith("Unit") ? 10f : 100f);
             balance.rows.Add(row);
         }
         built.Clear();
@@ -101,8 +102,9 @@ public class MapTests
         Child<tk2dSprite>(fastItem.transform, "icon");
         Child<TMPro.TextMeshPro>(fastItem.transform, "txt");
         Add<CameraManager>(); Add<AEUnitInfo>(); Add<SceneBackgroundController>(); Add<SplashOverlay>();
-        Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>();
-        Add<StaminaRefillPopup>(); Add<LootPopup>();
+        Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>(); Add<EventSystemHelper>();
+        Popup<StaminaRefillPopup>("stamina_refill");
+        Rows<LootPopupItemUI>(Popup<LootPopup>("loot").scroll);
 
         SceneMap map = Add<SceneMap>();
         map.bt_quests_to_chapters.action = MapButton.Action.QuestsToChapters;
@@ -128,6 +130,7 @@ public class MapTests
         UnityEngine.Object.DestroyImmediate(tile.bt_cover.encUI.gameObject);
         tile.bt_cover.encUI = tile;
         tile.bt_cover.gameObject.AddComponent<tk2dSprite>();
+        tile.bt_cover.icon_blocked.AddComponent<tk2dSprite>();
         GameObject crack = Engine.AddPrefab("test/crack");
         new GameObject("ps").transform.SetParent(crack.transform, false);
         crack.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
@@ -157,16 +160,43 @@ public class MapTests
     }
 
     const string Skill = "{'actions':[{}]}";
-    static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
+    static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','fract':'Unit','vit':50,'hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
     static readonly string Chapters = J("{'chapters':[{'chapterID':'reg_01','titleID':'ch1','status':2,'chapterType':1,'questsTotal':3,'questsComplete':2,'x':10,'y':10}," +
         "{'chapterID':'reg_02','titleID':'ch2','status':0,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':40,'y':10}]}");
     static readonly string Quests = J("{'quests':[{'qid':'reg_01_qst_main','title':'q0','status':0,'type':2,'topo':1,'x':0,'y':0,'info':{'minLvl':3}}," +
         "{'qid':'reg_01_qst_1','title':'q1','status':3,'type':1,'topo':1,'dif':1,'x':100,'y':0,'info':{'minLvl':1}}," +
         "{'qid':'reg_01_qst_2','title':'q2','status':2,'type':1,'topo':1,'dif':1,'x':200,'y':0,'info':{'minLvl':2}}]}");
 
+    // a 4x4 floor: every tile fogged and empty but those given as "x y status etyp" (and " m" for a mandatory one)
+    static string Floor(params string[] tiles)
+    {
+        var all = new List<string>();
+        for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 4; x++)
+            {
+                string[] t = (tiles.FirstOrDefault(s => s.StartsWith(x + " " + y + " ")) ?? x + " " + y + " 0 0").Split(' ');
+                all.Add("{'id':'t" + x + y + "','qx':" + x + ",'qy':" + y + ",'status':" + t[2] + ",'etyp':" + t[3] + ",'mandatory':" + (t.Length > 4 ? "true" : "false") + ",'exp':5}");
+            }
+        return "{'w':4,'h':4,'quests':[" + string.Join(",", all) + "]}";
+    }
+
+    // EnterQuest's answer for the quest reg_01_qst_2 (2 stamina a tile), with the results of its tiles that open without a battle
+    static string Adventure(string explores, params string[] tiles)
+    {
+        return J("{'adventure':{'questId':'reg_01_qst_2','name':'q2','type':1,'dif':1,'status':2,'stamina_cost':2,'mlvl':3," +
+            "'adventureInfo':{'floor':" + Floor(tiles) + "},'explores':[" + explores + "]}}");
+    }
+
+    static QuestEncounterUI Tile(int x, int y)
+    {
+        return SceneAdventures.self.encsRoot.GetComponentsInChildren<QuestEncounterUI>().First(e => e.Encounter.X == x && e.Encounter.Y == y);
+    }
+
     // a fresh device whose player finished the tutorial, logged in (the player state sync started) and opens the map scene
     static void Start(Action data = null)
     {
+        Thread.Sleep(20);       // answers still on their way to the last test's world are not for this one
+        while (IScene.ExecuteOnMainThread.TryDequeue(out _)) { }
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         GameWorld.ServerDocument("20", Squad);
@@ -175,16 +205,29 @@ public class MapTests
         if (data != null)
             data();
         callsBefore = SagaServer.GameServer.Calls.Count;
-        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || m.Contains("LOAD LEVEL")) File.AppendAllText("/tmp/scratch9/log.txt", m + "\n" + st + Environment.StackTrace + "\n----\n"); };
+        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) File.AppendAllText("/tmp/scratch9/log.txt", m + "\n" + st + "\n----\n"); };
         PlayerData.Init();
         Engine.AddScene("Map", MapScene);
         Engine.LoadScene(0);
         GameWorld.Scene();
     }
 
+    // back in the quest that the player had started
+    static void Adventures(string enterQuest)
+    {
+        Start(() =>
+        {
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
+            GameWorld.ServerDocument("7", enterQuest);
+        });
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self != null && SceneAdventures.self.Active));
+        Engine.Run(15);
+    }
+
+    // whether a call since the start carried the mode (given the frames the server's answer takes)
     static bool Sent(RequestMode mode)
     {
-        return SagaServer.GameServer.Calls.Skip(callsBefore).Any(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString()));
+        return GameWorld.RunUntil(() => SagaServer.GameServer.Calls.Skip(callsBefore).Any(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString())), 60);
     }
 
     static T[] Shown<T>(Transform under) where T : Component
@@ -227,10 +270,77 @@ public class MapTests
     }
 
     [Fact]
+    public void GoingOnAQuestOfTheChapterLastOpenEntersTheAdventureWithItsFoggedFloor()
+    {
+        Start(() =>
+        {
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed, "reg_01");
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed_pos, Mathg.Vector3ToString(Vector3.zero));
+            GameWorld.ServerDocument("7", Adventure("", "0 0 3 0"));
+        });
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).Length == 3));
+        Tap(Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).First(b => b.Quest.QuestID.ToString() == "reg_01_qst_2"));
+        Tap(MapButton.FindByAction(MapButton.Action.GoQuest));
+
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active));
+        Assert.Equal("reg_01_qst_2", UserPrefs.GetStringByKey(UserPrefsKey.key_started_quest_id));
+        Assert.True(Sent(RequestMode.EnterQuest));
+        Assert.Equal(16, Shown<QuestEncounterUI>(SceneAdventures.self.encsRoot).Length);
+        Engine.Run(15);
+        Assert.False(Tile(0, 0).bt_cover.gameObject.activeSelf);     // explored
+        Assert.Equal(QuestEncounterCoverButton.Status.Clickable, Tile(1, 0).bt_cover.State);
+        Assert.Equal(QuestEncounterCoverButton.Status.Default, Tile(2, 0).bt_cover.State);
+    }
+
+    [Fact]
+    public void AChestTileCostsStaminaToUncoverAndPutsItsLootInTheInventory()
+    {
+        Adventures(Adventure("{'questId':'t10','encounterType':1,'loot':[{'itemId':'itm_potion','count':2,'type':'Consumable'}]}", "0 0 3 0", "1 0 0 1"));
+        float stamina = StaminaManager.Instance.Stamina;
+
+        Tap(Tile(1, 0).bt_cover);
+        Assert.Equal(stamina - 2, StaminaManager.Instance.Stamina, 1);
+        Assert.False(Tile(1, 0).bt_cover.gameObject.activeSelf);
+
+        Tap(Tile(1, 0));
+        Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
+        Assert.Equal(2, PlayerData.Inventory.items.Single(i => i.itemID == "itm_potion").itemCount);
+        Assert.Equal(Saga.Common.QuestStatus.Finished, Tile(1, 0).Encounter.status);
+    }
+
+    [Fact]
+    public void AMonsterTileStartsABattleWithWhatExploreAnswers()
+    {
+        Adventures(Adventure("", "0 0 3 0", "0 1 0 3"));
+        Tap(Tile(0, 1).bt_cover);
+        Assert.True(GameWorld.RunUntil(() => Tile(0, 1).Active));
+
+        Tap(Tile(0, 1));
+        Assert.True(Sent(RequestMode.Explore));
+        Assert.True(GameWorld.RunUntil(() => SceneBattle.self.battleCamera != null || Chamber.CurrentChamber == null));
+        Assert.True(SceneBattle.self.Active);
+        Assert.Equal("t01", QuestEncounterUI.lastEncounterID);
+    }
+
+    [Fact]
+    public void ATrapTileHurtsTheSquadWithItsDebuff()
+    {
+        Adventures(Adventure("{'questId':'t10','encounterType':2,'debuff':{'sid':'trp_spikes','actions':[{'eff':'Damage','sta':'HP','target':'All','relation':'Hostile','rate':0,'power':{'fix':true,'val':10}}]}}",
+            "0 0 3 0", "1 0 0 2"));
+        Assert.Equal("50/50", SceneAdventures.self.squadUnits[0].lb_hp.text);
+
+        Tap(Tile(1, 0).bt_cover);
+        Assert.True(GameWorld.RunUntil(() => Tile(1, 0).Encounter.status == Saga.Common.QuestStatus.Finished));
+        Assert.True(SceneAdventures.self.trapApplied);
+        Engine.Run(60);
+        Assert.Equal("40/50", SceneAdventures.self.squadUnits[0].lb_hp.text);
+    }
+
+    [Fact]
     public void TheCityMenuOpensAnUnlockedRoomAndKeepsALockedOneShut()
     {
         Start(() => AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockBlacksmith));
-        Assert.True(GameWorld.RunUntil(() => FastMenuButton.GetByAction(FastMenuButton.Action.City) != null));
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && FastMenuButton.GetByAction(FastMenuButton.Action.City) != null));
 
         Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City));
         Assert.True(MapCityPopup.self.pop.Visible);

@@ -26,6 +26,7 @@ public static class GamePrefabs
 		"LevelUpAnim", new[] { typeof(LevelUpAnimHandler) },
 		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler) },
 		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
+		"ToolTip", new[] { typeof(Tooltip) },
 	};
 
 	public static void Register()
