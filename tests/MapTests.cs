@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using AE;
 using UnityEngine;
 using Xunit;
@@ -103,7 +101,7 @@ public class MapTests
         Child<TMPro.TextMeshPro>(fastItem.transform, "txt");
         Add<CameraManager>(); Add<AEUnitInfo>(); Add<SceneBackgroundController>(); Add<SplashOverlay>();
         Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>(); Add<EventSystemHelper>();
-        Popup<StaminaRefillPopup>("stamina_refill");
+        StaminaRefillPopup refill = Popup<StaminaRefillPopup>("stamina_refill");
         Rows<LootPopupItemUI>(Popup<LootPopup>("loot").scroll);
 
         SceneMap map = Add<SceneMap>();
@@ -140,16 +138,22 @@ public class MapTests
             adv.squadUnits[i] = Child<AdventureSquadUnit>(adv.squad.transform, "unit");
 
         MapCityPopup city = Popup<MapCityPopup>("city");
-        Rows<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics); Popup<UnlockHanlder>("unlock"); Popup<MapDungeonInfoPopUp>("dungeon_info");
+        Rows<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics);
         MapQuestInfoPopUp info = Popup<MapQuestInfoPopUp>("quest_info");
-        Popup<AdventureQuestCompletePopUp>("quest_complete"); Popup<AdventureTeleportPopup>("teleport"); Popup<SquadUsePotionPopUp>("potion");
-        foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "descend", "inv_full", "floor_cleared", "quest_complete_not_clear", "receive_item" })
+        Popup<UnlockHanlder>("unlock"); Popup<MapDungeonInfoPopUp>("dungeon_info"); Popup<AdventureTeleportPopup>("teleport"); Popup<SquadUsePotionPopUp>("potion");
+        Rows<AdventureQuestCompleteUIItem>(Popup<AdventureQuestCompletePopUp>("quest_complete").scrollView);
+        foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "inv_full", "floor_cleared", "quest_complete_not_clear" })
             Popup<AEPopup>(id);
+        AEPopup descend = Popup<AEPopup>("descend"), received = Popup<AEPopup>("receive_item");
         Add<MapIScene>();
         info.bt_temple.action = MapButton.Action.MapQuestTemple;
         info.bt_shop.action = MapButton.Action.MapQuestPotions;
         Child<MapButton>(info, "bt_go").action = MapButton.Action.GoQuest;
         Child<MapCityPopupButton>(city, "bt_go").action = MapCityPopupButton.Action.Go;
+        Child<AdventuresButton>(descend, "bt_descend").action = AdventuresButton.Action.Descend;
+        Child<LootPopupItemUI>(received, "item");
+        foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
+            Child<StaminaRefillPopupButton>(refill, "bt").action = a;
         foreach (GameObject go in built)
             go.SetActive(true);
     }
@@ -187,6 +191,13 @@ public class MapTests
             "'adventureInfo':{'floor':" + Floor(tiles) + "},'explores':[" + explores + "]}}");
     }
 
+    // EnterQuest's answer for the dungeon reg_dungeon_01 on its floor `current` of 3
+    static string Dungeon(int current, params string[] tiles)
+    {
+        return J("{'dungeon':{'questId':'reg_dungeon_01','name':'dn','floorCount':3,'current':" + current + ",'status':2,'stamina_cost':2," +
+            "'floor':" + Floor(tiles) + ",'explores':[]}}");
+    }
+
     static QuestEncounterUI Tile(int x, int y)
     {
         return SceneAdventures.self.encsRoot.GetComponentsInChildren<QuestEncounterUI>().First(e => e.Encounter.X == x && e.Encounter.Y == y);
@@ -195,7 +206,7 @@ public class MapTests
     // a fresh device whose player finished the tutorial, logged in (the player state sync started) and opens the map scene
     static void Start(Action data = null)
     {
-        Thread.Sleep(20);       // answers still on their way to the last test's world are not for this one
+        GameWorld.RunUntil(() => !UnifiedRequest.Requesting, 100);     // the last test's world takes the answers it waits for
         while (IScene.ExecuteOnMainThread.TryDequeue(out _)) { }
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
@@ -205,7 +216,6 @@ public class MapTests
         if (data != null)
             data();
         callsBefore = SagaServer.GameServer.Calls.Count;
-        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) File.AppendAllText("/tmp/scratch9/log.txt", m + "\n" + st + "\n----\n"); };
         PlayerData.Init();
         Engine.AddScene("Map", MapScene);
         Engine.LoadScene(0);
@@ -213,11 +223,14 @@ public class MapTests
     }
 
     // back in the quest that the player had started
-    static void Adventures(string enterQuest)
+    static void Adventures(string enterQuest, Action data = null)
     {
+        bool dungeon = enterQuest.Contains("reg_dungeon");
         Start(() =>
         {
-            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
+            data?.Invoke();
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, dungeon ? "reg_dungeon_01" : "reg_01_qst_2");
+            UserPrefs.SetBoolWithKey(UserPrefsKey.key_started_quest_is_dungeon, dungeon);
             GameWorld.ServerDocument("7", enterQuest);
         });
         Assert.True(GameWorld.RunUntil(() => SceneAdventures.self != null && SceneAdventures.self.Active));
@@ -227,7 +240,12 @@ public class MapTests
     // whether a call since the start carried the mode (given the frames the server's answer takes)
     static bool Sent(RequestMode mode)
     {
-        return GameWorld.RunUntil(() => SagaServer.GameServer.Calls.Skip(callsBefore).Any(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString())), 60);
+        return GameWorld.RunUntil(() => Calls(mode) > 0, 60);
+    }
+
+    static int Calls(RequestMode mode)
+    {
+        return SagaServer.GameServer.Calls.Skip(callsBefore).Count(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString()));
     }
 
     static T[] Shown<T>(Transform under) where T : Component
@@ -337,6 +355,94 @@ public class MapTests
     }
 
     [Fact]
+    public void TheExitOfAClearedDungeonFloorLeadsDownToTheNextFloor()
+    {
+        Adventures(Dungeon(0, "0 0 3 0", "1 0 3 3 m"));
+        Assert.Equal("1/3", SceneAdventures.self.lb_quest_floor.text);
+        Tap(Tile(1, 0));
+        Assert.True(AEPopup.GetPopUpByID("descend").Visible);     // not all of the floor explored yet
+
+        GameWorld.ServerDocument("7", Dungeon(1, "0 0 3 0"));
+        Tap(AdventuresButton.FindByAction(AdventuresButton.Action.Descend));
+        Assert.True(Sent(RequestMode.DungeonGoNextFloor));
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.lb_quest_floor.text == "2/3"));
+        Assert.Equal(16, Shown<QuestEncounterUI>(SceneAdventures.self.encsRoot).Length);
+    }
+
+    [Fact]
+    public void AQuestWhoseMandatoryTilesAreDoneClaimsItsRewardsAndIsCompletedOnLeaving()
+    {
+        Adventures(Adventure("", "0 0 3 0", "1 0 3 3 m"),
+            () => GameWorld.ServerDocument("11", J("{'rewards':[{'itemId':'itm_sword','count':1,'type':'Equipment'}],'unit':[],'earned_exp':0}")));
+        Assert.True(Sent(RequestMode.ClaimRewards));
+        Assert.True(GameWorld.RunUntil(() => AdventureQuestCompletePopUp.self.pop.Visible));
+        Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
+
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.LeaveQuestComplete));
+        Assert.True(Sent(RequestMode.CompleteQuest));
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
+        Assert.Equal("reg_01_qst_2", UserPrefs.GetStringByKey(UserPrefsKey.key_last_finished_quest_id));
+        Assert.False(UserPrefs.HasKey(UserPrefsKey.key_started_quest_id));
+    }
+
+    [Fact]
+    public void FinishingAQuestThatOpensARoomUnlocksItOnceWithAPopup()
+    {
+        Start(() => UserPrefs.SetStringWithKey(UserPrefsKey.key_last_finished_quest_id, "reg_08_qst_1"));
+        Assert.True(GameWorld.RunUntil(() => UnlockHanlder.self != null && UnlockHanlder.self.pop.Visible));
+        Assert.True(AchievementsManager.Instance.IsUnlocked(AchievementIndex.UnlockMercenariesTier2));
+        Assert.False(AchievementsManager.Instance.IsUnlocked(AchievementIndex.UnlockMercenaries));   // that quest's tier only
+
+        tk2dUIManager.Instance.Click(UnlockHanlder.self.bt_dismiss);
+        Assert.True(GameWorld.RunUntil(() => !UnlockHanlder.self.pop.Visible));
+        Chamber.EnterChamber("Map");
+        Engine.Run(120);
+        Assert.False(UnlockHanlder.self.pop.Visible);
+    }
+
+    [Fact]
+    public void OnlyTilesNextToExploredOnesOpenAndAnUncoveredMonsterBlocksItsNeighbours()
+    {
+        Adventures(Adventure("", "0 0 3 0", "0 1 0 3"));
+        float stamina = StaminaManager.Instance.Stamina;
+        Tap(Tile(3, 3).bt_cover);
+        Assert.Equal(QuestEncounterCoverButton.Status.Default, Tile(3, 3).bt_cover.State);
+        Assert.Equal(stamina, StaminaManager.Instance.Stamina, 1);
+
+        Tap(Tile(0, 1).bt_cover);
+        Assert.Equal(QuestEncounterCoverButton.Status.Blocked, Tile(1, 0).bt_cover.State);
+        Assert.Equal(QuestEncounterCoverButton.Status.Blocked, Tile(0, 2).bt_cover.State);
+        Assert.True(Tile(1, 1).bt_cover.icon_blocked.activeSelf);
+        Tap(Tile(1, 0).bt_cover);
+        Assert.Equal(stamina - 2, StaminaManager.Instance.Stamina, 1);    // only the monster's tile was paid
+    }
+
+    [Fact]
+    public void ATileIsRefusedWhenTheStaminaIsShortOfItsCost()
+    {
+        Adventures(Adventure("", "0 0 3 0"));
+        StaminaManager.Instance.Stamina = 1f;
+        Tap(Tile(1, 0).bt_cover);
+        Assert.True(AEPopup.GetPopUpByID("stamina_refill").Visible);
+        Assert.True(Tile(1, 0).bt_cover.gameObject.activeSelf);
+        Assert.Equal(Saga.Common.QuestStatus.NotReady, Tile(1, 0).Encounter.status);
+        Assert.Equal(1f, StaminaManager.Instance.Stamina, 1);
+    }
+
+    [Fact]
+    public void AClearedDungeonFloorGivesItsKeyOnlyOnce()
+    {
+        var done = Enumerable.Range(0, 16).Select(i => i % 4 + " " + i / 4 + " 3 0").ToArray();
+        Adventures(Dungeon(0, done), () => GameWorld.ServerDocument("48", J("{'keys':[{'itemId':'key_class','count':1,'type':'Token'}]}")));
+        Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("receive_item").Visible));
+        Assert.Equal(1, Calls(RequestMode.ClaimKeyRewards));
+
+        Chamber.EnterChamber("Adventures");
+        Engine.Run(60);
+        Assert.Equal(1, Calls(RequestMode.ClaimKeyRewards));
+    }
+
+    [Fact]
     public void TheCityMenuOpensAnUnlockedRoomAndKeepsALockedOneShut()
     {
         Start(() => AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockBlacksmith));
@@ -383,17 +489,10 @@ public class MapTests
         Assert.Equal(1, clouds.targetIndex);
     }
 
-    static void FreshPrefs()
-    {
-        Environment.SetEnvironmentVariable("SAGA_DATA_PATH", Path.Combine(Path.GetTempPath(), "saga-tests-map"));
-        PlayerPrefs.Reload();
-        PlayerPrefs.DeleteAll();
-    }
-
     [Fact]
     public void UnlocksOutliveARestartAndTheCityGlowsUntilTheUnlockedRoomWasAnimated()
     {
-        FreshPrefs();
+        GameWorld.Reset();
         AchievementsManager am = AchievementsManager.Instance;
         Assert.True(am.IsUnlocked(AchievementIndex.None));
         Assert.False(am.IsUnlocked(AchievementIndex.UnlockTemple));

@@ -32,6 +32,7 @@ public class AdventureTrapNotifier : MonoBehaviour
 	public static AdventureTrapNotifier GetFreeNotifier(AdventureTrapNotifier sample)
 	{
 		AdventureTrapNotifier nf;
+		pool.RemoveAll(obj => obj == null);	// gone with the map scene that was left (logout)
 		if(pool.Count == 0)
 		{
 			nf = Instantiate<AdventureTrapNotifier>(sample);

@@ -60,8 +60,9 @@ namespace Saga.Common
         Started = 2,
         Completed = 3,
         Failed = 4,
-        NotReady = Invisible, NOT_AVAILABLE = Invisible, INACTIVE = Invisible, Ready = Appeared, available = Appeared, Available = Appeared, NEW = Appeared,
-        Active = Started, Checked = Started, Processing = Started, Complete = Completed, COMPLETE = Completed, COMPLETED = Completed, completed = Completed, DONE = Completed, Finished = Completed,
+        // a quest floor's tiles: fogged (NotReady, Ready to explore), uncovered and not done (available, Processing, Checked), done
+        NotReady = Invisible, NOT_AVAILABLE = Invisible, INACTIVE = Invisible, Ready = Invisible, available = Appeared, Available = Appeared, NEW = Appeared,
+        Active = Started, Checked = Appeared, Processing = Appeared, Complete = Completed, COMPLETE = Completed, COMPLETED = Completed, completed = Completed, DONE = Completed, Finished = Completed,
     }
 }
 
