@@ -327,7 +327,7 @@ public class MapTests
     }
 
     [Fact]
-    public void AMonsterTileStartsABattleWithWhatExploreAnswers()
+    public void AMonsterTileExploresItAndLeavesTheAdventureForTheBattle()
     {
         Adventures(Adventure("", "0 0 3 0", "0 1 0 3"));
         Tap(Tile(0, 1).bt_cover);
@@ -335,8 +335,9 @@ public class MapTests
 
         Tap(Tile(0, 1));
         Assert.True(Sent(RequestMode.Explore));
-        Assert.True(GameWorld.RunUntil(() => SceneBattle.self.battleCamera != null || Chamber.CurrentChamber == null));
         Assert.True(SceneBattle.self.Active);
+        Assert.True(GameWorld.RunUntil(() => !MapIScene.self.enabled));
+        Assert.False(SceneAdventures.self.Active);
         Assert.Equal("t01", QuestEncounterUI.lastEncounterID);
     }
 
