@@ -14,7 +14,9 @@ public static class GameWorld
     // Empty world; the server answers from a copy of the sample player's data.
     public static void Reset()
     {
+        RunUntil(() => !AE.UnifiedRequest.Requesting, 100);     // the last world takes the answers it waits for
         Engine.Reset();
+        Chamber.ExitMap();     // no chamber is current, as after the game's own way out of the map
         if (Directory.Exists(root))
             Directory.Delete(root, true);
         Directory.CreateDirectory(ServerData);

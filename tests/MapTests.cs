@@ -206,8 +206,6 @@ public class MapTests
     // a fresh device whose player finished the tutorial, logged in (the player state sync started) and opens the map scene
     static void Start(Action data = null)
     {
-        GameWorld.RunUntil(() => !UnifiedRequest.Requesting, 100);     // the last test's world takes the answers it waits for
-        while (IScene.ExecuteOnMainThread.TryDequeue(out _)) { }
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         GameWorld.ServerDocument("20", Squad);
