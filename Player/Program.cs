@@ -7,7 +7,7 @@ using UnityEngine;
 
 static class Program
 {
-    // build settings: scene name, then the scripts of its root objects
+    // build settings: scene name, then its root objects: a script, or the scripts that one object carries
     static readonly object[][] Scenes =
     {
         new object[] { "Init", typeof(SceneInit) },
@@ -15,6 +15,8 @@ static class Program
         new object[] { "Login", typeof(LoginScene) },
         new object[] { "Map", typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
             typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
+            typeof(SplashOverlay), typeof(SceneBattle), typeof(BattleHandlerGenerator), typeof(EventSystemHelper),
+            new[] { typeof(AEPopup), typeof(MapCityPopup) }, new[] { typeof(AEPopup), typeof(StaminaRefillPopup) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -37,9 +39,11 @@ static class Program
                 for (int s = 1; s < scene.Length; s++)
                 {
                     // its fields are set before it wakes, as a scene's are when Unity loads it
-                    var root = new GameObject(((Type)scene[s]).Name);
+                    Type[] scripts = scene[s] as Type[] ?? new[] { (Type)scene[s] };
+                    var root = new GameObject(scripts[scripts.Length - 1].Name);
                     root.SetActive(false);
-                    root.AddComponent((Type)scene[s]);
+                    foreach (Type script in scripts)
+                        root.AddComponent(script);
                     Engine.AddViewChildren(root, 0);
                     root.SetActive(true);
                 }
