@@ -552,4 +552,98 @@ public class ShopTests
         Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
         Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
     }
+
+    // The inventory: its grid of items (rows of five), its carousel of units (each with its six equipment slots: a melee
+    // weapon's, an armour's, four unused), the info boxes, its buttons and the sell popup; the bag holds a sword and a bow.
+    static SceneInventory Inventory()
+    {
+        JSONNode units = JSON.Parse(Units());
+        for (int u = 0; u < 2; u++)
+            units["units"][u]["eq_items"] = JSON.Parse(J("[" + string.Join(",", new[] { "WeaponMelee", "ArmorMetal", "NA", "NA", "NA", "NA" }
+                .Select((t, i) => "{'slot':'" + (EquippmentSlot)(i + 1) + "','etype':'" + t + "'}")) + "]"));
+        City("20", units.ToString(), "3", J("{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'}},"
+            + "{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,'equippment':{'etype':'WeaponRanged'}}],'size':30}"));
+        View<AETopMenuGold>("gold");
+        View<InventorySellPopUp>("sell", null, typeof(AEPopup));
+        View<SceneInventory>("Inventory", go =>
+        {
+            Buttons<InventoryButton, InventoryButton.Action>(go, (b, a) => b.action = a);
+            Child(go, "bt_UseItem/label").AddComponent<AELocalizedTextView>();
+            go.GetComponent<SceneInventory>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
+            InventoryItemAssambler grid = Part<InventoryItemAssambler>(go, "grid");
+            for (int i = 0; i < 5; i++)
+            {
+                InventoryItemUI item = Part<InventoryItemUI>(grid.scrollView.scrollViewItemSample, "item" + i);
+                item.icon_new_item.AddComponent<SelectedItemEffect>();
+                item.icon_selected.AddComponent<SpriteRenderer>();
+                Dnd(item.gameObject, true);
+            }
+            InventoryUnitAssambler carousel = Part<InventoryUnitAssambler>(Child(go, "squad"), "carousel");
+            carousel.transform.parent.gameObject.AddComponent<tk2dUILayout>();
+            foreach (InventoryUnitSlot slot in Part<InventoryUnitUI>(carousel.scrollSquad.scrollViewItemSample, null).GetComponentsInChildren<InventoryUnitSlot>(true))
+            {
+                slot.gameObject.AddComponent<tk2dSlicedSprite>();
+                slot.gameObject.AddComponent<MaterialSwitcher>();
+                slot.icon_slot.gameObject.AddComponent<MaterialSwitcher>();
+                Dnd(slot.gameObject, false);
+            }
+        });
+        InventoryUnitAssambler.self.transform.parent.GetComponent<tk2dUILayout>().Refresh(); // the screen fits its layout
+        SceneInventory inventory = Go<SceneInventory>("Inventory");
+        Assert.True(GameWorld.RunUntil(() => InventoryItemUI.FindByIndex(0) != null));
+        return inventory;
+    }
+
+    static void Dnd(GameObject go, bool inBag)
+    {
+        InventoryItemDragnDrop dnd = Part<InventoryItemDragnDrop>(go, null);
+        dnd.isInventoryItem = inBag;
+        dnd.targets = new List<AEDragnDropItem>();
+    }
+
+    [Fact]
+    public void InventoryEquipsAnItemDoubleClickedInTheBagAndSavesTheSlotsOnLeaving()
+    {
+        Inventory();
+        InventoryItemUI sword = InventoryItemUI.FindByIndex(0);
+        Assert.Equal("itm_sword", sword.Item.itemID);
+        tk2dUIManager.Instance.Click(sword.uiItem);
+        tk2dUIManager.Instance.Click(sword.uiItem);
+        Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
+        Assert.Equal("itm_sword", InventoryUnitUI.FindByIndex(0).slotLeft0.item.itemID);
+
+        Leave();
+        JSONNode equiped = Sent(RequestMode.ToogleItemsEquiped)["equipedItems"];
+        Assert.Equal(1, equiped.Count);
+        Assert.Equal("eq-1", equiped[0]["itemID"].Value);
+        Assert.Equal(EquippmentSlot.Row0Left, Enum.Parse<EquippmentSlot>(equiped[0]["eslot"].Value));
+        Assert.Equal(Slots.Front, Enum.Parse<Slots>(equiped[0]["uslot"].Value));
+    }
+
+    [Fact]
+    public void InventoryRefusesAnItemDroppedOnASlotOfAnotherKind()
+    {
+        SceneInventory inventory = Inventory();
+        InventoryUnitSlot melee = InventoryUnitUI.FindByIndex(0).slotLeft0;
+        inventory.EquipItem(InventoryItemUI.FindByIndex(1), melee);
+        Assert.False(melee.HasItem);
+        Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(1).Item.itemID);
+        Leave();
+        Assert.Throws<InvalidOperationException>(() => Sent(RequestMode.ToogleItemsEquiped));
+    }
+
+    [Fact]
+    public void InventorySellsAnItemForItsCoinsAndSendsItOnLeaving()
+    {
+        SceneInventory inventory = Inventory();
+        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
+        inventory.ButtonClick(InventoryButton.Action.SellItem);
+        InventorySellPopUp.self.Clicked(InventorySellPopUp.Action.Ok);
+        Assert.Equal(30, AETopMenuGold.self.Gold);
+        Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
+        Assert.True(GameWorld.RunUntil(() => !inventory.itemInfoBox.foreground.activeSelf));
+
+        Leave();
+        Assert.Equal(J("[{'id':'eq-1','cnt':'1','vlt':'False'}]"), Sent(RequestMode.SellItems)["sitems"].ToString());
+    }
 }

@@ -4,6 +4,7 @@ namespace Saga.Security
 {
     /// <summary> 
     /// A string that memory never holds in plain: its characters are kept XOR-ed with a random key of its own.
+    /// One made empty or from null reads as the empty string (an unequipped slot's item id is one: its callers test its Length).
     /// </summary>
     public struct SafeString
     {
@@ -27,7 +28,7 @@ namespace Saga.Security
             get
             {
                 if (hidden == null)
-                    return null;
+                    return string.Empty;
 
                 char[] chars = new char[hidden.Length];
                 for (int i = 0; i < hidden.Length; ++i)
