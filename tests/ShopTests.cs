@@ -554,17 +554,23 @@ public class ShopTests
     }
 
     // The inventory: its grid of items (rows of five), its carousel of units (each with its six equipment slots: a melee
-    // weapon's, an armour's, four unused), the info boxes, its buttons and the sell popup; the bag holds a sword and a bow.
-    static SceneInventory Inventory()
+    // weapon's, an armour's, four unused), the info boxes, its buttons and its popups; the bag holds a sword (made of two
+    // fire essences) and a bow, and `bag`'s items; the gnome, 50 short of 100 health, wields the item of id `wields`.
+    static SceneInventory Inventory(string wields = "", string bag = "")
     {
         JSONNode units = JSON.Parse(Units());
         for (int u = 0; u < 2; u++)
             units["units"][u]["eq_items"] = JSON.Parse(J("[" + string.Join(",", new[] { "WeaponMelee", "ArmorMetal", "NA", "NA", "NA", "NA" }
-                .Select((t, i) => "{'slot':'" + (EquippmentSlot)(i + 1) + "','etype':'" + t + "'}")) + "]"));
-        City("20", units.ToString(), "3", J("{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'}},"
-            + "{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,'equippment':{'etype':'WeaponRanged'}}],'size':30}"));
+                .Select((t, i) => "{'slot':'" + (EquippmentSlot)(i + 1) + "','etype':'" + t + "','iid':'" + (u + i == 0 ? wields : "") + "'}")) + "]"));
+        units["units"][0]["vit"] = "100";
+        units["units"][0]["stats"] = JSON.Parse(J("[{'sta':'HP','val':-50}]"));
+        City("20", units.ToString(), "3", J("{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
+            + "'items':[{'itemId':'itm_ess_01_fire','count':2,'type':'Material'}]},{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,"
+            + "'equippment':{'etype':'WeaponRanged'}}" + bag + "],'size':30}"));
         View<AETopMenuGold>("gold");
         View<InventorySellPopUp>("sell", null, typeof(AEPopup));
+        View<InventoryBreakPopUp>("break", null, typeof(AEPopup));
+        View<InventoryUsePopUp>("use", null, typeof(AEPopup));
         View<SceneInventory>("Inventory", go =>
         {
             Buttons<InventoryButton, InventoryButton.Action>(go, (b, a) => b.action = a);
@@ -585,6 +591,7 @@ public class ShopTests
                 slot.gameObject.AddComponent<tk2dSlicedSprite>();
                 slot.gameObject.AddComponent<MaterialSwitcher>();
                 slot.icon_slot.gameObject.AddComponent<MaterialSwitcher>();
+                slot.allowDoubleClick = true;
                 Dnd(slot.gameObject, false);
             }
         });
@@ -645,5 +652,52 @@ public class ShopTests
 
         Leave();
         Assert.Equal(J("[{'id':'eq-1','cnt':'1','vlt':'False'}]"), Sent(RequestMode.SellItems)["sitems"].ToString());
+    }
+
+    [Fact]
+    public void InventoryUnequipsAnItemDoubleClickedOnItsSlotAndSendsItOnLeaving()
+    {
+        Inventory("eq-1");
+        InventoryUnitSlot melee = InventoryUnitUI.FindByIndex(0).slotLeft0;
+        Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
+        tk2dUIManager.Instance.Click(melee.uiItem);
+        tk2dUIManager.Instance.Click(melee.uiItem);
+        Assert.False(melee.HasItem);
+        Assert.Equal("itm_sword", InventoryItemUI.FindByIndex(0).Item.itemID);
+
+        Leave();
+        Assert.Equal(J("[{'eslot':'Row0Left','itemID':'','uslot':'" + Slots.Front + "'}]"), Sent(RequestMode.ToogleItemsEquiped)["unequipedItems"].ToString());
+    }
+
+    [Fact]
+    public void InventoryBreaksAnItemIntoItsEssencesAndSendsItOnLeavingTheEssencesTakingTheirNewIds()
+    {
+        SceneInventory inventory = Inventory();
+        GameWorld.ServerDocument("28", J("[{'cid':'itm_ess_01_fire','uid':'ess-9'}]"));
+        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
+        inventory.ButtonClick(InventoryButton.Action.BreakItem);
+        InventoryBreakPopUp.self.ButtonClick(InventoryBreakPopUp.Action.Ok);
+        LootPopup.self.Pop.Hide();
+        Assert.True(GameWorld.RunUntil(() => InventoryItemAssambler.self.FindItemByItemID("itm_ess_01_fire")?.itemCount == 2));
+        Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
+
+        Leave();
+        Assert.Equal("eq-1", Sent(RequestMode.BreakItems)["breakItems"][0]["id"].Value);
+        Assert.True(GameWorld.RunUntil(() => PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_01_fire").Id == "ess-9"));
+    }
+
+    [Fact]
+    public void InventoryUsesAPotionOnTheUnitShown()
+    {
+        SceneInventory inventory = Inventory("", ",{'id':'pot-1','itemId':'itm_pot_hp_01','count':2,'type':'Consumable','skill':{'rate':'UNDEFINED',"
+            + "'actions':[{'type':'Skill','eff':'Restore','sta':'HP','rate':'UNDEFINED','target':'AnySelected','relation':'Friendly','power':{'fix':true,'val':30}}]}}");
+        BattleSlotBase gnome = BattleHandlerGenerator.self.BattleCalc.Slots.AtSlot(Slots.Front);
+        Assert.Equal(50f, gnome.ActiveHealth);
+        inventory.ButtonClick(InventoryButton.Action.ShowItemsCategory2);
+        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
+        inventory.ButtonClick(InventoryButton.Action.UseItem);
+        InventoryUsePopUp.self.ButtonClick(InventoryUsePopUp.Action.Ok);
+        Assert.Equal(80f, gnome.ActiveHealth);
+        Assert.Equal(1, InventoryItemUI.FindByIndex(0).Item.itemCount);
     }
 }
