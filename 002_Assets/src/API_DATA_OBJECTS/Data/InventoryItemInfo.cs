@@ -67,6 +67,9 @@ public class InventoryItemInfo : ItemRef
     public SkillInfo skillInfo { get; set; }
 }
 
+/// <summary>
+/// A list of items as the server sends them (the bag, a loot, a schema's ingredients).
+/// </summary>
 [TypeConverter(typeof(JSONTableConverter<InventoryItemInfoList, InventoryItemInfo>))]
 public class InventoryItemInfoList : DbTable<InventoryItemInfo>
 {

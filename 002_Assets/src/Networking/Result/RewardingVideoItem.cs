@@ -29,6 +29,9 @@ public class RewardingVideoItem : DbBase {
 	}
 }
 
+/// <summary>
+/// The timers of the rewarded videos, one per RewardingVideoType
+/// </summary>
 [TypeConverter(typeof(JSONTableConverter<RewardingVideoItemList, RewardingVideoItem>))]
 public class RewardingVideoItemList : DbTable<RewardingVideoItem> {
 

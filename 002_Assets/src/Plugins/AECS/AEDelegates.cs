@@ -1,3 +1,4 @@
+// The delegate types the AE framework passes its callbacks as.
 using UnityEngine;
 
 namespace AE {

@@ -1,5 +1,8 @@
 using System;
 
+/// <summary>
+/// Helpers over the kinds of assets (ResourcesLoaderType).
+/// </summary>
 public static class ResourcesLoaderTypeHelper
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using System;
 using com.shephertz.app42.paas.sdk.csharp;
 using com.shephertz.app42.paas.sdk.csharp.customcode;
 using com.shephertz.app42.paas.sdk.csharp.storage;
@@ -7,8 +6,8 @@ using SimpleJSON;
 /// <summary>
 /// The game's connection to App42: the custom code service that every SagaRequest runs its server function on,
 /// and the storage service of the game database (the debug tools name the database, "game_db", in each call).
-/// The first request connects it with the app's keys (settings SAGA_APP42_API_KEY and SAGA_APP42_SECRET_KEY) unless
-/// the login graph's Init node connected App42 already.
+/// The first request connects it with the app's keys, as the debug tools do, unless the login graph's Init node
+/// connected App42 already.
 /// </summary>
 public static class Cloud
 {
@@ -35,14 +34,8 @@ public static class Cloud
 			customCodeService = flowgraph.nodes.cloud.App42Cloud.codeService;
 		}
 		if (!IsInitialized())
-			initialize("game_db", Setting("SAGA_APP42_API_KEY", "YOUR_API_KEY"), Setting("SAGA_APP42_SECRET_KEY", "YOUR_SECRET_KEY"));
+			initialize("game_db", "YOUR_API_KEY", "YOUR_SECRET_KEY");
 
 		customCodeService.RunJavaCode(name, jsonBody, callBack);
-	}
-
-	static string Setting(string name, string byDefault)
-	{
-		string value = Environment.GetEnvironmentVariable(name);
-		return string.IsNullOrEmpty(value) ? byDefault : value;
 	}
 }

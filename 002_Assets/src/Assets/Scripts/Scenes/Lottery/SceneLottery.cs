@@ -35,6 +35,9 @@ public class SceneLottery : Chamber
 		}
 	}
 
+	/// <summary>
+	/// The chests of the lottery, one per key kind.
+	/// </summary>
 	[TypeConverter(typeof(JSONTableConverter<ChestList, Chest>))]
 	public class ChestList : DbTable<Chest>
 	{

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 
+// The anchor a link ends at: a sync arriving through it runs its node, and it reads its value from the linked output.
 [Serializable]
 public class InputAnchor : Anchor
 {

@@ -7,6 +7,7 @@ public class GCBalanceItemList : DbTable<GCBalanceItem>
 {
 }
 
+/// One entry of the goblin chest balance.
 [TypeConverter(typeof(JSONClassConverter<GCBalanceItem>))]
 public class GCBalanceItem : DbEntity
 {

@@ -62,8 +62,7 @@ namespace Saga.Security
 
         public override int GetHashCode()
         {
-            string value = Value;
-            return value == null ? 0 : value.GetHashCode();
+            return Value.GetHashCode();
         }
 
         public override string ToString()

@@ -18,6 +18,7 @@ public class PlayerInfo
 	const string KEY_AUTO_SKIP = "player_info_auto_skip";
 	const string KEY_BATTLE_SPEED = "player_info_battle_speed";
 
+	/// <summary>the player's battle settings</summary>
 	public class Settings
 	{
 		public bool autoFight = false;
@@ -80,7 +81,7 @@ public class PlayerInfo
 
 	public float getTimeScale()
 	{
-		return settings.battleSpeed > 0f ? settings.battleSpeed : 1f;
+		return settings.battleSpeed;
 	}
 
 	public void Load()
