@@ -128,7 +128,8 @@ public class BattleStatsCalculator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes the slots' state back into the units: health lost (a persistent stat), alive; units without a slot stay as they are.
+	/// Writes the slots' state back into the units: health lost (a persistent stat), alive, and the lasting debuffs (a trap's) as
+	/// the unit's persistent actions, the ones applyPlayerRemoveDebuffs takes off; units without a slot stay as they are.
 	/// </summary>
 	public void collectUnits(BattleSlots battleSlots, ref UnitInfoList units)
 	{
@@ -141,6 +142,12 @@ public class BattleStatsCalculator : MonoBehaviour
 				unit.Stats.setStatValue(SkillStats.HP, Mathf.Min(0, slot.statsRel.HP));
 				unit.ActualHealth = slot.ActiveHealth;
 				unit.IsAlive = slot.Alive;
+				foreach (Effect eff in slot.effects)
+				{
+					PersistentAction pa = eff.action as PersistentAction;
+					if (eff.effectType == ActionType.Persistent && pa != null && (pa.Type == SkillTypes.DeBuff || pa.Type == SkillTypes.Trap) && !unit.Actions.Contains(pa))
+						unit.Actions.Add(pa);
+				}
 			}
 			collected.Add(unit);
 		}
