@@ -20,11 +20,6 @@ public class PanelPopUpHelper : MonoBehaviour
 
     private bool visible;
 
-    public bool isVisible
-    {
-        get { return visible; }
-    }
-
     private CanvasGroup group
     {
         get { return GetComponent<CanvasGroup>(); }

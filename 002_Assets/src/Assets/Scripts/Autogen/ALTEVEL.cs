@@ -2,7 +2,3 @@
 // called), and older files still import it. PlayerData and Utils are also called with neither namespace imported.
 global using PlayerData = AE.PlayerData;
 global using Utils = AE.Utils;
-
-namespace ALTEVEL
-{
-}

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public enum SoundLayers
 {
-    Music,
     UserInterface,
     Effects,
     BattleSfx,
@@ -73,18 +72,10 @@ public class SoundManager
     public class MusicChannel
     {
         public float volume = 1.0f;
-        public bool paused { get; private set; }
 
         public void pause()
         {
-            paused = true;
             AESoundManager.Instance.PauseMusic(true);
-        }
-
-        public void resume()
-        {
-            paused = false;
-            AESoundManager.Instance.PauseMusic(false);
         }
     }
 }

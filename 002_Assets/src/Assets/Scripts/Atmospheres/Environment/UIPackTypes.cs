@@ -19,7 +19,4 @@ public enum PositioningType
 // The texture quality a UIPack was built for.
 public enum PackQuality
 {
-	Low,
-	Medium,
-	High
 }

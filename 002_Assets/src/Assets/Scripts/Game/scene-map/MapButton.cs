@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using AE;
 
+// The buttons of the map scene (city, squad, quest info, dungeon, teleport, ...): a click hands its action to SceneMap.
 public class MapButton : AE.Button
 {
 	public enum Action
