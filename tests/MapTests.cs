@@ -354,6 +354,23 @@ public class MapTests
     }
 
     [Fact]
+    public void ATrapsLastingDebuffStaysThroughTheSquadRefreshes()
+    {
+        Adventures(Adventure("{'questId':'t10','encounterType':2,'debuff':{'sid':'trp_weak','actions':[{'type':'DeBuff','eff':'Damage','sta':'STR','target':'All','relation':'Hostile','rate':0,'duration':'Realtime','ticks':36000000000,'power':{'fix':true,'val':10}}]}}",
+            "0 0 3 0", "1 0 0 2"));
+        Tap(Tile(1, 0).bt_cover);
+        Assert.True(GameWorld.RunUntil(() => Tile(1, 0).Encounter.status == Saga.Common.QuestStatus.Finished));
+        Engine.Run(130);
+
+        Func<int> lasting = () => BattleHandlerGenerator.self.BattleCalc.Slots[0].effects.Count(e => e.effectType == ActionType.Persistent);
+        Assert.Equal(1, lasting());
+        SceneAdventures.self.UpdateSquadUI();
+        SceneAdventures.self.UpdateSquadUI();
+        Assert.Equal(1, lasting());
+        Assert.Single(SceneAdventures.self.party.units[0].Actions);
+    }
+
+    [Fact]
     public void TheExitOfAClearedDungeonFloorLeadsDownToTheNextFloor()
     {
         Adventures(Dungeon(0, "0 0 3 0", "1 0 3 3 m"));
