@@ -28,9 +28,10 @@ public class RedNotifier : MonoBehaviour
         list.Remove(this);
     }
 
-    // shows the number with a small pop of the badge
+    // shows the badge with the number and a small pop
     public void AnimateNumber(int number)
     {
+        gameObject.SetActive(true);
         label.text = number.ToString();
         Tween.Create(transform, TweenParam.Scale, 0.3f)
             .Range(Vector3.zero, Vector3.one)

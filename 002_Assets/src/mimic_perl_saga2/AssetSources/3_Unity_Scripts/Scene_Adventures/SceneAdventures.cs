@@ -1468,7 +1468,13 @@ public class SceneAdventures: Chamber
 	{
 		PlayerLevelUpPopup.self.Show(() =>
             {
-                if(QuestComplete)
+                if(Ranking.RankChanged())
+                {
+                    Ranking.UpdateRank();
+                    RankUpAnimHandler.Instance.del_OnFinished = rank_up_anim_complete;
+                    RankUpAnimHandler.Instance.Show(Ranking.CurrentRank);
+                }
+                else if(QuestComplete)
                     quest_complete_not_clear();
             });
 	}
