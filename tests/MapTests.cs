@@ -286,6 +286,20 @@ public class MapTests
     }
 
     [Fact]
+    public void TheGoblinChestsBadgeShowsOnceItsTimerRunsOut()
+    {
+        Start(() => GameWorld.ServerDocument("71", J("{'tl':2000}")));
+        List<AETopMenuNotifyItemUI> items = AETopMenu.self.notifyHandler.items;
+        Assert.True(GameWorld.RunUntil(() => items.Count == 4 && items[3].lb_timer.text == "00:00:02"));
+        AETopMenuNotifyItemUI chest = items[3];
+        Assert.False(chest.red.gameObject.activeSelf);
+
+        Assert.True(GameWorld.RunUntil(() => chest.lb_timer.text == ""));
+        Assert.True(chest.red.gameObject.activeSelf);
+        Assert.Equal("1", chest.red.label.text);
+    }
+
+    [Fact]
     public void GoingOnAQuestOfTheChapterLastOpenEntersTheAdventureWithItsFoggedFloor()
     {
         Start(() =>
