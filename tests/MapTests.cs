@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AE;
 using UnityEngine;
@@ -145,6 +146,11 @@ public class MapTests
         foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "inv_full", "floor_cleared", "quest_complete_not_clear" })
             Popup<AEPopup>(id);
         AEPopup descend = Popup<AEPopup>("descend"), received = Popup<AEPopup>("receive_item");
+        PlayerLevelUpPopup levelUp = Popup<PlayerLevelUpPopup>("level_up");
+        for (int i = 0; i < 10; i++)
+            Child<PlayerLevelUpPopupItemUI>(levelUp.scrollView.scrollViewItemSample.transform, "lvl").mat_icon = new Material((Shader)null);
+        Popup<PlayerProfilePopup>("profile").xpBar.foreground.SetSprite("a150");
+        Popup<AEPopupSavePlayerName>("save_name");
         Add<MapIScene>();
         info.bt_temple.action = MapButton.Action.MapQuestTemple;
         info.bt_shop.action = MapButton.Action.MapQuestPotions;
@@ -400,19 +406,35 @@ public class MapTests
     }
 
     [Fact]
-    public void AQuestWhoseMandatoryTilesAreDoneClaimsItsRewardsAndIsCompletedOnLeaving()
+    public void AQuestWhoseMandatoryTilesAreDoneClaimsItsRewardsRanksUpAndIsCompletedOnLeaving()
     {
-        Adventures(Adventure("", "0 0 3 0", "1 0 3 3 m"),
-            () => GameWorld.ServerDocument("11", J("{'rewards':[{'itemId':'itm_sword','count':1,'type':'Equipment'}],'unit':[],'earned_exp':0}")));
+        Adventures(Adventure("", "0 0 3 0", "1 0 3 3 m"), () =>
+        {
+            GameWorld.ServerDocument("11", J("{'rewards':[{'itemId':'itm_sword','count':1,'type':'Equipment'}],'unit':[],'earned_exp':150}"));
+            GameWorld.ServerDocument("1", File.ReadAllText(Path.Combine(GameWorld.ServerData, "1.StatusBarInfo.json"))
+                .Replace("\"level\": 1,", "\"level\": 10,").Replace("\"lvl\": 1,", "\"lvl\": 10,").Replace("\"lvl\": 2,", "\"lvl\": 11,"));
+        });
         Assert.True(Sent(RequestMode.ClaimRewards));
         Assert.True(GameWorld.RunUntil(() => AdventureQuestCompletePopUp.self.pop.Visible));
         Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
 
-        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.LeaveQuestComplete));
+        // its experience takes the level-10 player to level 11: the level-up popup, then the rank-up animation
+        SceneAdventures.self.ButtonClick(AdventuresButton.Action.DismissCompleteQuest);
+        Assert.True(GameWorld.RunUntil(() => PlayerLevelUpPopup.self.pop.Visible));
+        Assert.Equal(11, AETopMenu.self.Info.level);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RankUpAnimHandler>());
+        PlayerLevelUpPopup.self.ButtonClick(PlayerLevelUpPopupButton.Action.Dismiss);
+        Assert.True(GameWorld.RunUntil(() => RankUpAnimHandler.Instance.lb_rank.gameObject.activeSelf));
+        Assert.Equal("2", RankUpAnimHandler.Instance.lb_rank.text);
+        Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("quest_complete_not_clear").Visible));   // the quest goes on once it ends
+
+        SceneAdventures.self.ButtonClick(AdventuresButton.Action.QuestCompleteNotClear_Leave);
         Assert.True(Sent(RequestMode.CompleteQuest));
         Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
         Assert.Equal("reg_01_qst_2", UserPrefs.GetStringByKey(UserPrefsKey.key_last_finished_quest_id));
         Assert.False(UserPrefs.HasKey(UserPrefsKey.key_started_quest_id));
+        Tap(AETopMenuButton.FindByAction(AETopMenuButton.Action.ShowPopupPlayerInfo));
+        Assert.Equal("rank_002", PlayerProfilePopup.self.icon.CurrentSprite.name);
     }
 
     [Fact]
