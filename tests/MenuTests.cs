@@ -359,6 +359,37 @@ public class MenuTests
         Assert.True(tour.bt_players.Active);
     }
 
+    [Fact]
+    public void TournamentRowsShowEachLevelsOwnEncounterStates()
+    {
+        GameWorld.Reset();
+        GameWorld.ServerDocument("67", "{\"status\": 2, \"player\": {\"pid\": \"p1\", \"stm\": 3, \"rank\": 7, \"mla\": 1, \"encs\": ["
+            + "{\"qid\": \"t1\", \"encs\": [{\"qs\": 3, \"lvl\": 1}, {\"qs\": 1, \"lvl\": 1}]}, "
+            + "{\"qid\": \"t2\", \"encs\": [{\"qs\": 1, \"lvl\": 2}, {\"qs\": 1, \"lvl\": 2}]}]}}");
+        Hud();
+        var tour = Inactive<SceneTournament>("tournament");
+        TournamentLevelUI row = Row<TournamentLevelUI>(tour.scrollLevels);
+        Child(row.gameObject, "bt_enc1", typeof(TournamentLevelUIEncButton));
+        Child(row.gameObject, "bt_enc2", typeof(TournamentLevelUIEncButton));
+        row.bt_encs = row.GetComponentsInChildren<TournamentLevelUIEncButton>(true);
+        foreach (TournamentLevelUIEncButton bt in row.bt_encs)
+        {
+            bt.item = row;
+            Engine.AddViewChildren(bt.gameObject, 0);
+        }
+        tour.gameObject.SetActive(true);
+        Chamber.EnterChamber("Tournament");
+        Assert.True(GameWorld.RunUntil(() => tour.Active));
+
+        TournamentLevelUI[] rows = tour.scrollLevels.GetComponentsInChildren<TournamentLevelUI>();
+        Assert.Equal(new[] { "Level : 1", "Level : 2" }, rows.Select(r => r.lb_level.text));
+        Assert.True(rows[0].bt_encs[0].icon_complete.gameObject.activeSelf);     // done, the next one open
+        Assert.Equal(new[] { false, true }, rows[0].bt_encs.Select(b => b.Active));
+        Assert.False(rows[1].bt_encs[0].icon_complete.gameObject.activeSelf);    // above the level reached: locked
+        Assert.Equal(new[] { false, false }, rows[1].bt_encs.Select(b => b.Active));
+        Assert.Same(rows[1], rows[1].bt_encs[1].item);
+    }
+
     static void SavedStep(TutorialStep step)
     {
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)step);

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Object and ScriptableObject: names, Unity's "destroyed equals null", Instantiate (a copy of a
-// hierarchy with its inner references pointed at the copies), Destroy at frame end, DontDestroyOnLoad and the finders.
+// hierarchy, its arrays and lists copied, with its inner references pointed at the copies), Destroy at frame end,
+// DontDestroyOnLoad and the finders.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -220,6 +222,16 @@ namespace UnityEngine
                     object value = f.GetValue(c);
                     if (value is Object o && map.TryGetValue(o, out Object copy))
                         f.SetValue(c, copy);
+                    // an array or list is copied, its elements inside the hierarchy pointed at their copies
+                    else if (value is IList list && (value is Array a ? a.Rank == 1
+                        : value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        list = value is Array ? (IList)((Array)value).Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
+                        for (int i = 0; i < list.Count; i++)
+                            if (list[i] is Object e && map.TryGetValue(e, out Object ec))
+                                list[i] = ec;
+                        f.SetValue(c, list);
+                    }
                     // delegates and runtime event listeners are not serialized, so a copy starts without them
                     else if (value is Delegate)
                         f.SetValue(c, null);
