@@ -337,6 +337,7 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => !MapIScene.self.enabled));
         Assert.False(SceneAdventures.self.Active);
         Assert.Equal("t01", QuestEncounterUI.lastEncounterID);
+        Assert.True(GameWorld.RunUntil(() => SceneBattle.self.transform.Find("battleRootSample(Clone)") != null));   // the bundles reloaded
     }
 
     [Fact]

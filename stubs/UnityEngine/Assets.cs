@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's assets and their loading: Resources (art is a blank placeholder, a text asset is read from
 // the Resources folder beside the program, a prefab is one that Engine.AddPrefab registered, or null), Sprite, Texture, Material, Mesh,
-// AudioClip, TextAsset, AssetBundle and WWW (no network: a download fails with an error). SAGA_RESOURCES points the
+// AudioClip, TextAsset, AssetBundle and WWW (no network: a download fails with an error, a bundle comes from the cache). SAGA_RESOURCES points the
 // Resources folder elsewhere.
 using System;
 using System.Collections.Generic;
@@ -244,7 +244,9 @@ namespace UnityEngine
         }
     }
 
-    // There is no network here: every download ends at once with an error, as an offline device's would.
+    // There is no network here: every download ends at once with an error, as an offline device's would. An asset bundle
+    // (the bundles hold art only) is in the device's cache at the version asked: it is there at once, its assets the
+    // blank placeholders that Resources gives.
     public class WWW : CustomYieldInstruction, IDisposable
     {
         public string url { get; private set; }
@@ -253,7 +255,7 @@ namespace UnityEngine
         public string error { get; private set; }
         public string text { get { return ""; } }
         public byte[] bytes { get { return new byte[0]; } }
-        public AssetBundle assetBundle { get { return null; } }
+        public AssetBundle assetBundle { get; private set; }
         public override bool keepWaiting { get { return false; } }
 
         public WWW(string url)
@@ -264,7 +266,7 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
-            return new WWW(url);
+            return new WWW(url) { error = null, assetBundle = new AssetBundle { name = Path.GetFileName(url) } };
         }
 
         public static string EscapeURL(string s)
