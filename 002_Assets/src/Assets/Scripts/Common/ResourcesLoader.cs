@@ -3,20 +3,21 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Loads an asset of the game by name and kind: from the asset bundle of that kind once it is downloaded
-/// (AssetBundleHolder), else from the resources inside the build (on Android the expansion file, see SceneInit).
+/// Loads an asset of the game by name and kind: from the resources inside the build (on Android the expansion file,
+/// see SceneInit), else from the asset bundle of that kind once it is downloaded (AssetBundleHolder).
 /// </summary>
 public static class ResourcesLoader
 {
 	public static T Load<T>(string name, ResourcesLoaderType type) where T : Object
 	{
-		AssetBundleHolder.AssetBundleHandler bundle = BundleOf(type);
+		T asset = Resources.Load<T>(ResourcePath(name));
+		AssetBundleHolder.AssetBundleHandler bundle = asset == null ? BundleOf(type) : null;
 		if (bundle != null)
 		{
 			return bundle.Load<T>(name);
 		}
 
-		return Resources.Load<T>(ResourcePath(name));
+		return asset;
 	}
 
 	static AssetBundleHolder.AssetBundleHandler BundleOf(ResourcesLoaderType type)
