@@ -7,10 +7,8 @@ using Xunit;
 // every step told through BattleHandler. Randomness is driven through the data (chances of 0 or 1), never seeded.
 public class BattleTests
 {
-    // Balance: stat totals of 100, so a unit's str/dex/int/vit are its stats; 100 STR always blocks, 100 DEX always
-    // evades, 100 INT always crits; 10 VIT gives 100 health and a damage reduction of 25% (50% on a block).
-    static readonly string[] Rows = { "UnitBaseTotalStats", "100", "OptimumTotalStats", "100", "STRtoBlock", "1", "DEXtoEvade", "1",
-        "INTtoCrit", "1", "VITtoHPUnits", "10", "VITtoHPMonsters", "10", "VITtoDR", "0.4" };
+    // The shipped balance at level 1: stat totals of 100, so a unit's str/dex/int/vit are its stats; 200 STR always blocks,
+    // 200 DEX always evades, 200 INT always crits; 50 VIT gives 100 health and a damage reduction of 25% (50% on a block).
 
     // A strike of power 40 on the selected enemy (30 after a 25% reduction).
     const string Strike = "{'type':'Skill','stype':'Strike','eff':'Damage','sta':'HP','rate':'UNDEFINED','target':'Selected','relation':'Enemy','power':{'fix':true,'val':40}}";
@@ -23,7 +21,7 @@ public class BattleTests
 
     static string Entity(string name, string slot, string more, string action)
     {
-        return "{'name':'" + name + "','uid':'" + name + "','slot':'" + slot + "','vit':10" + more + ",'skills':[" + Skill(action) + "]}";
+        return "{'name':'" + name + "','uid':'" + name + "','slot':'" + slot + "','vit':50" + more + ",'skills':[" + Skill(action) + "]}";
     }
 
     static string Unit(string name, string slot, string more = "", string action = Strike)
@@ -51,14 +49,6 @@ public class BattleTests
     static BattleController NewBattle(string units, string monsters)
     {
         GameWorld.Reset();
-        var balance = ScriptableObject.CreateInstance<BalanceAsset>();
-        for (int i = 0; i < Rows.Length; i += 2)
-        {
-            var row = ScriptableObject.CreateInstance<RowAsset>();
-            row.name = Rows[i];
-            row.values.Add(float.Parse(Rows[i + 1], System.Globalization.CultureInfo.InvariantCulture));
-            balance.rows.Add(row);
-        }
         Engine.AddPrefab("monsters/orc/orc", typeof(SkeletonAnimation), typeof(MonsterSkinOptions));
 
         var root = new GameObject("battle");
@@ -146,8 +136,8 @@ public class BattleTests
     [Fact]
     public void DamageIsCutByVitalityHalvedOnABlockDoubledOnACritAndNoneWhenEvadedResistedOrNotProcced()
     {
-        NewBattle(Unit("hero", "Front", ",'int':100") + "," + Unit("mage", "FrontLeft"),
-            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft", ",'str':100") + "," + Monster("bat", "FrontRight", ",'dex':100"));
+        NewBattle(Unit("hero", "Front", ",'int':200") + "," + Unit("mage", "FrontLeft"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft", ",'str':200") + "," + Monster("bat", "FrontRight", ",'dex':200"));
         BattleSlotBase hero = At(Relation.Player, Slots.Front), mage = At(Relation.Player, Slots.FrontLeft);
         BattleSlotBase orc = At(Relation.Enemy, Slots.Front), imp = At(Relation.Enemy, Slots.FrontLeft), bat = At(Relation.Enemy, Slots.FrontRight);
         var heard = new List<(string, float, SkillPerformFlag)>();

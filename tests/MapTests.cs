@@ -82,14 +82,6 @@ public class MapTests
     static void MapScene()
     {
         UILoadPanel.CreateSelf();       // left by the login scene
-        var balance = ScriptableObject.CreateInstance<BalanceAsset>();
-        foreach (string name in new[] { "UnitBaseTotalStats", "VITtoHPUnits", "VITtoDR", "STRtoBlock", "DEXtoEvade", "INTtoCrit" })
-        {
-            var row = ScriptableObject.CreateInstance<RowAsset>();
-            row.name = name;
-            row.values.Add(name.StartsWith("VITtoH") || name.StartsWith("Unit") ? 10f : 100f);
-            balance.rows.Add(row);
-        }
         built.Clear();
         AETopMenu top = Add<AETopMenu>();
         top.notifyHandler.items = new List<AETopMenuNotifyItemUI> { Child<AETopMenuNotifyItemUI>(top.notifyHandler, "item", typeof(GCBehaviour)) };
@@ -164,7 +156,7 @@ public class MapTests
     }
 
     const string Skill = "{'actions':[{}]}";
-    static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','fract':'Unit','vit':50,'hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
+    static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','fract':'Unit','vit':25,'hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
     static readonly string Chapters = J("{'chapters':[{'chapterID':'reg_01','titleID':'ch1','status':2,'chapterType':1,'questsTotal':3,'questsComplete':2,'x':10,'y':10}," +
         "{'chapterID':'reg_02','titleID':'ch2','status':0,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':40,'y':10}]}");
     static readonly string Quests = J("{'quests':[{'qid':'reg_01_qst_main','title':'q0','status':0,'type':2,'topo':1,'x':0,'y':0,'info':{'minLvl':3}}," +

@@ -115,7 +115,7 @@ public class ShopTests
     }
 
     // The sample player signed in, loaded and on the map, whose scene holds the shell the chambers use (top menu,
-    // fast menu, unit info, popups, the battle stats and their balance table). `documents`: server answers by mode.
+    // fast menu, unit info, popups, the battle stats). `documents`: server answers by mode.
     static void City(params string[] documents)
     {
         GameWorld.Reset();
@@ -155,14 +155,6 @@ public class ShopTests
         View<SplashOverlay>("splash");
         View<SceneTournament>("Tournament");
         View<BattleHandlerGenerator>("battle_calc");
-        BalanceAsset balance = ScriptableObject.CreateInstance<BalanceAsset>();
-        foreach (string row in new[] { "UnitBaseTotalStats", "OptimumTotalStats", "VITtoHPUnits", "VITtoHPMonsters", "STRtoBlock", "DEXtoEvade", "INTtoCrit", "VITtoDR" })
-        {
-            RowAsset r = ScriptableObject.CreateInstance<RowAsset>();
-            r.name = row;
-            r.values.Add(row.EndsWith("TotalStats") ? 100f : 1f);
-            balance.rows.Add(r);
-        }
         View<SceneMap>("Map");
         View<MapCityPopup>("city", null, typeof(AEPopup));
         UILoadPanel.CreateSelf();
@@ -562,7 +554,7 @@ public class ShopTests
         for (int u = 0; u < 2; u++)
             units["units"][u]["eq_items"] = JSON.Parse(J("[" + string.Join(",", new[] { "WeaponMelee", "ArmorMetal", "NA", "NA", "NA", "NA" }
                 .Select((t, i) => "{'slot':'" + (EquippmentSlot)(i + 1) + "','etype':'" + t + "','iid':'" + (u + i == 0 ? wields : "") + "'}")) + "]"));
-        units["units"][0]["vit"] = "100";
+        units["units"][0]["vit"] = "50";
         units["units"][0]["stats"] = JSON.Parse(J("[{'sta':'HP','val':-50}]"));
         City("20", units.ToString(), "3", J("{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
             + "'items':[{'itemId':'itm_ess_01_fire','count':2,'type':'Material'}]},{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,"

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// The game balance table: one row (RowAsset, found by its name) per rule, one cell per unit level.
+/// The game balance table: one row (RowAsset, found by its name) per rule, one cell per unit level; shipped as the text
+/// asset "BalanceAsset" of the resources (a JSON object of row name -> cells).
 /// </summary>
 public class BalanceAsset : ScriptableObject
 {
@@ -16,7 +18,17 @@ public class BalanceAsset : ScriptableObject
 		{
 			if (instance == null)
 			{
-				instance = Resources.Load<BalanceAsset>("BalanceAsset");
+				instance = CreateInstance<BalanceAsset>();
+				foreach (KeyValuePair<string, JSONNode> cells in JSON.Parse(Resources.Load<TextAsset>("BalanceAsset").text).AsObject.m_Dict)
+				{
+					RowAsset row = CreateInstance<RowAsset>();
+					row.name = cells.Key;
+					foreach (JSONNode cell in cells.Value.AsArray)
+					{
+						row.values.Add(cell.AsFloat);
+					}
+					instance.rows.Add(row);
+				}
 			}
 			return instance;
 		}
