@@ -332,6 +332,22 @@ public class MapTests
     }
 
     [Fact]
+    public void ANewPlayersMapStartPlaysTheFirstCutsceneWhoseSkipEntersTheFirstTutorialBattle()
+    {
+        Start(() => UserPrefs.RemoveKey(UserPrefsKey.key_tutorial_step));
+        CutSceneHandler handler = null;
+        Assert.True(GameWorld.RunUntil(() => (handler = UnityEngine.Object.FindObjectOfType<CutSceneHandler>()) != null && handler.cutscenes[0].activeSelf));
+        Assert.False(SceneMap.self.Active);
+
+        tk2dUIManager.Instance.Click(handler.cutscenes[0].GetComponent<tk2dUIItem>());
+        Assert.False(handler.cutscenes[0].activeSelf);
+        Assert.Equal(TutorialStep.State_00_Z, TutorialManager.Instance.CurrentStep);
+        Assert.True(SceneBattle.self.Active);
+        Assert.True(Sent(RequestMode.EnterQuest));
+        Assert.True(GameWorld.RunUntil(() => !MapIScene.self.enabled));
+    }
+
+    [Fact]
     public void ATrapTileHurtsTheSquadWithItsDebuff()
     {
         Adventures(Adventure("{'questId':'t10','encounterType':2,'debuff':{'sid':'trp_spikes','actions':[{'eff':'Damage','sta':'HP','target':'All','relation':'Hostile','rate':0,'power':{'fix':true,'val':10}}]}}",

@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 // Scenes and the boot chain (issue 6): boot, scene changes through the loading panel, cutscenes, texts, preferences,
-// resources. A scene is its root object carrying the scene's script; what a scene or prefab holds beyond its plainest
-// form (intro frames, a login graph, a cutscene prefab) is content that the test makes.
+// resources. A scene is its root object carrying the scene's script; what a scene holds beyond its plainest form (intro
+// frames, a login graph) is content that the test makes.
 public class SceneTests
 {
     // A scene of the build: its root carries the scene's script, whose fields `content` sets before it wakes (as a
@@ -54,12 +54,6 @@ public class SceneTests
         });
     }
 
-    // A cutscene prefab that SceneCutscene loads, telling the text of textId (the table has no story texts: any serves)
-    static void AddCutscene(string path, string textId)
-    {
-        Engine.AddPrefab(path, typeof(Canvas), typeof(CutsceneHelper)).GetComponent<CutsceneHelper>().textStringId = textId;
-    }
-
     // The cutscene scene, once it has loaded its cutscene
     static SceneCutscene CutsceneShown()
     {
@@ -97,7 +91,6 @@ public class SceneTests
     public void TheCutsceneNodeChangesSceneThroughTheLoadingPanelAndTheCutsceneSceneGetsItsData()
     {
         GameWorld.Reset();
-        AddCutscene("cutscene2/cutscene2", "lb_no_logged_in");
         Graph graph = ScriptableObject.CreateInstance<Graph>();
         var cutscene = graph.addNode<Cutscene>();
         cutscene.cutsceneName = "cutscene2/cutscene2";
@@ -117,7 +110,7 @@ public class SceneTests
         Assert.False(UILoadPanel.IsVisible);
         Assert.Equal("Map", ((SceneCutscene.SceneCutsceneData)SceneManager.sharedManager.userData).nextSceneName);
         Assert.Equal("cutscene2(Clone)", scene.cutscene.name);
-        Assert.Equal("Not logged in", scene.cutsceneText.text.text);
+        Assert.Equal(LocalLang.findTextWithStringId("txt_cutscene_02"), scene.cutsceneText.text.text);
     }
 
     [Fact]
@@ -125,14 +118,13 @@ public class SceneTests
     {
         GameWorld.Reset();
         AddBuildScenes();
-        AddCutscene("cutscene1/cutscene1", "txt_tip_01");
         GameWorld.Scene();
         var battle = new BattleInfo { SubQuestId = "tutor_encounter_01" };
         SceneManager.sharedManager.changeSceneAsyncEx(SceneIDs.PVE, battle);
         PanelFadedIn();
         Assert.True(GameWorld.RunUntil(() => CutsceneShown() != null, 20));
         SceneCutscene scene = CutsceneShown();
-        Assert.Equal(LocalLang.findTextWithStringId("txt_tip_01"), scene.cutsceneText.text.text);
+        Assert.Equal("The dead walk again in the north, and the old kingdom calls on its last heroes.", scene.cutsceneText.text.text);
 
         scene.cutsceneText.skipToNextLine();     // the last line goes
         Assert.Equal("", scene.cutsceneText.text.text);

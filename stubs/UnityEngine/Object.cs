@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object and ScriptableObject: names, Unity's "destroyed equals null", Instantiate (a copy of a
-// hierarchy with its inner references pointed at the copies), Destroy at frame end, DontDestroyOnLoad and the finders.
+// hierarchy with its inner references, in fields and arrays, pointed at the copies), Destroy at frame end, DontDestroyOnLoad and the finders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,6 +220,14 @@ namespace UnityEngine
                     object value = f.GetValue(c);
                     if (value is Object o && map.TryGetValue(o, out Object copy))
                         f.SetValue(c, copy);
+                    else if (value is Object[] array)       // an array of references: a copy of its own, pointed at the copies
+                    {
+                        var copies = (Object[])array.Clone();
+                        for (int i = 0; i < copies.Length; i++)
+                            if (copies[i] != null && map.TryGetValue(copies[i], out Object item))
+                                copies[i] = item;
+                        f.SetValue(c, copies);
+                    }
                     // delegates and runtime event listeners are not serialized, so a copy starts without them
                     else if (value is Delegate)
                         f.SetValue(c, null);

@@ -28,12 +28,28 @@ public static class GamePrefabs
 		"blacksmith_craft_anim", new[] { typeof(BlacksmithCraftAnimation) },
 		"temple_animation", new[] { typeof(TempleAnimation) },
 		"ToolTip", new[] { typeof(Tooltip) },
+		"cutscene1/cutscene1", new[] { typeof(Canvas), typeof(CutsceneHelper) },
+		"cutscene2/cutscene2", new[] { typeof(Canvas), typeof(CutsceneHelper) },
+		"cutscene3/cutscene3", new[] { typeof(Canvas), typeof(CutsceneHelper) },
 	};
 
 	public static void Register()
 	{
 		for (int i = 0; i < prefabs.Length; i += 2)
 			Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]);
+		// the tutorial's cutscenes tell their texts; the map's five are blank, each ended by its skip button (CutSceneSkip)
+		for (int i = 1; i <= 3; i++)
+			Resources.Load<CutsceneHelper>("cutscene" + i + "/cutscene" + i).textStringId = "txt_cutscene_0" + i;
+		CutSceneHandler cutSceneHandler = Resources.Load<CutSceneHandler>("CutSceneHandler");
+		cutSceneHandler.cutscenes = new GameObject[5];
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject cutscene = cutSceneHandler.cutscenes[i] = new GameObject("CutScene" + (i + 1));
+			cutscene.transform.SetParent(cutSceneHandler.transform, false);
+			cutscene.SetActive(false);
+			cutscene.AddComponent<tk2dUIItem>();
+			cutscene.AddComponent<CutSceneSkip>();
+		}
 
 		// the loading panel's hint and progress bar fade with animators of their own (UILoadPanel.showOnExit)
 		UILoadPanel loadPanel = Resources.Load<UILoadPanel>("_load-panel");
