@@ -74,6 +74,14 @@ public class BattleTests
         bars.monsterBar.AddComponent<RectTransform>();
         bars.baloon.gameObject.AddComponent<RectTransform>();
         bars.groupIsCharged.AddComponent<RendererOptionsAll>();
+        GameObject icon = Engine.AddPrefab("battle/effect-icon", typeof(EffectHelper));
+        icon.GetComponent<EffectHelper>().spriteWithMask.gameObject.AddComponent<UnityEngine.UI.Image>();
+        view.effectsHelper.prefab = bars.effectsHelper.prefab = icon;
+        var panel = new GameObject("panel");
+        panel.transform.SetParent(root.transform, false);
+        battle.battlePanel = panel.AddComponent<BattlePanel>();
+        Engine.AddViewChildren(panel, 0);
+        battle.battlePanel.animationVictory.gameObject.SetActive(false);
         battle.friendlyUnitsSlots = Places(root, "unit", 4);
         battle.hostileUnitsSlots = Places(root, "enemy", 4);
         battle.hostileMonstersSlots = Places(root, "monster", 5);
@@ -182,6 +190,7 @@ public class BattleTests
         Apply(hero, orc, Strike.Replace("Strike", "Curse").Replace("'power'", "'duration':'TwoTurns','power'"));
         Assert.Equal(100f, orc.ActiveHealth);
         Assert.Single(orc.effects);
+        Assert.Single(orc.AsMonster.helper.effectsHelper.items);
 
         var health = new List<float>();
         for (int turn = 0; turn < 3; turn++)

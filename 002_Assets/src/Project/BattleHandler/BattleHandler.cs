@@ -104,6 +104,8 @@ public class BattleHandler : MonoBehaviour
         }
     }
 
+    public void callBattleStarted(Relation turn) { if (OnBattleStarted != null) OnBattleStarted(turn); }
+    public void callTurnStarted(Relation turn) { if (OnTurnStarted != null) OnTurnStarted(turn); }
     public void callTurnEnded(Relation turn) { if (OnTurnEnded != null) OnTurnEnded(turn); }
     public void callTurnSkipped(Relation turn) { if (OnTurnSkipped != null) OnTurnSkipped(turn); }
     public void callTurnTimeOut(Relation turn) { if (OnTurnTimeOut != null) OnTurnTimeOut(turn); }

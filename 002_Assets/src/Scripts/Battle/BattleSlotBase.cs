@@ -2536,6 +2536,7 @@ public class BattleSlotBase : MonoBehaviour, IPointerDownHandler,
                     effect = effects.addEffect(action, casterRelation, casterFraction, casterLevel, this, effType);
                 }
                 effect.owner = this;
+                addEffect(effect);
                 effect.isConditional = _isConditional;
                 effect.performed = false;
 

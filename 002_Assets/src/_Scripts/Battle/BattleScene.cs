@@ -222,7 +222,7 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 	{
 		BattleController.Instance.battlePanel.setTurn(Relation.Self);
 		NotifyBattleUnitDataList notifyBattleUnitDataList = new NotifyBattleUnitDataList();
-		BattleSlots allySlots = BattleController.Instance.AllSlots.WithRelation(Relation.Ally);
+		BattleSlots allySlots = BattleController.Instance.AllSlots.AllNotEmpty().WithRelation(Relation.Ally);
 		foreach (BattleSlotBase unitData in allySlots)
 		{
 			PersistentStatList persistentStatList = new PersistentStatList();
@@ -244,7 +244,7 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 		BattleController.Instance.battle.GemsGained = 0;
 		BattleController.Instance.battle.Experience = 0f;
 		BattleController.Instance.battle.ItemsGained = new InventoryItemInfoList();
-		BattleSlots hostileSlots = BattleController.Instance.AllSlots.WithRelation(Relation.Hostile);
+		BattleSlots hostileSlots = BattleController.Instance.AllSlots.AllNotEmpty().WithRelation(Relation.Hostile);
 		foreach (BattleSlotBase current2 in hostileSlots)
 		{
 			foreach (InventoryItemInfo current3 in current2.Entity.Rewards)

@@ -142,10 +142,11 @@ public class BattleController : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        
+        BattleHandler.Instance.OnSkillPerformed += OnSkillPerformed;
     }
 
     void OnDestroy() {
+        BattleHandler.Instance.OnSkillPerformed -= OnSkillPerformed;
         Instance = null;
     }
 
@@ -438,6 +439,7 @@ public class BattleController : MonoBehaviour {
 
     public void ChangeTurn() {
         EndTurn();
+        Turn = Turn == Relation.PLAYER ? Relation.ENEMY : Relation.PLAYER;
         BeginTurn();
     }
 
@@ -464,7 +466,52 @@ public class BattleController : MonoBehaviour {
         unit.setActualCooldown(cooldown);
     }
 
+    // the side's units that have not acted yet this turn, and the one acting by itself
+    BattleSlots turnCasters = new BattleSlots();
+    BattleSlotBase turnCaster;
+
     public void BeginTurn() {
+        timeSinceTurnChanged = 0f;
+        turnCasters = AllSlots.AllNotEmptyAndAlive().WithRelation(Turn);
+        foreach (var unit in turnCasters) {
+            unit.updateTurns();
+        }
+
+        if (isGamePaused) {
+            isGamePaused = false;
+            battlePanel.panelChargeBar.resetActualChargeCount(AllSlots.AllNotEmptyAndAlive().WithRelation(Relation.ENEMY));
+            BattleHandler.Instance.callBattleStarted(Turn);
+        }
+
+        BattleHandler.Instance.callTurnStarted(Turn);
+
+        if (Turn == Relation.ENEMY && battlePanel.panelChargeBar.decreaseChargeCooldown(turnCasters.Count)) {
+            battlePanel.panelChargeBar.chargeNextMonster(turnCasters);
+        }
+
+        if (Turn == Relation.ENEMY || PlayerInfo.sharedInstance.settings.autoFight) {
+            performNextSkill();
+        }
+    }
+
+    // the next unit of the side that can act does so by the monsters' choosers; none left, the turn passes
+    void performNextSkill() {
+        turnCaster = turnCasters.FindCaster(Turn);
+        if (turnCaster == null) {
+            ChangeTurn();
+            return;
+        }
+
+        turnCasters.Remove(turnCaster);
+        BattleSlotBase selected = null;
+        var targets = AllSlots.FindAffectedTargetsForAMonster(turnCaster, turnCaster.ActiveSkill, ref selected);
+        turnCaster.performSkill(turnCaster.ActiveSkill, targets, selected);
+    }
+
+    void OnSkillPerformed(BattleSlotBase caster, BattleSlotBase target, SkillInfo skill) {
+        if (caster == turnCaster) {
+            performNextSkill();
+        }
     }
 
     public void ReBeginTurnByMonsters() {

@@ -50,7 +50,7 @@ namespace flowgraph.nodes.saga.cloud
 		private NotifyBattleData createNotifyData()
 		{
 			NotifyBattleUnitDataList unitDataList = new NotifyBattleUnitDataList();
-			BattleSlots slots = BattleController.Instance.AllSlots.WithRelation(Relation.Ally);
+			BattleSlots slots = BattleController.Instance.AllSlots.AllNotEmpty().WithRelation(Relation.Ally);
 			foreach (BattleSlotBase s in slots)
 			{
 				PersistentStatList statList = new PersistentStatList();

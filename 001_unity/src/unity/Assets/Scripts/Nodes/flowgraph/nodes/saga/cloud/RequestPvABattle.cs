@@ -19,6 +19,7 @@ namespace flowgraph.nodes.saga.cloud
 		{
 
 			base.start();
+			RequestBattlePvA.New(PlayerInfo.sharedInstance.playerId, getInputString("playerId"), OnRequestFinished);
 		}
 
 		private void OnRequestFinished(SagaRequest request)
@@ -32,6 +33,7 @@ namespace flowgraph.nodes.saga.cloud
 				}
 				else
 				{
+					setValue("battleInfo", ((RequestBattlePvA)request).Result.battleInfo);
 					SyncVia("OnFinished");
 				}
 			}

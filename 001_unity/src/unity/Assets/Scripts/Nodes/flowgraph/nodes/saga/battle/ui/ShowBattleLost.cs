@@ -9,5 +9,9 @@ namespace flowgraph.nodes.saga.battle.ui
 	[FlowgraphOutput("OnOk", AnchorType.Default)]
 	public class ShowBattleLost : Node
 	{
+		public void Sync()
+		{
+			BattleController.Instance.battlePanel.showDefeat(() => SyncVia("OnOk"));
+		}
 	}
 }

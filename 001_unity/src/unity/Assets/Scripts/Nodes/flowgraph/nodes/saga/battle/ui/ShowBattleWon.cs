@@ -8,6 +8,9 @@ namespace flowgraph.nodes.saga.battle.ui
 	[FlowgraphOutput("OnClose", AnchorType.Default)]
 	public class ShowBattleWon : Node
 	{
-
+		public void Sync()
+		{
+			BattleController.Instance.battlePanel.showVictory(() => SyncVia("OnClose"));
+		}
 	}
 }
