@@ -1,5 +1,10 @@
 using System.Collections.Generic;
 using Saga.Common;
+using SagaServer;
+using flowgraph.nodes.common;
+using flowgraph.nodes.saga.battle.ui;
+using flowgraph.nodes.saga.cloud;
+using flowgraph.nodes.text;
 using UnityEngine;
 using Xunit;
 
@@ -149,6 +154,58 @@ public class BattleTests
         GameWorld.RunUntil(() => died.Count > 0, 60);
         Assert.Equal(new[] { "orc" }, died);
         Assert.True(At(Relation.Enemy, Slots.FrontLeft).Alive);
+    }
+
+    [Fact]
+    public void TheChangeTurnButtonPassesTheTurnEachLivingMonsterStrikesAUnitOfTheSquadAndTheTurnComesBack()
+    {
+        BattleController battle = NewBattle(Unit("hero", "Front", "", Strike.Replace("40", "400")) + "," + Unit("mage", "FrontLeft"),
+            Monster("orc", "Front") + "," + Monster("imp", "FrontLeft") + "," + Monster("bat", "FrontRight"));
+        var turns = new List<Relation>();
+        var strikes = new List<string>();
+        BattleHandler.Instance.OnTurnStarted += turn => turns.Add(turn);
+        BattleHandler.Instance.OnSkillPerformed += (c, t, s) => strikes.Add(c.Entity.Name + ">" + t.Entity.Name);
+        battle.gameObject.SendMessage("OnMonstersPlaced");
+        Perform(At(Relation.Player, Slots.Front), At(Relation.Enemy, Slots.FrontRight));
+
+        battle.ChangeTurn();
+        Assert.True(GameWorld.RunUntil(() => turns.Count == 3, 600));
+        Assert.Equal(new[] { Relation.Player, Relation.Enemy, Relation.Player }, turns);
+        Assert.Equal(Relation.Player, battle.Turn);
+        List<string> monsters = strikes.GetRange(1, strikes.Count - 1);
+        monsters.Sort();
+        Assert.Equal("hero>bat", strikes[0]);
+        Assert.Matches("^imp>(hero|mage),orc>(hero|mage)$", string.Join(",", monsters));
+        Assert.Equal(140f, At(Relation.Player, Slots.Front).ActiveHealth + At(Relation.Player, Slots.FrontLeft).ActiveHealth);
+    }
+
+    [Fact]
+    public void WithASquadOfTwoTheWonReportIsSentAndTheVictoryPanelShowsUntilItsNextGoesOn()
+    {
+        BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("mage", "FrontLeft"), Monster("orc", "Front"));
+        GameWorld.Scene();
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var report = graph.addNode<RequestBattleWonWithData>();
+        var won = graph.addNode<ShowBattleWon>();
+        var next = graph.addNode<Format>();
+        next.format = "left";
+        graph.addNode<Start>().Link(report, "Sync", "Sync");
+        report.Link(won, "OnFinished", "Sync");
+        won.Link(next, "OnClose", "Sync");
+        int calls = GameServer.Calls.Count;
+
+        graph.startGraph("Sync");
+        GameObject victory = battle.battlePanel.animationVictory.gameObject;
+        Assert.True(GameWorld.RunUntil(() => victory.activeSelf));
+        SimpleJSON.JSONClass sent = GameServer.Calls[calls].Value;
+        Assert.Equal("10", sent["mode"].Value);
+        Assert.Equal("hero,mage", sent["notifyBattle"]["units"][0]["uid"].Value + "," + sent["notifyBattle"]["units"][1]["uid"].Value);
+        Assert.Equal(2, sent["notifyBattle"]["units"].Count);
+        Assert.Null(next.getValue("Value"));
+
+        battle.battlePanel.animationVictory.hide();     // its Next (the panel's button calls hide)
+        Assert.False(victory.activeSelf);
+        Assert.Equal("left", next.getValue("Value"));
     }
 
     [Fact]

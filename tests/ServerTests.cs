@@ -3,6 +3,7 @@ using System.Threading;
 using AE;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
+using flowgraph.nodes.saga.cloud;
 using flowgraph.nodes.saga.data;
 using SagaServer;
 using UnityEngine;
@@ -162,5 +163,27 @@ public class ServerTests
         Assert.True(GameWorld.RunUntil(() => panel.panelNetworkError.gameObject.activeSelf));
         Assert.Equal(LocalLang.findTextWithStringId("txt_msg_request_restart"), panel.panelNetworkError.textDescription.text);
         Assert.False(panel.panelNetworkError.buttonRetry.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APvABattleNodeSendsThePlayerAndTheRivalAndOutputsTheBattleInfoTheServerAnswers()
+    {
+        GameWorld.Reset();
+        GameWorld.Scene();
+        GameWorld.ServerDocument("requestBattlePvA", "{'battleInfo':{'playerUnits':[{'name':'rival','slot':'Front'}]}}".Replace('\'', '"'));
+        PlayerInfo.sharedInstance.playerId = "p42";
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var rival = graph.addNode<StringMy>();
+        rival.value = "p7";
+        var pva = graph.addNode<RequestPvABattle>();
+        rival.Link(pva, "Value", "playerId");
+        graph.addNode<Start>().Link(pva, "Sync", "Sync");
+        int calls = GameServer.Calls.Count;
+
+        graph.startGraph("Sync");
+        Assert.True(GameWorld.RunUntil(() => pva.getValue("battleInfo") != null));
+        var sent = GameServer.Calls[calls];
+        Assert.Equal("requestBattlePvA p42 p7", sent.Key + " " + sent.Value["pid0"].Value + " " + sent.Value["pid1"].Value);
+        Assert.Equal("rival", ((BattleInfo)pva.getValue("battleInfo")).PlayerUnits[0].Name.ToString());
     }
 }

@@ -494,11 +494,12 @@ public class BattleController : MonoBehaviour {
         }
     }
 
-    // the next unit of the side that can act does so by the monsters' choosers; none left, the turn passes
+    // the next unit of the side that can act does so by the monsters' choosers; none left, the turn passes (on the next
+    // frame: with auto fight on and no side able to act, turns do not pass within one another)
     void performNextSkill() {
         turnCaster = turnCasters.FindCaster(Turn);
         if (turnCaster == null) {
-            ChangeTurn();
+            Invoke("ChangeTurn", 0f);
             return;
         }
 
