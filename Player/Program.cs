@@ -1,22 +1,23 @@
 // The start, doing Unity's part: registers the build's scene list and the game's prefabs, loads scene 0 or the scene
 // named on the command line, and runs the frame loop for the frames asked.   dotnet run --project Player [scene] [frames]
-// A scene is its root objects, each carrying one of the scene's scripts in its plainest form (Engine.AddViewChildren);
-// there is no other scene content.
+// A scene is its root objects, each carrying one of the scene's scripts in its plainest form (Engine.AddViewChildren),
+// dressed with what its widgets need (GamePrefabs.Dress) and the few parts below; there is no other scene content.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
-    // build settings: scene name, then its root objects: a script, or the scripts that one object carries
+    // build settings: scene name, then its root objects: a script, the scripts that one object carries, or an empty object's name
     static readonly object[][] Scenes =
     {
         new object[] { "Init", typeof(SceneInit) },
         new object[] { "scene_intro", typeof(SceneIntro) },
         new object[] { "Login", typeof(LoginScene) },
-        new object[] { "Map", typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
+        new object[] { "Map", "ROOT", typeof(IScene), typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
             typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
             typeof(SplashOverlay), typeof(SceneBattle), typeof(BattleHandlerGenerator), typeof(EventSystemHelper),
-            new[] { typeof(AEPopup), typeof(MapCityPopup) }, new[] { typeof(AEPopup), typeof(StaminaRefillPopup) },
+            new[] { typeof(AEPopup), typeof(MapCityPopup) }, new[] { typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -25,31 +26,79 @@ static class Program
         new object[] { "scene_cutscene", typeof(SceneCutscene) },
     };
 
-    static int Main(string[] args)
+    // the parts a root's scripts find beyond their fields
+    static readonly Dictionary<Type, Action<GameObject>> Parts = new Dictionary<Type, Action<GameObject>>
     {
-        GamePrefabs.Register();
-        int index = 0;
-        for (int i = 0; i < Scenes.Length; i++)
-        {
-            object[] scene = Scenes[i];
-            if (args.Length > 0 && args[0] == (string)scene[0])
-                index = i;
+        // one blank frame for the intro to show
+        { typeof(SceneIntro), go => { go.GetComponent<SceneIntro>().frames = new[] { GamePrefabs.Child(go, "frame").AddComponent<CanvasGroup>() }; go.GetComponent<SceneIntro>().timePerFrame = 1f; } },
+        { typeof(AETopMenu), go =>
+            {
+                AETopMenu top = go.GetComponent<AETopMenu>();
+                top.bt_back.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.Back;
+                // one notification row, copied for the others (the goblin chest's row keeps its timer)
+                GameObject item = GamePrefabs.Child(top.notifyHandler.gameObject, "item");
+                item.AddComponent<GCBehaviour>();
+                top.notifyHandler.items.Add(item.AddComponent<AETopMenuNotifyItemUI>());
+                item.GetComponent<AETopMenuNotifyItemUI>().handler = top.notifyHandler;
+                Engine.AddViewChildren(item, 0);
+            } },
+        { typeof(FastMenu), go =>
+            {
+                GameObject bt = GamePrefabs.Row<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
+                GamePrefabs.Child(bt, "icon").AddComponent<tk2dSprite>();
+                GamePrefabs.Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
+            } },
+        // the floor's tile sample (copied for each tile): its cover points back at it
+        { typeof(SceneAdventures), go =>
+            {
+                QuestEncounterUI tile = go.GetComponent<SceneAdventures>().encounterSample;
+                UnityEngine.Object.DestroyImmediate(tile.bt_cover.encUI.gameObject);
+                tile.bt_cover.encUI = tile;
+                tile.gameObject.SetActive(false);
+            } },
+        { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
+        // the battle root, a prefab: its own handler first, then what wakes from it (BattleScene finds the handler and controller)
+        { typeof(SceneBattle), go =>
+            {
+                GameObject battle = Engine.AddPrefab("battleRoot", typeof(Camera), typeof(BattleHandler), typeof(BattleController), typeof(BattleScene));
+                BattlePrefabHelper helper = battle.AddComponent<BattlePrefabHelper>();
+                helper.battleCamera = battle.GetComponent<Camera>();
+                helper.battleIScene = battle.GetComponent<BattleScene>();
+                GamePrefabs.Dress(battle);
+                go.GetComponent<SceneBattle>().battleRootSample = battle;
+            } },
+    };
+
+    // Registers the build's scene list (Engine.AddScene).
+    public static void AddScenes()
+    {
+        foreach (object[] scene in Scenes)
             Engine.AddScene((string)scene[0], () =>
             {
                 for (int s = 1; s < scene.Length; s++)
                 {
                     // its fields are set before it wakes, as a scene's are when Unity loads it
-                    Type[] scripts = scene[s] as Type[] ?? new[] { (Type)scene[s] };
-                    var root = new GameObject(scripts[scripts.Length - 1].Name);
+                    Type[] scripts = scene[s] as Type[] ?? (scene[s] is Type ? new[] { (Type)scene[s] } : new Type[0]);
+                    var root = new GameObject(scene[s] as string ?? scripts[scripts.Length - 1].Name);
                     root.SetActive(false);
                     foreach (Type script in scripts)
                         root.AddComponent(script);
                     Engine.AddViewChildren(root, 0);
+                    foreach (Type script in scripts)
+                        if (Parts.ContainsKey(script))
+                            Parts[script](root);
+                    GamePrefabs.Dress(root);
                     root.SetActive(true);
                 }
             });
-        }
-        if (args.Length > 0 && args[0] != (string)Scenes[index][0])
+    }
+
+    static int Main(string[] args)
+    {
+        GamePrefabs.Register();
+        AddScenes();
+        int index = args.Length > 0 ? Array.FindIndex(Scenes, scene => args[0] == (string)scene[0]) : 0;
+        if (index < 0)
         {
             Console.Error.WriteLine("no scene '" + args[0] + "' in the build settings");
             return 1;

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The prefabs that the code loads by name (Resources.Load, ResourcesLoader), in their plainest working form: an object
-/// carrying the scripts, with one child object for each object their fields point at (Engine.AddPrefab). The start
-/// and the tests register them, as Unity serves the project's Resources folder.
+/// carrying the scripts, with one child object for each object their fields point at (Engine.AddPrefab), dressed with
+/// the parts that the widgets among them need (Dress). The start and the tests register them, as Unity serves the
+/// project's Resources folder; the start dresses its scenes' objects the same way.
 /// </summary>
 public static class GamePrefabs
 {
@@ -21,7 +23,7 @@ public static class GamePrefabs
 		"PopUp-FullLoading+Camera", new[] { typeof(AELoadingScreenFull) },
 		"OpenIABEventManager", new[] { typeof(BuyPremiumPopUp) },
 		"CutSceneHandler", new[] { typeof(CutSceneHandler) },
-		"PopUp-LotteryLoot", new[] { typeof(LotteryPopupLoot) },
+		"PopUp-LotteryLoot", new[] { typeof(AEPopup), typeof(LotteryPopupLoot) },
 		"PortalAnim", new[] { typeof(TeleportAnimHandler) },
 		"LevelUpAnim", new[] { typeof(LevelUpAnimHandler) },
 		"LotteryChestAnims", new[] { typeof(LotteryChestAnimHandler), typeof(BoxCollider2D) },
@@ -33,7 +35,8 @@ public static class GamePrefabs
 	public static void Register()
 	{
 		for (int i = 0; i < prefabs.Length; i += 2)
-			Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]);
+			Dress(Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]));
+		Row<LotteryPopupLootItemUI>(Resources.Load<LotteryPopupLoot>("PopUp-LotteryLoot").scroll);
 
 		// the loading panel's hint and progress bar fade with animators of their own (UILoadPanel.showOnExit)
 		UILoadPanel loadPanel = Resources.Load<UILoadPanel>("_load-panel");
@@ -44,6 +47,79 @@ public static class GamePrefabs
 		UIErrorPanel requestPanel = Resources.Load<GameObject>("_SagaRequestComponent").GetComponent<UIErrorPanel>();
 		requestPanel.panelNetworkError.gameObject.SetActive(false);
 		requestPanel.panelNetworkUpdate.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// What a prefab or a scene object carries beside its scripts' fields, for the widgets among them to wake: a scroll
+	/// view's layout (room for every row), touch item, collider and content; a popup's background (sprite, collider,
+	/// touch item) with the rest of the popup in its content; a drop-down list's collider; a bar's fill.
+	/// </summary>
+	public static void Dress(GameObject root)
+	{
+		foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
+		{
+			if (s.GetComponent<tk2dUILayout>() == null)
+			{
+				tk2dUILayout layout = s.gameObject.AddComponent<tk2dUILayout>();
+				layout.bMin = new Vector3(-50, -50, 0);
+				layout.bMax = new Vector3(50, 50, 0);
+			}
+			Add<tk2dUIItem>(s.gameObject);
+			Add<BoxCollider2D>(s.gameObject);
+			tk2dUIScrollableArea area = s.GetComponent<tk2dUIScrollableArea>();
+			area.contentContainer = area.contentContainer ?? Child(s.gameObject, "content");
+		}
+		foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
+		{
+			foreach (Transform part in p.transform.Cast<Transform>().ToArray())
+				if (part.gameObject != p.backgroud && part != p.content)
+					part.SetParent(p.content, false);
+			Add<tk2dSprite>(p.backgroud);
+			Add<BoxCollider2D>(p.backgroud);
+			Add<tk2dUIItem>(p.backgroud);
+		}
+		foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
+			Add<BoxCollider2D>(d.gameObject);
+		foreach (HPBarHandler h in root.GetComponentsInChildren<HPBarHandler>(true))
+			h.fill = h.fill ?? Child(h.gameObject, "fill").transform;
+		foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
+			if (b.foreground != null)
+				b.foreground.SetSprite("bar");
+	}
+
+	/// <summary>
+	/// The sample row of a scroll view, carrying the row's script T in its plainest form, dressed.
+	/// </summary>
+	public static T Row<T>(AEScrollViewHandler scroll) where T : Component
+	{
+		T row = Add<T>(scroll.scrollViewItemSample);
+		Engine.AddViewChildren(row.gameObject, 0);
+		Dress(row.gameObject);
+		return row;
+	}
+
+	/// <summary>
+	/// The object at path under parent, made where missing.
+	/// </summary>
+	public static GameObject Child(GameObject parent, string path)
+	{
+		Transform t = parent.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform c = t.Find(name);
+			if (c == null)
+			{
+				c = new GameObject(name).transform;
+				c.SetParent(t, false);
+			}
+			t = c;
+		}
+		return t.gameObject;
+	}
+
+	static T Add<T>(GameObject go) where T : Component
+	{
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 }
 

@@ -1,14 +1,16 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// The buttons of the top menu: the player's profile, the premium store (gems) and the stamina refill.
+// The buttons of the top menu: the player's profile, the premium store (gems), the stamina refill and back (leaves the
+// screen as it says, AETopMenu.OnLeaveSceneDelegated, or for the last one).
 public class AETopMenuButton : AE.Button
 {
     public enum Action
     {
         ShowPopupPlayerInfo,
         ShowPopupPremiumCurrency,
-        ShowPopupStaminaRefill
+        ShowPopupStaminaRefill,
+        Back
     }
 
     public Action action;
@@ -42,6 +44,12 @@ public class AETopMenuButton : AE.Button
                 break;
             case Action.ShowPopupStaminaRefill:
                 AETopMenuStamina.RefillStaminaRequest();
+                break;
+            case Action.Back:
+                if (AETopMenu.OnLeaveSceneDelegated != null)
+                    AETopMenu.OnLeaveSceneDelegated();
+                else
+                    AE.Utils.LoadLastLevel();
                 break;
         }
     }
