@@ -7,6 +7,7 @@ using Saga.Common;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static GamePrefabs;
 
 // Issue 10: the chambers of the city (jobs E1-E11), entered from the map and left for it, as the player does.
 public class ShopTests
@@ -43,61 +44,6 @@ public class ShopTests
         return c;
     }
 
-    // The sample row of a scroll view carries the row's script.
-    static T Cell<T>(AEScrollViewHandler scroll) where T : Component
-    {
-        return Part<T>(scroll.scrollViewItemSample, null);
-    }
-
-    // What the prefabs carry beside the scripts' fields: scroll views' layout, touch item, collider and content, popups'
-    // background, drop-down lists' collider, bars' fill.
-    static void Dress(GameObject root)
-    {
-        foreach (AEScrollViewHandler s in root.GetComponentsInChildren<AEScrollViewHandler>(true))
-        {
-            Add<tk2dUILayout>(s.gameObject);
-            Add<tk2dUIItem>(s.gameObject);
-            Add<BoxCollider2D>(s.gameObject);
-            tk2dUIScrollableArea area = s.GetComponent<tk2dUIScrollableArea>();
-            area.contentContainer = area.contentContainer ?? Child(s.gameObject, "content");
-        }
-        foreach (AEPopup p in root.GetComponentsInChildren<AEPopup>(true))
-        {
-            Add<tk2dSprite>(p.backgroud);
-            Add<BoxCollider2D>(p.backgroud);
-            Add<tk2dUIItem>(p.backgroud);
-        }
-        foreach (AEDropDownList d in root.GetComponentsInChildren<AEDropDownList>(true))
-            Add<BoxCollider2D>(d.gameObject);
-        foreach (HPBarHandler h in root.GetComponentsInChildren<HPBarHandler>(true))
-            h.fill = h.fill ?? Child(h.gameObject, "fill").transform;
-        foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
-            if (b.foreground != null)
-                b.foreground.SetSprite("bar");
-    }
-
-    static T Add<T>(GameObject go) where T : Component
-    {
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    // The object at `path` under `parent` (made where missing).
-    static GameObject Child(GameObject parent, string path)
-    {
-        Transform t = parent.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform c = t.Find(name);
-            if (c == null)
-            {
-                c = new GameObject(name).transform;
-                c.SetParent(t, false);
-            }
-            t = c;
-        }
-        return t.gameObject;
-    }
-
     // Labels with an icon under each (the essence counters).
     static TMPro.TextMeshPro[] Labels(GameObject parent, string name, int count)
     {
@@ -126,8 +72,7 @@ public class ShopTests
         Utils.sceneBackStack.Clear();
         GameWorld.Scene();
         GameObject store = Resources.Load<GameObject>("OpenIABEventManager");
-        Dress(store);
-        Cell<BuyPremiumPopupItem>(store.GetComponent<BuyPremiumPopUp>().scrollView);
+        Row<BuyPremiumPopupItem>(store.GetComponent<BuyPremiumPopUp>().scrollView);
         store.GetComponent<BuyPremiumPopUp>().scrollView.gameObject.AddComponent<AEFitScreenLayoutAddon>();
         PlayerInfo.sharedInstance.playerId = "p1";
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
@@ -135,6 +80,7 @@ public class ShopTests
         {
             go.GetComponent<AETopMenu>().notifyHandler.items.Add(Part<AETopMenuNotifyItemUI>(go, "notifyHandler/item"));
             go.GetComponentInChildren<AETopMenuNotifyItemUI>(true).gameObject.AddComponent<GCBehaviour>();
+            Part<AETopMenuButton>(go, "bt_back").action = AETopMenuButton.Action.Back;
         });
         View<AETopMenuGems>("gems");
         View<AETopMenuLevel>("level");
@@ -142,7 +88,7 @@ public class ShopTests
         View<SceneBackgroundController>("background");
         View<FastMenu>("fast", go =>
         {
-            GameObject bt = Cell<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
+            GameObject bt = Row<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
             Child(bt, "icon").AddComponent<tk2dSprite>();
             Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
         });
@@ -151,7 +97,7 @@ public class ShopTests
         View<SceneBattle>("battle");
         View<UnlockHanlder>("unlock", null, typeof(AEPopup));
         View<SceneAdventures>("Adventures");
-        View<LootPopup>("loot", go => Cell<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll), typeof(AEPopup));
+        View<LootPopup>("loot", go => Row<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll), typeof(AEPopup));
         View<SplashOverlay>("splash");
         View<SceneTournament>("Tournament");
         View<BattleHandlerGenerator>("battle_calc");
@@ -187,12 +133,19 @@ public class ShopTests
         return (T)Chamber.FindByType(typeof(T));
     }
 
-    // The player leaves for the map: the chamber's save requests go out with the map's.
+    // The player leaves for the map by the top menu's back button: the chamber's save requests go out with the map's.
     static void Leave()
     {
         int calls = SagaServer.GameServer.Calls.Count;
-        AETopMenu.OnLeaveSceneDelegated();
+        Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && SagaServer.GameServer.Calls.Count > calls));
+    }
+
+    // The player taps `item` once the screen takes touches again.
+    static void Tap(tk2dUIItem item)
+    {
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        tk2dUIManager.Instance.Click(item);
     }
 
     // JSON written with single quotes.
@@ -224,7 +177,7 @@ public class ShopTests
         Pop<ShopBuyItemPopup>("buy_item");
         View<SceneShop>("Shop", go =>
         {
-            Cell<ShopItemUI>(go.GetComponent<SceneShop>().scrollViewConsumables);
+            Row<ShopItemUI>(go.GetComponent<SceneShop>().scrollViewConsumables);
             Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
             go.GetComponent<SceneShop>().lb_ess_count = Labels(go, "ess", 5);
         });
@@ -309,7 +262,7 @@ public class ShopTests
         AEPopup received = Pop<AEPopup>("receive_item", go => Part<LootPopupItemUI>(go, "item"));
         View<SceneBlacksmith>("Blacksmith", go =>
         {
-            Cell<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
+            Row<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
             go.GetComponent<SceneBlacksmith>().lb_ess_count = Labels(go, "ess", 5);
         });
         SceneBlacksmith smith = Go<SceneBlacksmith>("Blacksmith");
@@ -333,7 +286,7 @@ public class ShopTests
         Pop<AEPopup>("buy_unit");
         View<SceneMercenaries>("ShopUnits", go =>
         {
-            MercenariesUIItem row = Cell<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView);
+            MercenariesUIItem row = Row<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView);
             row.bt_hire2 = Child(Part<MercenariesUIItemButton>(row.gameObject, "bt_hire2").gameObject, "label").AddComponent<TMPro.TextMeshPro>();
             for (int i = 0; i < 5; i++)
                 Child(go, "tier" + i).AddComponent<MercenariesButton>().action = MercenariesButton.Action.ShowTier1 + i;
@@ -407,7 +360,7 @@ public class ShopTests
         View<SceneSquad>("Squad", go =>
         {
             go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i => Part<SquadSlotUI>(go, "slot" + i)).ToArray();
-            Cell<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
+            Row<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
         });
         SceneSquad squad = Go<SceneSquad>("Squad");
         Assert.Contains("Elf", squad.unitSlots[1].unitRace.text);
@@ -428,7 +381,7 @@ public class ShopTests
         status["level"] = "2";
         City("1", status.ToString(), "20", Units(), "31", "{'costCoins':[{'ul':1,'e':10},{'ul':2,'e':20}],'costExp':[{'ul':1,'e':100},{'ul':2,'e':250},{'ul':3,'e':450}]}");
         Pop<AEPopup>("level_up");
-        View<SceneTraining>("Training", go => Cell<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
+        View<SceneTraining>("Training", go => Row<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
         SceneTraining training = Go<SceneTraining>("Training");
         TrainingItemUI row = training.scrollView.scrollViewItemSample.GetComponent<TrainingItemUI>();
         Assert.Equal("10", row.lb_cost.text);
@@ -537,7 +490,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBag()
+    public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBagAndShowsInItsPopup()
     {
         City("49", "{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}",
             "50", "{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}");
@@ -551,6 +504,9 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => lottery.KeysCount(MiscItemKeyType.Bronze) == 1));
         Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
         Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
+
+        Tap(LotteryChestAnimHandler.Instance.uiItem);     // the chest, tapped, opens
+        Assert.True(GameWorld.RunUntil(() => LotteryPopupLoot.Instance.Pop.Visible && LotteryPopupLootItemUI.items.Any(r => r.lb_count.text == "3")));
     }
 
     // The inventory: its grid of items (rows of five), its carousel of units (each with its six equipment slots: a melee
