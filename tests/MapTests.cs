@@ -26,23 +26,7 @@ public class MapTests
     static GameObject View(GameObject go)
     {
         Engine.AddViewChildren(go, 0);
-        foreach (AEScrollViewHandler sv in go.GetComponentsInChildren<AEScrollViewHandler>(true))
-        {
-            var area = sv.GetComponent<tk2dUIScrollableArea>();
-            if (area.contentContainer == null)
-                area.contentContainer = Child<Transform>(sv, "content").gameObject;
-            var layout = sv.gameObject.AddComponent<tk2dUILayout>();
-            layout.bMin = new Vector3(-50, -50, 0);       // room for every row
-            layout.bMax = new Vector3(50, 50, 0);
-            sv.gameObject.AddComponent<tk2dUIItem>();
-            sv.gameObject.AddComponent<BoxCollider2D>();
-        }
-        foreach (AEPopup pop in go.GetComponentsInChildren<AEPopup>(true))
-        {
-            pop.backgroud.AddComponent<tk2dSprite>();
-            pop.backgroud.AddComponent<BoxCollider2D>();
-            pop.backgroud.AddComponent<tk2dUIItem>();
-        }
+        GamePrefabs.Dress(go);
         return go;
     }
 
@@ -52,13 +36,6 @@ public class MapTests
         go.transform.SetParent(parent.transform, false);
         go.SetActive(true);
         return go.GetComponent<T>();
-    }
-
-    // the row that a scroll view copies for each item
-    static GameObject Rows<T>(AEScrollViewHandler sv) where T : Component
-    {
-        UnityEngine.Object.DestroyImmediate(sv.scrollViewItemSample);
-        return sv.scrollViewItemSample = Child<T>(sv, "row").gameObject;
     }
 
     static T Add<T>(params Type[] more) where T : Component
@@ -96,13 +73,13 @@ public class MapTests
         foreach (AETopMenuButton.Action a in Enum.GetValues(typeof(AETopMenuButton.Action)))
             Child<AETopMenuButton>(top, "bt").action = a;
         Add<AETopMenuStamina>(); Add<AETopMenuLevel>(); Add<AETopMenuGems>();
-        GameObject fastItem = Rows<FastMenuButton>(Add<FastMenu>().scrollView);
+        GameObject fastItem = GamePrefabs.Row<FastMenuButton>(Add<FastMenu>().scrollView).gameObject;
         Child<tk2dSprite>(fastItem.transform, "icon");
         Child<TMPro.TextMeshPro>(fastItem.transform, "txt");
         Add<CameraManager>(); Add<AEUnitInfo>(); Add<SceneBackgroundController>(); Add<SplashOverlay>();
         Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>(); Add<EventSystemHelper>();
         StaminaRefillPopup refill = Popup<StaminaRefillPopup>("stamina_refill");
-        Rows<LootPopupItemUI>(Popup<LootPopup>("loot").scroll);
+        GamePrefabs.Row<LootPopupItemUI>(Popup<LootPopup>("loot").scroll);
 
         SceneMap map = Add<SceneMap>();
         map.bt_quests_to_chapters.action = MapButton.Action.QuestsToChapters;
@@ -138,10 +115,10 @@ public class MapTests
             adv.squadUnits[i] = Child<AdventureSquadUnit>(adv.squad.transform, "unit");
 
         MapCityPopup city = Popup<MapCityPopup>("city");
-        Rows<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics);
+        GamePrefabs.Row<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics);
         MapQuestInfoPopUp info = Popup<MapQuestInfoPopUp>("quest_info");
         Popup<UnlockHanlder>("unlock"); Popup<MapDungeonInfoPopUp>("dungeon_info"); Popup<AdventureTeleportPopup>("teleport"); Popup<SquadUsePotionPopUp>("potion");
-        Rows<AdventureQuestCompleteUIItem>(Popup<AdventureQuestCompletePopUp>("quest_complete").scrollView);
+        GamePrefabs.Row<AdventureQuestCompleteUIItem>(Popup<AdventureQuestCompletePopUp>("quest_complete").scrollView);
         foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "inv_full", "floor_cleared", "quest_complete_not_clear" })
             Popup<AEPopup>(id);
         AEPopup descend = Popup<AEPopup>("descend"), received = Popup<AEPopup>("receive_item");

@@ -22,21 +22,7 @@ public class MenuTests
         foreach (Type t in more)
             go.AddComponent(t);
         Engine.AddViewChildren(go, 0);
-        foreach (AEPopup pop in go.GetComponentsInChildren<AEPopup>(true))
-        {
-            foreach (Transform part in pop.transform.Cast<Transform>().ToArray())
-                if (part.gameObject != pop.backgroud && part != pop.content)
-                    part.SetParent(pop.content, false);
-            pop.backgroud.AddComponent<tk2dSprite>();
-            pop.backgroud.AddComponent<BoxCollider2D>();
-            pop.backgroud.AddComponent<tk2dUIItem>();
-        }
-        foreach (AEScrollViewHandler sv in go.GetComponentsInChildren<AEScrollViewHandler>(true))
-        {
-            sv.gameObject.AddComponent<tk2dUILayout>().bMin = new Vector3(0f, -40f, 0f);
-            sv.gameObject.AddComponent<tk2dUIItem>();
-            sv.gameObject.AddComponent<BoxCollider2D>();
-        }
+        GamePrefabs.Dress(go);
         return script;
     }
 
@@ -44,14 +30,6 @@ public class MenuTests
     {
         T script = Inactive<T>(name, more);
         script.gameObject.SetActive(true);
-        return script;
-    }
-
-    // the row a scroll view repeats, carrying `script`
-    static T Row<T>(AEScrollViewHandler sv) where T : Component
-    {
-        T script = sv.scrollViewItemSample.AddComponent<T>();
-        Engine.AddViewChildren(sv.scrollViewItemSample, 0);
         return script;
     }
 
@@ -72,7 +50,7 @@ public class MenuTests
         var fast = Inactive<FastMenu>("fast_menu");
         Child(fast.scrollView.scrollViewItemSample, "icon", typeof(tk2dSprite));
         Child(fast.scrollView.scrollViewItemSample, "txt", typeof(TextMeshPro));
-        Row<FastMenuButton>(fast.scrollView);
+        GamePrefabs.Row<FastMenuButton>(fast.scrollView);
         fast.gameObject.SetActive(true);
         View<AEUnitInfo>("unit_info");
         View<SceneBackgroundController>("background");
@@ -254,7 +232,7 @@ public class MenuTests
         Hud();
         EnterTournament();
         var loot = View<LootPopup>("loot", typeof(AEPopup));
-        Row<LootPopupItemUI>(loot.scroll);
+        GamePrefabs.Row<LootPopupItemUI>(loot.scroll);
         var levelUp = Inactive<PlayerLevelUpPopup>("level_up", typeof(AEPopup));
         for (int i = 0; i < 10; i++)
         {
@@ -318,7 +296,7 @@ public class MenuTests
             + "{\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}]}");
         Hud();
         var ranking = Inactive<RankedPlayerPopup>("ranking", typeof(AEPopup));
-        RankedPlayerPopupItemUI row = Row<RankedPlayerPopupItemUI>(ranking.scrollView);
+        RankedPlayerPopupItemUI row = GamePrefabs.Row<RankedPlayerPopupItemUI>(ranking.scrollView);
         foreach (RankedPlayerPopupItemUI item in new[] { row, ranking.currentPlayer })
         {
             item.bg_name.gameObject.AddComponent<MeshFilter>();
