@@ -235,6 +235,33 @@ public class MapTests
         Engine.Run(15);
     }
 
+    // The Player's own Map scene (its build settings), for a player past the tutorial: its objects wake without an
+    // exception and the map chamber is entered with the top bar filled.
+    [Fact]
+    public void PlayersMapSceneWakesAndEntersTheMapChamberWithTheTopBarFilledForAPlayerPastTheTutorial()
+    {
+        GameWorld.Reset();
+        UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        Program.AddScenes();
+        var exceptions = new List<string>();
+        Action<string, string, LogType> listen = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += listen;
+        try
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
+            Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50));
+            Engine.Run(60);
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+        }
+        Assert.Empty(exceptions);
+        Assert.Equal("Map", Chamber.CurrentChamberID);
+        Assert.EndsWith(" 1", AETopMenuLevel.self.lb_level.text);
+        Assert.Equal("20/20", AETopMenuStamina.self.lb_stamina.text);
+    }
+
     [Fact]
     public void TheMapShowsTheChaptersFromTheServerAndTheQuestsOfATappedChapter()
     {
