@@ -235,21 +235,28 @@ public class MapTests
         Engine.Run(15);
     }
 
-    // The Player's own Map scene (its build settings), for a player past the tutorial: its objects wake without an
-    // exception and the map chamber is entered with the top bar filled.
-    [Fact]
-    public void PlayersMapSceneWakesAndEntersTheMapChamberWithTheTopBarFilledForAPlayerPastTheTutorial()
+    // The Player's own Map scene (its build settings) opened by a player past the tutorial, logged in (the player state
+    // sync started), until the map chamber is in.
+    static void PlayersMap()
     {
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        PlayerData.Init();
         Program.AddScenes();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50));
+    }
+
+    // Its objects wake without an exception and the map chamber is entered with the top bar filled.
+    [Fact]
+    public void PlayersMapSceneWakesAndEntersTheMapChamberWithTheTopBarFilledForAPlayerPastTheTutorial()
+    {
         var exceptions = new List<string>();
         Action<string, string, LogType> listen = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
         Application.logMessageReceived += listen;
         try
         {
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
-            Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50));
+            PlayersMap();
             Engine.Run(60);
         }
         finally
@@ -260,6 +267,18 @@ public class MapTests
         Assert.Equal("Map", Chamber.CurrentChamberID);
         Assert.EndsWith(" 1", AETopMenuLevel.self.lb_level.text);
         Assert.Equal("20/20", AETopMenuStamina.self.lb_stamina.text);
+    }
+
+    // The top menu's back button leaves a screen that set no way out of its own (the tournament) for the one before.
+    [Fact]
+    public void PlayersMapSceneBackButtonLeavesTheTournamentForTheMap()
+    {
+        PlayersMap();
+        Utils.LoadLevelAsync("Tournament");
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Tournament" && SceneTournament.self.Active));
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        tk2dUIManager.Instance.Click(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
     }
 
     [Fact]
