@@ -38,11 +38,6 @@ public static class GamePrefabs
 			Dress(Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]));
 		Row<LotteryPopupLootItemUI>(Resources.Load<LotteryPopupLoot>("PopUp-LotteryLoot").scroll);
 
-		// the loading panel's hint and progress bar fade with animators of their own (UILoadPanel.showOnExit)
-		UILoadPanel loadPanel = Resources.Load<UILoadPanel>("_load-panel");
-		loadPanel.itemInfo.animator = loadPanel.itemInfo.gameObject.AddComponent<Animator>();
-		loadPanel.progressBar.gameObject.AddComponent<Animator>();
-
 		// saved hidden: the request panel shows its error panel when a request fails, its update panel when the build is old
 		UIErrorPanel requestPanel = Resources.Load<GameObject>("_SagaRequestComponent").GetComponent<UIErrorPanel>();
 		requestPanel.panelNetworkError.gameObject.SetActive(false);
@@ -52,7 +47,8 @@ public static class GamePrefabs
 	/// <summary>
 	/// What a prefab or a scene object carries beside its scripts' fields, for the widgets among them to wake: a scroll
 	/// view's layout (room for every row), touch item, collider and content; a popup's background (sprite, collider,
-	/// touch item) with the rest of the popup in its content; a drop-down list's collider; a bar's fill.
+	/// touch item) with the rest of the popup in its content; a drop-down list's collider; a bar's fill; a loading
+	/// panel's fade clips, its hint and progress bar fading with animators of their own (UILoadPanel.showOnExit).
 	/// </summary>
 	public static void Dress(GameObject root)
 	{
@@ -85,6 +81,12 @@ public static class GamePrefabs
 		foreach (AEProgressBar b in root.GetComponentsInChildren<AEProgressBar>(true))
 			if (b.foreground != null)
 				b.foreground.SetSprite("bar");
+		foreach (UILoadPanel l in root.GetComponentsInChildren<UILoadPanel>(true))
+		{
+			Add<LoadPanelFade>(l.gameObject);
+			l.itemInfo.animator = Add<Animator>(l.itemInfo.gameObject);
+			Add<Animator>(l.progressBar.gameObject);
+		}
 	}
 
 	/// <summary>
