@@ -57,6 +57,14 @@ public static class Program
                 tile.gameObject.SetActive(false);
             } },
         { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
+        // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
+        { typeof(SceneCutscene), go =>
+            {
+                SceneCutscene scene = go.GetComponent<SceneCutscene>();
+                UnityEngine.Object.DestroyImmediate(scene.cutsceneText.cutscene.gameObject);
+                scene.cutsceneText.cutscene = scene;
+                GamePrefabs.Child(go, "tap").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(scene.cutsceneText.skipToNextLine);
+            } },
         // the battle root, a prefab: its own handler first, then what wakes from it (BattleScene finds the handler and controller)
         { typeof(SceneBattle), go =>
             {
@@ -73,7 +81,14 @@ public static class Program
     public static void AddScenes()
     {
         foreach (object[] scene in Scenes)
-            Engine.AddScene((string)scene[0], () =>
+            AddScene((string)scene[0]);
+    }
+
+    // Registers the scene of the build settings named `name`.
+    public static void AddScene(string name)
+    {
+        object[] scene = Array.Find(Scenes, s => (string)s[0] == name);
+        Engine.AddScene(name, () =>
             {
                 for (int s = 1; s < scene.Length; s++)
                 {

@@ -7,11 +7,10 @@ using UnityEngine;
 using Xunit;
 
 // Scenes and the boot chain (issue 6): boot, scene changes through the loading panel, cutscenes, texts, preferences,
-// resources. A scene is its root object carrying the scene's script; what a scene holds beyond its plainest form (intro
-// frames, a login graph) is content that the test makes.
+// resources. The scenes are the Player's (Program.AddScene); the login graph, an asset, is content that the test makes.
 public class SceneTests
 {
-    // A scene of the build: its root carries the scene's script, whose fields `content` sets before it wakes (as a
+    // A scene: its root carries the scene's script, whose fields `content` sets before it wakes (as a
     // scene's serialized content is there before Awake); the rest in its plainest form.
     static void AddScene<T>(string name, Action<T> content = null) where T : MonoBehaviour
     {
@@ -27,31 +26,21 @@ public class SceneTests
         });
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
-
-    // The build's scenes in the order of Player/Program.cs, with the content their jobs need.
+    // The build's scenes as the Player builds them; the login graph is an asset, so a test brings its own.
     static void AddBuildScenes(Graph loginGraph = null)
     {
-        AddScene<SceneInit>("Init");
-        AddScene<SceneIntro>("scene_intro", s =>
-        {
-            s.frames = new[] { Child<CanvasGroup>(s, "frame1"), Child<CanvasGroup>(s, "frame2") };
-            s.timePerFrame = 0.5f;
-        });
+        Program.AddScene("Init");
+        Program.AddScene("scene_intro");
         AddScene<LoginScene>("Login", s => s.graph = loginGraph ?? ScriptableObject.CreateInstance<Graph>());
-        AddScene<MapIScene>("Map");
-        AddScene<BattleScene>("scene_pve");
-        AddScene<SceneCutscene>("scene_cutscene", s =>
-        {
-            s.cutsceneText = Child<CutsceneText>(s, "cutsceneText");
-            s.cutsceneText.cutscene = s;
-            Engine.AddViewChildren(s.cutsceneText.gameObject, 1);
-        });
+        Program.AddScene("Map");
+        Program.AddScene("scene_pve");
+        Program.AddScene("scene_cutscene");
+    }
+
+    // A tap on the cutscene scene's screen
+    static void TapCutscene(SceneCutscene scene)
+    {
+        scene.transform.Find("tap").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
     }
 
     // The cutscene scene, once it has loaded its cutscene
@@ -77,7 +66,7 @@ public class SceneTests
 
         Assert.True(GameWorld.RunUntil(() => UILoadPanel.IsVisible, 200));
         var intro = (SceneIntro)IScene.CurrentScene;
-        Assert.InRange(intro.frames[1].alpha, 0f, 0.01f);
+        Assert.InRange(intro.frames[0].alpha, 0f, 0.01f);
         Engine.Run(5);
         Assert.Equal("scene_intro", Engine.ActiveSceneName);
 
@@ -126,10 +115,10 @@ public class SceneTests
         SceneCutscene scene = CutsceneShown();
         Assert.Equal("The dead walk again in the north, and the old kingdom calls on its last heroes.", scene.cutsceneText.text.text);
 
-        scene.cutsceneText.skipToNextLine();     // the last line goes
+        TapCutscene(scene);     // the last line goes
         Assert.Equal("", scene.cutsceneText.text.text);
         Assert.False(UILoadPanel.IsVisible);
-        scene.cutsceneText.skipToNextLine();     // then the cutscene ends
+        TapCutscene(scene);     // then the cutscene ends
         Assert.True(UILoadPanel.IsVisible);
         Assert.True(UILoadPanel.Current.progressBarContinuous.activeSelf);
         Assert.False(UILoadPanel.Current.overlay.gameObject.activeSelf);
