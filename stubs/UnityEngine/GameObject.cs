@@ -96,11 +96,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>()
         {
             return components.Where(c => !c.destroyed).OfType<T>().ToArray();
@@ -144,33 +139,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            var found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            foreach (Component c in components.ToArray())
-                if (c is MonoBehaviour)
-                    Engine.SendMessage(c, methodName);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour)
                     Engine.SendMessage(c, methodName, value);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            SendMessage(methodName);
-            foreach (Transform child in transform.children.ToArray())
-                child.gameObject.BroadcastMessage(methodName);
         }
 
         // Finds an active object by name, or by a path such as "Canvas/Panel".
@@ -193,11 +166,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -225,26 +193,6 @@ namespace UnityEngine
             return go.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return go.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return go.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return go.GetComponentInChildren<T>();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return go.GetComponentInChildren<T>(includeInactive);
@@ -263,21 +211,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return go.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return go.GetComponentsInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            go.SendMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            go.BroadcastMessage(methodName);
         }
     }
 
@@ -314,8 +247,6 @@ namespace UnityEngine
             enableSent = false;
         }
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -350,11 +281,6 @@ namespace UnityEngine
             Engine.StopCoroutines(c => c == routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(c => c.owner == this && c.routine == routine);
-        }
-
         public void StopCoroutine(string methodName)
         {
             Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
@@ -375,19 +301,9 @@ namespace UnityEngine
             Engine.Invoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
         }
     }
 }
