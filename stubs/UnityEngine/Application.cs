@@ -22,7 +22,6 @@ namespace UnityEngine
         // the desktop player; a test may set it to play the game as on a device
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static string version { get; set; } = "1.0.0";
         public static string bundleIdentifier { get; set; } = "com.saga.game";
         public static StackTraceLogType stackTraceLogType { get; set; } = StackTraceLogType.ScriptOnly;
@@ -44,8 +43,6 @@ namespace UnityEngine
         }
 
         public static string loadedLevelName { get { return Engine.ActiveSceneName; } }
-        public static int loadedLevel { get { return Engine.ActiveSceneIndex; } }
-
         public static event Action<string, string, LogType> logMessageReceived;
 
         internal static void Log(string message, LogType type)
@@ -77,11 +74,6 @@ namespace UnityEngine
         {
             Debug.Log("[Application.OpenURL] " + url);
         }
-
-        public static void Quit()
-        {
-            Debug.Log("[Application.Quit]");
-        }
     }
 
     public static class Debug
@@ -103,11 +95,6 @@ namespace UnityEngine
             Write(LogType.Log, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Write(LogType.Log, string.Format(format, args));
@@ -118,22 +105,12 @@ namespace UnityEngine
             Write(LogType.Warning, message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message);
-        }
-
         public static void LogWarningFormat(string format, params object[] args)
         {
             Write(LogType.Warning, string.Format(format, args));
         }
 
         public static void LogError(object message)
-        {
-            Write(LogType.Error, message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message);
         }
@@ -203,12 +180,6 @@ namespace UnityEngine
                 Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value);
@@ -229,11 +200,6 @@ namespace UnityEngine
             Set(key, value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return Values.TryGetValue(key, out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : defaultValue;
@@ -242,11 +208,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value)
         {
             Set(key, value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
         }
 
         public static float GetFloat(string key, float defaultValue)
@@ -268,7 +229,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -373,37 +333,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex)
         {
             Engine.RequestLoad(sceneBuildIndex, sceneBuildIndex.ToString());
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            Engine.RequestLoad(Engine.SceneIndex(sceneName), sceneName);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return Engine.RequestLoad(sceneBuildIndex, sceneBuildIndex.ToString());
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return Engine.RequestLoad(Engine.SceneIndex(sceneName), sceneName);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene { name = Engine.ActiveSceneName, buildIndex = Engine.ActiveSceneIndex };
         }
     }
 }
