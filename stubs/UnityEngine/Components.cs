@@ -16,8 +16,6 @@ namespace UnityEngine
         public Material material { get; set; }
         public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
         public virtual Bounds bounds
         {
@@ -35,8 +33,6 @@ namespace UnityEngine
 
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         public override Bounds bounds
         {
@@ -68,8 +64,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public static Camera main
         {
@@ -88,14 +82,6 @@ namespace UnityEngine
             Vector3 p = transform.position;
             return new Vector3(p.x + (position.x - Screen.width / 2f) / halfHeight * orthographicSize,
                 p.y + (position.y - halfHeight) / halfHeight * orthographicSize, p.z + position.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            float halfHeight = Screen.height / 2f;
-            Vector3 p = transform.position;
-            return new Vector3(Screen.width / 2f + (position.x - p.x) / orthographicSize * halfHeight,
-                halfHeight + (position.y - p.y) / orthographicSize * halfHeight, position.z - p.z);
         }
     }
 
@@ -164,7 +150,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
@@ -195,7 +180,6 @@ namespace UnityEngine
         public readonly Dictionary<string, bool> Bools = new Dictionary<string, bool>();
 
         public float speed { get; set; } = 1f;
-        public string LastTrigger { get; private set; }
 
         public void SetBool(string name, bool value)
         {
@@ -209,23 +193,18 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            LastTrigger = name;
         }
     }
 
     public class Animation : Behaviour
     {
-        public string Playing { get; private set; }
-
         public bool Play()
         {
-            Playing = name;
             return true;
         }
 
         public bool Play(string animation)
         {
-            Playing = animation;
             return true;
         }
     }
@@ -233,16 +212,13 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float duration { get; set; } = 1f;
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void Clear()
@@ -258,8 +234,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool isPlaying { get; private set; }
-        // the last clip played over the current one with PlayOneShot
-        public AudioClip lastOneShot { get; private set; }
 
         public void Play()
         {
@@ -268,7 +242,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            lastOneShot = clip;
         }
 
         public void Stop()
@@ -317,22 +290,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in listeners.ToArray())
-                call();
         }
     }
 }

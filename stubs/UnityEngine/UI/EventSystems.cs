@@ -18,11 +18,6 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public interface IDragHandler : IEventSystemHandler
     {
         void OnDrag(PointerEventData eventData);
@@ -40,10 +35,6 @@ namespace UnityEngine.EventSystems
 
     public class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
-        }
     }
 
     public class BaseEventData

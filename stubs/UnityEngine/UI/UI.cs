@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI (uGUI): graphics hold their colour, material, sprite, fill and text; selectables hold
-// interactable; a Button raises onClick when it is clicked (OnPointerClick), Toggle and InputField hold their value.
+// interactable; a Button holds its onClick listeners, Toggle and InputField hold their value.
 // Nothing is drawn.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -38,11 +38,6 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
-        public virtual bool IsInteractable()
-        {
-            return interactable;
-        }
-
         public virtual void Select()
         {
             if (EventSystem.current != null)
@@ -50,33 +45,18 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        // a click reaches the listeners only while the button is active and interactable, as in Unity
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-                return;
-            onClick.Invoke();
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         public bool isOn { get; set; }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-                return;
-            isOn = !isOn;
-        }
     }
 
     public class InputField : Selectable
