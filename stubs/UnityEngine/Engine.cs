@@ -24,9 +24,7 @@ namespace UnityEngine
         static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
         internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 
-        public static int SceneCount { get { return scenes.Count; } }
         public static string ActiveSceneName { get; private set; } = "";
-        public static int ActiveSceneIndex { get; private set; } = -1;
 
         class Invocation
         {
@@ -100,7 +98,6 @@ namespace UnityEngine
             pendingLoads.Clear();
             mouseDownOn = null;
             ActiveSceneName = "";
-            ActiveSceneIndex = -1;
             Time.Reset();
         }
 
@@ -377,7 +374,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, methodName = methodName };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -428,8 +425,6 @@ namespace UnityEngine
                 }
                 if (current is WaitForSeconds w)
                     co.resumeAt = Time.time + w.seconds;
-                else if (current is WaitForSecondsRealtime wr)
-                    co.resumeAt = Time.time + wr.seconds;
                 else if (current is WaitForEndOfFrame)
                     co.endOfFrame = true;
                 else if (current is Coroutine || current is AsyncOperation || current is CustomYieldInstruction)
@@ -491,11 +486,6 @@ namespace UnityEngine
             return scenes.FindIndex(s => s.Key == name);
         }
 
-        internal static string SceneName(int index)
-        {
-            return index >= 0 && index < scenes.Count ? scenes[index].Key : null;
-        }
-
         // A scene load asked for during a frame takes place at the start of the next one, as in Unity.
         internal static AsyncOperation RequestLoad(int index, string asked)
         {
@@ -521,7 +511,6 @@ namespace UnityEngine
         {
             foreach (GameObject go in Objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.asset).ToArray())
                 DestroyNow(go);
-            ActiveSceneIndex = index;
             ActiveSceneName = scenes[index].Key;
             Time.LevelLoaded();
             Debug.Log("Loaded scene " + index + " '" + ActiveSceneName + "'");
@@ -536,7 +525,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
@@ -576,32 +564,15 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal float seconds;
-        readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            seconds = time;
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal int sceneIndex = -1;
 
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         internal void Finish()
         {
-            progress = 1f;
             isDone = true;
         }
     }
