@@ -66,9 +66,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null)
-                        AddComponent(t);
+                if (GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.InitSerializedFields(c, 0);
             c.go = this;

@@ -176,11 +176,6 @@ namespace UnityEngine
             siblings.Insert(System.Math.Min(index, siblings.Count), this);
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        }
-
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.parentTransform)
