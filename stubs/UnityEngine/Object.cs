@@ -19,11 +19,6 @@ namespace UnityEngine
         public virtual string name { get { return objectName; } set { objectName = value; } }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -244,12 +239,6 @@ namespace UnityEngine
             Engine.SendMessage(so, "Awake");
             Engine.SendMessage(so, "OnEnable");
             return so;
-        }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
-            return type == null ? null : CreateInstance(type);
         }
     }
 }
