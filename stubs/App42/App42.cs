@@ -38,10 +38,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
     {
         int totalRecords;
 
-        public App42Response()
-        {
-        }
-
         public App42Response(int totalRecords)
         {
             this.totalRecords = totalRecords;

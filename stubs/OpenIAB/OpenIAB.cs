@@ -154,11 +154,7 @@ namespace OnePF
         // Set by a test only: the next purchaseProduct is paid and succeeds (then it falls back to false).
         public static bool PayNextPurchase;
 
-        public static Options InitOptions { get; private set; }
         public static bool Bound { get; private set; }
-        public static bool DebugLogging { get; private set; }
-        public static bool SamsungForcedMode { get; private set; }
-        public static int SamsungIapMode { get; private set; }
 
         // sku -> (store name -> store sku)
         static readonly Dictionary<string, Dictionary<string, string>> skuMap = new Dictionary<string, Dictionary<string, string>>();
@@ -170,7 +166,6 @@ namespace OnePF
 
         public static void init(Options options)
         {
-            InitOptions = options;
             store = options.availableStoreNames.Length > 0 ? options.availableStoreNames[0] : null;
             Bound = store != null;
             if (Bound) OpenIABEventManager.BillingSupported();
@@ -184,17 +179,14 @@ namespace OnePF
 
         public static void enableDebugLogging(bool enabled)
         {
-            DebugLogging = enabled;
         }
 
         public static void samsungForcedMode(bool forced)
         {
-            SamsungForcedMode = forced;
         }
 
         public static void samsungIapMode(int mode)
         {
-            SamsungIapMode = mode;
         }
 
         public static void mapSku(string sku, string storeName, string storeSku)
@@ -271,7 +263,6 @@ namespace OnePF
         public static void Reset()
         {
             PayNextPurchase = false;
-            InitOptions = null;
             Bound = false;
             store = null;
             skuMap.Clear();

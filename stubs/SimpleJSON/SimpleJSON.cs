@@ -45,23 +45,12 @@ namespace SimpleJSON
             }
         }
 
-        public float AsFloat { get { return (float)AsDouble; } }
-
         public double AsDouble
         {
             get
             {
                 double d;
                 return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0.0;
-            }
-        }
-
-        public bool AsBool
-        {
-            get
-            {
-                bool b;
-                return bool.TryParse(Value, out b) ? b : AsDouble != 0.0;
             }
         }
 
@@ -239,24 +228,6 @@ namespace SimpleJSON
             set { Add(aKey, value); }
         }
 
-        public override JSONNode this[int aIndex]
-        {
-            get
-            {
-                string key = KeyAt(aIndex);
-                return key == null ? new JSONLazyCreator(this, null) : m_Dict[key];
-            }
-            set
-            {
-                string key = KeyAt(aIndex);
-                if (key == null)
-                {
-                    throw new ArgumentOutOfRangeException("aIndex");
-                }
-                m_Dict[key] = Stored(value);
-            }
-        }
-
         public override int Count { get { return m_Dict.Count; } }
 
         public override JSONClass AsObject { get { return this; } }
@@ -264,21 +235,6 @@ namespace SimpleJSON
         public override void Add(string aKey, JSONNode aItem)
         {
             m_Dict[aKey] = Stored(aItem);
-        }
-
-        private string KeyAt(int aIndex)
-        {
-            if (aIndex >= 0)
-            {
-                foreach (string key in m_Dict.Keys)
-                {
-                    if (aIndex-- == 0)
-                    {
-                        return key;
-                    }
-                }
-            }
-            return null;
         }
 
         internal override void WriteTo(StringBuilder sb)

@@ -21,24 +21,8 @@ namespace Spine
         public readonly List<KeyValuePair<float, Event>> Events = new List<KeyValuePair<float, Event>>();
     }
 
-    public class EventData
-    {
-        public EventData(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-    }
-
     public class Event
     {
-        public Event(EventData data)
-        {
-            Data = data;
-        }
-
-        public EventData Data { get; private set; }
         public int Int { get; set; }
         public float Float { get; set; }
         public string String { get; set; }
@@ -47,11 +31,6 @@ namespace Spine
     public class SkeletonData
     {
         readonly List<Animation> animations = new List<Animation>();
-
-        public List<Animation> Animations
-        {
-            get { return animations; }
-        }
 
         public Animation FindAnimation(string animationName)
         {

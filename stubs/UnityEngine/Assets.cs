@@ -73,11 +73,6 @@ namespace UnityEngine
         public Texture2D texture { get; internal set; }
         public Rect rect { get; internal set; }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
-        }
     }
 
     public class Shader : Object
@@ -115,11 +110,6 @@ namespace UnityEngine
             properties[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return properties.TryGetValue(name, out object v) ? (float)v : 0f;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             properties[name] = value;
@@ -147,7 +137,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -186,7 +175,7 @@ namespace UnityEngine
             {
                 string dir = Path.GetDirectoryName(Path.Combine(Folder, path));
                 string file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
-                return file == null ? null : new TextAsset { name = name, text = File.ReadAllText(file), bytes = File.ReadAllBytes(file) };
+                return file == null ? null : new TextAsset { name = name, text = File.ReadAllText(file) };
             }
             Object placeholder = null;
             if (systemTypeInstance == typeof(Sprite))

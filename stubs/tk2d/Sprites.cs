@@ -87,11 +87,6 @@ public class tk2dBaseSprite : MonoBehaviour
         return CurrentSprite;
     }
 
-    public void SetSprite(int newSpriteId)
-    {
-        _spriteId = newSpriteId;
-    }
-
     public bool SetSprite(string spriteName)
     {
         _spriteId = Collection.GetSpriteIdByName(spriteName);
@@ -102,12 +97,6 @@ public class tk2dBaseSprite : MonoBehaviour
     {
         collection = newCollection;
         _spriteId = newSpriteId;
-    }
-
-    public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
-    {
-        collection = newCollection;
-        return SetSprite(spriteName);
     }
 }
 
