@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class InternetReachabilityVerifier : MonoBehaviour
 {
-    public enum Status { Offline, PendingVerification, Error, Mismatch, NetVerified }
+    public enum Status { Offline, NetVerified }
 
     static InternetReachabilityVerifier instance;
 
