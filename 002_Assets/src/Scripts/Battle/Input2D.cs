@@ -7,7 +7,6 @@ public class Input2D : MonoBehaviour
 {
     class Layer
     {
-        public string name;
         public bool active = true;
     }
 
@@ -29,7 +28,7 @@ public class Input2D : MonoBehaviour
         }
     }
 
-    readonly List<Layer> layers = new List<Layer> { new Layer { name = "default" } };
+    readonly List<Layer> layers = new List<Layer> { new Layer() };
     ITouchable2D touched;
 
     public int LayerCount
@@ -39,7 +38,7 @@ public class Input2D : MonoBehaviour
 
     public void Push(string name)
     {
-        layers.Add(new Layer { name = name });
+        layers.Add(new Layer());
     }
 
     public void Pop()

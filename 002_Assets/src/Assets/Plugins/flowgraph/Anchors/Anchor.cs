@@ -14,11 +14,6 @@ public class Anchor : ScriptableObject
 
     public Node parentNode;
 
-    [HideInInspector]
-    public bool IsInput = false;
-    [HideInInspector]
-    public bool IsOutput = false;
-
     [NonSerialized]
     [HideInInspector]
     public object Value;

@@ -28,16 +28,14 @@ public class FlowgraphOutput : Attribute
     public AnchorType Type { get; private set; }
 }
 
-// Names a node class as the graph shows it (the title a new node gets), with the colour of its header.
+// Names a node class as the graph shows it (the title a new node gets); the colour of its header is for the editor.
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 public class FlowgraphNodeAttribute : Attribute
 {
     public FlowgraphNodeAttribute(String title, String color = null)
     {
         Title = title;
-        Color = color;
     }
 
     public String Title { get; private set; }
-    public String Color { get; private set; }
 }

@@ -15,8 +15,6 @@ public class InputAnchor : Anchor
     public override void init()
     {
         base.init();
-        this.IsInput = true;
-        this.IsOutput = false;
         FlowgraphInput fg = parentNode != null ? parentNode.getInputAttribute(title) : null;
         anchorType = fg != null ? fg.Type : AnchorType.Default;
     }

@@ -19,8 +19,6 @@ public class OutputAnchor : Anchor
         {
             linkedInputs = new InputAnchor[0];
         }
-        this.IsInput = false;
-        this.IsOutput = true;
         FlowgraphOutput fg = this.getFlowgraphOutput();
         anchorType = fg != null ? fg.Type : AnchorType.Default;
     }
