@@ -1,8 +1,4 @@
-// A slot that is charged by holding a touch on it, as a target of the selected skill.
+// A slot that is charged by holding a touch on it (BattleSlotUnit names it; nothing calls its charge methods through it).
 public interface IChargeHandler
 {
-    void OnChargeStarted();
-    void OnChargeUpdated(float k);
-    void OnChargeEnded();
-    void OnChargeCanceled();
 }

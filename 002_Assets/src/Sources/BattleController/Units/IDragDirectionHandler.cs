@@ -1,5 +1,4 @@
-// A slot that moves when it is dragged in a direction.
+// A slot that moves when it is dragged in a direction (BattleSlotUnit names it; nothing calls OnDraggedInDirection through it).
 public interface IDragDirectionHandler
 {
-    void OnDraggedInDirection(DragDirection direction);
 }

@@ -21,16 +21,6 @@ namespace Saga.Security
             get { return (hidden ^ key) != 0; }
         }
 
-        public static implicit operator bool(SafeBool safe)
-        {
-            return safe.Value;
-        }
-
-        public static implicit operator SafeBool(bool value)
-        {
-            return new SafeBool(value);
-        }
-
         public override bool Equals(object obj)
         {
             return obj is SafeBool && ((SafeBool)obj).Value == Value;
