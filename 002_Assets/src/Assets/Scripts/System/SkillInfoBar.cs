@@ -10,12 +10,10 @@ public class SkillInfoBar : MonoBehaviour {
   public float delay = 0.5f;
 
   private SkillInfo skill;
-  private BattleSlotBase unit;
 
   public void wait(SkillInfo skill, BattleSlotBase unit) {
     cancel();
     this.skill = skill;
-    this.unit = unit;
     if (skill != null) {
       Invoke("show", delay);
     }
@@ -24,7 +22,6 @@ public class SkillInfoBar : MonoBehaviour {
   public void cancel() {
     CancelInvoke("show");
     skill = null;
-    unit = null;
     panel.SetActive(false);
   }
 
