@@ -19,38 +19,6 @@ public class Graph : ScriptableObject
     [HideInInspector]
     public bool isRunning = false;
 
-    // adds a node of the given class with the anchors its attributes declare (an anchor's id is its title)
-    public T addNode<T>(String theTitle = null) where T : Node
-    {
-        T node = ScriptableObject.CreateInstance<T>();
-        if (theTitle == null)
-        {
-            object[] attributes = typeof(T).GetCustomAttributes(typeof(FlowgraphNodeAttribute), false);
-            theTitle = attributes.Length > 0 ? (attributes[0] as FlowgraphNodeAttribute).Title : typeof(T).Name;
-        }
-        node.title = theTitle;
-        node.graph = this;
-        node.init();
-        foreach (FlowgraphInput f in node.getInputAttributes())
-        {
-            if (node.getInputByTitle(f.Title) == null)
-            {
-                node.addInput(f.Title, f.Title);
-            }
-        }
-        foreach (FlowgraphOutput f in node.getOutputAttributes())
-        {
-            if (node.getOutputByTitle(f.Title) == null)
-            {
-                node.addOutput(f.Title, f.Title);
-            }
-        }
-        node.sortInputs();
-        node.sortOutputs();
-        nodes.Add(node);
-        return node;
-    }
-
     public void startGraph(String syncName)
     {
         isRunning = true;
