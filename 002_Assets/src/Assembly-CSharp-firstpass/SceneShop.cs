@@ -53,7 +53,7 @@ public class SceneShop : Chamber {
 			return items.Count;
 		};
 		scrollViewConsumables.del_SetItemAtRow = (item, index) => {
-			((GameObject)item).GetComponent<ShopItemUI>().SetItem (items[index]);
+			item.GetComponent<ShopItemUI>().SetItem (items[index]);
 		};
 
 		// get category for combo box

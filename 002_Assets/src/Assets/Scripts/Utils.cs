@@ -194,7 +194,7 @@ namespace AE
 			return null;
 		}
 		
-		public static void SetSplitSprite(this Image sr, SpriteSplit ss)
+		public static void SetSplitSprite(Image sr, SpriteSplit ss)
 		{
 			if (sr != null)
 			{

@@ -49,7 +49,7 @@ public class FastMenu : MonoBehaviour
 
         scrollView.del_SetItemAtRow = (obj, index) =>
         {
-            ((GameObject)obj).GetComponent<FastMenuButton>().SetAction(bts_action[index]);
+            obj.GetComponent<FastMenuButton>().SetAction(bts_action[index]);
         };
 
         scrollView.ReloadData();

@@ -1051,7 +1051,7 @@ public class BattleConditionsController : MonoBehaviour
             bool result = false;
             switch (o)
             {
-                case CompareOperator.IsEqual:
+                case CompareOperator.Equals:
                     result = (a == b);
                     break;
                 case CompareOperator.Less:
