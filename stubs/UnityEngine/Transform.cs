@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -174,11 +174,6 @@ namespace UnityEngine
             List<Transform> siblings = parentTransform.children;
             siblings.Remove(this);
             siblings.Insert(System.Math.Min(index, siblings.Count), this);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         }
 
         public bool IsChildOf(Transform p)
