@@ -155,7 +155,7 @@ public class BattleTests
         var strikes = new List<string>();
         BattleHandler.Instance.OnTurnStarted += turn => turns.Add(turn);
         BattleHandler.Instance.OnSkillPerformed += (c, t, s) => strikes.Add(c.Entity.Name + ">" + t.Entity.Name);
-        battle.gameObject.SendMessage("OnMonstersPlaced");
+        Engine.SendMessage(battle, "OnMonstersPlaced");     // the battle graph's (an asset)
         Perform(At(Relation.Player, Slots.Front), At(Relation.Enemy, Slots.FrontRight));
 
         battle.ChangeTurn();

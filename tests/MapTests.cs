@@ -240,8 +240,8 @@ public class MapTests
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         PlayerData.Init();
-        Program.AddScenes();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
+        Program.AddScene("Map");
+        Engine.LoadScene(0);
         Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50));
     }
 

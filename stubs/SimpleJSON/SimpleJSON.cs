@@ -45,6 +45,8 @@ namespace SimpleJSON
             }
         }
 
+        public float AsFloat { get { return (float)AsDouble; } }
+
         public double AsDouble
         {
             get

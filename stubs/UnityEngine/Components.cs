@@ -291,5 +291,11 @@ namespace UnityEngine.Events
         {
             listeners.Add(call);
         }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray())
+                call();
+        }
     }
 }

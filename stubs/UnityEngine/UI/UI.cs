@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI (uGUI): graphics hold their colour, material, sprite, fill and text; selectables hold
-// interactable; a Button holds its onClick listeners, Toggle and InputField hold their value.
+// interactable; a Button raises onClick when it is clicked (OnPointerClick), Toggle and InputField hold their value.
 // Nothing is drawn.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -52,6 +52,13 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        // a click reaches the listeners only while the button is active and interactable, as in Unity
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+                onClick.Invoke();
+        }
     }
 
     public class Toggle : Selectable
