@@ -4,11 +4,13 @@
 // dressed with what its widgets need (GamePrefabs.Dress) and the few parts below; there is no other scene content.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
 {
-    // build settings: scene name, then its root objects: a script, the scripts that one object carries, or an empty object's name
+    // build settings: scene name, then its root objects: a script, the scripts that one object carries, an empty object's name,
+    // or a name and the scripts of the object so named (a popup's name is its id)
     static readonly object[][] Scenes =
     {
         new object[] { "Init", typeof(SceneInit) },
@@ -17,7 +19,10 @@ public static class Program
         new object[] { "Map", "ROOT", typeof(IScene), typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
             typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
             typeof(SplashOverlay), typeof(SceneBattle), typeof(BattleHandlerGenerator), typeof(EventSystemHelper),
-            new[] { typeof(AEPopup), typeof(MapCityPopup) }, new[] { typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
+            new[] { typeof(AEPopup), typeof(MapCityPopup) }, new object[] { "stamina_refill", typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
+            // the adventure's popups
+            new object[] { "loot", typeof(AEPopup), typeof(LootPopup) }, new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) },
+            new object[] { "quest_complete", typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new object[] { "potion", typeof(AEPopup), typeof(SquadUsePotionPopUp) }, new object[] { "trap", typeof(AEPopup) }, new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -29,12 +34,16 @@ public static class Program
     // the parts a root's scripts find beyond their fields
     static readonly Dictionary<Type, Action<GameObject>> Parts = new Dictionary<Type, Action<GameObject>>
     {
+        { typeof(AEPopup), go => go.GetComponent<AEPopup>().id = go.name },
         // one blank frame for the intro to show
         { typeof(SceneIntro), go => { go.GetComponent<SceneIntro>().frames = new[] { GamePrefabs.Child(go, "frame").AddComponent<CanvasGroup>() }; go.GetComponent<SceneIntro>().timePerFrame = 1f; } },
         { typeof(AETopMenu), go =>
             {
                 AETopMenu top = go.GetComponent<AETopMenu>();
                 top.bt_back.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.Back;
+                top.bt_player_info.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupPlayerInfo;
+                top.bt_player_stamina.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupStaminaRefill;
+                GamePrefabs.Child(go, "bt_gems").AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupPremiumCurrency;
                 // one notification row, copied for the others (the goblin chest's row keeps its timer)
                 GameObject item = GamePrefabs.Child(top.notifyHandler.gameObject, "item");
                 item.AddComponent<GCBehaviour>();
@@ -48,14 +57,27 @@ public static class Program
                 GamePrefabs.Child(bt, "icon").AddComponent<tk2dSprite>();
                 GamePrefabs.Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
             } },
-        // the floor's tile sample (copied for each tile): its cover points back at it
+        // the floor's tile sample (copied for each tile, with its sprites): its cover points back at it and cracks open
+        // with a particle effect (a prefab); the squad's four places
         { typeof(SceneAdventures), go =>
             {
-                QuestEncounterUI tile = go.GetComponent<SceneAdventures>().encounterSample;
+                SceneAdventures adv = go.GetComponent<SceneAdventures>();
+                QuestEncounterUI tile = adv.encounterSample;
                 UnityEngine.Object.DestroyImmediate(tile.bt_cover.encUI.gameObject);
                 tile.bt_cover.encUI = tile;
                 tile.gameObject.SetActive(false);
+                foreach (GameObject sprite in new[] { tile.gameObject, tile.bt_cover.gameObject, tile.bt_cover.icon_blocked })
+                    sprite.AddComponent<tk2dSprite>();
+                tile.bt_cover.crack_samples = new[] { Engine.AddPrefab("crack") };
+                GamePrefabs.Child(tile.bt_cover.crack_samples[0], "ps").AddComponent<ParticleSystem>();
+                adv.squadUnits = new AdventureSquadUnit[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    adv.squadUnits[i] = GamePrefabs.Child(adv.squad, "unit" + i).AddComponent<AdventureSquadUnit>();
+                    Engine.AddViewChildren(adv.squadUnits[i].gameObject, 0);
+                }
             } },
+        { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },
         { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
         { typeof(SceneCutscene), go =>
@@ -72,6 +94,15 @@ public static class Program
                 BattlePrefabHelper helper = battle.AddComponent<BattlePrefabHelper>();
                 helper.battleCamera = battle.GetComponent<Camera>();
                 helper.battleIScene = battle.GetComponent<BattleScene>();
+                // the controller's scene is the root's own
+                BattleController controller = battle.GetComponent<BattleController>();
+                UnityEngine.Object.DestroyImmediate(controller.battleScene.gameObject);
+                controller.battleScene = helper.battleIScene;
+                // the victory panel (shown by the battle's graph), whose Next leaves the won battle
+                GameObject victory = GamePrefabs.Child(battle, "victory");
+                victory.AddComponent<CanvasGroup>();
+                victory.AddComponent<UIPanelVictory>();
+                Engine.AddViewChildren(victory, 0);
                 GamePrefabs.Dress(battle);
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
@@ -93,8 +124,9 @@ public static class Program
                 for (int s = 1; s < scene.Length; s++)
                 {
                     // its fields are set before it wakes, as a scene's are when Unity loads it
-                    Type[] scripts = scene[s] as Type[] ?? (scene[s] is Type ? new[] { (Type)scene[s] } : new Type[0]);
-                    var root = new GameObject(scene[s] as string ?? scripts[scripts.Length - 1].Name);
+                    object[] spec = scene[s] as object[] ?? new[] { scene[s] };
+                    Type[] scripts = spec.OfType<Type>().ToArray();
+                    var root = new GameObject(spec.OfType<string>().FirstOrDefault() ?? scripts[scripts.Length - 1].Name);
                     root.SetActive(false);
                     foreach (Type script in scripts)
                         root.AddComponent(script);

@@ -235,14 +235,15 @@ public class MapTests
 
     // The Player's own Map scene (its build settings) opened by a player past the tutorial, logged in (the player state
     // sync started), until the map chamber is in.
-    static void PlayersMap()
+    static void PlayersMap(Action data = null, Func<bool> entered = null)
     {
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        data?.Invoke();
         PlayerData.Init();
         Program.AddScene("Map");
         Engine.LoadScene(0);
-        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50));
+        Assert.True(GameWorld.RunUntil(entered ?? (() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50)));
     }
 
     // Its objects wake without an exception and the map chamber is entered with the top bar filled.
@@ -277,6 +278,31 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
         tk2dUIManager.Instance.Click(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
+    }
+
+    // A monster tile tapped in an adventure enters the battle root with the Explore answer's battle; the victory panel's
+    // Next leaves the won battle for the adventure.
+    [Fact]
+    public void PlayersMapSceneMonsterTileEntersTheBattleWhoseVictoryLeadsBackToTheAdventure()
+    {
+        PlayersMap(() =>
+        {
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
+            GameWorld.ServerDocument("7", Adventure("", "0 0 3 0", "0 1 0 3"));
+            GameWorld.ServerDocument("8", J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','firstWave':{'monsters':[{'name':'orc','cid':'orc','slot':'Front','fract':'Monster','skin':'orc'}]}}}"));
+        }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
+        Engine.Run(15);
+        Tap(Tile(0, 1).bt_cover);
+        Assert.True(GameWorld.RunUntil(() => Tile(0, 1).Active));
+
+        Tap(Tile(0, 1));
+        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
+        Assert.Equal("t01", BattleScene.self.battleInfo.SubQuestId);
+
+        BattleScene.self.GetComponentInChildren<UIPanelVictory>().OnButtonNextPressed();
+        Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
+        Assert.Null(R.lastBattleResult);     // read back by the map's entry
     }
 
     [Fact]

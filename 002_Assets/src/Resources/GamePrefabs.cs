@@ -39,6 +39,9 @@ public static class GamePrefabs
 	{
 		for (int i = 0; i < prefabs.Length; i += 2)
 			Dress(Engine.AddPrefab((string)prefabs[i], (Type[])prefabs[i + 1]));
+		// the sprite managers that SpriteManager.findManagerByNameOrAdd loads from their bundle (their sprites are art)
+		foreach (string manager in new[] { "blueprints", "consumables", "equippment", "essences", "inventory", "unique-items", "skills", "thumbnails", "npcs", "persistent_actions_icons" })
+			Engine.AddPrefab("sprite_managers/" + manager, typeof(SpriteManager));
 		Row<LotteryPopupLootItemUI>(Resources.Load<LotteryPopupLoot>("PopUp-LotteryLoot").scroll);
 		// the tutorial's cutscenes tell their texts; the map's five are blank, each ended by its skip button (CutSceneSkip)
 		for (int i = 1; i <= 3; i++)
