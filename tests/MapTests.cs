@@ -404,17 +404,21 @@ public class MapTests
     [Fact]
     public void ANewPlayersMapStartPlaysTheFirstCutsceneWhoseSkipEntersTheFirstTutorialBattle()
     {
-        Start(() => UserPrefs.RemoveKey(UserPrefsKey.key_tutorial_step));
         CutSceneHandler handler = null;
-        Assert.True(GameWorld.RunUntil(() => (handler = UnityEngine.Object.FindObjectOfType<CutSceneHandler>()) != null && handler.cutscenes[0].activeSelf));
+        PlayersMap(() =>
+        {
+            UserPrefs.RemoveKey(UserPrefsKey.key_tutorial_step);
+            GameWorld.ServerDocument("8", J("{'battleInfo':{'subQuestId':'tutor_encounter_01'}}"));
+        }, () => (handler = UnityEngine.Object.FindObjectOfType<CutSceneHandler>()) != null && handler.cutscenes[0].activeSelf);
         Assert.False(SceneMap.self.Active);
 
         tk2dUIManager.Instance.Click(handler.cutscenes[0].GetComponent<tk2dUIItem>());
         Assert.False(handler.cutscenes[0].activeSelf);
-        Assert.Equal(TutorialStep.State_00_Z, TutorialManager.Instance.CurrentStep);
+        Assert.Equal(TutorialStep.State_01_00, TutorialManager.Instance.CurrentStep);
         Assert.True(SceneBattle.self.Active);
         Assert.True(Sent(RequestMode.EnterQuest));
-        Assert.True(GameWorld.RunUntil(() => !MapIScene.self.enabled));
+        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
+        Assert.Equal("tutor_encounter_01", BattleScene.self.battleInfo.SubQuestId);
     }
 
     [Fact]

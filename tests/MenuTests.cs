@@ -394,9 +394,9 @@ public class MenuTests
     public void TutorialStepsFollowInOrderAndEndAtFinished()
     {
         GameWorld.Reset();
-        SavedStep(TutorialStep.State_00_00);
+        SavedStep(TutorialStep.State_00_Z);
         TutorialManager tm = TutorialManager.Instance;
-        Assert.Equal(TutorialStep.State_00_Z, tm.MoveNextStep());
+        Assert.Equal(TutorialStep.State_00_00, tm.MoveNextStep());
         Assert.Equal(TutorialStep.State_01_00, tm.MoveNextStep());
 
         tm.SkipToStep(TutorialStep.State_06_04);

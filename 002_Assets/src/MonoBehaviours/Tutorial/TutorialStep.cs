@@ -1,11 +1,12 @@
 // The tutorial's steps, in the order the player meets them. A value is its chapter times 100 plus its step (three-digit
 // steps count in tens), so that a step compares with another by its place in the tutorial (MapIScene tests "> 600",
-// past the ship step) and TutorialManager can walk them by name. A new player (no step saved) is at State_00_00;
+// past the ship step) and TutorialManager can walk them by name. A new player (no step saved) is at State_00_Z, which
+// the map's start moves on to State_00_00 (the first cutscene), whose end begins the first battle at State_01_00;
 // State_First, what a reset leaves, skips the tutorial.
 public enum TutorialStep
 {
-    State_00_00 = 0,
-    State_00_Z = 99,
+    State_00_Z = 0,
+    State_00_00 = 1,
     State_01_00 = 100,
     State_01_001 = 110,
     State_01_002 = 120,
