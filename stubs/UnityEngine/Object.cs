@@ -110,16 +110,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             Object copy = Instantiate(original);
@@ -130,20 +120,6 @@ namespace UnityEngine
                 t.rotation = rotation;
             }
             return copy;
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            Object copy = Instantiate(original, parent, false);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, false);
         }
 
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
