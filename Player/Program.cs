@@ -17,7 +17,18 @@ public static class Program
         new object[] { "Map", "ROOT", typeof(IScene), typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
             typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
             typeof(SplashOverlay), typeof(SceneBattle), typeof(BattleHandlerGenerator), typeof(EventSystemHelper),
+            typeof(AETopMenuGold),
             new[] { typeof(AEPopup), typeof(MapCityPopup) }, new[] { typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
+            // the popups that the map, the chambers and the tutorial show
+            new[] { typeof(AEPopup), typeof(PlayerLevelUpPopup) }, new[] { typeof(AEPopup), typeof(PlayerProfilePopup) }, new[] { typeof(AEPopup), typeof(AEPopupSavePlayerName) },
+            new[] { typeof(AEPopup), typeof(LootPopup) }, new[] { typeof(AEPopup), typeof(AENoFunds) }, new[] { typeof(AEPopup), typeof(SettingsPopUp) },
+            new[] { typeof(AEPopup), typeof(RankedPlayerPopup) }, new[] { typeof(AEPopup), typeof(DailyRewardsPopup) }, new[] { typeof(AEPopup), typeof(TutorialPopup) },
+            new[] { typeof(AEPopup), typeof(MapQuestInfoPopUp) }, new[] { typeof(AEPopup), typeof(MapDungeonInfoPopUp) }, new[] { typeof(AEPopup), typeof(PopupCharFullSkin) },
+            new[] { typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new[] { typeof(AEPopup), typeof(AdventureTeleportPopup) }, new[] { typeof(AEPopup), typeof(SquadUsePotionPopUp) },
+            new[] { typeof(AEPopup), typeof(ShopBuyItemPopup) }, new[] { typeof(AEPopup), typeof(PurchaseConfirmPopup) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupCraft) },
+            new[] { typeof(AEPopup), typeof(BlacksmithPopupNoEssences) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupAddSchematic) }, new[] { typeof(AEPopup), typeof(InventorySellPopUp) },
+            new[] { typeof(AEPopup), typeof(InventoryBreakPopUp) }, new[] { typeof(AEPopup), typeof(InventoryUsePopUp) }, new[] { typeof(AEPopup), typeof(VaultDropMultiplePopup) },
+            new[] { typeof(AEPopup), typeof(TemplePopupEffectApplied) }, new[] { typeof(AEPopup), typeof(TournamentPopup) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -35,6 +46,8 @@ public static class Program
             {
                 AETopMenu top = go.GetComponent<AETopMenu>();
                 top.bt_back.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.Back;
+                top.bt_player_info.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupPlayerInfo;
+                top.bt_player_stamina.AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupStaminaRefill;
                 // one notification row, copied for the others (the goblin chest's row keeps its timer)
                 GameObject item = GamePrefabs.Child(top.notifyHandler.gameObject, "item");
                 item.AddComponent<GCBehaviour>();
@@ -42,6 +55,59 @@ public static class Program
                 item.GetComponent<AETopMenuNotifyItemUI>().handler = top.notifyHandler;
                 Engine.AddViewChildren(item, 0);
             } },
+        { typeof(AETopMenuGems), go => GamePrefabs.Child(go, "bt_gems").AddComponent<AETopMenuButton>().action = AETopMenuButton.Action.ShowPopupPremiumCurrency },
+        // the popups that the code finds by id (AEPopup.GetPopUpByID), and the rows and buttons their scripts read
+        { typeof(StaminaRefillPopup), go =>
+            {
+                go.GetComponent<AEPopup>().id = "stamina_refill";
+                foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
+                {
+                    StaminaRefillPopupButton bt = GamePrefabs.Child(go, "bt_" + a).AddComponent<StaminaRefillPopupButton>();
+                    bt.action = a;
+                    Engine.AddViewChildren(bt.gameObject, 0);
+                }
+            } },
+        { typeof(MapQuestInfoPopUp), go =>
+            {
+                MapQuestInfoPopUp info = go.GetComponent<MapQuestInfoPopUp>();
+                go.GetComponent<AEPopup>().id = "quest_info";
+                info.bt_temple.action = MapButton.Action.MapQuestTemple;
+                info.bt_shop.action = MapButton.Action.MapQuestPotions;
+                GamePrefabs.Child(go, "bt_go").AddComponent<MapButton>().action = MapButton.Action.GoQuest;
+            } },
+        { typeof(MapDungeonInfoPopUp), go => go.GetComponent<AEPopup>().id = "dungeon_info" },
+        { typeof(ShopBuyItemPopup), go => go.GetComponent<AEPopup>().id = "buy_item" },
+        { typeof(LootPopup), go => { go.GetComponent<AEPopup>().id = "loot"; GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll); } },
+        // a row of ten levels
+        { typeof(PlayerLevelUpPopup), go =>
+            {
+                PlayerLevelUpPopup levelUp = go.GetComponent<PlayerLevelUpPopup>();
+                go.GetComponent<AEPopup>().id = "level_up";
+                levelUp.bt_claim.action = PlayerLevelUpPopupButton.Action.Claim;
+                for (int i = 0; i < 10; i++)
+                {
+                    PlayerLevelUpPopupItemUI item = GamePrefabs.Child(levelUp.scrollView.scrollViewItemSample, "lvl" + i).AddComponent<PlayerLevelUpPopupItemUI>();
+                    item.mat_icon = new Material((Shader)null);
+                    Engine.AddViewChildren(item.gameObject, 0);
+                }
+            } },
+        { typeof(PlayerProfilePopup), go =>
+            {
+                PlayerProfilePopup profile = go.GetComponent<PlayerProfilePopup>();
+                profile.bt_login.action = PlayerProfilePopupButton.Action.LogInOut;
+                profile.bt_lvl_rewards.action = PlayerProfilePopupButton.Action.ShowLevelUpRewardsPopup;
+                GamePrefabs.Child(go, "bt_name").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ChangeNamePop;
+            } },
+        { typeof(RankedPlayerPopup), go =>
+            {
+                RankedPlayerPopup ranking = go.GetComponent<RankedPlayerPopup>();
+                foreach (RankedPlayerPopupItemUI item in new[] { GamePrefabs.Row<RankedPlayerPopupItemUI>(ranking.scrollView), ranking.currentPlayer })
+                {
+                    item.bg_name.gameObject.AddComponent<MeshFilter>();
+                    item.bg_name.gameObject.AddComponent<MeshRenderer>();
+                }
+            } },
+        { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },
         { typeof(FastMenu), go =>
             {
                 GameObject bt = GamePrefabs.Row<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;

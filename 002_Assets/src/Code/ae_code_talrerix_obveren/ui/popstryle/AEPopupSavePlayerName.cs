@@ -8,6 +8,7 @@ public class AEPopupSavePlayerName : MonoBehaviour
     public static AEPopupSavePlayerName self;
 
     public UnityEngine.UI.InputField input_name;
+    public AEPopupSavePlayerNameButton bt_save;
     public GameObject bt_save_glow;
     public AEPopup pop;
 
