@@ -279,6 +279,24 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
     }
 
+    // Renamed from the profile (the top menu's profile button, change name, save): the name goes to the server with the
+    // status bar request and the profile shows it.
+    [Fact]
+    public void PlayersMapSceneRenamesThePlayerFromTheProfile()
+    {
+        PlayersMap();
+        callsBefore = SagaServer.GameServer.Calls.Count;
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
+        Tap(PlayerProfilePopup.self.GetComponentsInChildren<PlayerProfilePopupButton>().First(b => b.action == PlayerProfilePopupButton.Action.ChangeNamePop));
+        AEPopupSavePlayerName.self.input_name.text = "Hero";
+        Tap(AEPopupSavePlayerName.self.bt_save);
+
+        Assert.True(Sent(RequestMode.StatusBarInfo));
+        Assert.Equal("Hero", SagaServer.GameServer.Calls.Skip(callsBefore).Last().Value["pname"].Value);
+        Assert.True(GameWorld.RunUntil(() => PlayerProfilePopup.self.lb_plr_name.text == "Hero"));
+    }
+
     [Fact]
     public void TheMapShowsTheChaptersFromTheServerAndTheQuestsOfATappedChapter()
     {

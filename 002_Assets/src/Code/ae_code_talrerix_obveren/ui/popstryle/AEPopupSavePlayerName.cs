@@ -10,15 +10,14 @@ public class AEPopupSavePlayerName : MonoBehaviour
     public UnityEngine.UI.InputField input_name;
     public AEPopupSavePlayerNameButton bt_save;
     public GameObject bt_save_glow;
-    public AEPopup pop;
+    public AEPopup pop { get; private set; }
 
     public event voidEmpty OnNameSaved;
 
     void Awake()
     {
         self = this;
-        if (pop == null)
-            pop = GetComponent<AEPopup>();
+        pop = GetComponent<AEPopup>();
     }
 
     void OnDestroy()
