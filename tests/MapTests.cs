@@ -234,11 +234,12 @@ public class MapTests
     }
 
     // The Player's own Map scene (its build settings) opened by a player past the tutorial, logged in (the player state
-    // sync started), until the map chamber is in.
-    static void PlayersMap()
+    // sync started; `data`: the server's answers), until the map chamber is in.
+    internal static void PlayersMap(Action data = null)
     {
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
+        data?.Invoke();
         PlayerData.Init();
         Program.AddScene("Map");
         Engine.LoadScene(0);

@@ -226,23 +226,13 @@ public class MenuTests
     [Fact]
     public void LevelUpRewardsAreClaimedOnceAndTheirGemsAdded()
     {
-        GameWorld.Reset();
-        GameWorld.ServerDocument("1", StatusBar("\"level\": 1,", "\"level\": 3,"));
-        GameWorld.ServerDocument("62", "{\"items\": [{\"itemId\": \"gems\", \"count\": 1, \"type\": \"Currency\", \"currency\": {\"ctype\": \"Gems\", \"cnt\": 25}}]}");
-        Hud();
-        EnterTournament();
-        var loot = View<LootPopup>("loot", typeof(AEPopup));
-        GamePrefabs.Row<LootPopupItemUI>(loot.scroll);
-        var levelUp = Inactive<PlayerLevelUpPopup>("level_up", typeof(AEPopup));
-        for (int i = 0; i < 10; i++)
+        MapTests.PlayersMap(() =>
         {
-            var item = new GameObject("lvl" + i);
-            item.transform.SetParent(levelUp.scrollView.scrollViewItemSample.transform, false);
-            item.AddComponent<PlayerLevelUpPopupItemUI>().mat_icon = new Material((Shader)null);
-            Engine.AddViewChildren(item, 0);
-        }
-        levelUp.gameObject.SetActive(true);
-        Engine.Run(2);
+            GameWorld.ServerDocument("1", StatusBar("\"level\": 1,", "\"level\": 3,"));
+            GameWorld.ServerDocument("62", "{\"items\": [{\"itemId\": \"gems\", \"count\": 1, \"type\": \"Currency\", \"currency\": {\"ctype\": \"Gems\", \"cnt\": 25}}]}");
+        });
+        LootPopup loot = LootPopup.self;
+        PlayerLevelUpPopup levelUp = PlayerLevelUpPopup.self;
 
         levelUp.Show();
         Assert.True(levelUp.bt_claim.Active);
