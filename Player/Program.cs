@@ -19,10 +19,21 @@ public static class Program
         new object[] { "Map", "ROOT", typeof(IScene), typeof(MapIScene), typeof(AETopMenu), typeof(AETopMenuStamina), typeof(AETopMenuGems), typeof(AETopMenuLevel),
             typeof(FastMenu), typeof(AEUnitInfo), typeof(SceneBackgroundController), typeof(CameraManager), typeof(UILoadPanel),
             typeof(SplashOverlay), typeof(SceneBattle), typeof(BattleHandlerGenerator), typeof(EventSystemHelper),
+            typeof(AETopMenuGold),
             new[] { typeof(AEPopup), typeof(MapCityPopup) }, new object[] { "stamina_refill", typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
-            // the adventure's popups
-            new object[] { "loot", typeof(AEPopup), typeof(LootPopup) }, new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) },
-            new object[] { "quest_complete", typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new object[] { "potion", typeof(AEPopup), typeof(SquadUsePotionPopUp) }, new object[] { "trap", typeof(AEPopup) }, new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
+            // the popups that the map, the chambers and the tutorial show (named by id where the code finds them so)
+            new object[] { "level_up", typeof(AEPopup), typeof(PlayerLevelUpPopup) }, new[] { typeof(AEPopup), typeof(PlayerProfilePopup) }, new[] { typeof(AEPopup), typeof(AEPopupSavePlayerName) },
+            new object[] { "loot", typeof(AEPopup), typeof(LootPopup) }, new[] { typeof(AEPopup), typeof(AENoFunds) }, new[] { typeof(AEPopup), typeof(SettingsPopUp) },
+            new[] { typeof(AEPopup), typeof(RankedPlayerPopup) }, new[] { typeof(AEPopup), typeof(DailyRewardsPopup) }, new[] { typeof(AEPopup), typeof(TutorialPopup) },
+            new object[] { "quest_info", typeof(AEPopup), typeof(MapQuestInfoPopUp) }, new object[] { "dungeon_info", typeof(AEPopup), typeof(MapDungeonInfoPopUp) }, new[] { typeof(AEPopup), typeof(PopupCharFullSkin) },
+            new object[] { "quest_complete", typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new[] { typeof(AEPopup), typeof(AdventureTeleportPopup) }, new object[] { "potion", typeof(AEPopup), typeof(SquadUsePotionPopUp) },
+            new object[] { "buy_item", typeof(AEPopup), typeof(ShopBuyItemPopup) }, new[] { typeof(AEPopup), typeof(PurchaseConfirmPopup) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupCraft) },
+            new[] { typeof(AEPopup), typeof(BlacksmithPopupNoEssences) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupAddSchematic) }, new[] { typeof(AEPopup), typeof(InventorySellPopUp) },
+            new[] { typeof(AEPopup), typeof(InventoryBreakPopUp) }, new[] { typeof(AEPopup), typeof(InventoryUsePopUp) }, new[] { typeof(AEPopup), typeof(VaultDropMultiplePopup) },
+            new[] { typeof(AEPopup), typeof(TemplePopupEffectApplied) }, new[] { typeof(AEPopup), typeof(TournamentPopup) },
+            // the adventure's plain popups
+            new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) }, new object[] { "trap", typeof(AEPopup) },
+            new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -75,6 +86,52 @@ public static class Program
                 {
                     adv.squadUnits[i] = GamePrefabs.Child(adv.squad, "unit" + i).AddComponent<AdventureSquadUnit>();
                     Engine.AddViewChildren(adv.squadUnits[i].gameObject, 0);
+                }
+            } },
+        // the rows and buttons the popups' scripts read
+        { typeof(StaminaRefillPopup), go =>
+            {
+                foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
+                {
+                    StaminaRefillPopupButton bt = GamePrefabs.Child(go, "bt_" + a).AddComponent<StaminaRefillPopupButton>();
+                    bt.action = a;
+                    Engine.AddViewChildren(bt.gameObject, 0);
+                }
+            } },
+        { typeof(MapQuestInfoPopUp), go =>
+            {
+                MapQuestInfoPopUp info = go.GetComponent<MapQuestInfoPopUp>();
+                info.bt_temple.action = MapButton.Action.MapQuestTemple;
+                info.bt_shop.action = MapButton.Action.MapQuestPotions;
+                GamePrefabs.Child(go, "bt_go").AddComponent<MapButton>().action = MapButton.Action.GoQuest;
+            } },
+        { typeof(LootPopup), go => GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll) },
+        // a row of ten levels
+        { typeof(PlayerLevelUpPopup), go =>
+            {
+                PlayerLevelUpPopup levelUp = go.GetComponent<PlayerLevelUpPopup>();
+                levelUp.bt_claim.action = PlayerLevelUpPopupButton.Action.Claim;
+                for (int i = 0; i < 10; i++)
+                {
+                    PlayerLevelUpPopupItemUI item = GamePrefabs.Child(levelUp.scrollView.scrollViewItemSample, "lvl" + i).AddComponent<PlayerLevelUpPopupItemUI>();
+                    item.mat_icon = new Material((Shader)null);
+                    Engine.AddViewChildren(item.gameObject, 0);
+                }
+            } },
+        { typeof(PlayerProfilePopup), go =>
+            {
+                PlayerProfilePopup profile = go.GetComponent<PlayerProfilePopup>();
+                profile.bt_login.action = PlayerProfilePopupButton.Action.LogInOut;
+                profile.bt_lvl_rewards.action = PlayerProfilePopupButton.Action.ShowLevelUpRewardsPopup;
+                GamePrefabs.Child(go, "bt_name").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ChangeNamePop;
+            } },
+        { typeof(RankedPlayerPopup), go =>
+            {
+                RankedPlayerPopup ranking = go.GetComponent<RankedPlayerPopup>();
+                foreach (RankedPlayerPopupItemUI item in new[] { GamePrefabs.Row<RankedPlayerPopupItemUI>(ranking.scrollView), ranking.currentPlayer })
+                {
+                    item.bg_name.gameObject.AddComponent<MeshFilter>();
+                    item.bg_name.gameObject.AddComponent<MeshRenderer>();
                 }
             } },
         { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },

@@ -234,8 +234,8 @@ public class MapTests
     }
 
     // The Player's own Map scene (its build settings) opened by a player past the tutorial, logged in (the player state
-    // sync started), until the map chamber is in.
-    static void PlayersMap(Action data = null, Func<bool> entered = null)
+    // sync started; `data`: the server's answers), until the map chamber is in (or `entered`).
+    internal static void PlayersMap(Action data = null, Func<bool> entered = null)
     {
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
@@ -303,6 +303,24 @@ public class MapTests
         Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
         Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
         Assert.Null(R.lastBattleResult);     // read back by the map's entry
+    }
+
+    // Renamed from the profile (the top menu's profile button, change name, save): the name goes to the server with the
+    // status bar request and the profile shows it.
+    [Fact]
+    public void PlayersMapSceneRenamesThePlayerFromTheProfile()
+    {
+        PlayersMap();
+        callsBefore = SagaServer.GameServer.Calls.Count;
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
+        Tap(PlayerProfilePopup.self.GetComponentsInChildren<PlayerProfilePopupButton>().First(b => b.action == PlayerProfilePopupButton.Action.ChangeNamePop));
+        AEPopupSavePlayerName.self.input_name.text = "Hero";
+        Tap(AEPopupSavePlayerName.self.bt_save);
+
+        Assert.True(Sent(RequestMode.StatusBarInfo));
+        Assert.Equal("Hero", SagaServer.GameServer.Calls.Skip(callsBefore).Last().Value["pname"].Value);
+        Assert.True(GameWorld.RunUntil(() => PlayerProfilePopup.self.lb_plr_name.text == "Hero"));
     }
 
     [Fact]
