@@ -158,7 +158,7 @@ public class BattleTests
         Engine.SendMessage(battle, "OnMonstersPlaced");     // the battle graph's (an asset)
         Perform(At(Relation.Player, Slots.Front), At(Relation.Enemy, Slots.FrontRight));
 
-        battle.ChangeTurn();
+        battle.battlePanel.buttonChangeTurn.OnPointerClick(null);
         Assert.True(GameWorld.RunUntil(() => turns.Count == 3, 600));
         Assert.Equal(new[] { Relation.Player, Relation.Enemy, Relation.Player }, turns);
         Assert.Equal(Relation.Player, battle.Turn);

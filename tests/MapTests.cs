@@ -299,7 +299,7 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
         Assert.Equal("t01", BattleScene.self.battleInfo.SubQuestId);
 
-        BattleScene.self.GetComponentInChildren<UIPanelVictory>(true).OnButtonNextPressed();
+        BattleScene.self.GetComponentInChildren<UIPanelVictory>(true).buttonNext.OnPointerClick(null);
         Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
         Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
         Assert.Null(R.lastBattleResult);     // read back by the map's entry

@@ -43,6 +43,8 @@ public class UIPanelVictory : PanelDialog{
 	
 	void Start(){
 		oldAnchoredPosition = imageThumbnail.rectTransform.localScale;
+		buttonNext.onClick.AddListener(OnButtonNextPressed);
+		buttonBack.onClick.AddListener(OnButtonBackPressed);
 	}
 
 	public override void Update() {

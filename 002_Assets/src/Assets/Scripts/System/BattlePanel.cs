@@ -121,6 +121,7 @@ public class BattlePanel : MonoBehaviour {
     PlayerInfo.sharedInstance.settings.autoFight = false; // from prev ver.
     updateAutoFightValue();
     updateBattleSpeedValue();
+    buttonChangeTurn.onClick.AddListener(callPushedSkip);
     BattleHandler.Instance.OnButtonUnitInfoPushed += Instance_OnButtonUnitInfoPushed;
     BattleHandler.Instance.OnUnitSelected += Instance_OnUnitSelected;
     BattleHandler.Instance.OnUnitDeselected += Instance_OnUnitDeselected;

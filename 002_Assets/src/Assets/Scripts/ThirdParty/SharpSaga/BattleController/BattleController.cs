@@ -143,6 +143,7 @@ public class BattleController : MonoBehaviour {
     // Use this for initialization
     void Start() {
         BattleHandler.Instance.OnSkillPerformed += OnSkillPerformed;
+        battlePanel.OnPushedSkip += ChangeTurn;
     }
 
     void OnDestroy() {
