@@ -213,7 +213,7 @@ public class MapTests
     // whether a call since the start carried the mode (given the frames the server's answer takes)
     static bool Sent(RequestMode mode)
     {
-        return GameWorld.RunUntil(() => Calls(mode) > 0, 60);
+        return GameWorld.RunUntil(() => Calls(mode) > 0);
     }
 
     static int Calls(RequestMode mode)
