@@ -175,26 +175,26 @@ public static class Program
     // Registers the scene of the build settings named `name`.
     public static void AddScene(string name)
     {
-        object[] scene = Array.Find(Scenes, s => (string)s[0] == name);
+        object[] scene = Array.Find(Scenes, entry => (string)entry[0] == name);
         Engine.AddScene(name, () =>
+        {
+            for (int s = 1; s < scene.Length; s++)
             {
-                for (int s = 1; s < scene.Length; s++)
-                {
-                    // its fields are set before it wakes, as a scene's are when Unity loads it
-                    object[] spec = scene[s] as object[] ?? new[] { scene[s] };
-                    Type[] scripts = spec.OfType<Type>().ToArray();
-                    var root = new GameObject(spec.OfType<string>().FirstOrDefault() ?? scripts[scripts.Length - 1].Name);
-                    root.SetActive(false);
-                    foreach (Type script in scripts)
-                        root.AddComponent(script);
-                    Engine.AddViewChildren(root, 0);
-                    foreach (Type script in scripts)
-                        if (Parts.ContainsKey(script))
-                            Parts[script](root);
-                    GamePrefabs.Dress(root);
-                    root.SetActive(true);
-                }
-            });
+                // its fields are set before it wakes, as a scene's are when Unity loads it
+                object[] spec = scene[s] as object[] ?? new[] { scene[s] };
+                Type[] scripts = spec.OfType<Type>().ToArray();
+                var root = new GameObject(spec.OfType<string>().FirstOrDefault() ?? scripts[scripts.Length - 1].Name);
+                root.SetActive(false);
+                foreach (Type script in scripts)
+                    root.AddComponent(script);
+                Engine.AddViewChildren(root, 0);
+                foreach (Type script in scripts)
+                    if (Parts.ContainsKey(script))
+                        Parts[script](root);
+                GamePrefabs.Dress(root);
+                root.SetActive(true);
+            }
+        });
     }
 
     static int Main(string[] args)
