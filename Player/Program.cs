@@ -5,6 +5,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using flowgraph.nodes.cloud;
+using flowgraph.nodes.common;
+using flowgraph.nodes.data;
+using flowgraph.nodes.saga.data;
+using flowgraph.nodes.saga.tutorial;
 using UnityEngine;
 
 public static class Program
@@ -46,6 +51,7 @@ public static class Program
     static readonly Dictionary<Type, Action<GameObject>> Parts = new Dictionary<Type, Action<GameObject>>
     {
         { typeof(AEPopup), go => go.GetComponent<AEPopup>().id = go.name },
+        { typeof(LoginScene), go => go.GetComponent<LoginScene>().graph = LoginGraph() },
         // one blank frame for the intro to show
         { typeof(SceneIntro), go => { go.GetComponent<SceneIntro>().frames = new[] { GamePrefabs.Child(go, "frame").AddComponent<CanvasGroup>() }; go.GetComponent<SceneIntro>().timePerFrame = 1f; } },
         { typeof(AETopMenu), go =>
@@ -164,6 +170,62 @@ public static class Program
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
     };
+
+    // The Login scene's graph: once the internet is there, the cloud is set up with the game's App42 keys and the saved
+    // user is looked up; an old user's ids are kept, then the map (or the tutorial's scene, R.ExitLoginScene) comes next.
+    static Graph LoginGraph()
+    {
+        Graph graph = ScriptableObject.CreateInstance<Graph>();
+        var start = graph.addNode<Start>();
+        var internet = graph.addNode<WaitForInternet>();
+        var cloud = graph.addNode<App42Cloud>();
+        var apiKey = graph.addNode<StringMy>("apiKey");
+        apiKey.value = "saga-app42-api-key";
+        var secretKey = graph.addNode<StringMy>("secretKey");
+        secretKey.value = "saga-app42-secret-key";
+        var user = graph.addNode<GetUserEx>();
+        var getUser = graph.addNode<GetUser>();
+        var setUser = graph.addNode<SetUserId>();
+        var password = graph.addNode<GetSavedPassword>();
+        var setPlayer = graph.addNode<SetPlayerId>();
+        var next = graph.addNode<ChangeSceneExTutorial>();
+        next.sceneId = ESceneIDs.Map;
+        start.Link(internet, "Sync", "Sync");
+        internet.Link(cloud, "OnHaveInternet", "Sync");
+        apiKey.Link(cloud, "Value", "apiKey");
+        secretKey.Link(cloud, "Value", "secretKey");
+        cloud.Link(user, "OnSuccess", "Sync");
+        user.Link(getUser, "OnOldUser", "Sync");
+        getUser.Link(setUser, "Sync", "Sync");
+        getUser.Link(setUser, "userId", "userId");
+        setUser.Link(password, "Sync", "Sync");
+        password.Link(setPlayer, "OnSuccess", "Sync");
+        password.Link(setPlayer, "playerId", "playerId");
+        setPlayer.Link(next, "Sync", "Sync");
+        user.Link(next, "OnNewUser", "Sync");
+        return graph;
+    }
+
+    // A graph's node of the given class with the anchors its attributes declare (an anchor's id is its title), as the
+    // flowgraph editor makes it.
+    public static T addNode<T>(this Graph graph, string title = null) where T : Node
+    {
+        T node = ScriptableObject.CreateInstance<T>();
+        var attribute = (FlowgraphNodeAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(FlowgraphNodeAttribute));
+        node.title = title ?? (attribute != null ? attribute.Title : typeof(T).Name);
+        node.graph = graph;
+        node.init();
+        foreach (FlowgraphInput f in node.getInputAttributes())
+            if (node.getInputByTitle(f.Title) == null)
+                node.addInput(f.Title, f.Title);
+        foreach (FlowgraphOutput f in node.getOutputAttributes())
+            if (node.getOutputByTitle(f.Title) == null)
+                node.addOutput(f.Title, f.Title);
+        node.sortInputs();
+        node.sortOutputs();
+        graph.nodes.Add(node);
+        return node;
+    }
 
     // Registers the build's scene list (Engine.AddScene).
     public static void AddScenes()

@@ -31,6 +31,7 @@ public static class GameWorld
         SagaRequestHandler.Instance.OnRequestFinished = null;
         IScene.ExecuteOnMainThread.Clear();
         SagaRequestHandler.Instance.reset();
+        typeof(AE.PlayerData).GetProperty("Initialized").SetValue(null, false);     // the player's state not synced yet
     }
 
     // A document of the server's data: the answer to a mode ("1" for StatusBarInfo...) or server.json ("server").
@@ -58,26 +59,5 @@ public static class GameWorld
             Thread.Sleep(1);
         }
         return done();
-    }
-
-    // A graph's node of the given class with the anchors its attributes declare (an anchor's id is its title), as the
-    // flowgraph editor makes it: the game's graphs are Unity assets, so the tests build theirs.
-    public static T addNode<T>(this Graph graph, string title = null) where T : Node
-    {
-        T node = ScriptableObject.CreateInstance<T>();
-        var attribute = (FlowgraphNodeAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(FlowgraphNodeAttribute));
-        node.title = title ?? (attribute != null ? attribute.Title : typeof(T).Name);
-        node.graph = graph;
-        node.init();
-        foreach (FlowgraphInput f in node.getInputAttributes())
-            if (node.getInputByTitle(f.Title) == null)
-                node.addInput(f.Title, f.Title);
-        foreach (FlowgraphOutput f in node.getOutputAttributes())
-            if (node.getOutputByTitle(f.Title) == null)
-                node.addOutput(f.Title, f.Title);
-        node.sortInputs();
-        node.sortOutputs();
-        graph.nodes.Add(node);
-        return node;
     }
 }

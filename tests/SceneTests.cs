@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // Scenes and the boot chain (issue 6): boot, scene changes through the loading panel, cutscenes, texts, preferences,
-// resources. The scenes are the Player's (Program.AddScene); the login graph, an asset, is content that the test makes.
+// resources. The scenes are the Player's (Program.AddScenes), the login graph among them.
 public class SceneTests
 {
     // A scene: its root carries the scene's script, whose fields `content` sets before it wakes (as a
@@ -24,17 +24,6 @@ public class SceneTests
             Engine.AddViewChildren(root, 0);
             root.SetActive(true);
         });
-    }
-
-    // The build's scenes as the Player builds them; the login graph is an asset, so a test brings its own.
-    static void AddBuildScenes(Graph loginGraph = null)
-    {
-        Program.AddScene("Init");
-        Program.AddScene("scene_intro");
-        AddScene<LoginScene>("Login", s => s.graph = loginGraph ?? ScriptableObject.CreateInstance<Graph>());
-        Program.AddScene("Map");
-        Program.AddScene("scene_pve");
-        Program.AddScene("scene_cutscene");
     }
 
     // A tap on the cutscene scene's screen
@@ -57,11 +46,10 @@ public class SceneTests
     }
 
     [Fact]
-    public void BootGoesFromSceneZeroThroughTheIntroFramesToLogin()
+    public void BootGoesFromSceneZeroThroughTheIntroFramesAndTheLoginGraphToTheNewPlayersFirstCutsceneOnTheMap()
     {
         GameWorld.Reset();
-        Graph loginGraph = ScriptableObject.CreateInstance<Graph>();
-        AddBuildScenes(loginGraph);
+        Program.AddScenes();
         Engine.LoadScene(0);
 
         Assert.True(GameWorld.RunUntil(() => UILoadPanel.IsVisible, 200));
@@ -71,9 +59,40 @@ public class SceneTests
         Assert.Equal("scene_intro", Engine.ActiveSceneName);
 
         PanelFadedIn();
-        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "Login" && !UILoadPanel.IsVisible, 20));
+        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "Login", 20));
         Assert.IsType<LoginScene>(IScene.CurrentScene);
-        Assert.True(loginGraph.isRunning);
+        CutSceneHandler handler = null;
+        Assert.True(GameWorld.RunUntil(() => (handler = UnityEngine.Object.FindObjectOfType<CutSceneHandler>()) != null && handler.cutscenes[0].activeSelf));
+        Assert.Equal("Map", Engine.ActiveSceneName);
+        Assert.Equal("", PlayerInfo.sharedInstance.playerId);
+    }
+
+    // A saved player: the login graph waits for the internet, keeps his ids, and the map asks the server for his state.
+    [Fact]
+    public void TheLoginGraphWaitsForTheInternetThenTakesASavedPlayerToTheMapWhoseRequestsCarryHisId()
+    {
+        GameWorld.Reset();
+        PlayerPrefs.SetString("player_info_user_id", "u42");
+        PlayerPrefs.SetString("player_info_user_name", "Wanderer");
+        PlayerPrefs.SetString("player_info_user_pass", "secret");
+        PlayerPrefs.SetString("player_info_player_id", "p42");
+        Program.AddScenes();
+        int calls = SagaServer.GameServer.Calls.Count;
+        Application.internetReachability = NetworkReachability.NotReachable;
+        try
+        {
+            Engine.LoadScene(2);
+            Engine.Run(60);
+            Assert.Equal("Login", Engine.ActiveSceneName);
+            Assert.True(((FlowgraphScene)IScene.CurrentScene).graph.nodes.Find(n => n.title == "WaitForInternet").isRunning);
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+        Assert.True(GameWorld.RunUntil(() => SagaServer.GameServer.Calls.Count > calls));
+        Assert.Equal("Map", Engine.ActiveSceneName);
+        Assert.Equal("p42", SagaServer.GameServer.Calls[calls].Value["pid"].Value);
     }
 
     [Fact]
@@ -85,12 +104,13 @@ public class SceneTests
         cutscene.cutsceneName = "cutscene2/cutscene2";
         cutscene.nextSceneId = ESceneIDs.Map;
         graph.addNode<Start>().Link(cutscene, "Sync", "Sync");
-        AddBuildScenes(graph);
-        Engine.LoadScene(2);
+        Program.AddScenes();
+        GameWorld.Scene();
+        graph.startGraph("Sync");
 
         Assert.True(GameWorld.RunUntil(() => UILoadPanel.IsVisible, 20));
         Engine.Run(5);
-        Assert.Equal("Login", Engine.ActiveSceneName);
+        Assert.Null(CutsceneShown());
 
         PanelFadedIn();
         Assert.True(GameWorld.RunUntil(() => CutsceneShown() != null, 20));
@@ -106,7 +126,7 @@ public class SceneTests
     public void TheFirstBattleGoesThroughItsCutsceneWhichEndsInTheBattleWithItsData()
     {
         GameWorld.Reset();
-        AddBuildScenes();
+        Program.AddScenes();
         GameWorld.Scene();
         var battle = new BattleInfo { SubQuestId = "tutor_encounter_01" };
         SceneManager.sharedManager.changeSceneAsyncEx(SceneIDs.PVE, battle);
@@ -206,7 +226,7 @@ public class SceneTests
     public void TheTutorialSendsTheMapAndTheFirstBattleThroughTheirCutscenes()
     {
         GameWorld.Reset();
-        AddBuildScenes();
+        Program.AddScenes();
         IScene scene = GameWorld.Scene();
         SceneManager manager = SceneManager.sharedManager;
         Func<SceneCutscene.SceneCutsceneData> detour = () => (SceneCutscene.SceneCutsceneData)manager.userData;

@@ -4,7 +4,6 @@ using AE;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
 using flowgraph.nodes.saga.cloud;
-using flowgraph.nodes.saga.data;
 using SagaServer;
 using UnityEngine;
 using Xunit;
@@ -64,41 +63,6 @@ public class ServerTests
         Assert.NotNull(PlayerData.GoblinChest);
         Assert.Equal(20f, StaminaManager.Instance.StaminaMax);
         Assert.True(GameWorld.RunUntil(() => stamina.lb_stamina.text == "20/20"));
-    }
-
-    [Fact]
-    public void TheLoginNodesKeepTheUserAndPlayerIdsInThePlayersPrefsAndReadThemBack()
-    {
-        GameWorld.Reset();
-        var graph = ScriptableObject.CreateInstance<Graph>();
-        var start = graph.addNode<Start>();
-        var user = graph.addNode<StringMy>();
-        user.value = "u7";
-        var player = graph.addNode<StringMy>();
-        player.value = "p7";
-        var setUser = graph.addNode<SetUserId>();
-        var setPlayer = graph.addNode<SetPlayerId>();
-        start.Link(setUser, "Sync", "Sync");
-        user.Link(setUser, "Value", "userId");
-        setUser.Link(setPlayer, "Sync", "Sync");
-        player.Link(setPlayer, "Value", "playerId");
-        var readUser = graph.addNode<GetUser>("Read");
-        var getUserId = graph.addNode<GetUserId>();
-        var getPlayerId = graph.addNode<GetPlayerId>();
-        readUser.Link(getUserId, "Sync", "Sync");
-        getUserId.Link(getPlayerId, "OnSuccess", "Sync");
-
-        graph.syncNodes("Read", "Sync");                    // a new device: no user, so no player is looked for
-        Assert.Null(getUserId.getValue("userId"));
-
-        graph.startGraph("Sync");
-        PlayerPrefs.Reload();                               // the next start
-        PlayerInfo.sharedInstance.userId = "";
-        PlayerInfo.sharedInstance.playerId = "";
-        graph.syncNodes("Read", "Sync");
-        Assert.Equal("u7", readUser.getValue("userId"));
-        Assert.Equal("u7", getUserId.getValue("userId"));
-        Assert.Equal("p7", getPlayerId.getValue("playerId"));
     }
 
     static UnifiedRequest SendStaminaRequest(Action<DBOutput> callback)
