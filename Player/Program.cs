@@ -30,7 +30,7 @@ public static class Program
             new object[] { "level_up", typeof(AEPopup), typeof(PlayerLevelUpPopup) }, new[] { typeof(AEPopup), typeof(PlayerProfilePopup) }, new[] { typeof(AEPopup), typeof(AEPopupSavePlayerName) },
             new object[] { "loot", typeof(AEPopup), typeof(LootPopup) }, new[] { typeof(AEPopup), typeof(AENoFunds) }, new[] { typeof(AEPopup), typeof(SettingsPopUp) },
             new[] { typeof(AEPopup), typeof(RankedPlayerPopup) }, new[] { typeof(AEPopup), typeof(DailyRewardsPopup) }, new[] { typeof(AEPopup), typeof(TutorialPopup) },
-            new object[] { "quest_info", typeof(AEPopup), typeof(MapQuestInfoPopUp) }, new object[] { "dungeon_info", typeof(AEPopup), typeof(MapDungeonInfoPopUp) }, new[] { typeof(AEPopup), typeof(PopupCharFullSkin) },
+            new object[] { "quest_info", typeof(AEPopup), typeof(MapQuestInfoPopUp) }, new object[] { "quest_double_rewards", typeof(AEPopup) }, new object[] { "dungeon_info", typeof(AEPopup), typeof(MapDungeonInfoPopUp) }, new[] { typeof(AEPopup), typeof(PopupCharFullSkin) },
             new object[] { "quest_complete", typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new[] { typeof(AEPopup), typeof(AdventureTeleportPopup) }, new object[] { "potion", typeof(AEPopup), typeof(SquadUsePotionPopUp) },
             new object[] { "buy_item", typeof(AEPopup), typeof(ShopBuyItemPopup) }, new[] { typeof(AEPopup), typeof(PurchaseConfirmPopup) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupCraft) },
             new[] { typeof(AEPopup), typeof(BlacksmithPopupNoEssences) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupAddSchematic) }, new[] { typeof(AEPopup), typeof(InventorySellPopUp) },
@@ -39,6 +39,8 @@ public static class Program
             // the adventure's plain popups
             new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) }, new object[] { "trap", typeof(AEPopup) },
             new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
+            new object[] { "descend", typeof(AEPopup) }, new object[] { "floor_cleared", typeof(AEPopup) }, new object[] { "quest_complete_not_clear", typeof(AEPopup) },
+            new object[] { "receive_item", typeof(AEPopup) },
             // the chambers that Chamber switches
             typeof(SceneMap), typeof(SceneAdventures), typeof(SceneSquad), typeof(SceneInventory), typeof(SceneBlacksmith), typeof(SceneShop),
             typeof(SceneMercenaries), typeof(SceneTavern), typeof(SceneTemple), typeof(SceneTraining), typeof(SceneVault), typeof(SceneLottery),
@@ -50,7 +52,25 @@ public static class Program
     // the parts a root's scripts find beyond their fields
     static readonly Dictionary<Type, Action<GameObject>> Parts = new Dictionary<Type, Action<GameObject>>
     {
-        { typeof(AEPopup), go => go.GetComponent<AEPopup>().id = go.name },
+        // a popup is named by its id; the plain popups' buttons, and the item that the received item's popup shows
+        { typeof(AEPopup), go =>
+            {
+                go.GetComponent<AEPopup>().id = go.name;
+                switch (go.name)
+                {
+                    case "quest_double_rewards":
+                        foreach (MapButton.Action a in new[] { MapButton.Action.MapQuestDoubleRewardVideoYes, MapButton.Action.MapQuestDoubleRewardVideoNo })
+                            Button<MapButton>(go, "bt_" + a).action = a;
+                        break;
+                    case "descend": Button<AdventuresButton>(go, "bt_descend").action = AdventuresButton.Action.Descend; break;
+                    case "floor_cleared": Button<AdventuresButton>(go, "bt_dismiss").action = AdventuresButton.Action.FloorClearedDismiss; break;
+                    case "quest_complete_not_clear":
+                        Button<AdventuresButton>(go, "bt_leave").action = AdventuresButton.Action.QuestCompleteNotClear_Leave;
+                        Button<AdventuresButton>(go, "bt_stay").action = AdventuresButton.Action.QuestCompleteNotClear_Stay;
+                        break;
+                    case "receive_item": Engine.AddViewChildren(GamePrefabs.Child(go, "item").AddComponent<LootPopupItemUI>().gameObject, 0); break;
+                }
+            } },
         { typeof(LoginScene), go => go.GetComponent<LoginScene>().graph = LoginGraph() },
         // one blank frame for the intro to show
         { typeof(SceneIntro), go => { go.GetComponent<SceneIntro>().frames = new[] { GamePrefabs.Child(go, "frame").AddComponent<CanvasGroup>() }; go.GetComponent<SceneIntro>().timePerFrame = 1f; } },
@@ -73,6 +93,31 @@ public static class Program
                 GameObject bt = GamePrefabs.Row<FastMenuButton>(go.GetComponent<FastMenu>().scrollView).gameObject;
                 GamePrefabs.Child(bt, "icon").AddComponent<tk2dSprite>();
                 GamePrefabs.Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
+            } },
+        // the chapter and quest button samples (copied for each chapter and quest, as are the chain's and trail's): the chapter's
+        // icon materials (grey for a chapter not open yet); the quest's four rotor arms with their dots, its three crystals
+        // (each a gem with its done mark) and its collider
+        { typeof(SceneMap), go =>
+            {
+                SceneMap map = go.GetComponent<SceneMap>();
+                map.bt_quests_to_chapters.action = MapButton.Action.QuestsToChapters;
+                MapChapterQuestControl control = map.chaptersControl;
+                foreach (Component sample in new Component[] { control.bt_sample_chapter, control.bt_sample_quest, control.linkSample, control.trailSample })
+                    sample.gameObject.SetActive(false);
+                control.bt_sample_chapter.gameObject.AddComponent<tk2dSprite>();
+                control.bt_sample_chapter.matsIcon = new[] { new Material((Shader)null) };
+                control.bt_sample_chapter.matsIconGrayscale = new[] { new Material((Shader)null) };
+                MapQuestButton quest = control.bt_sample_quest;
+                quest.gameObject.AddComponent<BoxCollider2D>();
+                for (int i = 0; i < 4; i++)
+                    GamePrefabs.Child(quest.n_rotor.gameObject, "arm" + i + "/dot").AddComponent<tk2dSprite>();
+                quest.b_crystals = new GameObject[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    quest.b_crystals[i] = GamePrefabs.Child(quest.big, "crystal" + i);
+                    GamePrefabs.Child(quest.b_crystals[i], "gem/done");
+                    quest.b_crystals[i].transform.GetChild(0).gameObject.AddComponent<tk2dSprite>();
+                }
             } },
         // the floor's tile sample (copied for each tile, with its sprites): its cover points back at it and cracks open
         // with a particle effect (a prefab); the squad's four places
@@ -98,11 +143,7 @@ public static class Program
         { typeof(StaminaRefillPopup), go =>
             {
                 foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
-                {
-                    StaminaRefillPopupButton bt = GamePrefabs.Child(go, "bt_" + a).AddComponent<StaminaRefillPopupButton>();
-                    bt.action = a;
-                    Engine.AddViewChildren(bt.gameObject, 0);
-                }
+                    Button<StaminaRefillPopupButton>(go, "bt_" + a).action = a;
             } },
         { typeof(MapQuestInfoPopUp), go =>
             {
@@ -111,12 +152,23 @@ public static class Program
                 info.bt_shop.action = MapButton.Action.MapQuestPotions;
                 GamePrefabs.Child(go, "bt_go").AddComponent<MapButton>().action = MapButton.Action.GoQuest;
             } },
-        { typeof(LootPopup), go => GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll) },
+        { typeof(LootPopup), go =>
+            {
+                GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<LootPopup>().scroll);
+                Button<LootPopupButton>(go, "bt_dismiss").action = LootPopupButton.Action.DismissPopup;
+            } },
+        { typeof(MapCityPopup), go =>
+            {
+                foreach (MapCityPopupButton.Action a in Enum.GetValues(typeof(MapCityPopupButton.Action)))
+                    Button<MapCityPopupButton>(go, "bt_" + a).action = a;
+            } },
+        { typeof(AdventureTeleportPopup), go => Button<AdventuresButton>(go, "bt_teleport").action = AdventuresButton.Action.DoTeleport },
         // a row of ten levels
         { typeof(PlayerLevelUpPopup), go =>
             {
                 PlayerLevelUpPopup levelUp = go.GetComponent<PlayerLevelUpPopup>();
                 levelUp.bt_claim.action = PlayerLevelUpPopupButton.Action.Claim;
+                Button<PlayerLevelUpPopupButton>(go, "bt_dismiss").action = PlayerLevelUpPopupButton.Action.Dismiss;
                 for (int i = 0; i < 10; i++)
                 {
                     PlayerLevelUpPopupItemUI item = GamePrefabs.Child(levelUp.scrollView.scrollViewItemSample, "lvl" + i).AddComponent<PlayerLevelUpPopupItemUI>();
@@ -140,7 +192,11 @@ public static class Program
                     item.bg_name.gameObject.AddComponent<MeshRenderer>();
                 }
             } },
-        { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },
+        { typeof(AdventureQuestCompletePopUp), go =>
+            {
+                GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView);
+                Button<AdventuresButton>(go, "bt_dismiss").action = AdventuresButton.Action.DismissCompleteQuest;
+            } },
         { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
         { typeof(SceneCutscene), go =>
@@ -170,6 +226,14 @@ public static class Program
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
     };
+
+    // A button named so under parent, in its plainest form (its action is set by the caller).
+    static T Button<T>(GameObject parent, string name) where T : AE.Button
+    {
+        T bt = GamePrefabs.Child(parent, name).AddComponent<T>();
+        Engine.AddViewChildren(bt.gameObject, 0);
+        return bt;
+    }
 
     // The Login scene's graph: once the internet is there, the cloud is set up with the game's App42 keys and the saved
     // user is looked up; an old user's ids are kept, then the map (or the tutorial's scene, R.ExitLoginScene) comes next.

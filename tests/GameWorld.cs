@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -32,6 +33,7 @@ public static class GameWorld
         IScene.ExecuteOnMainThread.Clear();
         SagaRequestHandler.Instance.reset();
         typeof(AE.PlayerData).GetProperty("Initialized").SetValue(null, false);     // the player's state not synced yet
+        typeof(MapChaptersManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);     // no chapter seen yet
     }
 
     // A document of the server's data: the answer to a mode ("1" for StatusBarInfo...) or server.json ("server").

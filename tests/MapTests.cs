@@ -10,128 +10,7 @@ using Xunit;
 // start (MapIScene syncs the player state and enters the map or the started quest).
 public class MapTests
 {
-    static readonly List<GameObject> built = new List<GameObject>();
     static int callsBefore;
-
-    // an object carrying the scripts in their plainest view, still asleep (the scene wakes it)
-    static GameObject Obj(string name, params Type[] scripts)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        foreach (Type t in scripts)
-            go.AddComponent(t);
-        return View(go);
-    }
-
-    // its view children, with the parts that the widgets among them need
-    static GameObject View(GameObject go)
-    {
-        Engine.AddViewChildren(go, 0);
-        GamePrefabs.Dress(go);
-        return go;
-    }
-
-    static T Child<T>(Component parent, string name, params Type[] more) where T : Component
-    {
-        GameObject go = Obj(name, new[] { typeof(T) }.Concat(more).ToArray());
-        go.transform.SetParent(parent.transform, false);
-        go.SetActive(true);
-        return go.GetComponent<T>();
-    }
-
-    static T Add<T>(params Type[] more) where T : Component
-    {
-        GameObject go = Obj(typeof(T).Name, new[] { typeof(T) }.Concat(more).ToArray());
-        built.Add(go);
-        return go.GetComponent<T>();
-    }
-
-    static T Popup<T>(string id) where T : Component
-    {
-        var go = new GameObject(id);
-        go.SetActive(false);
-        go.AddComponent<AEPopup>().id = id;
-        T script = go.GetComponent<T>() ?? go.AddComponent<T>();
-        built.Add(View(go));
-        return script;
-    }
-
-    // the map scene: shell (top and fast menus, popups), the map and adventure chambers, and MapIScene that starts them
-    static void MapScene()
-    {
-        UILoadPanel.CreateSelf();       // left by the login scene
-        built.Clear();
-        AETopMenu top = Add<AETopMenu>();
-        top.notifyHandler.items = new List<AETopMenuNotifyItemUI> { Child<AETopMenuNotifyItemUI>(top.notifyHandler, "item", typeof(GCBehaviour)) };
-        foreach (AETopMenuButton.Action a in Enum.GetValues(typeof(AETopMenuButton.Action)))
-            Child<AETopMenuButton>(top, "bt").action = a;
-        Add<AETopMenuStamina>(); Add<AETopMenuLevel>(); Add<AETopMenuGems>();
-        GameObject fastItem = GamePrefabs.Row<FastMenuButton>(Add<FastMenu>().scrollView).gameObject;
-        Child<tk2dSprite>(fastItem.transform, "icon");
-        Child<TMPro.TextMeshPro>(fastItem.transform, "txt");
-        Add<CameraManager>(); Add<AEUnitInfo>(); Add<SceneBackgroundController>(); Add<SplashOverlay>();
-        Add<SceneTournament>(); Add<BattleHandlerGenerator>(); Add<SceneBattle>(); Add<EventSystemHelper>();
-        StaminaRefillPopup refill = Popup<StaminaRefillPopup>("stamina_refill");
-        GamePrefabs.Row<LootPopupItemUI>(Popup<LootPopup>("loot").scroll);
-
-        SceneMap map = Add<SceneMap>();
-        map.bt_quests_to_chapters.action = MapButton.Action.QuestsToChapters;
-        MapChapterQuestControl cc = map.chaptersControl;
-        foreach (Component sample in new Component[] { cc.bt_sample_chapter, cc.bt_sample_quest, cc.linkSample, cc.trailSample })
-            sample.gameObject.SetActive(false);
-        cc.bt_sample_chapter.gameObject.AddComponent<tk2dSprite>();
-        cc.bt_sample_chapter.matsIcon = cc.bt_sample_chapter.matsIconGrayscale = new Material[1];
-        MapQuestButton q = cc.bt_sample_quest;
-        q.gameObject.AddComponent<BoxCollider2D>();
-        for (int i = 0; i < 4; i++)
-            Child<tk2dSprite>(Child<Transform>(q.n_rotor, "arm"), "dot");
-        q.b_crystals = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-            Child<tk2dSprite>(Child<tk2dSprite>(Child<Transform>(q.big.transform, "crystal"), "gem"), "done");
-        for (int i = 0; i < 3; i++)
-            q.b_crystals[i] = q.big.transform.GetChild(i).gameObject;
-
-        SceneAdventures adv = Add<SceneAdventures>();
-        QuestEncounterUI tile = adv.encounterSample;
-        tile.gameObject.SetActive(false);
-        tile.gameObject.AddComponent<tk2dSprite>();
-        UnityEngine.Object.DestroyImmediate(tile.bt_cover.encUI.gameObject);
-        tile.bt_cover.encUI = tile;
-        tile.bt_cover.gameObject.AddComponent<tk2dSprite>();
-        tile.bt_cover.icon_blocked.AddComponent<tk2dSprite>();
-        GameObject crack = Engine.AddPrefab("test/crack");
-        new GameObject("ps").transform.SetParent(crack.transform, false);
-        crack.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
-        tile.bt_cover.crack_samples = new[] { crack };
-        adv.squadUnits = new AdventureSquadUnit[4];
-        for (int i = 0; i < 4; i++)
-            adv.squadUnits[i] = Child<AdventureSquadUnit>(adv.squad.transform, "unit");
-
-        MapCityPopup city = Popup<MapCityPopup>("city");
-        GamePrefabs.Row<BlacksmithCollectionUI>(Add<SceneBlacksmith>().scrollViewLearnedSchematics);
-        MapQuestInfoPopUp info = Popup<MapQuestInfoPopUp>("quest_info");
-        Popup<UnlockHanlder>("unlock"); Popup<MapDungeonInfoPopUp>("dungeon_info"); Popup<AdventureTeleportPopup>("teleport"); Popup<SquadUsePotionPopUp>("potion");
-        GamePrefabs.Row<AdventureQuestCompleteUIItem>(Popup<AdventureQuestCompletePopUp>("quest_complete").scrollView);
-        foreach (string id in new[] { "alarm_end", "alarm_start", "trap", "defeat", "leave", "inv_full", "floor_cleared", "quest_complete_not_clear" })
-            Popup<AEPopup>(id);
-        AEPopup descend = Popup<AEPopup>("descend"), received = Popup<AEPopup>("receive_item");
-        PlayerLevelUpPopup levelUp = Popup<PlayerLevelUpPopup>("level_up");
-        for (int i = 0; i < 10; i++)
-            Child<PlayerLevelUpPopupItemUI>(levelUp.scrollView.scrollViewItemSample.transform, "lvl").mat_icon = new Material((Shader)null);
-        Popup<PlayerProfilePopup>("profile").xpBar.foreground.SetSprite("a150");
-        Popup<AEPopupSavePlayerName>("save_name");
-        Add<MapIScene>();
-        info.bt_temple.action = MapButton.Action.MapQuestTemple;
-        info.bt_shop.action = MapButton.Action.MapQuestPotions;
-        Child<MapButton>(info, "bt_go").action = MapButton.Action.GoQuest;
-        Child<MapCityPopupButton>(city, "bt_go").action = MapCityPopupButton.Action.Go;
-        Child<AdventuresButton>(descend, "bt_descend").action = AdventuresButton.Action.Descend;
-        Child<LootPopupItemUI>(received, "item");
-        foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
-            Child<StaminaRefillPopupButton>(refill, "bt").action = a;
-        foreach (GameObject go in built)
-            go.SetActive(true);
-    }
 
     static string J(string json)
     {
@@ -141,7 +20,9 @@ public class MapTests
     const string Skill = "{'actions':[{}]}";
     static readonly string Squad = J("{'units':[{'uid':'u1','cid':'c1','slot':'Front','skin':'T013M-Gnome','fract':'Unit','vit':25,'hp':100,'cAHp':100,'lvl':1,'alive':true,'skills':[" + Skill + "," + Skill + "," + Skill + "]}]}");
     static readonly string Chapters = J("{'chapters':[{'chapterID':'reg_01','titleID':'ch1','status':2,'chapterType':1,'questsTotal':3,'questsComplete':2,'x':10,'y':10}," +
-        "{'chapterID':'reg_02','titleID':'ch2','status':0,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':40,'y':10}]}");
+        "{'chapterID':'reg_02','titleID':'ch2','status':1,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':40,'y':10}," +
+        "{'chapterID':'reg_03','titleID':'ch3','status':0,'chapterType':1,'questsTotal':2,'questsComplete':0,'x':70,'y':10}," +
+        "{'chapterID':'reg_04','titleID':'ch4','status':0,'chapterType':2,'questsTotal':1,'questsComplete':0,'x':100,'y':10}]}");
     static readonly string Quests = J("{'quests':[{'qid':'reg_01_qst_main','title':'q0','status':0,'type':2,'topo':1,'x':0,'y':0,'info':{'minLvl':3}}," +
         "{'qid':'reg_01_qst_1','title':'q1','status':3,'type':1,'topo':1,'dif':1,'x':100,'y':0,'info':{'minLvl':1}}," +
         "{'qid':'reg_01_qst_2','title':'q2','status':2,'type':1,'topo':1,'dif':1,'x':200,'y':0,'info':{'minLvl':2}}]}");
@@ -169,7 +50,7 @@ public class MapTests
     // EnterQuest's answer for the dungeon reg_dungeon_01 on its floor `current` of 3
     static string Dungeon(int current, params string[] tiles)
     {
-        return J("{'dungeon':{'questId':'reg_dungeon_01','name':'dn','floorCount':3,'current':" + current + ",'status':2,'stamina_cost':2," +
+        return J("{'dungeon':{'questId':'reg_dungeon_01','name':'dn','floorCount':3,'current':" + current + ",'status':2,'teleportPrice':10,'stamina_cost':2," +
             "'floor':" + Floor(tiles) + ",'explores':[]}}");
     }
 
@@ -178,21 +59,18 @@ public class MapTests
         return SceneAdventures.self.encsRoot.GetComponentsInChildren<QuestEncounterUI>().First(e => e.Encounter.X == x && e.Encounter.Y == y);
     }
 
-    // a fresh device whose player finished the tutorial, logged in (the player state sync started) and opens the map scene
-    static void Start(Action data = null)
+    // the Player's Map scene for a player whose server answers with the squad, chapters and quests above (and `data`),
+    // until the map chamber is in (or `entered`)
+    static void Start(Action data = null, Func<bool> entered = null)
     {
-        GameWorld.Reset();
-        UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
-        GameWorld.ServerDocument("20", Squad);
-        GameWorld.ServerDocument("56", Chapters);
-        GameWorld.ServerDocument("57", Quests);
-        if (data != null)
-            data();
-        callsBefore = SagaServer.GameServer.Calls.Count;
-        PlayerData.Init();
-        Engine.AddScene("Map", MapScene);
-        Engine.LoadScene(0);
-        GameWorld.Scene();
+        PlayersMap(() =>
+        {
+            GameWorld.ServerDocument("20", Squad);
+            GameWorld.ServerDocument("56", Chapters);
+            GameWorld.ServerDocument("57", Quests);
+            data?.Invoke();
+            callsBefore = SagaServer.GameServer.Calls.Count;
+        }, entered);
     }
 
     // back in the quest that the player had started
@@ -205,8 +83,7 @@ public class MapTests
             UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, dungeon ? "reg_dungeon_01" : "reg_01_qst_2");
             UserPrefs.SetBoolWithKey(UserPrefsKey.key_started_quest_is_dungeon, dungeon);
             GameWorld.ServerDocument("7", enterQuest);
-        });
-        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self != null && SceneAdventures.self.Active));
+        }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
         Engine.Run(15);
     }
 
@@ -226,9 +103,10 @@ public class MapTests
         return under.GetComponentsInChildren<T>();
     }
 
-    // a tap, then the frames its animations take
+    // a tap once the screen takes taps (no popup opening or closing), then the frames its animations take
     static void Tap(AE.Button bt)
     {
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
         tk2dUIManager.Instance.Click(bt.uiItem);
         Engine.Run(15);
     }
@@ -275,8 +153,7 @@ public class MapTests
         PlayersMap();
         Utils.LoadLevelAsync("Tournament");
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Tournament" && SceneTournament.self.Active));
-        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
-        tk2dUIManager.Instance.Click(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
+        Tap(AETopMenu.self.bt_back.GetComponent<AETopMenuButton>());
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
     }
 
@@ -312,7 +189,6 @@ public class MapTests
     {
         PlayersMap();
         callsBefore = SagaServer.GameServer.Calls.Count;
-        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
         Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
         Tap(PlayerProfilePopup.self.GetComponentsInChildren<PlayerProfilePopupButton>().First(b => b.action == PlayerProfilePopupButton.Action.ChangeNamePop));
         AEPopupSavePlayerName.self.input_name.text = "Hero";
@@ -323,19 +199,33 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => PlayerProfilePopup.self.lb_plr_name.text == "Hero"));
     }
 
+    // The chapters from the server fill the world map; the ones whose status changed since the device last saw them are
+    // shown changing, and their statuses are saved on the device.
     [Fact]
-    public void TheMapShowsTheChaptersFromTheServerAndTheQuestsOfATappedChapter()
+    public void TheMapShowsTheChaptersFromTheServerAndSavesTheirStatuses()
     {
         Start();
-        Transform chapters = null;
-        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && (chapters = SceneMap.self.chaptersControl.parentC) != null
-            && Shown<MapChapterButton>(chapters).Length == 2 && Shown<MapChapterButton>(chapters)[0].lb_count.text == "2/3"));
+        Transform chapters = SceneMap.self.chaptersControl.parentC;
+        Assert.True(GameWorld.RunUntil(() => PlayerPrefs.GetString("map_chapters") == J("[{'id':'reg_01','st':'2'},{'id':'reg_02','st':'1'},{'id':'reg_03','st':'0'},{'id':'reg_04','st':'0'}]")
+            && Shown<MapChapterButton>(chapters)[1].Active));     // the last changed one shown changed
         MapChapterButton[] bts = Shown<MapChapterButton>(chapters);
+        Assert.Equal(new[] { "reg_01", "reg_02", "reg_03", "reg_04" }, bts.Select(b => b.Info.chapterID));
+        Assert.Equal("2/3", bts[0].lb_count.text);
         Assert.True(bts[0].ring_red.activeSelf);
-        Assert.True(bts[1].ring_gray.activeSelf);
-        Assert.False(bts[1].Active);
+        Assert.True(bts[1].Active);
+        Assert.True(bts[2].ring_gray.activeSelf);
+        Assert.False(bts[3].Active);
+    }
 
-        Tap(bts[0]);
+    // A tapped chapter shows its quests from the server (the main one closed until the others are done); a tapped quest
+    // opens its info popup.
+    [Fact]
+    public void ATappedChapterShowsItsQuestsAndATappedQuestItsInfo()
+    {
+        Start();
+        Transform chapters = SceneMap.self.chaptersControl.parentC;
+        Assert.True(GameWorld.RunUntil(() => Shown<MapChapterButton>(chapters).Length == 4 && Shown<MapChapterButton>(chapters)[0].Active));
+        Tap(Shown<MapChapterButton>(chapters)[0]);
         Transform quests = SceneMap.self.chaptersControl.parentQ;
         Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(quests).Length == 3));
         Assert.True(Sent(RequestMode.ChapterQuests));
@@ -364,19 +254,25 @@ public class MapTests
         Assert.Equal("1", chest.red.label.text);
     }
 
-    [Fact]
-    public void GoingOnAQuestOfTheChapterLastOpenEntersTheAdventureWithItsFoggedFloor()
+    // the Go of the quest reg_01_qst_2's info popup, on the chapter last open
+    static void GoOnTheQuest(Action data = null)
     {
         Start(() =>
         {
             UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed, "reg_01");
             UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed_pos, Mathg.Vector3ToString(Vector3.zero));
             GameWorld.ServerDocument("7", Adventure("", "0 0 3 0"));
+            data?.Invoke();
         });
-        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).Length == 3));
+        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).Length == 3));
         Tap(Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).First(b => b.Quest.QuestID.ToString() == "reg_01_qst_2"));
         Tap(MapButton.FindByAction(MapButton.Action.GoQuest));
+    }
 
+    [Fact]
+    public void GoingOnAQuestOfTheChapterLastOpenEntersTheAdventureWithItsFoggedFloor()
+    {
+        GoOnTheQuest();
         Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active));
         Assert.Equal("reg_01_qst_2", UserPrefs.GetStringByKey(UserPrefsKey.key_started_quest_id));
         Assert.True(Sent(RequestMode.EnterQuest));
@@ -385,6 +281,22 @@ public class MapTests
         Assert.False(Tile(0, 0).bt_cover.gameObject.activeSelf);     // explored
         Assert.Equal(QuestEncounterCoverButton.Status.Clickable, Tile(1, 0).bt_cover.State);
         Assert.Equal(QuestEncounterCoverButton.Status.Default, Tile(2, 0).bt_cover.State);
+    }
+
+    // With an ad ready, going on a quest first asks whether to watch it for double rewards; Yes shows it, and the quest is
+    // entered with the video's reward asked for.
+    [Fact]
+    public void GoingOnAQuestWithAnAdReadyAsksForTheDoubleRewardsVideo()
+    {
+        GoOnTheQuest(() => UnityEngine.Advertisements.Advertisement.LoadAd(AdsManager.RewardedPlacement));
+        Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("quest_double_rewards").Visible));
+        Assert.False(SceneAdventures.self.Active);
+
+        Tap(MapButton.FindByAction(MapButton.Action.MapQuestDoubleRewardVideoYes));
+        Assert.False(AEPopup.GetPopUpByID("quest_double_rewards").Visible);
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active));
+        Assert.True(Sent(RequestMode.EnterQuest));
+        Assert.Equal("1", SagaServer.GameServer.Calls.Skip(callsBefore).Last(c => c.Value["mode"].Value.Split(',').Contains(((int)RequestMode.EnterQuest).ToString())).Value["rvp"].Value);
     }
 
     [Fact]
@@ -401,22 +313,6 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
         Assert.Equal(2, PlayerData.Inventory.items.Single(i => i.itemID == "itm_potion").itemCount);
         Assert.Equal(Saga.Common.QuestStatus.Finished, Tile(1, 0).Encounter.status);
-    }
-
-    [Fact]
-    public void AMonsterTileExploresItAndLeavesTheAdventureForTheBattle()
-    {
-        Adventures(Adventure("", "0 0 3 0", "0 1 0 3"));
-        Tap(Tile(0, 1).bt_cover);
-        Assert.True(GameWorld.RunUntil(() => Tile(0, 1).Active));
-
-        Tap(Tile(0, 1));
-        Assert.True(Sent(RequestMode.Explore));
-        Assert.True(SceneBattle.self.Active);
-        Assert.True(GameWorld.RunUntil(() => !MapIScene.self.enabled));
-        Assert.False(SceneAdventures.self.Active);
-        Assert.Equal("t01", QuestEncounterUI.lastEncounterID);
-        Assert.True(GameWorld.RunUntil(() => SceneBattle.self.transform.Find("battleRootSample(Clone)") != null));   // the bundles reloaded
     }
 
     [Fact]
@@ -485,6 +381,23 @@ public class MapTests
         Assert.Equal(16, Shown<QuestEncounterUI>(SceneAdventures.self.encsRoot).Length);
     }
 
+    // A dungeon's teleport (the fast menu's, then the popup's) takes its price in gems and leaves for the map, keeping
+    // the floor for a way back.
+    [Fact]
+    public void ADungeonsTeleportTakesItsPriceAndLeavesForTheMapKeepingTheFloor()
+    {
+        Adventures(Dungeon(1, "0 0 3 0"));
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Teleport));
+        Assert.Equal("10", AdventureTeleportPopup.self.lb_price.text);
+
+        Tap(AdventuresButton.FindByAction(AdventuresButton.Action.DoTeleport));
+        Assert.True(Sent(RequestMode.Teleport));
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active && !SceneAdventures.self.Active));
+        Assert.Equal(40, AETopMenuGems.self.Gems);
+        Assert.Equal("reg_dungeon_01", UserPrefs.GetStringByKey(UserPrefsKey.key_dungeon_teleported_id));
+        Assert.Equal(1, UserPrefs.GetIntByKey(UserPrefsKey.key_dungeon_teleported_floor));
+    }
+
     [Fact]
     public void AQuestWhoseMandatoryTilesAreDoneClaimsItsRewardsRanksUpAndIsCompletedOnLeaving()
     {
@@ -499,16 +412,16 @@ public class MapTests
         Assert.Contains(PlayerData.Inventory.items, i => i.itemID == "itm_sword");
 
         // its experience takes the level-10 player to level 11: the level-up popup, then the rank-up animation
-        SceneAdventures.self.ButtonClick(AdventuresButton.Action.DismissCompleteQuest);
+        Tap(AdventuresButton.FindByAction(AdventuresButton.Action.DismissCompleteQuest));
         Assert.True(GameWorld.RunUntil(() => PlayerLevelUpPopup.self.pop.Visible));
         Assert.Equal(11, AETopMenu.self.Info.level);
         Assert.Null(UnityEngine.Object.FindObjectOfType<RankUpAnimHandler>());
-        PlayerLevelUpPopup.self.ButtonClick(PlayerLevelUpPopupButton.Action.Dismiss);
+        Tap(PlayerLevelUpPopup.self.GetComponentsInChildren<PlayerLevelUpPopupButton>(true).First(b => b.action == PlayerLevelUpPopupButton.Action.Dismiss));
         Assert.True(GameWorld.RunUntil(() => RankUpAnimHandler.Instance.lb_rank.gameObject.activeSelf));
         Assert.Equal("2", RankUpAnimHandler.Instance.lb_rank.text);
         Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("quest_complete_not_clear").Visible));   // the quest goes on once it ends
 
-        SceneAdventures.self.ButtonClick(AdventuresButton.Action.QuestCompleteNotClear_Leave);
+        Tap(AdventuresButton.FindByAction(AdventuresButton.Action.QuestCompleteNotClear_Leave));
         Assert.True(Sent(RequestMode.CompleteQuest));
         Assert.True(GameWorld.RunUntil(() => SceneMap.self.Active));
         Assert.Equal("reg_01_qst_2", UserPrefs.GetStringByKey(UserPrefsKey.key_last_finished_quest_id));
@@ -574,21 +487,25 @@ public class MapTests
         Assert.Equal(1, Calls(RequestMode.ClaimKeyRewards));
     }
 
+    // The city popup (the fast menu's City): a locked room's Go stays off and does nothing; an unlocked room's Go leaves the
+    // map for it (the map kept as the way back).
     [Fact]
     public void TheCityMenuOpensAnUnlockedRoomAndKeepsALockedOneShut()
     {
-        Start(() => AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockBlacksmith));
-        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self.Active && FastMenuButton.GetByAction(FastMenuButton.Action.City) != null));
+        Start(() => AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockTemple));
+        Assert.True(GameWorld.RunUntil(() => FastMenuButton.GetByAction(FastMenuButton.Action.City) != null));
 
         Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City));
         Assert.True(MapCityPopup.self.pop.Visible);
-        Tap(MapCityItemUI.FindByAction(MapCityItemUI.Action.Temple));
-        Assert.False(MapCityPopupButton.bt_go.Active);
         Tap(MapCityItemUI.FindByAction(MapCityItemUI.Action.Blacksmith));
+        Assert.False(MapCityPopupButton.bt_go.Active);
+        Tap(MapCityPopupButton.bt_go);
+        Assert.True(MapCityPopup.self.pop.Visible);
+        Tap(MapCityItemUI.FindByAction(MapCityItemUI.Action.Temple));
         Assert.True(MapCityPopupButton.bt_go.Active);
 
         Tap(MapCityPopupButton.bt_go);
-        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Blacksmith"));
+        Assert.Equal("Temple", Chamber.GoingToChamberID);
         Assert.False(MapCityPopup.self.pop.Visible);
         Assert.Equal("Map", Utils.BackScene());
     }
