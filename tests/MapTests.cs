@@ -90,12 +90,13 @@ public class MapTests
     // whether a call since the start carried the mode (given the frames the server's answer takes)
     static bool Sent(RequestMode mode)
     {
-        return GameWorld.RunUntil(() => Calls(mode) > 0);
+        return GameWorld.RunUntil(() => Calls(mode).Length > 0);
     }
 
-    static int Calls(RequestMode mode)
+    // the calls since the start that carried the mode
+    static SimpleJSON.JSONClass[] Calls(RequestMode mode)
     {
-        return SagaServer.GameServer.Calls.Skip(callsBefore).Count(c => c.Value["mode"].Value.Split(',').Contains(((int)mode).ToString()));
+        return SagaServer.GameServer.Calls.Skip(callsBefore).Select(c => c.Value).Where(c => c["mode"].Value.Split(',').Contains(((int)mode).ToString())).ToArray();
     }
 
     static T[] Shown<T>(Transform under) where T : Component
@@ -296,7 +297,7 @@ public class MapTests
         Assert.False(AEPopup.GetPopUpByID("quest_double_rewards").Visible);
         Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active));
         Assert.True(Sent(RequestMode.EnterQuest));
-        Assert.Equal("1", SagaServer.GameServer.Calls.Skip(callsBefore).Last(c => c.Value["mode"].Value.Split(',').Contains(((int)RequestMode.EnterQuest).ToString())).Value["rvp"].Value);
+        Assert.Equal("1", Calls(RequestMode.EnterQuest).Last()["rvp"].Value);
     }
 
     [Fact]
@@ -313,6 +314,8 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
         Assert.Equal(2, PlayerData.Inventory.items.Single(i => i.itemID == "itm_potion").itemCount);
         Assert.Equal(Saga.Common.QuestStatus.Finished, Tile(1, 0).Encounter.status);
+        Tap(LootPopup.self.GetComponentInChildren<LootPopupButton>(true));
+        Assert.False(LootPopup.self.Pop.Visible);
     }
 
     [Fact]
@@ -480,11 +483,11 @@ public class MapTests
         var done = Enumerable.Range(0, 16).Select(i => i % 4 + " " + i / 4 + " 3 0").ToArray();
         Adventures(Dungeon(0, done), () => GameWorld.ServerDocument("48", J("{'keys':[{'itemId':'key_class','count':1,'type':'Token'}]}")));
         Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("receive_item").Visible));
-        Assert.Equal(1, Calls(RequestMode.ClaimKeyRewards));
+        Assert.Single(Calls(RequestMode.ClaimKeyRewards));
 
         Chamber.EnterChamber("Adventures");
         Engine.Run(60);
-        Assert.Equal(1, Calls(RequestMode.ClaimKeyRewards));
+        Assert.Single(Calls(RequestMode.ClaimKeyRewards));
     }
 
     // The city popup (the fast menu's City): a locked room's Go stays off and does nothing; an unlocked room's Go leaves the
