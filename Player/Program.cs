@@ -151,6 +151,17 @@ public static class Program
                 info.bt_temple.action = MapButton.Action.MapQuestTemple;
                 info.bt_shop.action = MapButton.Action.MapQuestPotions;
                 GamePrefabs.Child(go, "bt_go").AddComponent<MapButton>().action = MapButton.Action.GoQuest;
+                GamePrefabs.Row<MapQuestInfoPopUpRewardButton>(info.scrollViewRewards);
+            } },
+        // the dungeon's last rewards and collections (rows that show their info in this popup), its Go and Close
+        { typeof(MapDungeonInfoPopUp), go =>
+            {
+                MapDungeonInfoPopUp info = go.GetComponent<MapDungeonInfoPopUp>();
+                info.bt_temple.action = MapButton.Action.MapQuestTemple;
+                GamePrefabs.Row<MapQuestInfoPopUpRewardButton>(info.scrollViewLastRewards).advOrDungRoot = false;
+                GamePrefabs.Row<MapQuestInfoPopUpCollectionButton>(info.scrollViewCollections);
+                foreach (MapButton.Action a in new[] { MapButton.Action.DungeonGo, MapButton.Action.DungeonClose })
+                    Button<MapButton>(go, "bt_" + a).action = a;
             } },
         { typeof(LootPopup), go =>
             {

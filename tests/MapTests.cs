@@ -25,7 +25,8 @@ public class MapTests
         "{'chapterID':'reg_04','titleID':'ch4','status':0,'chapterType':2,'questsTotal':1,'questsComplete':0,'x':100,'y':10}]}");
     static readonly string Quests = J("{'quests':[{'qid':'reg_01_qst_main','title':'q0','status':0,'type':2,'topo':1,'x':0,'y':0,'info':{'minLvl':3}}," +
         "{'qid':'reg_01_qst_1','title':'q1','status':3,'type':1,'topo':1,'dif':1,'x':100,'y':0,'info':{'minLvl':1}}," +
-        "{'qid':'reg_01_qst_2','title':'q2','status':2,'type':1,'topo':1,'dif':1,'x':200,'y':0,'info':{'minLvl':2}}]}");
+        "{'qid':'reg_01_qst_2','title':'q2','status':2,'type':1,'topo':1,'dif':1,'x':200,'y':0,'info':{'minLvl':2,'rewards':[{'itemId':'itm_sword','count':2,'type':'Equipment'}]}}," +
+        "{'qid':'reg_dungeon_01','title':'dn','status':2,'type':1,'topo':2,'x':300,'y':0,'info':{'minLvl':3,'maxLvl':5,'rewards':[{'itemId':'itm_axe','count':3,'type':'Equipment'}],'cols':[{'iid':'col_1','name':'c1'}]}}]}");
 
     // a 4x4 floor: every tile fogged and empty but those given as "x y status etyp" (and " m" for a mandatory one)
     static string Floor(params string[] tiles)
@@ -228,7 +229,7 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => Shown<MapChapterButton>(chapters).Length == 4 && Shown<MapChapterButton>(chapters)[0].Active));
         Tap(Shown<MapChapterButton>(chapters)[0]);
         Transform quests = SceneMap.self.chaptersControl.parentQ;
-        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(quests).Length == 3));
+        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(quests).Length == 4));
         Assert.True(Sent(RequestMode.ChapterQuests));
         Func<string, MapQuestButton> quest = id => Shown<MapQuestButton>(quests).First(b => b.Quest.QuestID.ToString() == id);
         Assert.True(quest("reg_01_qst_main").big.activeSelf);
@@ -239,6 +240,24 @@ public class MapTests
         Tap(quest("reg_01_qst_2"));
         Assert.True(GameWorld.RunUntil(() => MapQuestInfoPopUp.self.pop.Visible));
         Assert.Equal("reg_01_qst_2", MapQuestInfoPopUp.self.quest.QuestID.ToString());
+        Assert.Equal("2", Shown<MapQuestInfoPopUpRewardButton>(MapQuestInfoPopUp.self.scrollViewRewards.transform).Single().lb_count.text);
+    }
+
+    // A dungeon tapped on its chapter's map shows its info popup with its last rewards; its Go enters the dungeon's
+    // first floor.
+    [Fact]
+    public void ATappedDungeonShowsItsInfoAndItsGoEntersItsFirstFloor()
+    {
+        TapTheQuest("reg_dungeon_01", Dungeon(0, "0 0 3 0"));
+        Assert.True(GameWorld.RunUntil(() => MapDungeonInfoPopUp.self.pop.Visible));
+        Assert.Equal("3", Shown<MapQuestInfoPopUpRewardButton>(MapDungeonInfoPopUp.self.scrollViewLastRewards.transform).Single().lb_count.text);
+        Assert.Single(Shown<MapQuestInfoPopUpCollectionButton>(MapDungeonInfoPopUp.self.scrollViewCollections.transform));
+
+        Tap(MapButton.FindByAction(MapButton.Action.DungeonGo));
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active));
+        Assert.Equal("reg_dungeon_01", Calls(RequestMode.EnterQuest).Single()["qid"].Value);
+        Assert.Equal("1/3", SceneAdventures.self.lb_quest_floor.text);
+        Assert.Equal(16, Shown<QuestEncounterUI>(SceneAdventures.self.encsRoot).Length);
     }
 
     [Fact]
@@ -255,18 +274,24 @@ public class MapTests
         Assert.Equal("1", chest.red.label.text);
     }
 
-    // the Go of the quest reg_01_qst_2's info popup, on the chapter last open
-    static void GoOnTheQuest(Action data = null)
+    // the quest (or dungeon) tapped on the chapter last open, whose EnterQuest answers `enterQuest`
+    static void TapTheQuest(string qid, string enterQuest, Action data = null)
     {
         Start(() =>
         {
             UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed, "reg_01");
             UserPrefs.SetStringWithKey(UserPrefsKey.key_last_chapter_zoomed_pos, Mathg.Vector3ToString(Vector3.zero));
-            GameWorld.ServerDocument("7", Adventure("", "0 0 3 0"));
+            GameWorld.ServerDocument("7", enterQuest);
             data?.Invoke();
         });
-        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).Length == 3));
-        Tap(Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).First(b => b.Quest.QuestID.ToString() == "reg_01_qst_2"));
+        Assert.True(GameWorld.RunUntil(() => Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).Length == 4));
+        Tap(Shown<MapQuestButton>(SceneMap.self.chaptersControl.parentQ).First(b => b.Quest.QuestID.ToString() == qid));
+    }
+
+    // the Go of the quest reg_01_qst_2's info popup, on the chapter last open
+    static void GoOnTheQuest(Action data = null)
+    {
+        TapTheQuest("reg_01_qst_2", Adventure("", "0 0 3 0"), data);
         Tap(MapButton.FindByAction(MapButton.Action.GoQuest));
     }
 
