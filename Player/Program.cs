@@ -27,15 +27,17 @@ public static class Program
             typeof(AETopMenuGold),
             new[] { typeof(AEPopup), typeof(MapCityPopup) }, new object[] { "stamina_refill", typeof(AEPopup), typeof(StaminaRefillPopup) }, new[] { typeof(AEPopup), typeof(UnlockHanlder) },
             // the popups that the map, the chambers and the tutorial show (named by id where the code finds them so)
-            new object[] { "level_up", typeof(AEPopup), typeof(PlayerLevelUpPopup) }, new[] { typeof(AEPopup), typeof(PlayerProfilePopup) }, new[] { typeof(AEPopup), typeof(AEPopupSavePlayerName) },
+            new[] { typeof(AEPopup), typeof(PlayerLevelUpPopup) }, new[] { typeof(AEPopup), typeof(PlayerProfilePopup) }, new[] { typeof(AEPopup), typeof(AEPopupSavePlayerName) },
             new object[] { "loot", typeof(AEPopup), typeof(LootPopup) }, new[] { typeof(AEPopup), typeof(AENoFunds) }, new[] { typeof(AEPopup), typeof(SettingsPopUp) },
             new[] { typeof(AEPopup), typeof(RankedPlayerPopup) }, new[] { typeof(AEPopup), typeof(DailyRewardsPopup) }, new[] { typeof(AEPopup), typeof(TutorialPopup) },
             new object[] { "quest_info", typeof(AEPopup), typeof(MapQuestInfoPopUp) }, new object[] { "dungeon_info", typeof(AEPopup), typeof(MapDungeonInfoPopUp) }, new[] { typeof(AEPopup), typeof(PopupCharFullSkin) },
             new object[] { "quest_complete", typeof(AEPopup), typeof(AdventureQuestCompletePopUp) }, new[] { typeof(AEPopup), typeof(AdventureTeleportPopup) }, new object[] { "potion", typeof(AEPopup), typeof(SquadUsePotionPopUp) },
-            new object[] { "buy_item", typeof(AEPopup), typeof(ShopBuyItemPopup) }, new[] { typeof(AEPopup), typeof(PurchaseConfirmPopup) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupCraft) },
+            new object[] { "buy_item", typeof(AEPopup), typeof(ShopBuyItemPopup) }, new[] { typeof(AEPopup), typeof(PurchaseConfirmPopup) }, new object[] { "craft", typeof(AEPopup), typeof(BlacksmithPopupCraft) },
             new[] { typeof(AEPopup), typeof(BlacksmithPopupNoEssences) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupAddSchematic) }, new[] { typeof(AEPopup), typeof(InventorySellPopUp) },
             new[] { typeof(AEPopup), typeof(InventoryBreakPopUp) }, new[] { typeof(AEPopup), typeof(InventoryUsePopUp) }, new[] { typeof(AEPopup), typeof(VaultDropMultiplePopup) },
             new[] { typeof(AEPopup), typeof(TemplePopupEffectApplied) }, new[] { typeof(AEPopup), typeof(TournamentPopup) },
+            new[] { typeof(AEPopup), typeof(BuyPremiumPopUpLoadingScreen) }, new object[] { "thx_purchase", typeof(AEPopup) }, new object[] { "receive_item", typeof(AEPopup), typeof(LootPopupItemUI) },
+            new object[] { "buy_unit", typeof(AEPopup) }, new object[] { "level_up", typeof(AEPopup) },
             // the adventure's plain popups
             new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) }, new object[] { "trap", typeof(AEPopup) },
             new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
@@ -95,14 +97,24 @@ public static class Program
                 }
             } },
         // the rows and buttons the popups' scripts read
-        { typeof(StaminaRefillPopup), go =>
+        { typeof(StaminaRefillPopup), go => Buttons<StaminaRefillPopupButton, StaminaRefillPopupButton.Action>(go, (bt, a) => bt.action = a) },
+        { typeof(AEUnitInfo), go => Buttons<AEUnitInfoButton, AEUnitInfoButton.Action>(go, (bt, a) => bt.action = a) },
+        { typeof(MapCityPopup), go => Buttons<MapCityPopupButton, MapCityPopupButton.Action>(go, (bt, a) => bt.action = a) },
+        { typeof(PurchaseConfirmPopup), go => Buttons<PurchaseConfirmPopupButton, PurchaseConfirmPopupButton.Action>(go, (bt, a) => bt.action = a) },
+        { typeof(ShopBuyItemPopup), go => GamePrefabs.Child(go, "bt_buy").AddComponent<ShopButton>().action = ShopButton.Action.BuyItem },
+        // the schematic's essences (each with its count) and the Craft button; the essences missing, Dismiss and Go to the shop
+        { typeof(BlacksmithPopupCraft), go =>
             {
-                foreach (StaminaRefillPopupButton.Action a in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
-                {
-                    StaminaRefillPopupButton bt = GamePrefabs.Child(go, "bt_" + a).AddComponent<StaminaRefillPopupButton>();
-                    bt.action = a;
-                    Engine.AddViewChildren(bt.gameObject, 0);
-                }
+                BlacksmithPopupCraft craft = go.GetComponent<BlacksmithPopupCraft>();
+                GameObject[] places = EssencePlaces(go);
+                craft.comp_icon = places.Select(place => place.GetComponentInChildren<SpriteRenderer>(true)).ToArray();
+                craft.lb_comp_count = places.Select(place => GamePrefabs.Child(place, "count").AddComponent<TMPro.TextMeshPro>()).ToArray();
+                GamePrefabs.Child(go, "bt_craft").AddComponent<BlacksmithButton>().action = BlacksmithButton.Action.Craft;
+            } },
+        { typeof(BlacksmithPopupNoEssences), go =>
+            {
+                go.GetComponent<BlacksmithPopupNoEssences>().icons = EssencePlaces(go);
+                Buttons<BlacksmithPopupNoEssencesButton, BlacksmithPopupNoEssencesButton.Action>(go, (bt, a) => bt.action = a);
             } },
         { typeof(MapQuestInfoPopUp), go =>
             {
@@ -141,7 +153,96 @@ public static class Program
                 }
             } },
         { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },
-        { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
+        // the chambers' rows (with the buttons that act on their row), counters, tabs and the buttons of their plain popups
+        { typeof(SceneMap), go => GamePrefabs.Child(go, "bt_squad").AddComponent<MapButton>().action = MapButton.Action.Squad },
+        { typeof(SceneShop), go =>
+            {
+                SceneShop shop = go.GetComponent<SceneShop>();
+                GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
+                shop.lb_ess_count = EssencePlaces(go).Select(place => place.AddComponent<TMPro.TextMeshPro>()).ToArray();
+                ShopItemUI row = GamePrefabs.Row<ShopItemUI>(shop.scrollViewConsumables);
+                ShopItemUIButton[] bts = { GamePrefabs.Child(row.gameObject, "bt_buy").AddComponent<ShopItemUIButton>(), row.bt_next.AddComponent<ShopItemUIButton>(), row.bt_prev.AddComponent<ShopItemUIButton>() };
+                for (int i = 0; i < bts.Length; i++)
+                {
+                    bts[i].action = (ShopItemUIButton.Action)i;
+                    bts[i].itemUI = row;
+                }
+            } },
+        { typeof(SceneBlacksmith), go =>
+            {
+                SceneBlacksmith smith = go.GetComponent<SceneBlacksmith>();
+                smith.lb_ess_count = EssencePlaces(go).Select(place => place.AddComponent<TMPro.TextMeshPro>()).ToArray();
+                // a schematic's row: each essence's icon in its own place, the buttons acting on the row
+                BlacksmithCollectionUI row = GamePrefabs.Row<BlacksmithCollectionUI>(smith.scrollViewLearnedSchematics);
+                SpriteRenderer[] icons = { row.i1_icon, row.i2_icon, row.i3_icon, row.i4_icon, row.i5_icon };
+                for (int i = 0; i < icons.Length; i++)
+                    icons[i].transform.SetParent(GamePrefabs.Child(row.ess_block, "ess" + i).transform, false);
+                BlacksmithCollectionUIButton[] bts = { row.bt_learn, row.bt_craft, row.bt_scrap };
+                for (int i = 0; i < bts.Length; i++)
+                {
+                    UnityEngine.Object.DestroyImmediate(bts[i].itemUI.gameObject);
+                    bts[i].itemUI = row;
+                    bts[i].action = (BlacksmithCollectionUIButton.Action)i;
+                }
+            } },
+        // a unit's row with its two hire buttons (each holding its label), the tiers' tabs, the hire popup's button
+        { typeof(SceneMercenaries), go =>
+            {
+                SceneMercenaries mercs = go.GetComponent<SceneMercenaries>();
+                MercenariesUIItem row = GamePrefabs.Row<MercenariesUIItem>(mercs.scrollView);
+                TMPro.TextMeshPro[] labels = { row.bt_hire1, row.bt_hire2 };
+                for (int i = 0; i < labels.Length; i++)
+                {
+                    MercenariesUIItemButton bt = GamePrefabs.Child(row.gameObject, "hire" + i).AddComponent<MercenariesUIItemButton>();
+                    bt.action = (MercenariesUIItemButton.Action)i;
+                    labels[i].transform.SetParent(bt.transform, false);
+                }
+                for (MercenariesButton.Action a = MercenariesButton.Action.ShowTier1; a <= MercenariesButton.Action.ShowTier5; a++)
+                    GamePrefabs.Child(go, "bt_" + a).AddComponent<MercenariesButton>().action = a;
+                GamePrefabs.Child(AEPopup.GetPopUpByID("buy_unit").content.gameObject, "bt_hire").AddComponent<MercenariesButton>().action = MercenariesButton.Action.DoHire;
+            } },
+        // the roster's card, whose Replace button puts its unit in the selected squad place; the squad's four cards
+        { typeof(SceneTavern), go =>
+            {
+                SceneTavern tavern = go.GetComponent<SceneTavern>();
+                TavernUnitUI card = GamePrefabs.Row<TavernUnitUI>(tavern.scrollUnits);
+                TavernUnitUIButton replace = GamePrefabs.Child(card.gameObject, "bt_replace").AddComponent<TavernUnitUIButton>();
+                replace.itemUI = card;
+                replace.action = TavernUnitUIButton.Action.Replace;
+                tavern.squadUI = new TavernUnitUI[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    GameObject place = GamePrefabs.Child(go, "squad" + i);
+                    place.AddComponent<tk2dSlicedSprite>();
+                    tavern.squadUI[i] = place.AddComponent<TavernUnitUI>();
+                    tavern.squadUI[i].squadMember = true;
+                    Engine.AddViewChildren(place, 0);
+                }
+            } },
+        // the squad's four places (a tap shows the unit's info; its potion button; its effects' icons), the party's effects
+        { typeof(SceneSquad), go =>
+            {
+                SceneSquad squad = go.GetComponent<SceneSquad>();
+                GamePrefabs.Row<SquadEffectInfo>(squad.scrollEffects);
+                squad.unitSlots = new SquadSlotUI[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    SquadSlotUI slot = squad.unitSlots[i] = GamePrefabs.Child(go, "slot" + i).AddComponent<SquadSlotUI>();
+                    slot.gameObject.AddComponent<SquadSlotUIButton>().slotUI = slot;
+                    slot.bt_use_potion = GamePrefabs.Child(slot.gameObject, "bt_use_potion").AddComponent<SquadSlotUIButton>();
+                    slot.bt_use_potion.slotUI = slot;
+                    slot.bt_use_potion.action = SquadSlotUIButton.Action.UseItem;
+                    Engine.AddViewChildren(slot.gameObject, 0);
+                    GamePrefabs.Child(slot.scrollView.scrollViewItemSample, "icon").AddComponent<SpriteRenderer>();
+                }
+            } },
+        // a unit's row, whose upgrade button is shown with its price; the upgrade's question (popup level_up) and its Yes
+        { typeof(SceneTraining), go =>
+            {
+                TrainingItemUI row = GamePrefabs.Row<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView);
+                GamePrefabs.Child(row.block_buy, "bt_upgrade").AddComponent<TrainingItemUIButton>().trainItem = row;
+                GamePrefabs.Child(AEPopup.GetPopUpByID("level_up").content.gameObject, "bt_yes").AddComponent<TrainingButton>().action = TrainingButton.Action.LevelUpYes;
+            } },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
         { typeof(SceneCutscene), go =>
             {
@@ -170,6 +271,27 @@ public static class Program
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
     };
+
+    // One button of type T for each action, named after it, with the children its fields point at.
+    static void Buttons<T, A>(GameObject go, Action<T, A> setAction) where T : Component
+    {
+        foreach (A a in Enum.GetValues(typeof(A)))
+        {
+            T bt = GamePrefabs.Child(go, "bt_" + a).AddComponent<T>();
+            setAction(bt, a);
+            Engine.AddViewChildren(bt.gameObject, 0);
+        }
+    }
+
+    // The five essences' places, each with the essence's icon under it (its first child).
+    static GameObject[] EssencePlaces(GameObject go)
+    {
+        return Enumerable.Range(0, 5).Select(i =>
+        {
+            GamePrefabs.Child(go, "ess" + i + "/icon").AddComponent<SpriteRenderer>();
+            return GamePrefabs.Child(go, "ess" + i);
+        }).ToArray();
+    }
 
     // The Login scene's graph: once the internet is there, the cloud is set up with the game's App42 keys and the saved
     // user is looked up; an old user's ids are kept, then the map (or the tutorial's scene, R.ExitLoginScene) comes next.

@@ -43,6 +43,16 @@ public static class GamePrefabs
 		foreach (string manager in new[] { "blueprints", "consumables", "equippment", "essences", "inventory", "unique-items", "skills", "thumbnails", "npcs", "persistent_actions_icons" })
 			Engine.AddPrefab("sprite_managers/" + manager, typeof(SpriteManager));
 		Row<LotteryPopupLootItemUI>(Resources.Load<LotteryPopupLoot>("PopUp-LotteryLoot").scroll);
+		// the premium store: its category tabs, its scroll view fitted to the screen, a pack's row (its buy button, the free
+		// gems' watch button and timer)
+		BuyPremiumPopUp store = Resources.Load<BuyPremiumPopUp>("OpenIABEventManager");
+		store.bt_cgems.action = BuyPremiumPopUpButton.Action.CategoryGems;
+		store.bt_ckeys.action = BuyPremiumPopUpButton.Action.CategoryKeys;
+		store.bt_cdeals.action = BuyPremiumPopUpButton.Action.CategoryDeals;
+		store.scrollView.gameObject.AddComponent<AEFitScreenLayoutAddon>();
+		BuyPremiumPopupItem pack = Row<BuyPremiumPopupItem>(store.scrollView);
+		pack.bt_watch.AddComponent<BuyPremiumPopUpButton>().action = BuyPremiumPopUpButton.Action.WatchVideoFreeGems;
+		pack.lb_watch_timer.transform.SetParent(Child(pack.panel_free_gems, "timer").transform, false);
 		// the tutorial's cutscenes tell their texts; the map's five are blank, each ended by its skip button (CutSceneSkip)
 		for (int i = 1; i <= 3; i++)
 			Resources.Load<CutsceneHelper>("cutscene" + i + "/cutscene" + i).textStringId = "txt_cutscene_0" + i;
