@@ -162,44 +162,72 @@ public class ShopTests
         return doc.ToString();
     }
 
-    static SceneShop Shop()
+    // The sample player past the tutorial, the city's rooms and the mercenaries unlocked, on the Player's own map
+    // (`documents`: server answers by mode).
+    static void Map(params string[] documents)
     {
-        City("29", "{'items':[{'itemId':'itm_ess_01_fire','type':'Material','gems':4}]}");
-        View<AENoFunds>("no_funds", null, typeof(AEPopup));
-        Pop<ShopBuyItemPopup>("buy_item");
-        View<SceneShop>("Shop", go =>
+        MapTests.PlayersMap(() =>
         {
-            Row<ShopItemUI>(go.GetComponent<SceneShop>().scrollViewConsumables);
-            Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling();
-            go.GetComponent<SceneShop>().lb_ess_count = Labels(go, "ess", 5);
+            for (int i = 0; i < documents.Length; i += 2)
+                GameWorld.ServerDocument(documents[i], J(documents[i + 1]));
+            foreach (AchievementIndex unlock in new[] { AchievementIndex.UnlockBlacksmith, AchievementIndex.UnlockTraining, AchievementIndex.UnlockMercenaries })
+                AchievementsManager.Instance.MarkAsUnlocked(unlock);
         });
-        return Go<SceneShop>("Shop");
+    }
+
+    // The player taps a button (the first of type T under `under` that `which` picks) once the screen takes touches.
+    static void Tap<T>(Component under, Func<T, bool> which = null) where T : AE.Button
+    {
+        Tap(under.GetComponentsInChildren<T>().First(which ?? (b => true)).uiItem);
+    }
+
+    // The chamber T, once its entry's data is in.
+    static T Entered<T>() where T : Chamber
+    {
+        Assert.True(GameWorld.RunUntil(() => Chamber.FindByType(typeof(T)).Active));
+        return (T)Chamber.FindByType(typeof(T));
+    }
+
+    // The player opens a room of the city: the fast menu's city button, the room, Go.
+    static T Room<T>(MapCityItemUI.Action room) where T : Chamber
+    {
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City).uiItem);
+        Tap(MapCityItemUI.FindByAction(room).uiItem);
+        Tap(MapCityPopupButton.bt_go.uiItem);
+        return Entered<T>();
+    }
+
+    // What the shop sells (the game keeps its first answer).
+    const string ShopItems = "{'items':[{'itemId':'itm_pot_hp_01','type':'Consumable','gems':4},{'itemId':'itm_ess_01_fire','type':'Material','gems':4}]}";
+
+    static ShopItemUI Shop()
+    {
+        Map("29", ShopItems);
+        return Room<SceneShop>(MapCityItemUI.Action.Shop).scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
     }
 
     [Fact]
-    public void ShopSellsEssencesForGemsAndSavesTheBoughtItemsOnLeaving()
+    public void ShopSellsPotionsForGemsAndSavesTheBoughtItemsOnLeaving()
     {
-        SceneShop shop = Shop();
-        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
-        row.ButtonClick(ShopItemUIButton.Action.CountAdd);
-        row.ButtonClick(ShopItemUIButton.Action.Buy);
+        ShopItemUI row = Shop();
+        Assert.Equal("2", SceneShop.self.lb_ess_count[0].text);      // the player's fire essences
+        Tap<ShopItemUIButton>(row, b => b.action == ShopItemUIButton.Action.CountAdd);
+        Tap<ShopItemUIButton>(row, b => b.action == ShopItemUIButton.Action.Buy);
         Assert.Equal("8", ShopBuyItemPopup.self.lb_price.text);
-        shop.ButtonClick(ShopButton.Action.BuyItem);
+        Tap<ShopButton>(ShopBuyItemPopup.self);
         Assert.Equal(42, AETopMenuGems.self.Gems);
-        Assert.Equal("4", shop.lb_ess_count[0].text);
 
         Leave();
-        Assert.Equal(J("[{'id':'itm_ess_01_fire','cnt':'2','vlt':'False'}]"), Sent(RequestMode.ShopSave)["bitems"].ToString());
+        Assert.Equal(J("[{'id':'itm_pot_hp_01','cnt':'2','vlt':'False'}]"), Sent(RequestMode.ShopSave)["bitems"].ToString());
     }
 
     [Fact]
     public void ShopRefusesWhatCostsMoreGemsThanThePlayerHas()
     {
-        SceneShop shop = Shop();
-        ShopItemUI row = shop.scrollViewConsumables.scrollViewItemSample.GetComponent<ShopItemUI>();
+        ShopItemUI row = Shop();
         for (int i = 0; i < 12; i++)
-            row.ButtonClick(ShopItemUIButton.Action.CountAdd);
-        row.ButtonClick(ShopItemUIButton.Action.Buy);
+            Tap<ShopItemUIButton>(row, b => b.action == ShopItemUIButton.Action.CountAdd);
+        Tap<ShopItemUIButton>(row, b => b.action == ShopItemUIButton.Action.Buy);
         Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
         Assert.False(ShopBuyItemPopup.self.pop.Visible);
         Assert.Equal(50, AETopMenuGems.self.Gems);
@@ -208,31 +236,30 @@ public class ShopTests
     [Fact]
     public void PremiumStoreAddsGemsOnlyForAPurchasePaidInTheStoreAndValidatedByTheServer()
     {
-        City("39", "{'packs':[{'sku':'gems01','gems':100,'cost':0.99,'currency':'USD'}],'inapr1':true}", "40", "{'valid':true}");
         Application.platform = RuntimePlatform.Android;
         try
         {
             OnePF.OpenIAB.Reset();
-            View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
-            View<BuyPremiumPopUpLoadingScreen>("iap_loading", null, typeof(AEPopup));
-            AEPopup thanks = Pop<AEPopup>("thx_purchase");
+            Map("39", "{'packs':[{'sku':'gems01','gems':100,'cost':0.99,'currency':'USD'}],'inapr1':true}", "40", "{'valid':true}");
+            Tap<AETopMenuButton>(AETopMenu.self, b => b.action == AETopMenuButton.Action.ShowPopupPremiumCurrency);
             BuyPremiumPopUp store = BuyPremiumPopUp.Instance;
-            store.Show();
             Assert.True(GameWorld.RunUntil(() => store.Popup.Visible));
+            BuyPremiumPopupItem pack = store.scrollView.scrollViewItemSample.GetComponent<BuyPremiumPopupItem>();
+            Assert.Equal("100", pack.lb_gems.text);
 
-            store.PurchaseAndValidateForIndex(0);
-            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Tap(pack.bt_buy.uiItem);
+            Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
             Engine.Run(30);
             Assert.Equal(50, AETopMenuGems.self.Gems);
             Assert.DoesNotContain(SagaServer.GameServer.Calls, c => c.Value["mode"].Value == "40");
 
             OnePF.OpenIAB.PayNextPurchase = true;
-            store.PurchaseAndValidateForIndex(0);
-            PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
+            Tap(pack.bt_buy.uiItem);
+            Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
             Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 150));
             Assert.Contains("gems01", Sent(RequestMode.GemPackValidate)["pf1"].Value);
             Assert.Empty(OnePF.OpenIAB.OwnedPurchases);
-            Assert.True(thanks.Visible);
+            Assert.True(AEPopup.GetPopUpByID("thx_purchase").Visible);
         }
         finally
         {
@@ -240,29 +267,25 @@ public class ShopTests
         }
     }
 
+    // The blacksmith, opened from the city, for a player with two fire essences and a sword's schematic that takes `fire`
+    // of them; its Craft button tapped.
+    static SceneBlacksmith Craft(int fire, params string[] documents)
+    {
+        Map(new[] { "3", "{'items':[{'id':'inv-2','itemId':'itm_ess_01_fire','count':2,'type':'Material'},{'id':'sch-1','itemId':'itm_sch_sword',"
+            + "'count':1,'type':'MegaEquipment','craft':10,'items':[{'id':'itm_ess_01_fire','ccount':" + fire + ",'type':'Material'}]}],'size':30}" }.Concat(documents).ToArray());
+        SceneBlacksmith smith = Room<SceneBlacksmith>(MapCityItemUI.Action.Blacksmith);
+        Assert.Equal("2", smith.lb_ess_count[0].text);
+        Tap(smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().bt_craft.uiItem);
+        return smith;
+    }
+
     [Fact]
     public void BlacksmithCraftsFromASchematicAndItsEssencesForGems()
     {
-        City("3", "{'items':[{'id':'inv-2','itemId':'itm_ess_01_fire','count':2,'type':'Material'},{'id':'sch-1','itemId':'itm_sch_sword',"
-            + "'count':1,'type':'MegaEquipment','craft':10,'items':[{'id':'itm_ess_01_fire','ccount':2,'type':'Material'}]}],'size':30}",
-            "17", "{'citems':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment'}]}");
-        Pop<BlacksmithPopupCraft>("craft", go =>
-        {
-            go.GetComponent<BlacksmithPopupCraft>().comp_icon = Enumerable.Range(0, 5).Select(i => Child(go, "comp" + i + "/icon").AddComponent<SpriteRenderer>()).ToArray();
-            go.GetComponent<BlacksmithPopupCraft>().lb_comp_count = Labels(go, "count", 5);
-        });
-        AEPopup received = Pop<AEPopup>("receive_item", go => Part<LootPopupItemUI>(go, "item"));
-        View<SceneBlacksmith>("Blacksmith", go =>
-        {
-            Row<BlacksmithCollectionUI>(go.GetComponent<SceneBlacksmith>().scrollViewLearnedSchematics);
-            go.GetComponent<SceneBlacksmith>().lb_ess_count = Labels(go, "ess", 5);
-        });
-        SceneBlacksmith smith = Go<SceneBlacksmith>("Blacksmith");
-        Assert.Equal("2", smith.lb_ess_count[0].text);
-
-        smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().ButtonClick(BlacksmithCollectionUIButton.Action.Craft);
-        smith.ButtonClick(BlacksmithButton.Action.Craft);
-        Assert.True(GameWorld.RunUntil(() => received.Visible));
+        SceneBlacksmith smith = Craft(2, "17", "{'citems':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment'}]}");
+        Assert.True(GameWorld.RunUntil(() => BlacksmithPopupCraft.self.pop.Visible));
+        Tap<BlacksmithButton>(BlacksmithPopupCraft.self);
+        Assert.True(GameWorld.RunUntil(() => AEPopup.GetPopUpByID("receive_item").Visible));
         Assert.Equal("sch-1", Sent(RequestMode.BlacksmithCraft)["ciid"].Value);
         Assert.Equal(40, AETopMenuGems.self.Gems);
         Assert.Equal("0", smith.lb_ess_count[0].text);
@@ -271,24 +294,29 @@ public class ShopTests
     }
 
     [Fact]
+    public void BlacksmithSendsAPlayerLackingEssencesToTheShopsEssences()
+    {
+        Craft(3, "29", ShopItems);
+        Assert.True(GameWorld.RunUntil(() => BlacksmithPopupNoEssences.self.GetComponent<AEPopup>().Visible));
+        Tap<BlacksmithPopupNoEssencesButton>(BlacksmithPopupNoEssences.self, b => b.action == BlacksmithPopupNoEssencesButton.Action.GoShop);
+        SceneShop shop = Entered<SceneShop>();
+        Tap<ShopItemUIButton>(shop.scrollViewConsumables, b => b.action == ShopItemUIButton.Action.Buy);
+        Tap<ShopButton>(ShopBuyItemPopup.self);
+        Assert.Equal("3", shop.lb_ess_count[0].text);
+    }
+
+    [Fact]
     public void MercenariesHireAUnitForGemsAndTheServerGivesItsIdOnLeaving()
     {
-        City("33", "{'units':[{'uid':'merc-1','cid':'char_t1_knight','skin':'T011M-Knight','tier':'MERCENARY_1','price':20,'price_max':40}],'tl':60000}",
+        Map("33", "{'units':[{'uid':'merc-1','cid':'char_t1_knight','skin':'T011M-Knight','tier':'MERCENARY_1','price':20,'price_max':40}],'tl':60000}",
             "34", "[{'cid':'char_t1_knight','uid':'unit-9'}]");
-        Pop<AEPopup>("buy_unit");
-        View<SceneMercenaries>("ShopUnits", go =>
-        {
-            MercenariesUIItem row = Row<MercenariesUIItem>(go.GetComponent<SceneMercenaries>().scrollView);
-            row.bt_hire2 = Child(Part<MercenariesUIItemButton>(row.gameObject, "bt_hire2").gameObject, "label").AddComponent<TMPro.TextMeshPro>();
-            for (int i = 0; i < 5; i++)
-                Child(go, "tier" + i).AddComponent<MercenariesButton>().action = MercenariesButton.Action.ShowTier1 + i;
-        });
-        SceneMercenaries mercs = Go<SceneMercenaries>("ShopUnits");
-        MercenariesUIItem row = mercs.scrollView.scrollViewItemSample.GetComponent<MercenariesUIItem>();
+        Tap<AETopMenuNotifyItemUI>(AETopMenu.self, b => b.icon.CurrentSprite.name == "a211");       // the mercenaries' notice
+        SceneMercenaries scene = Entered<SceneMercenaries>();
+        MercenariesUIItem row = scene.scrollView.scrollViewItemSample.GetComponent<MercenariesUIItem>();
         Assert.Equal("20", row.unitPrice.text);
 
-        row.ButtonClick(MercenariesUIItemButton.Action.Hire);
-        mercs.ButtonClick(MercenariesButton.Action.DoHire);
+        Tap<MercenariesUIItemButton>(row, b => b.action == MercenariesUIItemButton.Action.Hire);
+        Tap<MercenariesButton>(AEPopup.GetPopUpByID("buy_unit"));
         Assert.Equal(30, AETopMenuGems.self.Gems);
         UnitInfo hired = PlayerData.PlayerUnits.units.Last();
         Assert.Equal("char_t1_knight", hired.CharacterID);
@@ -298,45 +326,17 @@ public class ShopTests
         Assert.Equal("unit-9", hired.UnitID);
     }
 
-    // A unit card of the tavern that drags to (or takes) another.
-    static TavernUnitUI TavernCard(GameObject go, bool squad, float x)
-    {
-        go.transform.position = new Vector3(x, 0f, 0f);
-        go.AddComponent<tk2dSlicedSprite>();
-        go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
-        TavernUnitUI card = go.AddComponent<TavernUnitUI>();
-        card.squadMember = squad;
-        TavernUnitUIDnD dnd = Part<TavernUnitUIDnD>(go, null);
-        dnd.camera = Camera.main ?? new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        dnd.targets = new List<AEDragnDropItem>();
-        dnd.dragItem.gameObject.AddComponent<SpriteRenderer>();
-        return card;
-    }
-
-    static Vector2 ScreenAt(float worldX)
-    {
-        return new Vector2(Screen.width / 2f + worldX / 5f * (Screen.height / 2f), Screen.height / 2f);
-    }
-
     [Fact]
-    public void TavernPutsAUnitDraggedOntoASquadSlotInTheSquadAndSavesTheSlotsOnLeaving()
+    public void TavernPutsARosterUnitInTheSelectedSquadPlaceAndSavesTheSlotsOnLeaving()
     {
-        City("20", Units("{'uid':'unit-0003','cid':'char_t1_monk','skin':'T012M-Monk','class':'Fighter','race':'Human','fract':'Unit','tier':'Tier1','lvl':2,'alive':true}"));
-        View<SceneTavern>("Tavern", go =>
-        {
-            SceneTavern t = go.GetComponent<SceneTavern>();
-            t.squadUI = Enumerable.Range(0, 4).Select(i => TavernCard(Child(go, "squad" + i), true, 10f + 3f * i)).ToArray();
-            TavernCard(t.scrollUnits.scrollViewItemSample, false, 0f).GetComponent<TavernUnitUIDnD>().targets.AddRange(t.squadUI.Select(c => c.GetComponent<AEDragnDropItem>()));
-        });
-        SceneTavern tavern = Go<SceneTavern>("Tavern");
+        Map("20", Units("{'uid':'unit-0003','cid':'char_t1_monk','skin':'T012M-Monk','class':'Fighter','race':'Human','fract':'Unit','tier':'Tier1','lvl':2,'alive':true}"));
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Squad).uiItem);
+        SceneTavern tavern = Entered<SceneTavern>();
         TavernUnitUI card = tavern.scrollUnits.scrollViewItemSample.GetComponent<TavernUnitUI>();
         Assert.Equal("unit-0003", card.unit.UnitID);
+        Assert.Equal(1, TavernUnitUI.Selected);     // the squad's first place
 
-        tk2dUIManager.Instance.Press(card.GetComponent<tk2dUIItem>(), ScreenAt(0f));
-        Engine.Run(6);
-        tk2dUIManager.Instance.Move(ScreenAt(10f), null);
-        Engine.Run(1);
-        tk2dUIManager.Instance.Release(ScreenAt(10f), null);
+        Tap<TavernUnitUIButton>(card);
         Assert.Equal("unit-0003", tavern.squadUI[0].unit.UnitID);
         Assert.Equal("unit-0001", card.unit.UnitID);
 
@@ -348,19 +348,15 @@ public class ShopTests
     [Fact]
     public void SquadShowsItsUnitsAndLeavingTheUnitInfoGoesBackToTheSquad()
     {
-        City("20", Units(), "4", "{'units':" + JSON.Parse(Units())["units"] + ",'pal':[]}");
-        View<SceneSquad>("Squad", go =>
-        {
-            go.GetComponent<SceneSquad>().unitSlots = Enumerable.Range(0, 4).Select(i => Part<SquadSlotUI>(go, "slot" + i)).ToArray();
-            Row<SquadEffectInfo>(go.GetComponent<SceneSquad>().scrollEffects);
-        });
-        SceneSquad squad = Go<SceneSquad>("Squad");
+        Map("20", Units(), "4", "{'units':" + JSON.Parse(Units())["units"] + ",'pal':[]}");
+        Tap(MapButton.FindByAction(MapButton.Action.Squad).uiItem);
+        SceneSquad squad = Entered<SceneSquad>();
         Assert.Contains("Elf", squad.unitSlots[1].unitRace.text);
         Assert.False(squad.unitSlots[2].gameObject.activeSelf);
 
-        squad.unitSlots[1].ButtonClick(SquadSlotUIButton.Action.GoUnitInfo);
+        Tap(squad.unitSlots[1].GetComponent<SquadSlotUIButton>().uiItem);
         Assert.True(GameWorld.RunUntil(() => AEUnitInfo.self.gameObject.activeSelf && !squad.squadNode.activeSelf));
-        AETopMenu.OnLeaveSceneDelegated();
+        Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
         Assert.True(GameWorld.RunUntil(() => squad.squadNode.activeSelf));
         Assert.Equal("Squad", Chamber.CurrentChamberID);
         Leave();
@@ -371,15 +367,13 @@ public class ShopTests
     {
         JSONNode status = Sample("1.StatusBarInfo");
         status["level"] = "2";
-        City("1", status.ToString(), "20", Units(), "31", "{'costCoins':[{'ul':1,'e':10},{'ul':2,'e':20}],'costExp':[{'ul':1,'e':100},{'ul':2,'e':250},{'ul':3,'e':450}]}");
-        Pop<AEPopup>("level_up");
-        View<SceneTraining>("Training", go => Row<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView));
-        SceneTraining training = Go<SceneTraining>("Training");
+        Map("1", status.ToString(), "20", Units(), "31", "{'costCoins':[{'ul':1,'e':10},{'ul':2,'e':20}],'costExp':[{'ul':1,'e':100},{'ul':2,'e':250},{'ul':3,'e':450}]}");
+        SceneTraining training = Room<SceneTraining>(MapCityItemUI.Action.Training);
         TrainingItemUI row = training.scrollView.scrollViewItemSample.GetComponent<TrainingItemUI>();
         Assert.Equal("10", row.lb_cost.text);
 
-        row.OnButtonClick(TrainingItemUIButton.Action.UnitUpgrade);
-        training.ButtonClick(TrainingButton.Action.LevelUpYes);
+        Tap<TrainingItemUIButton>(row);
+        Tap<TrainingButton>(AEPopup.GetPopUpByID("level_up"));
         Assert.True(GameWorld.RunUntil(() => row.unit.Level == 2));
         Assert.Equal(40, AETopMenuGems.self.Gems);
         Engine.Run(5);
