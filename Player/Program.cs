@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using flowgraph.nodes.cloud;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
@@ -36,6 +37,9 @@ public static class Program
             new[] { typeof(AEPopup), typeof(BlacksmithPopupNoEssences) }, new[] { typeof(AEPopup), typeof(BlacksmithPopupAddSchematic) }, new[] { typeof(AEPopup), typeof(InventorySellPopUp) },
             new[] { typeof(AEPopup), typeof(InventoryBreakPopUp) }, new[] { typeof(AEPopup), typeof(InventoryUsePopUp) }, new[] { typeof(AEPopup), typeof(VaultDropMultiplePopup) },
             new[] { typeof(AEPopup), typeof(TemplePopupEffectApplied) }, new[] { typeof(AEPopup), typeof(TournamentPopup) },
+            // the vault's and the lottery's plain popups (their buttons come with their chamber)
+            new object[] { "add_vault_slots", typeof(AEPopup) }, new object[] { "inv_fullv", typeof(AEPopup) }, new object[] { "lottery_open_chest", typeof(AEPopup) },
+            new object[] { "lottery_exchange_keys", typeof(AEPopup) }, new object[] { "lottery_no_keys", typeof(AEPopup) },
             // the adventure's plain popups
             new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) }, new object[] { "trap", typeof(AEPopup) },
             new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
@@ -74,6 +78,7 @@ public static class Program
                 GamePrefabs.Child(bt, "icon").AddComponent<tk2dSprite>();
                 GamePrefabs.Child(bt, "txt").AddComponent<TMPro.TextMeshPro>();
             } },
+        { typeof(AEUnitInfo), go => Buttons<AEUnitInfoButton>(go) },
         // the floor's tile sample (copied for each tile, with its sprites): its cover points back at it and cracks open
         // with a particle effect (a prefab); the squad's four places
         { typeof(SceneAdventures), go =>
@@ -130,6 +135,14 @@ public static class Program
                 profile.bt_login.action = PlayerProfilePopupButton.Action.LogInOut;
                 profile.bt_lvl_rewards.action = PlayerProfilePopupButton.Action.ShowLevelUpRewardsPopup;
                 GamePrefabs.Child(go, "bt_name").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ChangeNamePop;
+                GamePrefabs.Child(go, "bt_daily").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ShowDailyRewardsPopup;
+            } },
+        { typeof(DailyRewardsPopup), go => GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<DailyRewardsPopup>().scrollView) },
+        // the settings' buttons, the debug ones in the debug panel
+        { typeof(SettingsPopUp), go =>
+            {
+                foreach (SettingsPopUpButton.Action a in Enum.GetValues(typeof(SettingsPopUpButton.Action)))
+                    Buttons<SettingsPopUpButton>(a.ToString().StartsWith("DEBUG_") ? go.GetComponent<SettingsPopUp>().panel_debug : go, a);
             } },
         { typeof(RankedPlayerPopup), go =>
             {
@@ -139,8 +152,122 @@ public static class Program
                     item.bg_name.gameObject.AddComponent<MeshFilter>();
                     item.bg_name.gameObject.AddComponent<MeshRenderer>();
                 }
+                Buttons<RankedPlayerPopupButton>(go);
+                // the indicator at the list's end, which asks for more players once the list is pulled past it
+                RankedPlayerPopupLoadingIndicator loading = GamePrefabs.Child(go, "loading").AddComponent<RankedPlayerPopupLoadingIndicator>();
+                loading.scroll = ranking.scrollView;
+                loading.currentPlayer = ranking.currentPlayer;
+                Engine.AddViewChildren(loading.gameObject, 0);
             } },
+        { typeof(TournamentPopup), go =>
+            {
+                TournamentPopup players = go.GetComponent<TournamentPopup>();
+                foreach (TournamentPopupPlayerUI player in new[] { GamePrefabs.Row<TournamentPopupPlayerUI>(players.scrollViewPlayers), players.currentPlayer })
+                    player.bg_name.gameObject.AddComponent<MeshRenderer>();
+                Buttons<TournamentButton>(go, TournamentButton.Action.PlayersPopupDismiss);
+            } },
+        { typeof(InventorySellPopUp), go => Buttons<InventorySellPopupButton>(go) },
+        { typeof(InventoryBreakPopUp), go => Buttons<InventoryBreakPopUpButton>(go) },
+        { typeof(InventoryUsePopUp), go => Buttons<InventoryUsePopUpButton>(go) },
+        { typeof(VaultDropMultiplePopup), go => Buttons<VaultDropMultiplePopupButton>(go) },
+        { typeof(PurchaseConfirmPopup), go => Buttons<PurchaseConfirmPopupButton>(go) },
+        { typeof(TemplePopupEffectApplied), go => Buttons<TemplePopupEffectAppliedButton>(go) },
         { typeof(AdventureQuestCompletePopUp), go => GamePrefabs.Row<AdventureQuestCompleteUIItem>(go.GetComponent<AdventureQuestCompletePopUp>().scrollView) },
+        // the inventory: its buttons, its grid of items (rows of five, each dragged onto a unit's slots), and in its squad
+        // panel, which fits the screen, the carousel of units with their six equipment slots
+        { typeof(SceneInventory), go =>
+            {
+                SceneInventory inventory = go.GetComponent<SceneInventory>();
+                GameObject label = GamePrefabs.Child(go, "bt_UseItem/label");     // its first child, renamed for a piece of equipment
+                label.AddComponent<TMPro.TextMeshPro>();
+                label.AddComponent<AELocalizedTextView>();
+                Buttons<InventoryButton>(go);
+                inventory.itemInfoBox.lb_desc = Labels(inventory.itemInfoBox.gameObject);
+                InventoryItemAssambler grid = GamePrefabs.Child(go, "grid").AddComponent<InventoryItemAssambler>();
+                Engine.AddViewChildren(grid.gameObject, 0);
+                for (int i = 0; i < 5; i++)
+                {
+                    GameObject item = GamePrefabs.Child(grid.scrollView.scrollViewItemSample, "item" + i);
+                    item.AddComponent<InventoryItemUI>();
+                    item.AddComponent<InventoryItemDragnDrop>().isInventoryItem = true;
+                    Engine.AddViewChildren(item, 0);
+                    item.GetComponent<InventoryItemUI>().icon_new_item.AddComponent<SelectedItemEffect>();
+                    item.GetComponent<InventoryItemUI>().icon_selected.AddComponent<SpriteRenderer>();
+                }
+                inventory.squad.AddComponent<AEFitScreenLayoutAddon>();
+                Engine.AddViewChildren(inventory.squad, 0);
+                InventoryUnitAssambler carousel = GamePrefabs.Child(inventory.squad, "carousel").AddComponent<InventoryUnitAssambler>();
+                Engine.AddViewChildren(carousel.gameObject, 0);
+                foreach (InventoryUnitSlot slot in GamePrefabs.Row<InventoryUnitUI>(carousel.scrollSquad).GetComponentsInChildren<InventoryUnitSlot>(true))
+                {
+                    slot.gameObject.AddComponent<tk2dSlicedSprite>();
+                    slot.gameObject.AddComponent<MaterialSwitcher>();
+                    slot.icon_slot.gameObject.AddComponent<MaterialSwitcher>();
+                    slot.allowDoubleClick = true;
+                    slot.gameObject.AddComponent<InventoryItemDragnDrop>();
+                    Engine.AddViewChildren(slot.gameObject, 0);
+                }
+            } },
+        // the vault: its buttons (the expansion's in its popup, a full bag's in its own) and its two grids of items in rows
+        // of five, the bag's and the vault's, each item taken to the other by a double tap or dragged onto it
+        { typeof(SceneVault), go =>
+            {
+                SceneVault vault = go.GetComponent<SceneVault>();
+                Buttons<VaultButton>(go, VaultButton.Action.Expand, VaultButton.Action.ShowItemsCategory1, VaultButton.Action.ShowItemsCategory2,
+                    VaultButton.Action.ShowItemsCategory3, VaultButton.Action.ShowItemsCategory4, VaultButton.Action.ItemSell, VaultButton.Action.ItemBreak);
+                Buttons<VaultButton>(PlainPopup("add_vault_slots"), VaultButton.Action.DoExpand, VaultButton.Action.ExpandDismiss);
+                Buttons<VaultButton>(PlainPopup("inv_fullv"), VaultButton.Action.DismissInvFull);
+                vault.itemInfoBox.lb_desc = Labels(vault.itemInfoBox.gameObject);
+                foreach (Type assembler in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
+                {
+                    GameObject grid = GamePrefabs.Child(go, assembler.Name);
+                    grid.AddComponent(assembler);
+                    Engine.AddViewChildren(grid, 0);
+                    for (int i = 0; i < 5; i++)
+                    {
+                        VaultItemUI item = GamePrefabs.Child(grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample, "item" + i).AddComponent<VaultItemUI>();
+                        item.isVault = assembler == typeof(VaultItemsAssambler);
+                        item.allowDoubleClick = true;
+                        item.gameObject.AddComponent<VaultItemDragndrop>();
+                        Engine.AddViewChildren(item.gameObject, 0);
+                    }
+                }
+            } },
+        // the temple's service row (copied for the others), applied by its button
+        { typeof(SceneTemple), go =>
+            {
+                TempleItemUI item = GamePrefabs.Child(go, "item").AddComponent<TempleItemUI>();
+                Engine.AddViewChildren(item.gameObject, 0);
+                ButtonAs<TempleItemUIButton>(ref item.bt_apply).itemUI = item;
+                go.GetComponent<SceneTemple>().items.Add(item);
+            } },
+        // the lottery's chest (copied for the others), opened by its button or its keys bought; the exchange of keys; the
+        // buttons of its popups
+        { typeof(SceneLottery), go =>
+            {
+                LotteryItemUI chest = GamePrefabs.Child(go, "chest").AddComponent<LotteryItemUI>();
+                Engine.AddViewChildren(chest.gameObject, 0);
+                ButtonAs<LotteryItemUIButton>(ref chest.bt_apply).itemUI = chest;
+                LotteryItemUIButton buy = ButtonAs<LotteryItemUIButton>(ref chest.bt_buy);
+                buy.itemUI = chest;
+                buy.action = LotteryItemUIButton.Action.BuyMore;
+                go.GetComponent<SceneLottery>().items.Add(chest);
+                Buttons<LotteryButton>(go, LotteryButton.Action.Key_BronzeToSilver, LotteryButton.Action.Key_SilverToGold, LotteryButton.Action.key_GoldToCristal);
+                Buttons<LotteryButton>(PlainPopup("lottery_open_chest"), LotteryButton.Action.OpenChest, LotteryButton.Action.OpenChestCancel);
+                Buttons<LotteryButton>(PlainPopup("lottery_exchange_keys"), LotteryButton.Action.ExchangeKey_YES, LotteryButton.Action.ExchangeKey_NO);
+                Buttons<LotteryButton>(PlainPopup("lottery_no_keys"), LotteryButton.Action.NoKeysDismiss);
+            } },
+        // the tournament's level row with its four encounters; its players button shows the players
+        { typeof(SceneTournament), go =>
+            {
+                SceneTournament tournament = go.GetComponent<SceneTournament>();
+                tournament.bt_players.action = TournamentButton.Action.Players;
+                TournamentLevelUI level = GamePrefabs.Row<TournamentLevelUI>(tournament.scrollLevels);
+                Buttons<TournamentLevelUIEncButton>(level.gameObject);
+                level.bt_encs = level.GetComponentsInChildren<TournamentLevelUIEncButton>(true);
+                foreach (TournamentLevelUIEncButton bt in level.bt_encs)
+                    bt.item = level;
+            } },
         { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
         { typeof(SceneCutscene), go =>
@@ -170,6 +297,41 @@ public static class Program
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
     };
+
+    // One button T under parent for each of `actions` (every action of its kind when none is given), named bt_<action>,
+    // its serialized `action` set as the inspector sets it.
+    static void Buttons<T>(GameObject parent, params object[] actions) where T : Component
+    {
+        FieldInfo field = typeof(T).GetField("action");
+        foreach (object a in actions.Length > 0 ? actions : Enum.GetValues(field.FieldType).Cast<object>().ToArray())
+        {
+            T bt = GamePrefabs.Child(parent, "bt_" + a).AddComponent<T>();
+            field.SetValue(bt, a);
+            Engine.AddViewChildren(bt.gameObject, 0);
+        }
+    }
+
+    // The button of kind T where the plainest form put a plain AE.Button (a row's button that acts on the row).
+    static T ButtonAs<T>(ref AE.Button button) where T : AE.Button
+    {
+        GameObject go = button.gameObject;
+        UnityEngine.Object.DestroyImmediate(button);
+        button = go.AddComponent<T>();
+        Engine.AddViewChildren(go, 0);
+        return (T)button;
+    }
+
+    // An info box's three description lines.
+    static TMPro.TextMeshPro[] Labels(GameObject box)
+    {
+        return Enumerable.Range(0, 3).Select(i => GamePrefabs.Child(box, "desc" + i).AddComponent<TMPro.TextMeshPro>()).ToArray();
+    }
+
+    // Where the buttons of the plain popup `id` go: its content (the popup is a root of the scene, built before the chambers).
+    static GameObject PlainPopup(string id)
+    {
+        return AEPopup.GetPopUpByID(id).content.gameObject;
+    }
 
     // The Login scene's graph: once the internet is there, the cloud is set up with the game's App42 keys and the saved
     // user is looked up; an old user's ids are kept, then the map (or the tutorial's scene, R.ExitLoginScene) comes next.

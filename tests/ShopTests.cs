@@ -391,27 +391,20 @@ public class ShopTests
         Assert.Equal(10, sent["spentGems"].AsInt);
     }
 
-    // The vault with its two grids (bag and vault) of five items a row, the player's bag holding one potion.
+    // The Player's Map scene for a player past the tutorial, the server answering `documents` (mode, JSON in pairs).
+    static void Map(params string[] documents)
+    {
+        MapTests.PlayersMap(() =>
+        {
+            for (int i = 0; i < documents.Length; i += 2)
+                GameWorld.ServerDocument(documents[i], J(documents[i + 1]));
+        });
+    }
+
+    // The vault, the player's bag holding one potion.
     static SceneVault Vault(string vault)
     {
-        City("3", "{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2,'items':[{'id':'itm_ess_01_fire','count':1}]}],'size':30}", "24", vault);
-        View<AENoFunds>("no_funds", null, typeof(AEPopup));
-        View<InventoryBreakPopUp>("break", null, typeof(AEPopup));
-        Pop<AEPopup>("add_vault_slots");
-        View<SceneVault>("Vault", go =>
-        {
-            Buttons<VaultButton, VaultButton.Action>(go, (b, a) => b.action = a);
-            go.GetComponent<SceneVault>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
-            foreach (Type t in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
-            {
-                GameObject grid = Child(go, t.Name);
-                grid.AddComponent(t);
-                Engine.AddViewChildren(grid, 0);
-                GameObject row = grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample;
-                for (int i = 0; i < 5; i++)
-                    Part<VaultItemUI>(row, "item" + i).isVault = t == typeof(VaultItemsAssambler);
-            }
-        });
+        Map("3", "{'items':[{'id':'inv-1','itemId':'itm_pot_hp_01','count':1,'type':'Consumable','gems':2,'items':[{'id':'itm_ess_01_fire','count':1}]}],'size':30}", "24", vault);
         return Go<SceneVault>("Vault");
     }
 
@@ -420,8 +413,7 @@ public class ShopTests
     {
         Vault("{'vcost':20,'vsize':10,'items':[]}");
         VaultItemUI potion = VaultItemUI.FindByIndex(0);
-        potion.allowDoubleClick = true;
-        tk2dUIManager.Instance.Click(potion.uiItem);
+        Tap(potion.uiItem);
         tk2dUIManager.Instance.Click(potion.uiItem);
         Assert.Equal("1/10", VaultItemsAssambler.self.lb_slots.text);
         Assert.Equal("itm_pot_hp_01", VaultItemUI.FindVaultByIndex(0).Item.itemID);
@@ -433,46 +425,51 @@ public class ShopTests
     }
 
     [Fact]
-    public void VaultExpandsForItsCostInGemsOnlyWhenThePlayerHasThem()
+    public void VaultExpandsForItsCostInGemsOnlyWhileThePlayerHasThem()
     {
-        SceneVault vault = Vault("{'vcost':60,'vsize':10,'items':[]}");
-        vault.ButtonClick(VaultButton.Action.DoExpand);
+        Vault("{'vcost':30,'vsize':10,'items':[]}");
+        GameWorld.ServerDocument("25", J("{'sc':15}"));
+        Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
+        Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
+        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 20));
+        Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
+
+        Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
+        Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
         Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
         Assert.False(UnifiedRequest.Instance.ContainsRequest(RequestMode.VaultAddSlots));
-
-        GameWorld.ServerDocument("25", J("{'sc':15}"));
-        AETopMenuGems.self.AddGems(10);
-        vault.ButtonClick(VaultButton.Action.DoExpand);
-        Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 0));
-        Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
     }
 
     [Fact]
     public void VaultSendsTheItemsBrokenThereOnLeaving()
     {
-        SceneVault vault = Vault("{'vcost':20,'vsize':10,'items':[]}");
-        tk2dUIManager.Instance.Click(VaultItemUI.FindByIndex(0).uiItem);
-        vault.ButtonClick(VaultButton.Action.ItemBreak);
-        InventoryBreakPopUp.self.ButtonClick(InventoryBreakPopUp.Action.Ok);
+        Vault("{'vcost':20,'vsize':10,'items':[]}");
+        Tap(VaultItemUI.FindByIndex(0).uiItem);
+        Tap(VaultButton.GetByAction(VaultButton.Action.ItemBreak).uiItem);
+        Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
 
         Leave();
         Assert.Equal("inv-1", Sent(RequestMode.BreakItems)["breakItems"][0]["id"].Value);
     }
 
+    // The button of a popup's content that `which` picks, once the popup shows.
+    static tk2dUIItem PopupButton<T>(Component popup, Func<T, bool> which) where T : AE.Button
+    {
+        Assert.True(GameWorld.RunUntil(() => popup.GetComponent<AEPopup>().Visible));
+        return popup.GetComponentsInChildren<T>().First(which).uiItem;
+    }
+
     [Fact]
     public void TempleHealsTheSquadForItsPriceInGemsAndSavesTheServiceOnLeaving()
     {
-        City("22", "{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}", "20", Units());
-        View<PurchaseConfirmPopup>("confirm", null, typeof(AEPopup));
-        View<TemplePopupEffectApplied>("effect_applied", null, typeof(AEPopup));
-        View<SceneTemple>("Temple", go => go.GetComponent<SceneTemple>().items.Add(Part<TempleItemUI>(go, "item0")));
+        Map("22", "{'free':false,'skills_low':[],'skills_high':[],'temple_prices':[{'id':'team_ressurect','gems':15}]}", "20", Units());
         SceneTemple temple = Go<SceneTemple>("Temple");
+        Assert.Equal(4, temple.items.Count);
         Assert.Equal("15", temple.items[0].lb_price.text);
 
-        temple.items[0].ButtonClick(TempleItemUIButton.Action.Apply);
-        PurchaseConfirmPopup.self.ButtonClick(PurchaseConfirmPopupButton.Action.Confirm);
-        Assert.True(GameWorld.RunUntil(() => TemplePopupEffectApplied.self.Popup.Visible));
-        temple.ButtonClick(TempleButton.Action.DismissAppliedPopup);
+        Tap(temple.items[0].bt_apply.uiItem);
+        Tap(PopupButton<PurchaseConfirmPopupButton>(PurchaseConfirmPopup.self, b => b.action == PurchaseConfirmPopupButton.Action.Confirm));
+        Tap(PopupButton<TemplePopupEffectAppliedButton>(TemplePopupEffectApplied.self, b => true));
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 35));
 
         Leave();
@@ -484,15 +481,19 @@ public class ShopTests
     [Fact]
     public void LotteryOpensAChestForItsKeyAndTheLootGoesToTheBagAndShowsInItsPopup()
     {
-        City("49", "{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}",
-            "50", "{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}");
-        Pop<AEPopup>("lottery_open_chest");
-        View<SceneLottery>("Lottery", go => go.GetComponent<SceneLottery>().items.Add(Part<LotteryItemUI>(go, "chest0")));
-        SceneLottery lottery = Go<SceneLottery>("Lottery");
+        MapTests.PlayersMap(() =>
+        {
+            AchievementsManager.Instance.MarkAsUnlocked(AchievementIndex.UnlockLottery);
+            GameWorld.ServerDocument("49", J("{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}"));
+            GameWorld.ServerDocument("50", J("{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}"));
+        });
+        Tap(AETopMenu.self.notifyHandler.items[1].uiItem);      // the top menu's lottery notice
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Lottery" && SceneLottery.self.Active));
+        SceneLottery lottery = SceneLottery.self;
         Assert.Equal("x1", lottery.items[0].bt_txt_count.text);
 
-        lottery.items[0].ButtonClick(LotteryItemUIButton.Action.OpenChest);
-        lottery.ButtonClick(LotteryButton.Action.OpenChest);
+        Tap(lottery.items[0].bt_apply.uiItem);
+        Tap(PopupButton<LotteryButton>(AEPopup.GetPopUpByID("lottery_open_chest"), b => b.action == LotteryButton.Action.OpenChest));
         Assert.True(GameWorld.RunUntil(() => lottery.KeysCount(MiscItemKeyType.Bronze) == 1));
         Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
         Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
@@ -501,9 +502,9 @@ public class ShopTests
         Assert.True(GameWorld.RunUntil(() => LotteryPopupLoot.Instance.Pop.Visible && LotteryPopupLootItemUI.items.Any(r => r.lb_count.text == "3")));
     }
 
-    // The inventory: its grid of items (rows of five), its carousel of units (each with its six equipment slots: a melee
-    // weapon's, an armour's, four unused), the info boxes, its buttons and its popups; the bag holds a sword (made of two
-    // fire essences) and a bow, and `bag`'s items; the gnome, 50 short of 100 health, wields the item of id `wields`.
+    // The inventory opened by the fast menu: the bag holds a sword (made of two fire essences) and a bow, and `bag`'s
+    // items; the gnome, 50 short of 100 health, wields the item of id `wields`; each unit has six equipment slots (a melee
+    // weapon's, an armour's, four unused).
     static SceneInventory Inventory(string wields = "", string bag = "")
     {
         JSONNode units = JSON.Parse(Units());
@@ -512,48 +513,12 @@ public class ShopTests
                 .Select((t, i) => "{'slot':'" + (EquippmentSlot)(i + 1) + "','etype':'" + t + "','iid':'" + (u + i == 0 ? wields : "") + "'}")) + "]"));
         units["units"][0]["vit"] = "50";
         units["units"][0]["stats"] = JSON.Parse(J("[{'sta':'HP','val':-50}]"));
-        City("20", units.ToString(), "3", J("{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
+        Map("20", units.ToString(), "3", "{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
             + "'items':[{'itemId':'itm_ess_01_fire','count':2,'type':'Material'}]},{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,"
-            + "'equippment':{'etype':'WeaponRanged'}}" + bag + "],'size':30}"));
-        View<AETopMenuGold>("gold");
-        View<InventorySellPopUp>("sell", null, typeof(AEPopup));
-        View<InventoryBreakPopUp>("break", null, typeof(AEPopup));
-        View<InventoryUsePopUp>("use", null, typeof(AEPopup));
-        View<SceneInventory>("Inventory", go =>
-        {
-            Buttons<InventoryButton, InventoryButton.Action>(go, (b, a) => b.action = a);
-            Child(go, "bt_UseItem/label").AddComponent<AELocalizedTextView>();
-            go.GetComponent<SceneInventory>().itemInfoBox.lb_desc = Labels(go, "desc", 3);
-            InventoryItemAssambler grid = Part<InventoryItemAssambler>(go, "grid");
-            for (int i = 0; i < 5; i++)
-            {
-                InventoryItemUI item = Part<InventoryItemUI>(grid.scrollView.scrollViewItemSample, "item" + i);
-                item.icon_new_item.AddComponent<SelectedItemEffect>();
-                item.icon_selected.AddComponent<SpriteRenderer>();
-                Dnd(item.gameObject, true);
-            }
-            InventoryUnitAssambler carousel = Part<InventoryUnitAssambler>(Child(go, "squad"), "carousel");
-            carousel.transform.parent.gameObject.AddComponent<tk2dUILayout>();
-            foreach (InventoryUnitSlot slot in Part<InventoryUnitUI>(carousel.scrollSquad.scrollViewItemSample, null).GetComponentsInChildren<InventoryUnitSlot>(true))
-            {
-                slot.gameObject.AddComponent<tk2dSlicedSprite>();
-                slot.gameObject.AddComponent<MaterialSwitcher>();
-                slot.icon_slot.gameObject.AddComponent<MaterialSwitcher>();
-                slot.allowDoubleClick = true;
-                Dnd(slot.gameObject, false);
-            }
-        });
-        InventoryUnitAssambler.self.transform.parent.GetComponent<tk2dUILayout>().Refresh(); // the screen fits its layout
-        SceneInventory inventory = Go<SceneInventory>("Inventory");
-        Assert.True(GameWorld.RunUntil(() => InventoryItemUI.FindByIndex(0) != null));
-        return inventory;
-    }
-
-    static void Dnd(GameObject go, bool inBag)
-    {
-        InventoryItemDragnDrop dnd = Part<InventoryItemDragnDrop>(go, null);
-        dnd.isInventoryItem = inBag;
-        dnd.targets = new List<AEDragnDropItem>();
+            + "'equippment':{'etype':'WeaponRanged'}}" + bag + "],'size':30}");
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Inventory).uiItem);
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Inventory" && SceneInventory.self.Active && InventoryItemUI.FindByIndex(0)?.Item != null));
+        return SceneInventory.self;
     }
 
     [Fact]
@@ -562,7 +527,7 @@ public class ShopTests
         Inventory();
         InventoryItemUI sword = InventoryItemUI.FindByIndex(0);
         Assert.Equal("itm_sword", sword.Item.itemID);
-        tk2dUIManager.Instance.Click(sword.uiItem);
+        Tap(sword.uiItem);
         tk2dUIManager.Instance.Click(sword.uiItem);
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
         Assert.Equal("itm_sword", InventoryUnitUI.FindByIndex(0).slotLeft0.item.itemID);
@@ -580,7 +545,7 @@ public class ShopTests
     {
         SceneInventory inventory = Inventory();
         InventoryUnitSlot melee = InventoryUnitUI.FindByIndex(0).slotLeft0;
-        inventory.EquipItem(InventoryItemUI.FindByIndex(1), melee);
+        inventory.EquipItem(InventoryItemUI.FindByIndex(1), melee);     // the drop's own call
         Assert.False(melee.HasItem);
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(1).Item.itemID);
         Leave();
@@ -591,9 +556,9 @@ public class ShopTests
     public void InventorySellsAnItemForItsCoinsAndSendsItOnLeaving()
     {
         SceneInventory inventory = Inventory();
-        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
-        inventory.ButtonClick(InventoryButton.Action.SellItem);
-        InventorySellPopUp.self.Clicked(InventorySellPopUp.Action.Ok);
+        Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.SellItem).uiItem);
+        Tap(PopupButton<InventorySellPopupButton>(InventorySellPopUp.self, b => b.action == InventorySellPopUp.Action.Ok));
         Assert.Equal(30, AETopMenuGold.self.Gold);
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
         Assert.True(GameWorld.RunUntil(() => !inventory.itemInfoBox.foreground.activeSelf));
@@ -608,7 +573,7 @@ public class ShopTests
         Inventory("eq-1");
         InventoryUnitSlot melee = InventoryUnitUI.FindByIndex(0).slotLeft0;
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
-        tk2dUIManager.Instance.Click(melee.uiItem);
+        Tap(melee.uiItem);
         tk2dUIManager.Instance.Click(melee.uiItem);
         Assert.False(melee.HasItem);
         Assert.Equal("itm_sword", InventoryItemUI.FindByIndex(0).Item.itemID);
@@ -620,12 +585,13 @@ public class ShopTests
     [Fact]
     public void InventoryBreaksAnItemIntoItsEssencesAndSendsItOnLeavingTheEssencesTakingTheirNewIds()
     {
-        SceneInventory inventory = Inventory();
+        Inventory();
         GameWorld.ServerDocument("28", J("[{'cid':'itm_ess_01_fire','uid':'ess-9'}]"));
-        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
-        inventory.ButtonClick(InventoryButton.Action.BreakItem);
-        InventoryBreakPopUp.self.ButtonClick(InventoryBreakPopUp.Action.Ok);
-        LootPopup.self.Pop.Hide();
+        Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.BreakItem).uiItem);
+        Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
+        Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
+        LootPopup.self.ButtonClick(LootPopupButton.Action.DismissPopup);
         Assert.True(GameWorld.RunUntil(() => InventoryItemAssambler.self.FindItemByItemID("itm_ess_01_fire")?.itemCount == 2));
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
 
@@ -637,14 +603,14 @@ public class ShopTests
     [Fact]
     public void InventoryUsesAPotionOnTheUnitShown()
     {
-        SceneInventory inventory = Inventory("", ",{'id':'pot-1','itemId':'itm_pot_hp_01','count':2,'type':'Consumable','skill':{'rate':'UNDEFINED',"
+        Inventory("", ",{'id':'pot-1','itemId':'itm_pot_hp_01','count':2,'type':'Consumable','skill':{'rate':'UNDEFINED',"
             + "'actions':[{'type':'Skill','eff':'Restore','sta':'HP','rate':'UNDEFINED','target':'AnySelected','relation':'Friendly','power':{'fix':true,'val':30}}]}}");
         BattleSlotBase gnome = BattleHandlerGenerator.self.BattleCalc.Slots.AtSlot(Slots.Front);
         Assert.Equal(50f, gnome.ActiveHealth);
-        inventory.ButtonClick(InventoryButton.Action.ShowItemsCategory2);
-        tk2dUIManager.Instance.Click(InventoryItemUI.FindByIndex(0).uiItem);
-        inventory.ButtonClick(InventoryButton.Action.UseItem);
-        InventoryUsePopUp.self.ButtonClick(InventoryUsePopUp.Action.Ok);
+        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.ShowItemsCategory2).uiItem);
+        Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.UseItem).uiItem);
+        Tap(PopupButton<InventoryUsePopUpButton>(InventoryUsePopUp.self, b => b.action == InventoryUsePopUp.Action.Ok));
         Assert.Equal(80f, gnome.ActiveHealth);
         Assert.Equal(1, InventoryItemUI.FindByIndex(0).Item.itemCount);
     }

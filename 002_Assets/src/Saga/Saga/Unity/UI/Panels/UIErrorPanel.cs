@@ -43,6 +43,7 @@ public class UIErrorPanel : MonoBehaviour
 
 				panelConnecting.alpha = 0;
 				panelConnecting.gameObject.SetActive (false);
+				panelNetworkError.buttonRetry.onClick.AddListener (OnErrorPanelRetry);
 
 				setVisible (false);
 		}
