@@ -163,7 +163,10 @@ public static class Program
             {
                 TournamentPopup players = go.GetComponent<TournamentPopup>();
                 foreach (TournamentPopupPlayerUI player in new[] { GamePrefabs.Row<TournamentPopupPlayerUI>(players.scrollViewPlayers), players.currentPlayer })
+                {
+                    player.bg_name.gameObject.AddComponent<MeshFilter>();
                     player.bg_name.gameObject.AddComponent<MeshRenderer>();
+                }
                 Buttons<TournamentButton>(go, TournamentButton.Action.PlayersPopupDismiss);
             } },
         { typeof(InventorySellPopUp), go => Buttons<InventorySellPopupButton>(go) },
@@ -238,7 +241,7 @@ public static class Program
             {
                 TempleItemUI item = GamePrefabs.Child(go, "item").AddComponent<TempleItemUI>();
                 Engine.AddViewChildren(item.gameObject, 0);
-                ButtonAs<TempleItemUIButton>(ref item.bt_apply).itemUI = item;
+                ButtonAs<TempleItemUIButton>(ref item.bt_apply, bt => bt.itemUI = item);
                 go.GetComponent<SceneTemple>().items.Add(item);
             } },
         // the lottery's chest (copied for the others), opened by its button or its keys bought; the exchange of keys; the
@@ -247,10 +250,12 @@ public static class Program
             {
                 LotteryItemUI chest = GamePrefabs.Child(go, "chest").AddComponent<LotteryItemUI>();
                 Engine.AddViewChildren(chest.gameObject, 0);
-                ButtonAs<LotteryItemUIButton>(ref chest.bt_apply).itemUI = chest;
-                LotteryItemUIButton buy = ButtonAs<LotteryItemUIButton>(ref chest.bt_buy);
-                buy.itemUI = chest;
-                buy.action = LotteryItemUIButton.Action.BuyMore;
+                ButtonAs<LotteryItemUIButton>(ref chest.bt_apply, bt => bt.itemUI = chest);
+                ButtonAs<LotteryItemUIButton>(ref chest.bt_buy, bt =>
+                {
+                    bt.itemUI = chest;
+                    bt.action = LotteryItemUIButton.Action.BuyMore;
+                });
                 go.GetComponent<SceneLottery>().items.Add(chest);
                 Buttons<LotteryButton>(go, LotteryButton.Action.Key_BronzeToSilver, LotteryButton.Action.Key_SilverToGold, LotteryButton.Action.key_GoldToCristal);
                 Buttons<LotteryButton>(PlainPopup("lottery_open_chest"), LotteryButton.Action.OpenChest, LotteryButton.Action.OpenChestCancel);
@@ -263,10 +268,14 @@ public static class Program
                 SceneTournament tournament = go.GetComponent<SceneTournament>();
                 tournament.bt_players.action = TournamentButton.Action.Players;
                 TournamentLevelUI level = GamePrefabs.Row<TournamentLevelUI>(tournament.scrollLevels);
-                Buttons<TournamentLevelUIEncButton>(level.gameObject);
-                level.bt_encs = level.GetComponentsInChildren<TournamentLevelUIEncButton>(true);
-                foreach (TournamentLevelUIEncButton bt in level.bt_encs)
-                    bt.item = level;
+                level.bt_encs = new TournamentLevelUIEncButton[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    level.bt_encs[i] = GamePrefabs.Child(level.gameObject, "bt_enc" + (i + 1)).AddComponent<TournamentLevelUIEncButton>();
+                    level.bt_encs[i].action = TournamentLevelUIEncButton.Action.Enc1 + i;
+                    level.bt_encs[i].item = level;
+                    Engine.AddViewChildren(level.bt_encs[i].gameObject, 0);
+                }
             } },
         { typeof(SceneShop), go => GamePrefabs.Child(go, "panel/Gems/gems_icon").AddComponent<tk2dSprite>().transform.parent.parent.SetAsFirstSibling() },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
@@ -311,14 +320,15 @@ public static class Program
         }
     }
 
-    // The button of kind T where the plainest form put a plain AE.Button (a row's button that acts on the row).
-    static T ButtonAs<T>(ref AE.Button button) where T : AE.Button
+    // The button of kind T where the plainest form put a plain AE.Button: a row's button, set by `set` (the row it acts on).
+    static void ButtonAs<T>(ref AE.Button button, Action<T> set) where T : AE.Button
     {
         GameObject go = button.gameObject;
         UnityEngine.Object.DestroyImmediate(button);
-        button = go.AddComponent<T>();
+        T bt = go.AddComponent<T>();
+        set(bt);
         Engine.AddViewChildren(go, 0);
-        return (T)button;
+        button = bt;
     }
 
     // An info box's three description lines.

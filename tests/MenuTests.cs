@@ -4,70 +4,13 @@ using System.Linq;
 using AE;
 using SagaServer;
 using SimpleJSON;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the top menu, the fast menu, settings, stamina, level-up rewards, profile, ranking, tournament, tutorial,
-// sound and analytics, through the game's own screens in their plainest views.
+// Issue 11: the top menu, the fast menu, settings, stamina, level-up and daily rewards, profile, ranking, tournament,
+// tutorial, sound and analytics, through the Player's Map scene and its buttons.
 public class MenuTests
 {
-    // a script in its plainest view, not yet awake: a popup's backdrop takes clicks and what it shows is in its content,
-    // a scroll view shows up to ten rows
-    static T Inactive<T>(string name, params Type[] more) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T script = go.AddComponent<T>();
-        foreach (Type t in more)
-            go.AddComponent(t);
-        Engine.AddViewChildren(go, 0);
-        GamePrefabs.Dress(go);
-        return script;
-    }
-
-    static T View<T>(string name, params Type[] more) where T : Component
-    {
-        T script = Inactive<T>(name, more);
-        script.gameObject.SetActive(true);
-        return script;
-    }
-
-    static void Child(GameObject parent, string name, Type type)
-    {
-        new GameObject(name, type).transform.SetParent(parent.transform, false);
-    }
-
-    // the menus around every chamber, then the state of a player past the tutorial, loaded from the server
-    static AETopMenu Hud()
-    {
-        SavedStep(TutorialStep.State_Finished);
-        GameWorld.Scene();
-        var top = View<AETopMenu>("top");
-        View<AETopMenuLevel>("level");
-        View<AETopMenuGems>("gems");
-        View<AETopMenuStamina>("stamina");
-        var fast = Inactive<FastMenu>("fast_menu");
-        Child(fast.scrollView.scrollViewItemSample, "icon", typeof(tk2dSprite));
-        Child(fast.scrollView.scrollViewItemSample, "txt", typeof(TextMeshPro));
-        GamePrefabs.Row<FastMenuButton>(fast.scrollView);
-        fast.gameObject.SetActive(true);
-        View<AEUnitInfo>("unit_info");
-        View<SceneBackgroundController>("background");
-        View<CameraManager>("cameras");
-        PlayerData.Init();
-        Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
-        return top;
-    }
-
-    static SceneTournament EnterTournament()
-    {
-        var tour = View<SceneTournament>("tournament");
-        Chamber.EnterChamber("Tournament");
-        Assert.True(GameWorld.RunUntil(() => tour.Active));
-        return tour;
-    }
-
     static AEPopup Popup<T>(T script) where T : Component
     {
         return script.GetComponent<AEPopup>();
@@ -83,39 +26,51 @@ public class MenuTests
         return File.ReadAllText(Path.Combine(GameWorld.ServerData, "1.StatusBarInfo.json")).Replace(from, to);
     }
 
+    // a tap once the screen takes touches again
+    static void Tap(tk2dUIItem item)
+    {
+        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        tk2dUIManager.Instance.Click(item);
+    }
+
+    static void Tap(AE.Button button)
+    {
+        Tap(button.uiItem);
+    }
+
+    // the tournament, entered from the map as the top menu's tournament notice enters it
+    static SceneTournament Tournament()
+    {
+        AE.Utils.LoadLevelAsync("Tournament");
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Tournament" && SceneTournament.self.Active));
+        return SceneTournament.self;
+    }
+
     [Fact]
     public void TopMenuShowsLevelGemsAndStaminaFromTheStatusBarAnswer()
     {
-        GameWorld.Reset();
-        AETopMenu top = Hud();
-        EnterTournament();
-        Engine.Run(60);
+        MapTests.PlayersMap();
+        Tournament();
 
         Assert.EndsWith(" 1", AETopMenuLevel.self.lb_level.text);
         Assert.Equal("rank_001", AETopMenuLevel.self.rank.CurrentSprite.name);
         Assert.Equal("50", AETopMenuGems.self.lb_gems_count.text);
         Assert.Equal("20/20", AETopMenuStamina.self.lb_stamina.text);
-        Assert.True(top.bt_back.activeSelf);
-        Assert.False(top.bt_player_stamina.activeSelf);
+        Assert.True(AETopMenu.self.bt_back.activeSelf);
+        Assert.False(AETopMenu.self.bt_player_stamina.activeSelf);
     }
 
     [Fact]
     public void FastMenuShowsItsButtonsAndItsSettingsButtonOpensTheSettings()
     {
-        GameWorld.Reset();
-        Hud();
-        var settings = View<SettingsPopUp>("settings", typeof(AEPopup));
-        Engine.Run(2);
-        FastMenu.self.SetButtons(FastMenuButton.Action.Squad, FastMenuButton.Action.Inventory, FastMenuButton.Action.City, FastMenuButton.Action.Settings);
-
+        MapTests.PlayersMap();
         Assert.Equal("a031", Icon(FastMenuButton.Action.Squad));
         Assert.Equal("a112", Icon(FastMenuButton.Action.Inventory));
         Assert.Equal("a029", Icon(FastMenuButton.Action.City));
         Assert.Equal("a028", Icon(FastMenuButton.Action.Settings));
 
-        tk2dUIManager.Instance.Click(FastMenuButton.GetByAction(FastMenuButton.Action.Settings).uiItem);
-        Engine.Run(10);
-        Assert.True(Popup(settings).Visible);
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Settings));
+        Assert.True(GameWorld.RunUntil(() => Popup(SettingsPopUp.self).Visible));
     }
 
     static string Icon(FastMenuButton.Action action)
@@ -123,98 +78,65 @@ public class MenuTests
         return FastMenuButton.GetByAction(action).transform.Find("icon").GetComponent<tk2dSprite>().CurrentSprite.name;
     }
 
-    static SettingsPopUpButton SettingsButton(SettingsPopUpButton.Action action)
-    {
-        var bt = View<SettingsPopUpButton>("bt_" + action);
-        bt.action = action;
-        return bt;
-    }
-
     [Fact]
-    public void SettingsTurnMusicAndSoundEffectsOffAndTheChoiceOutlivesARestart()
+    public void SettingsTurnMusicAndSoundEffectsOffAndTheChoiceOutlivesARestartAndTheirDebugKeysAreAskedOfTheServer()
     {
-        GameWorld.Reset();
-        R.Music = true;
-        R.Sfx = true;
-        AESoundManager.Instance.PlayMusic(0);
+        MapTests.PlayersMap(() =>
+        {
+            R.Music = true;
+            R.Sfx = true;
+        });
         AudioSource music = AESoundManager.Instance.GetComponent<AudioSource>();
-        var settings = View<SettingsPopUp>("settings", typeof(AEPopup));
-        Engine.Run(2);
-        settings.Show();
-        Engine.Run(10);
-        Assert.False(settings.music_off.activeSelf);
+        Assert.True(music.isPlaying);
+        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Settings));
+        Assert.True(GameWorld.RunUntil(() => Popup(SettingsPopUp.self).Visible));
+        Assert.False(SettingsPopUp.self.music_off.activeSelf);
 
-        tk2dUIManager.Instance.Click(SettingsButton(SettingsPopUpButton.Action.ToogleMusic).uiItem);
-        tk2dUIManager.Instance.Click(SettingsButton(SettingsPopUpButton.Action.ToogleSFX).uiItem);
-
-        Assert.True(settings.music_off.activeSelf);
-        Assert.True(settings.sfx_off.activeSelf);
+        Tap(SettingsPopUpButton.FindByAction(SettingsPopUpButton.Action.ToogleMusic));
+        Tap(SettingsPopUpButton.FindByAction(SettingsPopUpButton.Action.ToogleSFX));
+        Assert.True(SettingsPopUp.self.music_off.activeSelf);
+        Assert.True(SettingsPopUp.self.sfx_off.activeSelf);
         Assert.False(music.isPlaying);
         PlayerPrefs.Reload();
         Assert.False(R.Music);
         Assert.False(R.Sfx);
+
+        Tap(SettingsPopUpButton.FindByAction(SettingsPopUpButton.Action.ShowDebugView));
+        Tap(SettingsPopUpButton.FindByAction(SettingsPopUpButton.Action.DEBUG_addKBronze));
+        Assert.True(GameWorld.RunUntil(() => LastCall()["keyb"].Value == "1"));
+        Assert.Equal("1", LastCall()["mode"].Value);
     }
 
-    static StaminaRefillPopupButton StaminaButton(StaminaRefillPopupButton.Action action)
+    // a player with 15 of their 20 stamina spent on the map, the refill popup opened by the top menu's stamina button
+    static void StaminaRefill()
     {
-        var bt = Inactive<StaminaRefillPopupButton>("bt_" + action);
-        bt.action = action;
-        bt.gameObject.SetActive(true);
-        return bt;
-    }
-
-    // a player in a chamber with 15 of their 20 stamina spent, the refill popup at hand
-    static StaminaRefillPopup StaminaRefill()
-    {
-        GameWorld.ServerDocument("38", "{\"refilled\": true, \"stm_curr\": 20}");
-        Hud();
-        EnterTournament();
-        var popup = Inactive<StaminaRefillPopup>("stamina_refill", typeof(AEPopup));
-        Popup(popup).id = "stamina_refill";
-        popup.gameObject.SetActive(true);
-        foreach (StaminaRefillPopupButton.Action action in Enum.GetValues(typeof(StaminaRefillPopupButton.Action)))
-        {
-            var bt = Inactive<StaminaRefillPopupButton>("bt_" + action);
-            bt.action = action;
-            bt.gameObject.SetActive(true);
-        }
-        Engine.Run(2);
+        MapTests.PlayersMap(() => GameWorld.ServerDocument("38", "{\"refilled\": true, \"stm_curr\": 20}"));
         StaminaManager.Instance.Stamina -= 15f;
-        return popup;
+        Assert.True(GameWorld.RunUntil(() => AETopMenuStamina.self.lb_stamina.text == "5/20"));
+        Tap(AETopMenu.self.bt_player_stamina.GetComponent<AETopMenuButton>());
+        Assert.True(GameWorld.RunUntil(() => Popup(StaminaRefillPopup.self).Visible));
     }
 
     [Fact]
     public void StaminaRefillFromTheTopMenuRestoresTheStaminaTheServerAnswers()
     {
-        GameWorld.Reset();
-        StaminaRefillPopup popup = StaminaRefill();
-        var topButton = View<AETopMenuButton>("bt_stamina");
-        topButton.action = AETopMenuButton.Action.ShowPopupStaminaRefill;
-
-        tk2dUIManager.Instance.Click(topButton.uiItem);
-        Engine.Run(10);
-        Assert.True(Popup(popup).Visible);
+        StaminaRefill();
         Assert.False(StaminaRefillPopupButton.bt_restore_free.Active);     // no ad is ready
 
-        tk2dUIManager.Instance.Click(StaminaRefillPopupButton.bt_restore.uiItem);
+        Tap(StaminaRefillPopupButton.bt_restore);
         Assert.True(GameWorld.RunUntil(() => StaminaManager.Instance.Stamina >= 20f));
-        Assert.Equal("38", LastCall()["mode"].Value);
-        Engine.Run(30);
-        Assert.False(Popup(popup).Visible);
-        Assert.Equal("20/20", AETopMenuStamina.self.lb_stamina.text);
+        Assert.Contains("38", LastCall()["mode"].Value.Split(','));
+        Assert.True(GameWorld.RunUntil(() => !Popup(StaminaRefillPopup.self).Visible && AETopMenuStamina.self.lb_stamina.text == "20/20"));
     }
 
     [Fact]
     public void AWatchedAdRefillsTheStaminaForFreeAndRestartsTheAdTimers()
     {
-        GameWorld.Reset();
-        StaminaRefillPopup popup = StaminaRefill();
         UnityEngine.Advertisements.Advertisement.LoadAd(AdsManager.RewardedPlacement);
-        popup.Show();
-        Engine.Run(10);
-        Assert.True(StaminaRefillPopupButton.bt_restore_free.Active);
+        StaminaRefill();
+        Assert.True(GameWorld.RunUntil(() => StaminaRefillPopupButton.bt_restore_free.Active));
 
-        tk2dUIManager.Instance.Click(StaminaRefillPopupButton.bt_restore_free.uiItem);
+        Tap(StaminaRefillPopupButton.bt_restore_free);
         Assert.True(GameWorld.RunUntil(() => StaminaManager.Instance.Stamina >= 20f));
         JSONClass sent = LastCall();
         Assert.Contains("38", sent["mode"].Value.Split(','));
@@ -222,7 +144,6 @@ public class MenuTests
         Assert.Equal(RewardingVideoType.RestoreStamina.ToString(), sent["rvp"].Value);
         Assert.False(AdsManager.Instance.IsReady);
     }
-
     [Fact]
     public void LevelUpRewardsAreClaimedOnceAndTheirGemsAdded()
     {
@@ -248,56 +169,71 @@ public class MenuTests
     }
 
     [Fact]
-    public void ProfileShowsRankAndLevelAndLogoutSyncsThePreferencesThenForgetsThemAndGoesToTheLogin()
+    public void DailyRewardsShownOnTheMapAreClaimedOnceAndTheirGemsAdded()
     {
-        GameWorld.Reset();
-        Engine.AddScene("Init", () => new GameObject("Init"));
-        Hud();
-        EnterTournament();
-        View<AEPopupSavePlayerName>("save_name", typeof(AEPopup));
-        var profile = Inactive<PlayerProfilePopup>("profile", typeof(AEPopup));
-        profile.xpBar.foreground.SetSprite("a150");
-        profile.gameObject.SetActive(true);
-        R.LoggedIn = LoginMode.Login;
-        UserPrefs.SetStringWithKey(UserPrefsKey.key_login_email, "player@example.org");
-        Engine.Run(2);
+        MapTests.PlayersMap(() =>
+        {
+            GameWorld.ServerDocument("1", StatusBar("\"dr_max\": 0,", "\"dr_max\": 2,"));
+            GameWorld.ServerDocument("63", "{\"items\": [{\"d\": 1, \"it\": [" + Gems(25) + "]}, {\"d\": 2, \"it\": [" + Gems(5) + "]}, {\"d\": 3, \"it\": [" + Gems(9) + "]}]}");
+            GameWorld.ServerDocument("64", "{\"items\": [" + Gems(25) + ", " + Gems(5) + "]}");
+        });
+        DailyRewardsPopup daily = DailyRewardsPopup.self;
+        Assert.True(GameWorld.RunUntil(() => daily.pop.Visible));
+        Assert.Equal(new[] { "25", "5" }, daily.scrollView.GetComponentsInChildren<LootPopupItemUI>().Select(r => r.lb_count.text));
 
-        profile.Show();
+        Tap(daily.bt_claim);
+        Assert.True(GameWorld.RunUntil(() => Popup(LootPopup.self).Visible));
+        Assert.Equal(80, AETopMenuGems.self.Gems);
+        LootPopup.self.ButtonClick(LootPopupButton.Action.DismissPopup);
+
+        Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
+        Tap(PlayerProfilePopup.self.GetComponentsInChildren<PlayerProfilePopupButton>().First(b => b.action == PlayerProfilePopupButton.Action.ShowDailyRewardsPopup));
+        Assert.True(GameWorld.RunUntil(() => daily.pop.Visible));
+        Assert.False(daily.bt_claim.enabled);
+    }
+
+    static string Gems(int count)
+    {
+        return "{\"itemId\": \"gems\", \"count\": 1, \"type\": \"Currency\", \"currency\": {\"ctype\": \"Gems\", \"cnt\": " + count + "}}";
+    }
+
+    [Fact]
+    public void ProfileShowsRankAndLevelAndLogoutSyncsThePreferencesThenForgetsThemAndStartsAgain()
+    {
+        MapTests.PlayersMap(() =>
+        {
+            R.LoggedIn = LoginMode.Login;
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_login_email, "player@example.org");
+        });
+        SceneMap map = SceneMap.self;
+        Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
+        PlayerProfilePopup profile = PlayerProfilePopup.self;
+        Assert.True(GameWorld.RunUntil(() => Popup(profile).Visible));
         Assert.EndsWith(" 1", profile.lb_lvl.text);
         Assert.Equal("0 / 100", profile.lb_exp.text);
         Assert.Equal("rank_001", profile.icon.CurrentSprite.name);
         Assert.Equal("player@example.org", profile.lb_account.text);
 
-        profile.ButtonClick(PlayerProfilePopupButton.Action.LogInOut);
-        Assert.True(GameWorld.RunUntil(() => Engine.ActiveSceneName == "Init", 120));
-        JSONClass sent = LastCall();
-        Assert.Equal("53,54", sent["mode"].Value);
-        Assert.Contains("player@example.org", sent["dup"].Value);
+        Tap(profile.bt_login);
+        Assert.True(GameWorld.RunUntil(() => LastCall()["mode"].Value == "53,54"));
+        Assert.Contains("player@example.org", LastCall()["dup"].Value);
+        Assert.True(GameWorld.RunUntil(() => SceneMap.self != null && SceneMap.self != map));    // scene 0 again (the only one here)
         Assert.False(UserPrefs.HasKey(UserPrefsKey.key_login_email));
         Assert.Equal(LoginMode.None, R.LoggedIn);
     }
 
     [Fact]
-    public void RankingListsThePlayersOfTheAnswerBestFirst()
+    public void RankingFromTheTopMenuListsThePlayersOfTheAnswerBestFirstAndThoseOfThePlayersCountry()
     {
-        GameWorld.Reset();
-        GameWorld.ServerDocument("65", "{\"hasMoreRecords\": false, \"playerIndex\": 1, \"current\": {\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}, "
-            + "\"list\": [{\"pid\": \"a\", \"pn\": \"Ann\", \"pl\": 5, \"rank\": 100}, {\"pid\": \"b\", \"pn\": \"Bob\", \"pl\": 30, \"rank\": 900}, "
-            + "{\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}]}");
-        Hud();
-        var ranking = Inactive<RankedPlayerPopup>("ranking", typeof(AEPopup));
-        RankedPlayerPopupItemUI row = GamePrefabs.Row<RankedPlayerPopupItemUI>(ranking.scrollView);
-        foreach (RankedPlayerPopupItemUI item in new[] { row, ranking.currentPlayer })
+        MapTests.PlayersMap(() =>
         {
-            item.bg_name.gameObject.AddComponent<MeshFilter>();
-            item.bg_name.gameObject.AddComponent<MeshRenderer>();
-        }
-        ranking.gameObject.SetActive(true);
-        View<RankedPlayerPopupButton>("bt_general").action = RankedPlayerPopupButton.Action.RankGeneral;
-        View<RankedPlayerPopupButton>("bt_country").action = RankedPlayerPopupButton.Action.RankByCountry;
-        Engine.Run(2);
-
-        ranking.Show();
+            PlayerPrefs.SetString("CountryCode", "DE");
+            GameWorld.ServerDocument("65", "{\"hasMoreRecords\": false, \"playerIndex\": 1, \"current\": {\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}, "
+                + "\"list\": [{\"pid\": \"a\", \"pn\": \"Ann\", \"pl\": 5, \"rank\": 100}, {\"pid\": \"b\", \"pn\": \"Bob\", \"pl\": 30, \"rank\": 900}, "
+                + "{\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}]}");
+        });
+        RankedPlayerPopup ranking = RankedPlayerPopup.self;
+        Tap(AETopMenu.self.notifyHandler.items[0]);       // the ranking's notice
         Assert.True(GameWorld.RunUntil(() => Popup(ranking).Visible));
         Assert.Equal("65", LastCall()["mode"].Value);
         RankedPlayerPopupItemUI[] rows = ranking.scrollView.GetComponentsInChildren<RankedPlayerPopupItemUI>();
@@ -306,56 +242,71 @@ public class MenuTests
         Assert.False(rows[1].panel.activeSelf);                     // the player's own row is shown apart
         Assert.Equal("Me", ranking.currentPlayer.lb_name.text);
         Assert.Equal("Ann", rows[2].lb_name.text);
+
+        Tap(RankedPlayerPopupButton.bts.Find(b => b.action == RankedPlayerPopupButton.Action.RankByCountry));
+        Assert.True(GameWorld.RunUntil(() => LastCall()["ccode"].Value == "DE"));
+        Tap(RankedPlayerPopupButton.bts.Find(b => b.action == RankedPlayerPopupButton.Action.Dismiss));
+        Assert.True(GameWorld.RunUntil(() => !Popup(ranking).Visible));
+    }
+
+    // a tournament level of four encounters, the first `done`
+    static string Level(string qid, int level, int done)
+    {
+        return "{\"qid\": \"" + qid + "\", \"encs\": [" + string.Join(", ", Enumerable.Range(0, 4).Select(i => "{\"qs\": " + (i < done ? 3 : 1) + ", \"lvl\": " + level + "}")) + "]}";
+    }
+
+    static string Joined(int rank)
+    {
+        return "{\"status\": 2, \"player\": {\"pid\": \"p1\", \"docid\": \"tour-1\", \"pn\": \"Me\", \"pl\": 1, \"stm\": 3.5, \"rank\": " + rank
+            + ", \"mla\": 1, \"encs\": [" + Level("t1", 1, 1) + ", " + Level("t2", 2, 0) + "]}}";
     }
 
     [Fact]
-    public void TournamentEnteredShowsJoinUntilJoinedThenStaminaAndRank()
+    public void TournamentJoinedShowsStaminaRankAndEachLevelsOwnEncounterStates()
     {
-        GameWorld.Reset();
-        GameWorld.ServerDocument("67", "{\"status\": 1}");
-        Hud();
-        SceneTournament tour = EnterTournament();
+        MapTests.PlayersMap(() => GameWorld.ServerDocument("67", "{\"status\": 1}"));
+        SceneTournament tour = Tournament();
         Assert.True(tour.bt_join.gameObject.activeSelf);
         Assert.False(tour.bt_players.Active);
 
-        GameWorld.ServerDocument("67", "{\"status\": 2, \"player\": {\"pid\": \"p1\", \"stm\": 3.5, \"rank\": 7, \"mla\": 1, \"encs\": []}}");
-        tour.ButtonClick(TournamentButton.Action.Join);
+        GameWorld.ServerDocument("67", Joined(7));
+        Tap(tour.bt_join);
         Assert.True(GameWorld.RunUntil(() => !tour.bt_join.gameObject.activeSelf));
         Assert.Equal("true", LastCall()["tourj"].Value.ToLower());
         Assert.Equal("7", tour.lb_rank.text);
         Assert.Equal("3", tour.lb_stamina.text);
         Assert.True(tour.bt_players.Active);
-    }
-
-    [Fact]
-    public void TournamentRowsShowEachLevelsOwnEncounterStates()
-    {
-        GameWorld.Reset();
-        GameWorld.ServerDocument("67", "{\"status\": 2, \"player\": {\"pid\": \"p1\", \"stm\": 3, \"rank\": 7, \"mla\": 1, \"encs\": ["
-            + "{\"qid\": \"t1\", \"encs\": [{\"qs\": 3, \"lvl\": 1}, {\"qs\": 1, \"lvl\": 1}]}, "
-            + "{\"qid\": \"t2\", \"encs\": [{\"qs\": 1, \"lvl\": 2}, {\"qs\": 1, \"lvl\": 2}]}]}}");
-        Hud();
-        var tour = Inactive<SceneTournament>("tournament");
-        TournamentLevelUI row = GamePrefabs.Row<TournamentLevelUI>(tour.scrollLevels);
-        Child(row.gameObject, "bt_enc1", typeof(TournamentLevelUIEncButton));
-        Child(row.gameObject, "bt_enc2", typeof(TournamentLevelUIEncButton));
-        row.bt_encs = row.GetComponentsInChildren<TournamentLevelUIEncButton>(true);
-        foreach (TournamentLevelUIEncButton bt in row.bt_encs)
-        {
-            bt.item = row;
-            Engine.AddViewChildren(bt.gameObject, 0);
-        }
-        tour.gameObject.SetActive(true);
-        Chamber.EnterChamber("Tournament");
-        Assert.True(GameWorld.RunUntil(() => tour.Active));
 
         TournamentLevelUI[] rows = tour.scrollLevels.GetComponentsInChildren<TournamentLevelUI>();
         Assert.Equal(new[] { "Level : 1", "Level : 2" }, rows.Select(r => r.lb_level.text));
         Assert.True(rows[0].bt_encs[0].icon_complete.gameObject.activeSelf);     // done, the next one open
-        Assert.Equal(new[] { false, true }, rows[0].bt_encs.Select(b => b.Active));
+        Assert.Equal(new[] { false, true, false, false }, rows[0].bt_encs.Select(b => b.Active));
         Assert.False(rows[1].bt_encs[0].icon_complete.gameObject.activeSelf);    // above the level reached: locked
-        Assert.Equal(new[] { false, false }, rows[1].bt_encs.Select(b => b.Active));
+        Assert.DoesNotContain(rows[1].bt_encs, b => b.Active);
         Assert.Same(rows[1], rows[1].bt_encs[1].item);
+    }
+
+    [Fact]
+    public void TournamentPlayersButtonListsThePlayersByRankThePlayerApart()
+    {
+        MapTests.PlayersMap(() =>
+        {
+            GameWorld.ServerDocument("67", Joined(1));
+            GameWorld.ServerDocument("68", "[{\"pid\": \"a\", \"pn\": \"Ann\", \"pl\": 5, \"rank\": 0}, {\"pid\": \"b\", \"pn\": \"Bob\", \"pl\": 30, \"rank\": 2}]");
+        });
+        SceneTournament tour = Tournament();
+        Tap(tour.bt_players);
+        Assert.True(GameWorld.RunUntil(() => Popup(TournamentPopup.self).Visible));
+        Assert.Equal("tour-1", LastCall()["trid"].Value);
+        TournamentPopupPlayerUI[] rows = null;
+        Assert.True(GameWorld.RunUntil(() => (rows = TournamentPopup.self.scrollViewPlayers.GetComponentsInChildren<TournamentPopupPlayerUI>()).Length == 3));
+        Assert.Equal("Ann", rows[0].lb_name.text);
+        Assert.False(rows[1].panel.activeSelf);                     // the player's own row is shown apart
+        Assert.Equal("Me", TournamentPopup.self.currentPlayer.lb_name.text);
+        Assert.Equal("Bob", rows[2].lb_name.text);
+
+        Tap(TournamentButton.bts.Find(b => b.action == TournamentButton.Action.PlayersPopupDismiss));
+        Assert.True(GameWorld.RunUntil(() => !Popup(TournamentPopup.self).Visible));
     }
 
     static void SavedStep(TutorialStep step)
@@ -367,11 +318,9 @@ public class MenuTests
     [Fact]
     public void TutorialLastStepGivesTheStaminaButtonBackAndEndsTheTutorial()
     {
-        GameWorld.Reset();
-        Hud();
-        var staminaButton = View<AETopMenuButton>("bt_stamina");
-        staminaButton.action = AETopMenuButton.Action.ShowPopupStaminaRefill;
-        staminaButton.Active = false;
+        MapTests.PlayersMap();
+        AETopMenuButton staminaButton = AETopMenu.self.bt_player_stamina.GetComponent<AETopMenuButton>();
+        staminaButton.Active = false;       // as the tutorial's earlier steps leave it
         SavedStep(TutorialStep.State_11_00);
 
         TutorialBehaviour.self.PerformTutorialStep(TutorialManager.Instance.CurrentStep);
@@ -415,8 +364,7 @@ public class MenuTests
     [Fact]
     public void TutorialSkippedFromItsFirstStepIsFinished()
     {
-        GameWorld.Reset();
-        Hud();
+        MapTests.PlayersMap();
         SavedStep(TutorialStep.State_First);
         TutorialBehaviour.self.PerformTutorialStep(TutorialManager.Instance.CurrentStep);
         Assert.Equal(TutorialStep.State_Finished, TutorialManager.Instance.CurrentStep);
@@ -446,10 +394,8 @@ public class MenuTests
     [Fact]
     public void AnalyticsGetTheScreensEnteredAndTheTutorialSteps()
     {
-        GameWorld.Reset();
-        GameWorld.ServerDocument("67", "{\"status\": 1}");
-        Hud();
-        EnterTournament();
+        MapTests.PlayersMap(() => GameWorld.ServerDocument("67", "{\"status\": 1}"));
+        Tournament();
         Assert.Contains("screen screen_tournament", GoogleAnalyticsV3.getInstance().Hits);
 
         SavedStep(TutorialStep.State_06_04);
@@ -484,9 +430,7 @@ public class MenuTests
         Assert.Null(Ranking.RankByLevel(121));
         Assert.Null(Ranking.RankByLevel(0));
 
-        GameWorld.Reset();
-        GameWorld.ServerDocument("1", StatusBar("\"level\": 1,", "\"level\": 11,").Replace("\"lvl\": 3,", "\"lvl\": 11,"));
-        Hud();
+        MapTests.PlayersMap(() => GameWorld.ServerDocument("1", StatusBar("\"level\": 1,", "\"level\": 11,").Replace("\"lvl\": 3,", "\"lvl\": 11,")));
         Assert.True(Ranking.RankChanged());
         Ranking.UpdateRank();
         Assert.False(Ranking.RankChanged());

@@ -93,7 +93,7 @@ public class ServerTests
         Assert.True(panel.panelNetworkError.buttonRetry.gameObject.activeSelf);
 
         GameWorld.ServerDocument("server", "{}");
-        panel.OnErrorPanelRetry();
+        panel.panelNetworkError.buttonRetry.OnPointerClick(null);     // the player taps Retry
         Assert.True(GameWorld.RunUntil(() => answer != null));
         Assert.Equal(20f, answer.Stamina.staminaCurrent);
         Assert.False(panel.panelNetworkError.gameObject.activeSelf);
