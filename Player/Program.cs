@@ -190,12 +190,11 @@ public static class Program
                 Engine.AddViewChildren(grid.gameObject, 0);
                 for (int i = 0; i < 5; i++)
                 {
-                    GameObject item = GamePrefabs.Child(grid.scrollView.scrollViewItemSample, "item" + i);
-                    item.AddComponent<InventoryItemUI>();
-                    item.AddComponent<InventoryItemDragnDrop>().isInventoryItem = true;
-                    Engine.AddViewChildren(item, 0);
-                    item.GetComponent<InventoryItemUI>().icon_new_item.AddComponent<SelectedItemEffect>();
-                    item.GetComponent<InventoryItemUI>().icon_selected.AddComponent<SpriteRenderer>();
+                    InventoryItemUI item = GamePrefabs.Child(grid.scrollView.scrollViewItemSample, "item" + i).AddComponent<InventoryItemUI>();
+                    item.gameObject.AddComponent<InventoryItemDragnDrop>().isInventoryItem = true;
+                    Engine.AddViewChildren(item.gameObject, 0);
+                    item.icon_new_item.AddComponent<SelectedItemEffect>();
+                    item.icon_selected.AddComponent<SpriteRenderer>();
                 }
                 inventory.squad.AddComponent<AEFitScreenLayoutAddon>();
                 Engine.AddViewChildren(inventory.squad, 0);

@@ -223,11 +223,12 @@ public class MenuTests
     }
 
     [Fact]
-    public void RankingFromTheTopMenuListsThePlayersOfTheAnswerBestFirstAndThoseOfThePlayersCountry()
+    public void RankingFromTheTopMenuListsThePlayersOfTheAnswerBestFirstShowsTheirSquadsAndThePlayersOfTheCountry()
     {
         MapTests.PlayersMap(() =>
         {
             PlayerPrefs.SetString("CountryCode", "DE");
+            GameWorld.ServerDocument("4", "{\"units\": " + JSON.Parse(File.ReadAllText(Path.Combine(GameWorld.ServerData, "20.PlayerUnits.json")))["units"] + ", \"pal\": []}");
             GameWorld.ServerDocument("65", "{\"hasMoreRecords\": false, \"playerIndex\": 1, \"current\": {\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}, "
                 + "\"list\": [{\"pid\": \"a\", \"pn\": \"Ann\", \"pl\": 5, \"rank\": 100}, {\"pid\": \"b\", \"pn\": \"Bob\", \"pl\": 30, \"rank\": 900}, "
                 + "{\"pid\": \"me\", \"pn\": \"Me\", \"pl\": 12, \"rank\": 500}]}");
@@ -242,6 +243,13 @@ public class MenuTests
         Assert.False(rows[1].panel.activeSelf);                     // the player's own row is shown apart
         Assert.Equal("Me", ranking.currentPlayer.lb_name.text);
         Assert.Equal("Ann", rows[2].lb_name.text);
+
+        Tap(rows[0]);                                               // Bob's squad in the unit info
+        Assert.True(GameWorld.RunUntil(() => AEUnitInfo.self.gameObject.activeSelf));
+        Assert.Equal("b", LastCall()["pid"].Value);
+        Assert.EndsWith(" - Bob", AEUnitInfo.self.top_lb_title.text);
+        Tap(AEUnitInfoButton.FindByAction(AEUnitInfoButton.Action.HideInfo));
+        Assert.False(AEUnitInfo.self.gameObject.activeSelf);
 
         Tap(RankedPlayerPopupButton.bts.Find(b => b.action == RankedPlayerPopupButton.Action.RankByCountry));
         Assert.True(GameWorld.RunUntil(() => LastCall()["ccode"].Value == "DE"));
