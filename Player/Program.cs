@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using flowgraph.nodes.cloud;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
@@ -38,6 +39,9 @@ public static class Program
             new[] { typeof(AEPopup), typeof(TemplePopupEffectApplied) }, new[] { typeof(AEPopup), typeof(TournamentPopup) },
             new[] { typeof(AEPopup), typeof(BuyPremiumPopUpLoadingScreen) }, new object[] { "thx_purchase", typeof(AEPopup) }, new object[] { "receive_item", typeof(AEPopup), typeof(LootPopupItemUI) },
             new object[] { "buy_unit", typeof(AEPopup) }, new object[] { "level_up", typeof(AEPopup) },
+            // the vault's and the lottery's plain popups (their buttons come with their chamber)
+            new object[] { "add_vault_slots", typeof(AEPopup) }, new object[] { "inv_fullv", typeof(AEPopup) }, new object[] { "lottery_open_chest", typeof(AEPopup) },
+            new object[] { "lottery_exchange_keys", typeof(AEPopup) }, new object[] { "lottery_no_keys", typeof(AEPopup) },
             // the adventure's plain popups
             new object[] { "alarm_end", typeof(AEPopup) }, new object[] { "alarm_start", typeof(AEPopup) }, new object[] { "trap", typeof(AEPopup) },
             new object[] { "defeat", typeof(AEPopup) }, new object[] { "leave", typeof(AEPopup) }, new object[] { "inv_full", typeof(AEPopup) },
@@ -60,14 +64,12 @@ public static class Program
                 switch (go.name)
                 {
                     case "quest_double_rewards":
-                        foreach (MapButton.Action a in new[] { MapButton.Action.MapQuestDoubleRewardVideoYes, MapButton.Action.MapQuestDoubleRewardVideoNo })
-                            Button<MapButton>(go, "bt_" + a).action = a;
+                        Buttons<MapButton>(go, MapButton.Action.MapQuestDoubleRewardVideoYes, MapButton.Action.MapQuestDoubleRewardVideoNo);
                         break;
                     case "descend": Button<AdventuresButton>(go, "bt_descend").action = AdventuresButton.Action.Descend; break;
                     case "floor_cleared": Button<AdventuresButton>(go, "bt_dismiss").action = AdventuresButton.Action.FloorClearedDismiss; break;
                     case "quest_complete_not_clear":
-                        Button<AdventuresButton>(go, "bt_leave").action = AdventuresButton.Action.QuestCompleteNotClear_Leave;
-                        Button<AdventuresButton>(go, "bt_stay").action = AdventuresButton.Action.QuestCompleteNotClear_Stay;
+                        Buttons<AdventuresButton>(go, AdventuresButton.Action.QuestCompleteNotClear_Leave, AdventuresButton.Action.QuestCompleteNotClear_Stay);
                         break;
                 }
             } },
@@ -141,10 +143,10 @@ public static class Program
                 }
             } },
         // the rows and buttons the popups' scripts read
-        { typeof(StaminaRefillPopup), go => Buttons<StaminaRefillPopupButton, StaminaRefillPopupButton.Action>(go, (bt, a) => bt.action = a) },
-        { typeof(AEUnitInfo), go => Buttons<AEUnitInfoButton, AEUnitInfoButton.Action>(go, (bt, a) => bt.action = a) },
-        { typeof(MapCityPopup), go => Buttons<MapCityPopupButton, MapCityPopupButton.Action>(go, (bt, a) => bt.action = a) },
-        { typeof(PurchaseConfirmPopup), go => Buttons<PurchaseConfirmPopupButton, PurchaseConfirmPopupButton.Action>(go, (bt, a) => bt.action = a) },
+        { typeof(StaminaRefillPopup), go => Buttons<StaminaRefillPopupButton>(go) },
+        { typeof(AEUnitInfo), go => Buttons<AEUnitInfoButton>(go) },
+        { typeof(MapCityPopup), go => Buttons<MapCityPopupButton>(go) },
+        { typeof(PurchaseConfirmPopup), go => Buttons<PurchaseConfirmPopupButton>(go) },
         { typeof(ShopBuyItemPopup), go => GamePrefabs.Child(go, "bt_buy").AddComponent<ShopButton>().action = ShopButton.Action.BuyItem },
         // the schematic's essences (each with its count) and the Craft button; the essences missing, Dismiss and Go to the shop
         { typeof(BlacksmithPopupCraft), go =>
@@ -158,7 +160,7 @@ public static class Program
         { typeof(BlacksmithPopupNoEssences), go =>
             {
                 go.GetComponent<BlacksmithPopupNoEssences>().icons = EssencePlaces(go);
-                Buttons<BlacksmithPopupNoEssencesButton, BlacksmithPopupNoEssencesButton.Action>(go, (bt, a) => bt.action = a);
+                Buttons<BlacksmithPopupNoEssencesButton>(go);
             } },
         { typeof(MapQuestInfoPopUp), go =>
             {
@@ -175,8 +177,7 @@ public static class Program
                 info.bt_temple.action = MapButton.Action.MapQuestTemple;
                 GamePrefabs.Row<MapQuestInfoPopUpRewardButton>(info.scrollViewLastRewards).advOrDungRoot = false;
                 GamePrefabs.Row<MapQuestInfoPopUpCollectionButton>(info.scrollViewCollections);
-                foreach (MapButton.Action a in new[] { MapButton.Action.DungeonGo, MapButton.Action.DungeonClose })
-                    Button<MapButton>(go, "bt_" + a).action = a;
+                Buttons<MapButton>(go, MapButton.Action.DungeonGo, MapButton.Action.DungeonClose);
             } },
         { typeof(LootPopup), go =>
             {
@@ -203,6 +204,14 @@ public static class Program
                 profile.bt_login.action = PlayerProfilePopupButton.Action.LogInOut;
                 profile.bt_lvl_rewards.action = PlayerProfilePopupButton.Action.ShowLevelUpRewardsPopup;
                 GamePrefabs.Child(go, "bt_name").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ChangeNamePop;
+                GamePrefabs.Child(go, "bt_daily").AddComponent<PlayerProfilePopupButton>().action = PlayerProfilePopupButton.Action.ShowDailyRewardsPopup;
+            } },
+        { typeof(DailyRewardsPopup), go => GamePrefabs.Row<LootPopupItemUI>(go.GetComponent<DailyRewardsPopup>().scrollView) },
+        // the settings' buttons, the debug ones in the debug panel
+        { typeof(SettingsPopUp), go =>
+            {
+                foreach (SettingsPopUpButton.Action a in Enum.GetValues(typeof(SettingsPopUpButton.Action)))
+                    Buttons<SettingsPopUpButton>(a.ToString().StartsWith("DEBUG_") ? go.GetComponent<SettingsPopUp>().panel_debug : go, a);
             } },
         { typeof(RankedPlayerPopup), go =>
             {
@@ -212,6 +221,12 @@ public static class Program
                     item.bg_name.gameObject.AddComponent<MeshFilter>();
                     item.bg_name.gameObject.AddComponent<MeshRenderer>();
                 }
+                Buttons<RankedPlayerPopupButton>(go);
+                // the indicator at the list's end, which asks for more players once the list is pulled past it
+                RankedPlayerPopupLoadingIndicator loading = GamePrefabs.Child(go, "loading").AddComponent<RankedPlayerPopupLoadingIndicator>();
+                loading.scroll = ranking.scrollView;
+                loading.currentPlayer = ranking.currentPlayer;
+                Engine.AddViewChildren(loading.gameObject, 0);
             } },
         { typeof(AdventureQuestCompletePopUp), go =>
             {
@@ -263,7 +278,7 @@ public static class Program
                 }
                 for (MercenariesButton.Action a = MercenariesButton.Action.ShowTier1; a <= MercenariesButton.Action.ShowTier5; a++)
                     GamePrefabs.Child(go, "bt_" + a).AddComponent<MercenariesButton>().action = a;
-                GamePrefabs.Child(AEPopup.GetPopUpByID("buy_unit").content.gameObject, "bt_hire").AddComponent<MercenariesButton>().action = MercenariesButton.Action.DoHire;
+                GamePrefabs.Child(PlainPopup("buy_unit"), "bt_hire").AddComponent<MercenariesButton>().action = MercenariesButton.Action.DoHire;
             } },
         // the roster's card, whose Replace button puts its unit in the selected squad place; the squad's four cards
         { typeof(SceneTavern), go =>
@@ -305,7 +320,122 @@ public static class Program
             {
                 TrainingItemUI row = GamePrefabs.Row<TrainingItemUI>(go.GetComponent<SceneTraining>().scrollView);
                 GamePrefabs.Child(row.block_buy, "bt_upgrade").AddComponent<TrainingItemUIButton>().trainItem = row;
-                GamePrefabs.Child(AEPopup.GetPopUpByID("level_up").content.gameObject, "bt_yes").AddComponent<TrainingButton>().action = TrainingButton.Action.LevelUpYes;
+                GamePrefabs.Child(PlainPopup("level_up"), "bt_yes").AddComponent<TrainingButton>().action = TrainingButton.Action.LevelUpYes;
+            } },
+        { typeof(TournamentPopup), go =>
+            {
+                TournamentPopup players = go.GetComponent<TournamentPopup>();
+                foreach (TournamentPopupPlayerUI player in new[] { GamePrefabs.Row<TournamentPopupPlayerUI>(players.scrollViewPlayers), players.currentPlayer })
+                {
+                    player.bg_name.gameObject.AddComponent<MeshFilter>();
+                    player.bg_name.gameObject.AddComponent<MeshRenderer>();
+                }
+                Buttons<TournamentButton>(go, TournamentButton.Action.PlayersPopupDismiss);
+            } },
+        { typeof(InventorySellPopUp), go => Buttons<InventorySellPopupButton>(go) },
+        { typeof(InventoryBreakPopUp), go => Buttons<InventoryBreakPopUpButton>(go) },
+        { typeof(InventoryUsePopUp), go => Buttons<InventoryUsePopUpButton>(go) },
+        { typeof(VaultDropMultiplePopup), go => Buttons<VaultDropMultiplePopupButton>(go) },
+        { typeof(TemplePopupEffectApplied), go => Buttons<TemplePopupEffectAppliedButton>(go) },
+        // the inventory: its buttons, its grid of items (rows of five, each dragged onto a unit's slots), and in its squad
+        // panel, which fits the screen, the carousel of units with their six equipment slots
+        { typeof(SceneInventory), go =>
+            {
+                SceneInventory inventory = go.GetComponent<SceneInventory>();
+                GameObject label = GamePrefabs.Child(go, "bt_UseItem/label");     // its first child, renamed for a piece of equipment
+                label.AddComponent<TMPro.TextMeshPro>();
+                label.AddComponent<AELocalizedTextView>();
+                Buttons<InventoryButton>(go);
+                inventory.itemInfoBox.lb_desc = Labels(inventory.itemInfoBox.gameObject);
+                InventoryItemAssambler grid = GamePrefabs.Child(go, "grid").AddComponent<InventoryItemAssambler>();
+                Engine.AddViewChildren(grid.gameObject, 0);
+                for (int i = 0; i < 5; i++)
+                {
+                    InventoryItemUI item = GamePrefabs.Child(grid.scrollView.scrollViewItemSample, "item" + i).AddComponent<InventoryItemUI>();
+                    item.gameObject.AddComponent<InventoryItemDragnDrop>().isInventoryItem = true;
+                    Engine.AddViewChildren(item.gameObject, 0);
+                    item.icon_new_item.AddComponent<SelectedItemEffect>();
+                    item.icon_selected.AddComponent<SpriteRenderer>();
+                }
+                inventory.squad.AddComponent<AEFitScreenLayoutAddon>();
+                Engine.AddViewChildren(inventory.squad, 0);
+                InventoryUnitAssambler carousel = GamePrefabs.Child(inventory.squad, "carousel").AddComponent<InventoryUnitAssambler>();
+                Engine.AddViewChildren(carousel.gameObject, 0);
+                foreach (InventoryUnitSlot slot in GamePrefabs.Row<InventoryUnitUI>(carousel.scrollSquad).GetComponentsInChildren<InventoryUnitSlot>(true))
+                {
+                    slot.gameObject.AddComponent<tk2dSlicedSprite>();
+                    slot.gameObject.AddComponent<MaterialSwitcher>();
+                    slot.icon_slot.gameObject.AddComponent<MaterialSwitcher>();
+                    slot.allowDoubleClick = true;
+                    slot.gameObject.AddComponent<InventoryItemDragnDrop>();
+                    Engine.AddViewChildren(slot.gameObject, 0);
+                }
+            } },
+        // the vault: its buttons (the expansion's in its popup, a full bag's in its own) and its two grids of items in rows
+        // of five, the bag's and the vault's, each item taken to the other by a double tap or dragged onto it
+        { typeof(SceneVault), go =>
+            {
+                SceneVault vault = go.GetComponent<SceneVault>();
+                Buttons<VaultButton>(go, VaultButton.Action.Expand, VaultButton.Action.ShowItemsCategory1, VaultButton.Action.ShowItemsCategory2,
+                    VaultButton.Action.ShowItemsCategory3, VaultButton.Action.ShowItemsCategory4, VaultButton.Action.ItemSell, VaultButton.Action.ItemBreak);
+                Buttons<VaultButton>(PlainPopup("add_vault_slots"), VaultButton.Action.DoExpand, VaultButton.Action.ExpandDismiss);
+                Buttons<VaultButton>(PlainPopup("inv_fullv"), VaultButton.Action.DismissInvFull);
+                vault.itemInfoBox.lb_desc = Labels(vault.itemInfoBox.gameObject);
+                foreach (Type assembler in new[] { typeof(VaultPlayerItemsAssambler), typeof(VaultItemsAssambler) })
+                {
+                    GameObject grid = GamePrefabs.Child(go, assembler.Name);
+                    grid.AddComponent(assembler);
+                    Engine.AddViewChildren(grid, 0);
+                    for (int i = 0; i < 5; i++)
+                    {
+                        VaultItemUI item = GamePrefabs.Child(grid.GetComponentInChildren<AEScrollViewHandler>(true).scrollViewItemSample, "item" + i).AddComponent<VaultItemUI>();
+                        item.isVault = assembler == typeof(VaultItemsAssambler);
+                        item.allowDoubleClick = true;
+                        item.gameObject.AddComponent<VaultItemDragndrop>();
+                        Engine.AddViewChildren(item.gameObject, 0);
+                    }
+                }
+            } },
+        // the temple's service row (copied for the others), applied by its button
+        { typeof(SceneTemple), go =>
+            {
+                TempleItemUI item = GamePrefabs.Child(go, "item").AddComponent<TempleItemUI>();
+                Engine.AddViewChildren(item.gameObject, 0);
+                ButtonAs<TempleItemUIButton>(ref item.bt_apply, bt => bt.itemUI = item);
+                go.GetComponent<SceneTemple>().items.Add(item);
+            } },
+        // the lottery's chest (copied for the others), opened by its button or its keys bought; the exchange of keys; the
+        // buttons of its popups
+        { typeof(SceneLottery), go =>
+            {
+                LotteryItemUI chest = GamePrefabs.Child(go, "chest").AddComponent<LotteryItemUI>();
+                Engine.AddViewChildren(chest.gameObject, 0);
+                ButtonAs<LotteryItemUIButton>(ref chest.bt_apply, bt => bt.itemUI = chest);
+                ButtonAs<LotteryItemUIButton>(ref chest.bt_buy, bt =>
+                {
+                    bt.itemUI = chest;
+                    bt.action = LotteryItemUIButton.Action.BuyMore;
+                });
+                go.GetComponent<SceneLottery>().items.Add(chest);
+                Buttons<LotteryButton>(go, LotteryButton.Action.Key_BronzeToSilver, LotteryButton.Action.Key_SilverToGold, LotteryButton.Action.key_GoldToCristal);
+                Buttons<LotteryButton>(PlainPopup("lottery_open_chest"), LotteryButton.Action.OpenChest, LotteryButton.Action.OpenChestCancel);
+                Buttons<LotteryButton>(PlainPopup("lottery_exchange_keys"), LotteryButton.Action.ExchangeKey_YES, LotteryButton.Action.ExchangeKey_NO);
+                Buttons<LotteryButton>(PlainPopup("lottery_no_keys"), LotteryButton.Action.NoKeysDismiss);
+            } },
+        // the tournament's level row with its four encounters; its players button shows the players
+        { typeof(SceneTournament), go =>
+            {
+                SceneTournament tournament = go.GetComponent<SceneTournament>();
+                tournament.bt_players.action = TournamentButton.Action.Players;
+                TournamentLevelUI level = GamePrefabs.Row<TournamentLevelUI>(tournament.scrollLevels);
+                level.bt_encs = new TournamentLevelUIEncButton[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    level.bt_encs[i] = GamePrefabs.Child(level.gameObject, "bt_enc" + (i + 1)).AddComponent<TournamentLevelUIEncButton>();
+                    level.bt_encs[i].action = TournamentLevelUIEncButton.Action.Enc1 + i;
+                    level.bt_encs[i].item = level;
+                    Engine.AddViewChildren(level.bt_encs[i].gameObject, 0);
+                }
             } },
         // the cutscene's text tells the scene itself when it is skipped; a tap on the screen skips to the next line
         { typeof(SceneCutscene), go =>
@@ -344,13 +474,6 @@ public static class Program
         return bt;
     }
 
-    // One button of type T for each action, named after it, with the children its fields point at.
-    static void Buttons<T, A>(GameObject go, Action<T, A> setAction) where T : Component
-    {
-        foreach (A a in Enum.GetValues(typeof(A)))
-            setAction(Button<T>(go, "bt_" + a), a);
-    }
-
     // The five essences' places, each with the essence's icon under it (its first child).
     static GameObject[] EssencePlaces(GameObject go)
     {
@@ -359,6 +482,38 @@ public static class Program
             GamePrefabs.Child(go, "ess" + i + "/icon").AddComponent<SpriteRenderer>();
             return GamePrefabs.Child(go, "ess" + i);
         }).ToArray();
+    }
+
+    // One button T under parent for each of `actions` (every action of its kind when none is given), named bt_<action>,
+    // its serialized `action` set as the inspector sets it.
+    static void Buttons<T>(GameObject parent, params object[] actions) where T : Component
+    {
+        FieldInfo field = typeof(T).GetField("action");
+        foreach (object a in actions.Length > 0 ? actions : Enum.GetValues(field.FieldType).Cast<object>().ToArray())
+            field.SetValue(Button<T>(parent, "bt_" + a), a);
+    }
+
+    // The button of kind T where the plainest form put a plain AE.Button: a row's button, set by `set` (the row it acts on).
+    static void ButtonAs<T>(ref AE.Button button, Action<T> set) where T : AE.Button
+    {
+        GameObject go = button.gameObject;
+        UnityEngine.Object.DestroyImmediate(button);
+        T bt = go.AddComponent<T>();
+        set(bt);
+        Engine.AddViewChildren(go, 0);
+        button = bt;
+    }
+
+    // An info box's three description lines.
+    static TMPro.TextMeshPro[] Labels(GameObject box)
+    {
+        return Enumerable.Range(0, 3).Select(i => GamePrefabs.Child(box, "desc" + i).AddComponent<TMPro.TextMeshPro>()).ToArray();
+    }
+
+    // Where the buttons of the plain popup `id` go: its content (the popup is a root of the scene, built before the chambers).
+    static GameObject PlainPopup(string id)
+    {
+        return AEPopup.GetPopUpByID(id).content.gameObject;
     }
 
     // The Login scene's graph: once the internet is there, the cloud is set up with the game's App42 keys and the saved

@@ -18,6 +18,7 @@ public static class GameWorld
         RunUntil(() => !AE.UnifiedRequest.Requesting, 100);     // the last world takes the answers it waits for
         Engine.Reset();
         Chamber.ExitMap();     // no chamber is current, as after the game's own way out of the map
+        AE.Utils.sceneBackStack.Clear();     // nor a way back
         if (Directory.Exists(root))
             Directory.Delete(root, true);
         Directory.CreateDirectory(ServerData);

@@ -533,8 +533,8 @@ public class MapTests
         Assert.True(MapCityPopupButton.bt_go.Active);
 
         Tap(MapCityPopupButton.bt_go);
-        Assert.Equal("Temple", Chamber.GoingToChamberID);
         Assert.False(MapCityPopup.self.pop.Visible);
+        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Temple" && Chamber.FindByType(typeof(SceneTemple)).Active));
         Assert.Equal("Map", Utils.BackScene());
     }
 
