@@ -213,29 +213,39 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        // the placeholder art that the cached bundles hold, by bundle: the names that the tests' data give a monster's
+        // skin and a battle's location
+        static readonly Dictionary<string, string[]> art = new Dictionary<string, string[]>
+        {
+            { "monsters", new[] { "monsters/orc/orc.prefab" } },
+            { "battle_backgrounds", new[] { "forest.prefab" } },
+        };
 
         public Object mainAsset { get; internal set; }
 
         public string[] GetAllAssetNames()
         {
-            return assets.Keys.ToArray();
+            string[] names;
+            return art.TryGetValue(name, out names) ? names : new string[0];
         }
 
-        public T LoadAsset<T>(string name) where T : Object
+        // a blank placeholder: the art that Resources gives, the prefab registered under that name, or an empty object
+        public T LoadAsset<T>(string path) where T : Object
         {
-            return assets.TryGetValue(name, out Object o) ? o as T : Resources.Load<T>(name);
+            Object asset = Resources.Load(Path.ChangeExtension(path, null), typeof(T));
+            if (asset == null && typeof(T) == typeof(GameObject))
+                asset = new GameObject(Path.GetFileNameWithoutExtension(path)) { asset = true };
+            return asset as T;
         }
 
         public void Unload(bool unloadAllLoadedObjects)
         {
-            assets.Clear();
         }
     }
 
     // There is no network here: every download ends at once with an error, as an offline device's would. An asset bundle
-    // (the bundles hold art only) is in the device's cache at the version asked: it is there at once, its assets the
-    // blank placeholders that Resources gives.
+    // (the bundles hold art only) is in the device's cache at the version asked: it is there at once, holding blank
+    // placeholders (AssetBundle).
     public class WWW : CustomYieldInstruction, IDisposable
     {
         public string url { get; private set; }

@@ -206,7 +206,7 @@ namespace UnityEngine
                     // delegates and runtime event listeners are not serialized, so a copy starts without them
                     else if (value is Delegate)
                         f.SetValue(c, null);
-                    else if (value is Events.UnityEvent)
+                    else if (value is Events.UnityEventBase)
                         f.SetValue(c, Activator.CreateInstance(value.GetType()));
                 }
         }

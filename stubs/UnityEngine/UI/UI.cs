@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI (uGUI): graphics hold their colour, material, sprite, fill and text; selectables hold
-// interactable; a Button raises onClick when it is clicked (OnPointerClick), Toggle and InputField hold their value.
+// interactable; a Button raises onClick when it is clicked (OnPointerClick), a Toggle flips its value when clicked and
+// tells a new value (onValueChanged), an InputField holds its text.
 // Nothing is drawn.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -63,7 +64,33 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        bool on;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        // a new value is told to the listeners, as in Unity
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value)
+                    return;
+                on = value;
+                onValueChanged.Invoke(on);
+            }
+        }
+
+        // a click flips the value while the toggle is active and interactable
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+                isOn = !isOn;
+        }
     }
 
     public class InputField : Selectable
