@@ -154,18 +154,63 @@ public static class Program
         { typeof(SceneBattle), go =>
             {
                 GameObject battle = Engine.AddPrefab("battleRoot", typeof(Camera), typeof(BattleHandler), typeof(BattleController), typeof(BattleScene));
+                battle.AddComponent<BattleConditionsController>();
+                battle.tag = "MainCamera";     // Input2D casts its touches from it
                 BattlePrefabHelper helper = battle.AddComponent<BattlePrefabHelper>();
                 helper.battleCamera = battle.GetComponent<Camera>();
                 helper.battleIScene = battle.GetComponent<BattleScene>();
-                // the controller's scene is the root's own
+                // the controller's scene is the root's own; its pack selector is the child it finds by name
                 BattleController controller = battle.GetComponent<BattleController>();
                 UnityEngine.Object.DestroyImmediate(controller.battleScene.gameObject);
                 controller.battleScene = helper.battleIScene;
+                controller.packSelector.name = "pack";
+                // the places of the squad's units, the enemy's units and the monsters, side by side in a row
+                Func<string, float, int, GameObject[]> places = (name, y, count) => Enumerable.Range(0, count).Select(i =>
+                    {
+                        GameObject place = GamePrefabs.Child(battle, name + i);
+                        place.transform.localPosition = new Vector3(3f * i - 6f, y, 0f);
+                        return place;
+                    }).ToArray();
+                controller.friendlyUnitsSlots = places("unit", -3f, 4);
+                controller.hostileUnitsSlots = places("enemy", 3f, 4);
+                controller.hostileMonstersSlots = places("monster", 3f, 5);
+                // the slot samples that the controller copies to the places: a unit's (its selection image animated), a
+                // monster's (its bars and balloon placed, its charge group ordered), each with its effect icon sample
+                controller.slotPrefab.AddComponent<RectTransform>();
+                controller.slotPrefab.AddComponent<BattleSlotUnit>();
+                controller.slotMonster.AddComponent<BattleSlotMonster>();
+                foreach (GameObject sample in new[] { controller.slotPrefab, controller.slotMonster })
+                {
+                    sample.SetActive(false);
+                    Engine.AddViewChildren(sample, 0);
+                }
+                SlotHelper view = controller.slotPrefab.GetComponent<BattleSlotUnit>().helper;
+                MonsterSlotHelper bars = controller.slotMonster.GetComponent<BattleSlotMonster>().helper;
+                view.imageSelection.gameObject.AddComponent<BattleSlotSelector>().image = view.imageSelection;
+                view.skillHelper.gameObject.AddComponent<RectTransform>();     // a tap on the slot tests whether it hit the skill
+                bars.monsterBar.AddComponent<RectTransform>();
+                bars.baloon.gameObject.AddComponent<RectTransform>();
+                bars.groupIsCharged.AddComponent<RendererOptionsAll>();
+                foreach (EffectsHelper effects in new[] { view.effectsHelper, bars.effectsHelper })
+                {
+                    EffectHelper icon = effects.prefab.AddComponent<EffectHelper>();
+                    effects.prefab.SetActive(false);
+                    Engine.AddViewChildren(effects.prefab, 0);
+                    icon.spriteWithMask.gameObject.AddComponent<UnityEngine.UI.Image>();
+                }
+                // the victory and the defeat (shown by the battle's graph), each closed by its button (in Unity its clip's event)
+                BattlePanel panel = controller.battlePanel;
+                foreach (VictoryAnimation end in new[] { panel.animationVictory, panel.animationDefeat })
+                {
+                    end.gameObject.SetActive(false);
+                    GamePrefabs.Child(end.gameObject, "bt_close").AddComponent<UnityEngine.UI.Button>();
+                }
                 // the victory panel (shown by the battle's graph), whose Next leaves the won battle
                 GameObject victory = GamePrefabs.Child(battle, "victory");
                 victory.AddComponent<CanvasGroup>();
                 victory.AddComponent<UIPanelVictory>();
                 Engine.AddViewChildren(victory, 0);
+                victory.GetComponent<UIPanelVictory>().buttonNext.gameObject.AddComponent<PanelButton>();
                 GamePrefabs.Dress(battle);
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },

@@ -8,8 +8,8 @@ using flowgraph.nodes.text;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the fight (D2, D3): slots set up from a BattleInfo, skills performed on targets, the rules behind them,
-// every step told through BattleHandler. Randomness is driven through the data (chances of 0 or 1), never seeded.
+// Issue 8: the fight (D2, D3), in the Player's battle root entered from a monster tile of the Map scene: slots set up
+// from the battle info, skills performed on targets, the rules behind them, every step told through BattleHandler. Randomness is driven through the data (chances of 0 or 1), never seeded.
 public class BattleTests
 {
     // The shipped balance at level 1: stat totals of 100, so a unit's str/dex/int/vit are its stats; 200 STR always blocks,
@@ -39,51 +39,26 @@ public class BattleTests
         return Entity(name, slot, ",'fract':'Monster','cid':'" + name + "','skin':'orc'" + more, action);
     }
 
-    static GameObject[] Places(GameObject root, string name, int count)
-    {
-        var places = new GameObject[count];
-        for (int i = 0; i < count; i++)
-        {
-            places[i] = new GameObject(name + i);
-            places[i].transform.SetParent(root.transform, false);
-        }
-        return places;
-    }
-
-    // The battle root as the battle prefab holds it, set up from the BattleInfo: units at the player's slots, monsters of the first wave.
+    // A fight in the Player's Map scene: a monster tile of the started adventure enters the battle of the Explore answer
+    // (its first wave, in the location 'forest') with the squad of the player's units' answer.
     static BattleController NewBattle(string units, string monsters)
     {
-        GameWorld.Reset();
-        Engine.AddPrefab("monsters/orc/orc", typeof(SkeletonAnimation), typeof(MonsterSkinOptions));
+        MapTests.PlayersMap(() =>
+        {
+            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
+            GameWorld.ServerDocument("20", ("{'units':[" + units + "]}").Replace('\'', '"'));
+            GameWorld.ServerDocument("7", MapTests.Adventure("", "0 0 3 0", "0 1 0 3"));
+            GameWorld.ServerDocument("8", ("{'encounterType':3,'battleInfo':{'subQuestId':'t01','locationSkin':'forest','firstWave':{'monsters':[" + monsters + "]}}}").Replace('\'', '"'));
+        }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
+        Engine.Run(15);
+        MapTests.Tap(MapTests.Tile(0, 1).bt_cover);
+        Assert.True(GameWorld.RunUntil(() => MapTests.Tile(0, 1).Active));
+        MapTests.Tap(MapTests.Tile(0, 1));
+        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
 
-        var root = new GameObject("battle");
-        root.AddComponent<BattleHandler>();
-        root.AddComponent<BattleConditionsController>();
-        var battle = root.AddComponent<BattleController>();
-        new GameObject("pack").AddComponent<BattlePackSelector>().transform.SetParent(root.transform, false);
-        battle.slotPrefab = Engine.AddPrefab("battle/slot-unit", typeof(RectTransform), typeof(BattleSlotUnit));
-        SlotHelper view = battle.slotPrefab.GetComponent<BattleSlotUnit>().helper;
-        view.imageSelection.gameObject.AddComponent<BattleSlotSelector>().image = view.imageSelection;
-        battle.slotMonster = Engine.AddPrefab("battle/slot-monster", typeof(BattleSlotMonster));
-        MonsterSlotHelper bars = battle.slotMonster.GetComponent<BattleSlotMonster>().helper;
-        bars.monsterBar.AddComponent<RectTransform>();
-        bars.baloon.gameObject.AddComponent<RectTransform>();
-        bars.groupIsCharged.AddComponent<RendererOptionsAll>();
-        GameObject icon = Engine.AddPrefab("battle/effect-icon", typeof(EffectHelper));
-        icon.GetComponent<EffectHelper>().spriteWithMask.gameObject.AddComponent<UnityEngine.UI.Image>();
-        view.effectsHelper.prefab = bars.effectsHelper.prefab = icon;
-        var panel = new GameObject("panel");
-        panel.transform.SetParent(root.transform, false);
-        battle.battlePanel = panel.AddComponent<BattlePanel>();
-        Engine.AddViewChildren(panel, 0);
-        battle.battlePanel.animationVictory.gameObject.SetActive(false);
-        battle.friendlyUnitsSlots = Places(root, "unit", 4);
-        battle.hostileUnitsSlots = Places(root, "enemy", 4);
-        battle.hostileMonstersSlots = Places(root, "monster", 5);
-        Engine.Step();
-
-        var info = new BattleInfo();
-        Assert.True(info.Parse(("{'playerUnits':[" + units + "],'firstWave':{'monsters':[" + monsters + "]}}").Replace('\'', '"')));
+        // set up from the battle info as the battle graph would (an asset)
+        BattleController battle = BattleController.Instance;
+        BattleInfo info = BattleScene.self.battleInfo;
         bool loaded = false;
         battle.setBattleInfo(info, () => loaded = true);
         Assert.True(loaded);
@@ -147,7 +122,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void TheChangeTurnButtonPassesTheTurnEachLivingMonsterStrikesAUnitOfTheSquadAndTheTurnComesBack()
+    public void TheChangeTurnButtonPassesTheTurnEachLivingMonsterStrikesAUnitOfTheSquadAndTheTurnComesBackToASquadThatAutoFightMakesStrike()
     {
         BattleController battle = NewBattle(Unit("hero", "Front", "", Strike.Replace("40", "400")) + "," + Unit("mage", "FrontLeft"),
             Monster("orc", "Front") + "," + Monster("imp", "FrontLeft") + "," + Monster("bat", "FrontRight"));
@@ -158,22 +133,27 @@ public class BattleTests
         Engine.SendMessage(battle, "OnMonstersPlaced");     // the battle graph's (an asset)
         Perform(At(Relation.Player, Slots.Front), At(Relation.Enemy, Slots.FrontRight));
 
+        battle.battlePanel.buttonAutoFight.OnPointerClick(null);
         battle.battlePanel.buttonChangeTurn.OnPointerClick(null);
         Assert.True(GameWorld.RunUntil(() => turns.Count == 3, 600));
         Assert.Equal(new[] { Relation.Player, Relation.Enemy, Relation.Player }, turns);
         Assert.Equal(Relation.Player, battle.Turn);
-        List<string> monsters = strikes.GetRange(1, strikes.Count - 1);
+        List<string> monsters = strikes.GetRange(1, 2);
         monsters.Sort();
         Assert.Equal("hero>bat", strikes[0]);
         Assert.Matches("^imp>(hero|mage),orc>(hero|mage)$", string.Join(",", monsters));
         Assert.Equal(140f, At(Relation.Player, Slots.Front).ActiveHealth + At(Relation.Player, Slots.FrontLeft).ActiveHealth);
+
+        Assert.True(GameWorld.RunUntil(() => strikes.Count == 5));
+        List<string> squad = strikes.GetRange(3, 2);
+        squad.Sort();
+        Assert.Matches("^hero>(orc|imp),mage>(orc|imp)$", string.Join(",", squad));
     }
 
     [Fact]
     public void WithASquadOfTwoTheWonReportIsSentAndTheVictoryPanelShowsUntilItsNextGoesOn()
     {
         BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("mage", "FrontLeft"), Monster("orc", "Front"));
-        GameWorld.Scene();
         var graph = ScriptableObject.CreateInstance<Graph>();
         var report = graph.addNode<RequestBattleWonWithData>();
         var won = graph.addNode<ShowBattleWon>();
@@ -193,7 +173,8 @@ public class BattleTests
         Assert.Equal(2, sent["notifyBattle"]["units"].Count);
         Assert.Null(next.getValue("Value"));
 
-        battle.battlePanel.animationVictory.hide();     // its Next (the panel's button calls hide)
+        Engine.Run(15);     // the victory plays
+        victory.GetComponentInChildren<UnityEngine.UI.Button>(true).OnPointerClick(null);
         Assert.False(victory.activeSelf);
         Assert.Equal("left", next.getValue("Value"));
     }

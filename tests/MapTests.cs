@@ -160,7 +160,7 @@ public class MapTests
     }
 
     // EnterQuest's answer for the quest reg_01_qst_2 (2 stamina a tile), with the results of its tiles that open without a battle
-    static string Adventure(string explores, params string[] tiles)
+    internal static string Adventure(string explores, params string[] tiles)
     {
         return J("{'adventure':{'questId':'reg_01_qst_2','name':'q2','type':1,'dif':1,'status':2,'stamina_cost':2,'mlvl':3," +
             "'adventureInfo':{'floor':" + Floor(tiles) + "},'explores':[" + explores + "]}}");
@@ -173,7 +173,7 @@ public class MapTests
             "'floor':" + Floor(tiles) + ",'explores':[]}}");
     }
 
-    static QuestEncounterUI Tile(int x, int y)
+    internal static QuestEncounterUI Tile(int x, int y)
     {
         return SceneAdventures.self.encsRoot.GetComponentsInChildren<QuestEncounterUI>().First(e => e.Encounter.X == x && e.Encounter.Y == y);
     }
@@ -227,7 +227,7 @@ public class MapTests
     }
 
     // a tap, then the frames its animations take
-    static void Tap(AE.Button bt)
+    internal static void Tap(AE.Button bt)
     {
         tk2dUIManager.Instance.Click(bt.uiItem);
         Engine.Run(15);

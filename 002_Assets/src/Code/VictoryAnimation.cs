@@ -18,6 +18,7 @@ public class VictoryAnimation : MonoBehaviour {
 	void Start () {
 		text.text = LocalLang.findTextWithStringId(textId);
 		text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
+		GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.AddListener(hide);
 	}
 	
 	// Update is called once per frame

@@ -33,6 +33,8 @@ public static class GamePrefabs
 		"cutscene1/cutscene1", new[] { typeof(Canvas), typeof(CutsceneHelper) },
 		"cutscene2/cutscene2", new[] { typeof(Canvas), typeof(CutsceneHelper) },
 		"cutscene3/cutscene3", new[] { typeof(Canvas), typeof(CutsceneHelper) },
+		// the monster skin that the tests' data name (blank art: a skeleton without animations), tapped on its collider
+		"monsters/orc/orc", new[] { typeof(SkeletonAnimation), typeof(MonsterSkinOptions), typeof(BoxCollider2D), typeof(ITouchable2D) },
 	};
 
 	public static void Register()

@@ -122,6 +122,7 @@ public class BattlePanel : MonoBehaviour {
     updateAutoFightValue();
     updateBattleSpeedValue();
     buttonChangeTurn.onClick.AddListener(callPushedSkip);
+    buttonAutoFight.onValueChanged.AddListener(delegate { OnAutoFightValueChanged(); });
     BattleHandler.Instance.OnButtonUnitInfoPushed += Instance_OnButtonUnitInfoPushed;
     BattleHandler.Instance.OnUnitSelected += Instance_OnUnitSelected;
     BattleHandler.Instance.OnUnitDeselected += Instance_OnUnitDeselected;
