@@ -185,7 +185,10 @@ public static class Program
                     Engine.AddViewChildren(sample, 0);
                 }
                 SlotHelper view = controller.slotPrefab.GetComponent<BattleSlotUnit>().helper;
-                MonsterSlotHelper bars = controller.slotMonster.GetComponent<BattleSlotMonster>().helper;
+                BattleSlotMonster monster = controller.slotMonster.GetComponent<BattleSlotMonster>();
+                MonsterSlotHelper bars = monster.helper;
+                UnityEngine.Object.DestroyImmediate(monster.monsterSkin);     // its skin and sounds come with the monster
+                UnityEngine.Object.DestroyImmediate(monster.sounds.gameObject);
                 view.imageSelection.gameObject.AddComponent<BattleSlotSelector>().image = view.imageSelection;
                 view.skillHelper.gameObject.AddComponent<RectTransform>();     // a tap on the slot tests whether it hit the skill
                 bars.monsterBar.AddComponent<RectTransform>();
