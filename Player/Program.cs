@@ -8,7 +8,10 @@ using System.Linq;
 using flowgraph.nodes.cloud;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
+using flowgraph.nodes.saga.battle.ui;
+using flowgraph.nodes.saga.cloud;
 using flowgraph.nodes.saga.data;
+using flowgraph.nodes.saga.scene;
 using flowgraph.nodes.saga.tutorial;
 using UnityEngine;
 
@@ -159,6 +162,7 @@ public static class Program
                 BattlePrefabHelper helper = battle.AddComponent<BattlePrefabHelper>();
                 helper.battleCamera = battle.GetComponent<Camera>();
                 helper.battleIScene = battle.GetComponent<BattleScene>();
+                helper.battleIScene.graph = BattleGraph();
                 // the controller's scene is the root's own; its pack selector is the child it finds by name
                 BattleController controller = battle.GetComponent<BattleController>();
                 UnityEngine.Object.DestroyImmediate(controller.battleScene.gameObject);
@@ -208,12 +212,17 @@ public static class Program
                     end.gameObject.SetActive(false);
                     GamePrefabs.Child(end.gameObject, "bt_close").AddComponent<UnityEngine.UI.Button>();
                 }
-                // the victory panel (shown by the battle's graph), whose Next leaves the won battle
+                // the victory panel (shown by its id once the won battle is reported), with a row for each unit's levels,
+                // whose Next leaves the won battle
+                battle.AddComponent<PanelManager>();
                 GameObject victory = GamePrefabs.Child(battle, "victory");
                 victory.AddComponent<CanvasGroup>();
-                victory.AddComponent<UIPanelVictory>();
+                UIPanelVictory victoryPanel = victory.AddComponent<UIPanelVictory>();
+                victoryPanel.popUpId = "popUpVictory";
                 Engine.AddViewChildren(victory, 0);
-                victory.GetComponent<UIPanelVictory>().buttonNext.gameObject.AddComponent<PanelButton>();
+                victoryPanel.buttonNext.gameObject.AddComponent<PanelButton>();
+                victoryPanel.spawnerUnits.prefab.SetActive(false);
+                Engine.AddViewChildren(victoryPanel.spawnerUnits.prefab.AddComponent<UIPanelVictoryUnit>().gameObject, 0);
                 GamePrefabs.Dress(battle);
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
@@ -251,6 +260,32 @@ public static class Program
         password.Link(setPlayer, "playerId", "playerId");
         setPlayer.Link(next, "Sync", "Sync");
         user.Link(next, "OnNewUser", "Sync");
+        return graph;
+    }
+
+    // The battle's graph: the end of a won battle shows the victory, whose close reports the battle (the victory panel
+    // follows); the end of a lost one shows the defeat, whose OK leaves the quest and the battle; the menu button pauses.
+    // The battle info handed to it is a data node; BattleScene sets the fight up from it (no node does).
+    static Graph BattleGraph()
+    {
+        Graph graph = ScriptableObject.CreateInstance<Graph>();
+        graph.addNode<Data>("battleInfo");
+        var won = graph.addNode<Start>("OnWon");
+        var lost = graph.addNode<Start>("OnLost");
+        var pause = graph.addNode<Start>("OnPause");
+        foreach (Start start in new[] { won, lost, pause })
+            start.SyncName = start.title;     // synced by their title (BattleScene), not started with the graph
+        var victory = graph.addNode<ShowBattleWon>();
+        var defeat = graph.addNode<ShowBattleLost>();
+        var leave = graph.addNode<RequestLeaveQuest>();
+        var exit = graph.addNode<ChangeSceneEx>();
+        exit.sceneId = ESceneIDs.Map;
+        won.Link(victory, "Sync", "Sync");
+        victory.Link(graph.addNode<RequestBattleWonWithData>(), "OnClose", "Sync");
+        lost.Link(defeat, "Sync", "Sync");
+        defeat.Link(leave, "OnOk", "Sync");
+        leave.Link(exit, "OnFinished", "Sync");
+        pause.Link(graph.addNode<ShowBattlePause>(), "Sync", "Sync");
         return graph;
     }
 

@@ -1,15 +1,13 @@
 using System.Collections.Generic;
 using Saga.Common;
 using SagaServer;
-using flowgraph.nodes.common;
-using flowgraph.nodes.saga.battle.ui;
-using flowgraph.nodes.saga.cloud;
-using flowgraph.nodes.text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // Issue 8: the fight (D2, D3), in the Player's battle root entered from a monster tile of the Map scene: slots set up
-// from the battle info, skills performed on targets, the rules behind them, every step told through BattleHandler. Randomness is driven through the data (chances of 0 or 1), never seeded.
+// by the game from the battle info, skills performed on targets, the rules behind them, every step told through
+// BattleHandler; issue 25: a battle fought by the player's taps to its end, won or lost. Randomness is driven through the data (chances of 0 or 1), never seeded.
 public class BattleTests
 {
     // The shipped balance at level 1: stat totals of 100, so a unit's str/dex/int/vit are its stats; 200 STR always blocks,
@@ -39,37 +37,43 @@ public class BattleTests
         return Entity(name, slot, ",'fract':'Monster','cid':'" + name + "','skin':'orc'" + more, action);
     }
 
+    static string J(string json)
+    {
+        return json.Replace('\'', '"');
+    }
+
     // A fight in the Player's Map scene: a monster tile of the started adventure enters the battle of the Explore answer
-    // (its first wave, in the location 'forest') with the squad of the player's units' answer.
+    // (its first wave, in the location 'forest') with the squad of the player's units' answer, until its first turn.
     static BattleController NewBattle(string units, string monsters)
     {
         MapTests.PlayersMap(() =>
         {
             UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
-            GameWorld.ServerDocument("20", ("{'units':[" + units + "]}").Replace('\'', '"'));
-            GameWorld.ServerDocument("7", MapTests.Adventure("", "0 0 3 0", "0 1 0 3"));
-            GameWorld.ServerDocument("8", ("{'encounterType':3,'battleInfo':{'subQuestId':'t01','locationSkin':'forest','firstWave':{'monsters':[" + monsters + "]}}}").Replace('\'', '"'));
+            GameWorld.ServerDocument("20", J("{'units':[" + units + "]}"));
+            GameWorld.ServerDocument("7", MapTests.Adventure("", "0 0 3 0", "0 1 0 3 m"));
+            GameWorld.ServerDocument("8", J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','locationSkin':'forest','firstWave':{'monsters':[" + monsters + "]}}}"));
         }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
         Engine.Run(15);
         MapTests.Tap(MapTests.Tile(0, 1).bt_cover);
         Assert.True(GameWorld.RunUntil(() => MapTests.Tile(0, 1).Active));
         MapTests.Tap(MapTests.Tile(0, 1));
-        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
-
-        // set up from the battle info as the battle graph would (an asset)
-        BattleController battle = BattleController.Instance;
-        BattleInfo info = BattleScene.self.battleInfo;
-        bool loaded = false;
-        battle.setBattleInfo(info, () => loaded = true);
-        Assert.True(loaded);
-        Assert.True(battle.InitializePlayerUnits());
-        Assert.True(battle.InitializeEnemies(info.WaveInfo.Monsters));
-        return battle;
+        Assert.True(GameWorld.RunUntil(() => BattleController.Instance != null && !BattleController.Instance.isGamePaused));
+        return BattleController.Instance;
     }
 
     static BattleSlotBase At(Relation relation, Slots slot)
     {
         return BattleController.Instance.AllSlots.WithRelation(relation).AtSlot(slot);
+    }
+
+    // The player's strike: a tap on the unit (its slot's pointer down and up), then on the monster where the battle's
+    // camera shows it (Input2D finds it by its collider).
+    static void StrikeByTaps(BattleSlotBase unit, BattleSlotBase monster)
+    {
+        var tap = new PointerEventData(EventSystem.current);
+        unit.OnPointerDown(tap);
+        unit.OnPointerUp(tap);
+        UiFrameworkTests.Tap(monster.transform.position.x, monster.transform.position.y);
     }
 
     // The caster performs its active skill on the target; frames run until the skill is over.
@@ -130,13 +134,12 @@ public class BattleTests
         var strikes = new List<string>();
         BattleHandler.Instance.OnTurnStarted += turn => turns.Add(turn);
         BattleHandler.Instance.OnSkillPerformed += (c, t, s) => strikes.Add(c.Entity.Name + ">" + t.Entity.Name);
-        Engine.SendMessage(battle, "OnMonstersPlaced");     // the battle graph's (an asset)
         Perform(At(Relation.Player, Slots.Front), At(Relation.Enemy, Slots.FrontRight));
 
         battle.battlePanel.buttonAutoFight.OnPointerClick(null);
         battle.battlePanel.buttonChangeTurn.OnPointerClick(null);
-        Assert.True(GameWorld.RunUntil(() => turns.Count == 3, 600));
-        Assert.Equal(new[] { Relation.Player, Relation.Enemy, Relation.Player }, turns);
+        Assert.True(GameWorld.RunUntil(() => turns.Count == 2, 600));
+        Assert.Equal(new[] { Relation.Enemy, Relation.Player }, turns);
         Assert.Equal(Relation.Player, battle.Turn);
         List<string> monsters = strikes.GetRange(1, 2);
         monsters.Sort();
@@ -150,33 +153,67 @@ public class BattleTests
         Assert.Matches("^hero>(orc|imp),mage>(orc|imp)$", string.Join(",", squad));
     }
 
+    // The player's taps make the hero strike the orc, the orc strikes back on the monsters' turn (the change-turn button
+    // shown off meanwhile), the turn comes back and the next strike kills it: the victory, whose close reports the battle;
+    // the victory panel shows the report's levels and its Next leads back to the adventure.
     [Fact]
-    public void WithASquadOfTwoTheWonReportIsSentAndTheVictoryPanelShowsUntilItsNextGoesOn()
+    public void TheHeroStrikesByThePlayersTapsTheOrcStrikesBackAndItsDeathShowsTheVictoryReportedWhoseNextLeadsBackToTheAdventure()
     {
-        BattleController battle = NewBattle(Unit("hero", "Front") + "," + Unit("mage", "FrontLeft"), Monster("orc", "Front"));
-        var graph = ScriptableObject.CreateInstance<Graph>();
-        var report = graph.addNode<RequestBattleWonWithData>();
-        var won = graph.addNode<ShowBattleWon>();
-        var next = graph.addNode<Format>();
-        next.format = "left";
-        graph.addNode<Start>().Link(report, "Sync", "Sync");
-        report.Link(won, "OnFinished", "Sync");
-        won.Link(next, "OnClose", "Sync");
+        BattleController battle = NewBattle(Unit("hero", "Front", "", Strike.Replace("40", "80")), Monster("orc", "Front"));
+        GameWorld.ServerDocument("10", J("{'exp_coef':1,'leveling':[{'uid':'hero','lvl':2,'exp':150,'expmin':100,'expmax':300}]}"));
+        BattleSlotBase hero = At(Relation.Player, Slots.Front), orc = At(Relation.Enemy, Slots.Front);
+        BattlePanel panel = battle.battlePanel;
+        StrikeByTaps(hero, orc);
+        Assert.True(GameWorld.RunUntil(() => orc.ActiveHealth == 40f));
+
+        panel.buttonChangeTurn.OnPointerClick(null);
+        Assert.False(panel.buttonChangeTurn.interactable);
+        Assert.True(GameWorld.RunUntil(() => battle.Turn == Relation.Player));
+        Assert.Equal(70f, hero.ActiveHealth);
+        Assert.True(panel.buttonChangeTurn.interactable);
+
+        var ended = new List<Relation>();
+        BattleHandler.Instance.OnBattleEnded += winner => ended.Add(winner);
+        StrikeByTaps(hero, orc);
+        Assert.True(GameWorld.RunUntil(() => panel.animationVictory.gameObject.activeSelf));
+        Assert.False(orc.Alive);
+        Assert.Equal(new[] { Relation.Player }, ended);
         int calls = GameServer.Calls.Count;
-
-        graph.startGraph("Sync");
-        GameObject victory = battle.battlePanel.animationVictory.gameObject;
-        Assert.True(GameWorld.RunUntil(() => victory.activeSelf));
-        SimpleJSON.JSONClass sent = GameServer.Calls[calls].Value;
-        Assert.Equal("10", sent["mode"].Value);
-        Assert.Equal("hero,mage", sent["notifyBattle"]["units"][0]["uid"].Value + "," + sent["notifyBattle"]["units"][1]["uid"].Value);
-        Assert.Equal(2, sent["notifyBattle"]["units"].Count);
-        Assert.Null(next.getValue("Value"));
-
         Engine.Run(15);     // the victory plays
-        victory.GetComponentInChildren<UnityEngine.UI.Button>(true).OnPointerClick(null);
-        Assert.False(victory.activeSelf);
-        Assert.Equal("left", next.getValue("Value"));
+        panel.animationVictory.GetComponentInChildren<UnityEngine.UI.Button>(true).OnPointerClick(null);
+        UIPanelVictory victory = BattleScene.self.GetComponentInChildren<UIPanelVictory>(true);
+        Assert.True(GameWorld.RunUntil(() => victory.gameObject.activeSelf && victory.GetComponentInChildren<UIPanelVictoryUnit>(false) != null));
+        SimpleJSON.JSONNode sent = GameServer.Calls[calls].Value;
+        Assert.Equal("10", sent["mode"].Value);
+        Assert.Equal(1, sent["notifyBattle"]["units"].Count);     // the slots holding a unit
+        Assert.Equal("hero", sent["notifyBattle"]["units"][0]["uid"].Value);
+        Assert.Equal("orc", sent["notifyBattle"]["units"][0]["kills"][0]["tId"].Value);
+        Assert.True(GameWorld.RunUntil(() => victory.GetComponentInChildren<UIPanelVictoryUnit>(false).textLevelValue.text == "2"));
+
+        victory.buttonNext.OnPointerClick(null);
+        Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
+        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
+        Assert.Null(R.lastBattleResult);     // read back by the map's entry
+    }
+
+    // The orc kills the squad's only unit on the monsters' turn: the defeat, whose OK leaves the quest and the battle.
+    [Fact]
+    public void ASquadThatAllDiesGetsTheDefeatWhoseOkSendsTheLeaveRequestAndLeavesTheBattleLost()
+    {
+        BattleController battle = NewBattle(Unit("hero", "Front"), Monster("orc", "Front", "", Strike.Replace("40", "400")));
+        GameObject defeat = battle.battlePanel.animationDefeat.gameObject;
+        battle.battlePanel.buttonChangeTurn.OnPointerClick(null);
+        Assert.True(GameWorld.RunUntil(() => defeat.activeSelf));
+        Assert.False(At(Relation.Player, Slots.Front).Alive);
+
+        int calls = GameServer.Calls.Count;
+        Engine.Run(15);     // the defeat plays
+        defeat.GetComponentInChildren<UnityEngine.UI.Button>(true).OnPointerClick(null);
+        Assert.True(GameWorld.RunUntil(() => GameServer.Calls.Count > calls));
+        Assert.Contains(((int)AE.RequestMode.LeaveDungeonFailure).ToString(), GameServer.Calls[calls].Value["mode"].Value.Split(','));
+        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && !BattleScene.self.enabled));
+        Assert.Equal(BattleCompletionState.Lost, R.lastBattleResult.battleCompletionState);
+        Assert.True(GameWorld.RunUntil(() => !SceneBattle.self.Active && BattleScene.self == null));
     }
 
     [Fact]

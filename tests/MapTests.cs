@@ -280,31 +280,6 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
     }
 
-    // A monster tile tapped in an adventure enters the battle root with the Explore answer's battle; the victory panel's
-    // Next leaves the won battle for the adventure.
-    [Fact]
-    public void PlayersMapSceneMonsterTileEntersTheBattleWhoseVictoryLeadsBackToTheAdventure()
-    {
-        PlayersMap(() =>
-        {
-            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
-            GameWorld.ServerDocument("7", Adventure("", "0 0 3 0", "0 1 0 3"));
-            GameWorld.ServerDocument("8", J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','firstWave':{'monsters':[{'name':'orc','cid':'orc','slot':'Front','fract':'Monster','skin':'orc'}]}}}"));
-        }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
-        Engine.Run(15);
-        Tap(Tile(0, 1).bt_cover);
-        Assert.True(GameWorld.RunUntil(() => Tile(0, 1).Active));
-
-        Tap(Tile(0, 1));
-        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
-        Assert.Equal("t01", BattleScene.self.battleInfo.SubQuestId);
-
-        BattleScene.self.GetComponentInChildren<UIPanelVictory>(true).buttonNext.OnPointerClick(null);
-        Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
-        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
-        Assert.Null(R.lastBattleResult);     // read back by the map's entry
-    }
-
     // Renamed from the profile (the top menu's profile button, change name, save): the name goes to the server with the
     // status bar request and the profile shows it.
     [Fact]

@@ -13,7 +13,7 @@ public class UiFrameworkTests
     }
 
     // a tap of the mouse at a world point under the test camera, over three frames (down, held, up)
-    static void Tap(float worldX, float worldY)
+    internal static void Tap(float worldX, float worldY)
     {
         Input.mousePosition = ScreenAt(worldX, worldY);
         Input.MouseButtonsDown[0] = Input.MouseButtons[0] = true;

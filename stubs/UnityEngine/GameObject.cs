@@ -138,6 +138,13 @@ namespace UnityEngine
             return default(T);
         }
 
+        public void SendMessage(string methodName)
+        {
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour)
+                    Engine.SendMessage(c, methodName);
+        }
+
         public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray())

@@ -105,6 +105,7 @@ public class BattleHandler : MonoBehaviour
     }
 
     public void callBattleStarted(Relation turn) { if (OnBattleStarted != null) OnBattleStarted(turn); }
+    public void callBattleEnded(Relation turn) { if (OnBattleEnded != null) OnBattleEnded(turn); }
     public void callTurnStarted(Relation turn) { if (OnTurnStarted != null) OnTurnStarted(turn); }
     public void callTurnEnded(Relation turn) { if (OnTurnEnded != null) OnTurnEnded(turn); }
     public void callTurnSkipped(Relation turn) { if (OnTurnSkipped != null) OnTurnSkipped(turn); }

@@ -178,12 +178,25 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 		this.graph.syncNodes("OnPause", "Sync");
 	}
 
+	// the graph goes on to the side's result: won, or lost (the result the map reads back)
+	private void OnBattleEnded(Relation winner)
+	{
+		if (winner != Relation.Player)
+		{
+			R.lastBattleResult = new BattleResult();
+			R.lastBattleResult.battleInfo = this.battleInfo;
+			R.lastBattleResult.battleCompletionState = BattleCompletionState.Lost;
+		}
+		this.graph.syncNodes((winner == Relation.Player) ? "OnWon" : "OnLost", "Sync");
+	}
+
 	private void initializeCallbacks()
 	{
 		BattleHandler.Instance.OnTurnEnded += new BattleTurnCallback(this.OnTurnEnded);
 		BattleHandler.Instance.OnUnitKilled += new BattleSlotsCallback(this.OnUnitKilled);
 		BattleHandler.Instance.OnUnitDraggingEnded += new BattleSlotCallback(this.OnUnitDraggingEnded);
 		BattleHandler.Instance.OnTurnSkipped += new BattleTurnCallback(this.Instance_OnTurnSkipped);
+		BattleHandler.Instance.OnBattleEnded += new BattleTurnCallback(this.OnBattleEnded);
 	}
 
 	private void deinitializeCallbacks()
@@ -192,6 +205,7 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 		BattleHandler.Instance.OnUnitKilled -= new BattleSlotsCallback(this.OnUnitKilled);
 		BattleHandler.Instance.OnUnitDraggingEnded -= new BattleSlotCallback(this.OnUnitDraggingEnded);
 		BattleHandler.Instance.OnTurnSkipped -= new BattleTurnCallback(this.Instance_OnTurnSkipped);
+		BattleHandler.Instance.OnBattleEnded -= new BattleTurnCallback(this.OnBattleEnded);
 	}
 
 	private void Instance_OnTurnSkipped(Relation turn)
@@ -386,6 +400,19 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 		}
 		SceneBattle.self.battleHelper.SetCanvasesCamera();
 		yield return new WaitForSeconds(0.25f);
+		// with the graph the fight starts: the controller takes the battle info, places the squad and the first wave, the
+		// input comes back on and the first turn begins
+		if (this.battleInfo != null)
+		{
+			BattleController.Instance.setBattleInfo(this.battleInfo, delegate
+			{
+				BattleController.Instance.InitializePlayerUnits();
+				BattleController.Instance.InitializeEnemies(this.battleInfo.WaveInfo.Monsters);
+				EventSystemHelper.Instance.eventSystem.enabled = true;
+				Input2D.Instance.enabled = true;
+				BattleController.Instance.gameObject.SendMessage("OnMonstersPlaced");
+			});
+		}
 		base.initDelayed();
 	}
 

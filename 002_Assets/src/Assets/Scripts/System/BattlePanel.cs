@@ -123,6 +123,8 @@ public class BattlePanel : MonoBehaviour {
     updateBattleSpeedValue();
     buttonChangeTurn.onClick.AddListener(callPushedSkip);
     buttonAutoFight.onValueChanged.AddListener(delegate { OnAutoFightValueChanged(); });
+    buttonMenu.onClick.AddListener(BattleScene.self.OnButtonMenu);
+    BattleHandler.Instance.OnTurnStarted += setTurn;
     BattleHandler.Instance.OnButtonUnitInfoPushed += Instance_OnButtonUnitInfoPushed;
     BattleHandler.Instance.OnUnitSelected += Instance_OnUnitSelected;
     BattleHandler.Instance.OnUnitDeselected += Instance_OnUnitDeselected;
@@ -135,6 +137,7 @@ public class BattlePanel : MonoBehaviour {
       BattleHandler.Instance.OnUnitSelected -= Instance_OnUnitSelected;
       BattleHandler.Instance.OnUnitDeselected -= Instance_OnUnitDeselected;
       BattleHandler.Instance.OnBattleEnded -= Instance_OnBattleEnded;
+      BattleHandler.Instance.OnTurnStarted -= setTurn;
     }
   }
 

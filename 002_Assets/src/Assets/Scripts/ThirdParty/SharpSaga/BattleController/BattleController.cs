@@ -143,11 +143,13 @@ public class BattleController : MonoBehaviour {
     // Use this for initialization
     void Start() {
         BattleHandler.Instance.OnSkillPerformed += OnSkillPerformed;
+        BattleHandler.Instance.OnTargetSelected += OnTargetSelected;
         battlePanel.OnPushedSkip += ChangeTurn;
     }
 
     void OnDestroy() {
         BattleHandler.Instance.OnSkillPerformed -= OnSkillPerformed;
+        BattleHandler.Instance.OnTargetSelected -= OnTargetSelected;
         Instance = null;
     }
 
@@ -510,9 +512,23 @@ public class BattleController : MonoBehaviour {
         turnCaster.performSkill(turnCaster.ActiveSkill, targets, selected);
     }
 
+    // the input taken while the skill was performed comes back; a side left without a living unit ends the battle (its
+    // turn: the side that won), else the side's next unit acts
     void OnSkillPerformed(BattleSlotBase caster, BattleSlotBase target, SkillInfo skill) {
-        if (caster == turnCaster) {
+        InputLayers.setLayerActivity(0, true);
+        BattleSlots alive = AllSlots.AllNotEmptyAndAlive();
+        if (alive.WithRelation(Relation.ENEMY).Count == 0 || alive.WithRelation(Relation.PLAYER).Count == 0) {
+            BattleHandler.Instance.callBattleEnded(alive.WithRelation(Relation.PLAYER).Count > 0 ? Relation.PLAYER : Relation.ENEMY);
+        }
+        else if (caster == turnCaster) {
             performNextSkill();
+        }
+    }
+
+    // the target that the player chose for the selected unit: it performs its active skill on the targets that follow
+    void OnTargetSelected(BattleSlotBase caster, BattleSlotBase target) {
+        if (caster != null) {
+            caster.performSkill(caster.ActiveSkill, AllSlots.FindAffectedTargets(caster, target, false), target);
         }
     }
 
@@ -698,6 +714,13 @@ public class BattleController : MonoBehaviour {
         if (null != SelectedSlot) {
             SelectedSlot.setSelected();
             BattleHandler.Instance.callUnitSelected(SelectedSlot);
+
+            // a unit that can act on its side's turn offers its skill to the targets it may take (they take a tap)
+            if (slot.Relation == Turn && slot.canMove()) {
+                foreach (var target in AllSlots.FindPossibleTargets(slot)) {
+                    target.setState(target.Alive ? BattleSlotStates.SelectedWithAction : BattleSlotStates.DeadWithAction, new ActionDescriptor(slot.ActiveSkill, slot, target));
+                }
+            }
         }
     }
 

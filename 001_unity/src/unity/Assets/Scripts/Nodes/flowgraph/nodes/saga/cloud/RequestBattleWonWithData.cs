@@ -39,6 +39,8 @@ namespace flowgraph.nodes.saga.cloud
 					// set output value
 					setValue("Result", outputData.NotifyBattle);
 					SyncVia("OnFinished");
+					// the victory panel, filled from the report (no node of the graph opens a panel)
+					PanelManager.showAllDialogs("popUpVictory");
 				}
 			});
 		}
