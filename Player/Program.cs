@@ -9,7 +9,10 @@ using System.Reflection;
 using flowgraph.nodes.cloud;
 using flowgraph.nodes.common;
 using flowgraph.nodes.data;
+using flowgraph.nodes.saga.battle.ui;
+using flowgraph.nodes.saga.cloud;
 using flowgraph.nodes.saga.data;
+using flowgraph.nodes.saga.scene;
 using flowgraph.nodes.saga.tutorial;
 using UnityEngine;
 
@@ -449,18 +452,72 @@ public static class Program
         { typeof(SceneBattle), go =>
             {
                 GameObject battle = Engine.AddPrefab("battleRoot", typeof(Camera), typeof(BattleHandler), typeof(BattleController), typeof(BattleScene));
+                battle.AddComponent<BattleConditionsController>();
+                battle.tag = "MainCamera";     // Input2D casts its touches from it
                 BattlePrefabHelper helper = battle.AddComponent<BattlePrefabHelper>();
                 helper.battleCamera = battle.GetComponent<Camera>();
                 helper.battleIScene = battle.GetComponent<BattleScene>();
-                // the controller's scene is the root's own
+                helper.battleIScene.graph = BattleGraph();
+                // the controller's scene is the root's own; its pack selector is the child it finds by name
                 BattleController controller = battle.GetComponent<BattleController>();
                 UnityEngine.Object.DestroyImmediate(controller.battleScene.gameObject);
                 controller.battleScene = helper.battleIScene;
-                // the victory panel (shown by the battle's graph), whose Next leaves the won battle
+                controller.packSelector.name = "pack";
+                // the places of the squad's units, the enemy's units and the monsters, side by side in a row
+                Func<string, float, int, GameObject[]> places = (name, y, count) => Enumerable.Range(0, count).Select(i =>
+                    {
+                        GameObject place = GamePrefabs.Child(battle, name + i);
+                        place.transform.localPosition = new Vector3(3f * i - 6f, y, 0f);
+                        return place;
+                    }).ToArray();
+                controller.friendlyUnitsSlots = places("unit", -3f, 4);
+                controller.hostileUnitsSlots = places("enemy", 3f, 4);
+                controller.hostileMonstersSlots = places("monster", 3f, 5);
+                // the slot samples that the controller copies to the places: a unit's (its selection image animated), a
+                // monster's (its bars and balloon placed, its charge group ordered), each with its effect icon sample
+                controller.slotPrefab.AddComponent<RectTransform>();
+                controller.slotPrefab.AddComponent<BattleSlotUnit>();
+                controller.slotMonster.AddComponent<BattleSlotMonster>();
+                foreach (GameObject sample in new[] { controller.slotPrefab, controller.slotMonster })
+                {
+                    sample.SetActive(false);
+                    Engine.AddViewChildren(sample, 0);
+                }
+                SlotHelper view = controller.slotPrefab.GetComponent<BattleSlotUnit>().helper;
+                BattleSlotMonster monster = controller.slotMonster.GetComponent<BattleSlotMonster>();
+                MonsterSlotHelper bars = monster.helper;
+                UnityEngine.Object.DestroyImmediate(monster.monsterSkin);     // its skin and sounds come with the monster
+                UnityEngine.Object.DestroyImmediate(monster.sounds.gameObject);
+                view.imageSelection.gameObject.AddComponent<BattleSlotSelector>().image = view.imageSelection;
+                view.skillHelper.gameObject.AddComponent<RectTransform>();     // a tap on the slot tests whether it hit the skill
+                bars.monsterBar.AddComponent<RectTransform>();
+                bars.baloon.gameObject.AddComponent<RectTransform>();
+                bars.groupIsCharged.AddComponent<RendererOptionsAll>();
+                foreach (EffectsHelper effects in new[] { view.effectsHelper, bars.effectsHelper })
+                {
+                    EffectHelper icon = effects.prefab.AddComponent<EffectHelper>();
+                    effects.prefab.SetActive(false);
+                    Engine.AddViewChildren(effects.prefab, 0);
+                    icon.spriteWithMask.gameObject.AddComponent<UnityEngine.UI.Image>();
+                }
+                // the victory and the defeat (shown by the battle's graph), each closed by its button (in Unity its clip's event)
+                BattlePanel panel = controller.battlePanel;
+                foreach (VictoryAnimation end in new[] { panel.animationVictory, panel.animationDefeat })
+                {
+                    end.gameObject.SetActive(false);
+                    GamePrefabs.Child(end.gameObject, "bt_close").AddComponent<UnityEngine.UI.Button>();
+                }
+                // the victory panel (shown by its id once the won battle is reported), with a row for each unit's levels,
+                // whose Next leaves the won battle
+                battle.AddComponent<PanelManager>();
                 GameObject victory = GamePrefabs.Child(battle, "victory");
                 victory.AddComponent<CanvasGroup>();
-                victory.AddComponent<UIPanelVictory>();
+                UIPanelVictory victoryPanel = victory.AddComponent<UIPanelVictory>();
+                victoryPanel.popUpId = "popUpVictory";
                 Engine.AddViewChildren(victory, 0);
+                victoryPanel.buttonNext.gameObject.AddComponent<PanelButton>();
+                victoryPanel.spawnerUnits.prefab.SetActive(false);
+                Engine.AddViewChildren(victoryPanel.spawnerUnits.prefab.AddComponent<UIPanelVictoryUnit>().gameObject, 0);
                 GamePrefabs.Dress(battle);
                 go.GetComponent<SceneBattle>().battleRootSample = battle;
             } },
@@ -548,6 +605,32 @@ public static class Program
         password.Link(setPlayer, "playerId", "playerId");
         setPlayer.Link(next, "Sync", "Sync");
         user.Link(next, "OnNewUser", "Sync");
+        return graph;
+    }
+
+    // The battle's graph: the end of a won battle shows the victory, whose close reports the battle (the victory panel
+    // follows); the end of a lost one shows the defeat, whose OK leaves the quest and the battle; the menu button pauses.
+    // The battle info handed to it is a data node; BattleScene sets the fight up from it (no node does).
+    static Graph BattleGraph()
+    {
+        Graph graph = ScriptableObject.CreateInstance<Graph>();
+        graph.addNode<Data>("battleInfo");
+        var won = graph.addNode<Start>("OnWon");
+        var lost = graph.addNode<Start>("OnLost");
+        var pause = graph.addNode<Start>("OnPause");
+        foreach (Start start in new[] { won, lost, pause })
+            start.SyncName = start.title;     // synced by their title (BattleScene), not started with the graph
+        var victory = graph.addNode<ShowBattleWon>();
+        var defeat = graph.addNode<ShowBattleLost>();
+        var leave = graph.addNode<RequestLeaveQuest>();
+        var exit = graph.addNode<ChangeSceneEx>();
+        exit.sceneId = ESceneIDs.Map;
+        won.Link(victory, "Sync", "Sync");
+        victory.Link(graph.addNode<RequestBattleWonWithData>(), "OnClose", "Sync");
+        lost.Link(defeat, "Sync", "Sync");
+        defeat.Link(leave, "OnOk", "Sync");
+        leave.Link(exit, "OnFinished", "Sync");
+        pause.Link(graph.addNode<ShowBattlePause>(), "Sync", "Sync");
         return graph;
     }
 

@@ -42,7 +42,7 @@ public class MapTests
     }
 
     // EnterQuest's answer for the quest reg_01_qst_2 (2 stamina a tile), with the results of its tiles that open without a battle
-    static string Adventure(string explores, params string[] tiles)
+    internal static string Adventure(string explores, params string[] tiles)
     {
         return J("{'adventure':{'questId':'reg_01_qst_2','name':'q2','type':1,'dif':1,'status':2,'stamina_cost':2,'mlvl':3," +
             "'adventureInfo':{'floor':" + Floor(tiles) + "},'explores':[" + explores + "]}}");
@@ -55,7 +55,7 @@ public class MapTests
             "'floor':" + Floor(tiles) + ",'explores':[]}}");
     }
 
-    static QuestEncounterUI Tile(int x, int y)
+    internal static QuestEncounterUI Tile(int x, int y)
     {
         return SceneAdventures.self.encsRoot.GetComponentsInChildren<QuestEncounterUI>().First(e => e.Encounter.X == x && e.Encounter.Y == y);
     }
@@ -106,7 +106,7 @@ public class MapTests
     }
 
     // a tap once the screen takes taps (no popup opening or closing), then the frames its animations take
-    static void Tap(AE.Button bt)
+    internal static void Tap(AE.Button bt)
     {
         Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
         tk2dUIManager.Instance.Click(bt.uiItem);
@@ -157,31 +157,6 @@ public class MapTests
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Tournament" && SceneTournament.self.Active));
         Tap(AETopMenu.self.bt_back.GetComponent<AETopMenuButton>());
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && !SceneTournament.self.Active));
-    }
-
-    // A monster tile tapped in an adventure enters the battle root with the Explore answer's battle; the victory panel's
-    // Next leaves the won battle for the adventure.
-    [Fact]
-    public void PlayersMapSceneMonsterTileEntersTheBattleWhoseVictoryLeadsBackToTheAdventure()
-    {
-        PlayersMap(() =>
-        {
-            UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
-            GameWorld.ServerDocument("7", Adventure("", "0 0 3 0", "0 1 0 3"));
-            GameWorld.ServerDocument("8", J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','firstWave':{'monsters':[{'name':'orc','cid':'orc','slot':'Front','fract':'Monster','skin':'orc'}]}}}"));
-        }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
-        Engine.Run(15);
-        Tap(Tile(0, 1).bt_cover);
-        Assert.True(GameWorld.RunUntil(() => Tile(0, 1).Active));
-
-        Tap(Tile(0, 1));
-        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && BattleScene.self.battleInfo != null));
-        Assert.Equal("t01", BattleScene.self.battleInfo.SubQuestId);
-
-        BattleScene.self.GetComponentInChildren<UIPanelVictory>(true).buttonNext.OnPointerClick(null);
-        Assert.Equal(BattleCompletionState.Won, R.lastBattleResult.battleCompletionState);
-        Assert.True(GameWorld.RunUntil(() => SceneAdventures.self.Active && !SceneBattle.self.Active && BattleScene.self == null));
-        Assert.Null(R.lastBattleResult);     // read back by the map's entry
     }
 
     // Renamed from the profile (the top menu's profile button, change name, save): the name goes to the server with the
