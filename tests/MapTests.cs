@@ -120,7 +120,6 @@ public class MapTests
         GameWorld.Reset();
         UserPrefs.SetIntWithKey(UserPrefsKey.key_tutorial_step, (int)TutorialStep.State_Finished);
         data?.Invoke();
-        PlayerData.Init();
         Program.AddScene("Map");
         Engine.LoadScene(0);
         Assert.True(GameWorld.RunUntil(entered ?? (() => SceneMap.self != null && SceneMap.self.Active && AETopMenuGems.self.Gems == 50)));

@@ -40,29 +40,17 @@ public class ServerTests
     }
 
     [Fact]
-    public void PlayerDataInitFillsThePlayerStateAndTheTopMenuStaminaThenSetsInitialized()
+    public void TheMapSceneSyncsThePlayerStateAndFillsTheTopMenuStamina()
     {
-        GameWorld.Reset();
-        GameWorld.Scene();
-        var go = new GameObject("top");
-        go.SetActive(false);
-        var stamina = go.AddComponent<AETopMenuStamina>();
-        Engine.AddViewChildren(go, 0);
-        go.SetActive(true);
-        PlayerInfo.sharedInstance.playerId = "p42";
-        TutorialManager.Instance.SkipToStep(TutorialManager.TutorialKey.CONTROLLER_MAP);
-
-        PlayerData.Init();
-        Assert.False(PlayerData.Initialized);
-        Assert.True(GameWorld.RunUntil(() => PlayerData.Initialized));
-
+        MapTests.PlayersMap();
+        Assert.True(PlayerData.Initialized);
         Assert.Equal(50, (int)PlayerData.StatusBarInfo.gems);
         Assert.Equal(2, PlayerData.Inventory.items.Count);
         Assert.Equal(2, PlayerData.Squad.units.Count);
         Assert.Equal("t01_tutor_00", PlayerData.MapInfo.LastQuestID);
         Assert.NotNull(PlayerData.GoblinChest);
         Assert.Equal(20f, StaminaManager.Instance.StaminaMax);
-        Assert.True(GameWorld.RunUntil(() => stamina.lb_stamina.text == "20/20"));
+        Assert.True(GameWorld.RunUntil(() => AETopMenuStamina.self.lb_stamina.text == "20/20"));
     }
 
     static UnifiedRequest SendStaminaRequest(Action<DBOutput> callback)
