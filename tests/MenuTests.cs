@@ -155,14 +155,16 @@ public class MenuTests
         LootPopup loot = LootPopup.self;
         PlayerLevelUpPopup levelUp = PlayerLevelUpPopup.self;
 
-        levelUp.Show();
+        Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
+        Tap(PlayerProfilePopup.self.bt_lvl_rewards);
+        Assert.True(GameWorld.RunUntil(() => Popup(levelUp).Visible));
         Assert.True(levelUp.bt_claim.Active);
-        levelUp.ButtonClick(PlayerLevelUpPopupButton.Action.Claim);
+        Tap(levelUp.bt_claim);
         Assert.True(GameWorld.RunUntil(() => Popup(loot).Visible));
 
         Assert.Equal(3, AETopMenu.self.Info.levelRewardsReceivedLast);
         Assert.Equal(75, AETopMenuGems.self.Gems);
-        loot.ButtonClick(LootPopupButton.Action.DismissPopup);
+        Tap(loot.GetComponentInChildren<LootPopupButton>(true));
         Engine.Run(30);
         Assert.False(levelUp.bt_claim.Active);
         Assert.False(Popup(levelUp).Visible);
@@ -184,7 +186,7 @@ public class MenuTests
         Tap(daily.bt_claim);
         Assert.True(GameWorld.RunUntil(() => Popup(LootPopup.self).Visible));
         Assert.Equal(80, AETopMenuGems.self.Gems);
-        LootPopup.self.ButtonClick(LootPopupButton.Action.DismissPopup);
+        Tap(LootPopup.self.GetComponentInChildren<LootPopupButton>(true));
 
         Tap(AETopMenu.self.bt_player_info.GetComponent<AETopMenuButton>());
         Tap(PlayerProfilePopup.self.GetComponentsInChildren<PlayerProfilePopupButton>().First(b => b.action == PlayerProfilePopupButton.Action.ShowDailyRewardsPopup));

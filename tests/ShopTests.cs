@@ -469,7 +469,7 @@ public class ShopTests
         Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.BreakItem).uiItem);
         Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
         Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
-        LootPopup.self.ButtonClick(LootPopupButton.Action.DismissPopup);
+        Tap<LootPopupButton>(LootPopup.self);
         Assert.True(GameWorld.RunUntil(() => InventoryItemAssambler.self.FindItemByItemID("itm_ess_01_fire")?.itemCount == 2));
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
 
