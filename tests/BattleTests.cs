@@ -37,11 +37,6 @@ public class BattleTests
         return Entity(name, slot, ",'fract':'Monster','cid':'" + name + "','skin':'orc'" + more, action);
     }
 
-    static string J(string json)
-    {
-        return json.Replace('\'', '"');
-    }
-
     // A fight in the Player's Map scene: a monster tile of the started adventure enters the battle of the Explore answer
     // (its first wave, in the location 'forest') with the squad of the player's units' answer, until its first turn.
     static BattleController NewBattle(string units, string monsters)
@@ -49,9 +44,9 @@ public class BattleTests
         MapTests.PlayersMap(() =>
         {
             UserPrefs.SetStringWithKey(UserPrefsKey.key_started_quest_id, "reg_01_qst_2");
-            GameWorld.ServerDocument("20", J("{'units':[" + units + "]}"));
+            GameWorld.ServerDocument("20", MapTests.J("{'units':[" + units + "]}"));
             GameWorld.ServerDocument("7", MapTests.Adventure("", "0 0 3 0", "0 1 0 3 m"));
-            GameWorld.ServerDocument("8", J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','locationSkin':'forest','firstWave':{'monsters':[" + monsters + "]}}}"));
+            GameWorld.ServerDocument("8", MapTests.J("{'encounterType':3,'battleInfo':{'subQuestId':'t01','locationSkin':'forest','firstWave':{'monsters':[" + monsters + "]}}}"));
         }, () => SceneAdventures.self != null && SceneAdventures.self.Active);
         Engine.Run(15);
         MapTests.Tap(MapTests.Tile(0, 1).bt_cover);
@@ -160,7 +155,7 @@ public class BattleTests
     public void TheHeroStrikesByThePlayersTapsTheOrcStrikesBackAndItsDeathShowsTheVictoryReportedWhoseNextLeadsBackToTheAdventure()
     {
         BattleController battle = NewBattle(Unit("hero", "Front", "", Strike.Replace("40", "80")), Monster("orc", "Front"));
-        GameWorld.ServerDocument("10", J("{'exp_coef':1,'leveling':[{'uid':'hero','lvl':2,'exp':150,'expmin':100,'expmax':300}]}"));
+        GameWorld.ServerDocument("10", MapTests.J("{'exp_coef':1,'leveling':[{'uid':'hero','lvl':2,'exp':150,'expmin':100,'expmax':300}]}"));
         BattleSlotBase hero = At(Relation.Player, Slots.Front), orc = At(Relation.Enemy, Slots.Front);
         BattlePanel panel = battle.battlePanel;
         StrikeByTaps(hero, orc);

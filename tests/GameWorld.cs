@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using Xunit;
 
 // What the tests share: a fresh world (engine, preferences and the game-server stand-in's data in folders of their own),
 // a scene that runs the request callbacks, and frames run until something has happened.
@@ -49,6 +50,13 @@ public static class GameWorld
     {
         UILoadPanel.CreateSelf();
         return new GameObject("scene").AddComponent<IScene>();
+    }
+
+    // The player taps `item` once the screen takes touches again (no popup opening or closing).
+    public static void Tap(tk2dUIItem item)
+    {
+        Assert.True(RunUntil(() => tk2dUIManager.Instance.InputEnabled));
+        tk2dUIManager.Instance.Click(item);
     }
 
     // Runs frames until done (or maxFrames), giving the server's worker threads time to answer.

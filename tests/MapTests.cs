@@ -12,7 +12,7 @@ public class MapTests
 {
     static int callsBefore;
 
-    static string J(string json)
+    internal static string J(string json)
     {
         return json.Replace('\'', '"');
     }
@@ -108,8 +108,7 @@ public class MapTests
     // a tap once the screen takes taps (no popup opening or closing), then the frames its animations take
     internal static void Tap(AE.Button bt)
     {
-        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
-        tk2dUIManager.Instance.Click(bt.uiItem);
+        GameWorld.Tap(bt.uiItem);
         Engine.Run(15);
     }
 

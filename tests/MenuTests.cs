@@ -27,15 +27,9 @@ public class MenuTests
     }
 
     // a tap once the screen takes touches again
-    static void Tap(tk2dUIItem item)
-    {
-        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
-        tk2dUIManager.Instance.Click(item);
-    }
-
     static void Tap(AE.Button button)
     {
-        Tap(button.uiItem);
+        GameWorld.Tap(button.uiItem);
     }
 
     // the tournament, entered from the map as the top menu's tournament notice enters it
@@ -183,7 +177,7 @@ public class MenuTests
         Assert.True(GameWorld.RunUntil(() => daily.pop.Visible));
         Assert.Equal(new[] { "25", "5" }, daily.scrollView.GetComponentsInChildren<LootPopupItemUI>().Select(r => r.lb_count.text));
 
-        Tap(daily.bt_claim);
+        GameWorld.Tap(daily.bt_claim);
         Assert.True(GameWorld.RunUntil(() => Popup(LootPopup.self).Visible));
         Assert.Equal(80, AETopMenuGems.self.Gems);
         Tap(LootPopup.self.GetComponentInChildren<LootPopupButton>(true));

@@ -23,15 +23,8 @@ public class ShopTests
     static void Leave()
     {
         int calls = SagaServer.GameServer.Calls.Count;
-        Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
+        GameWorld.Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Map" && SceneMap.self.Active && SagaServer.GameServer.Calls.Count > calls));
-    }
-
-    // The player taps `item` once the screen takes touches again.
-    static void Tap(tk2dUIItem item)
-    {
-        Assert.True(GameWorld.RunUntil(() => tk2dUIManager.Instance.InputEnabled));
-        tk2dUIManager.Instance.Click(item);
     }
 
     // JSON written with single quotes.
@@ -72,7 +65,7 @@ public class ShopTests
     // The player taps a button (the first of type T under `under` that `which` picks) once the screen takes touches.
     static void Tap<T>(Component under, Func<T, bool> which = null) where T : AE.Button
     {
-        Tap(under.GetComponentsInChildren<T>().First(which ?? (b => true)).uiItem);
+        GameWorld.Tap(under.GetComponentsInChildren<T>().First(which ?? (b => true)).uiItem);
     }
 
     // The chamber T, once its entry's data is in.
@@ -85,9 +78,9 @@ public class ShopTests
     // The player opens a room of the city: the fast menu's city button, the room, Go.
     static T Room<T>(MapCityItemUI.Action room) where T : Chamber
     {
-        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City).uiItem);
-        Tap(MapCityItemUI.FindByAction(room).uiItem);
-        Tap(MapCityPopupButton.bt_go.uiItem);
+        GameWorld.Tap(FastMenuButton.GetByAction(FastMenuButton.Action.City).uiItem);
+        GameWorld.Tap(MapCityItemUI.FindByAction(room).uiItem);
+        GameWorld.Tap(MapCityPopupButton.bt_go.uiItem);
         return Entered<T>();
     }
 
@@ -141,15 +134,15 @@ public class ShopTests
             BuyPremiumPopupItem pack = store.scrollView.scrollViewItemSample.GetComponent<BuyPremiumPopupItem>();
             Assert.Equal("100", pack.lb_gems.text);
 
-            Tap(pack.bt_buy.uiItem);
-            Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
+            GameWorld.Tap(pack.bt_buy.uiItem);
+            GameWorld.Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
             Engine.Run(30);
             Assert.Equal(50, AETopMenuGems.self.Gems);
             Assert.DoesNotContain(SagaServer.GameServer.Calls, c => c.Value["mode"].Value == "40");
 
             OnePF.OpenIAB.PayNextPurchase = true;
-            Tap(pack.bt_buy.uiItem);
-            Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
+            GameWorld.Tap(pack.bt_buy.uiItem);
+            GameWorld.Tap(PurchaseConfirmPopupButton.bt_confirm.uiItem);
             Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 150));
             Assert.Contains("gems01", Sent(RequestMode.GemPackValidate)["pf1"].Value);
             Assert.Empty(OnePF.OpenIAB.OwnedPurchases);
@@ -169,7 +162,7 @@ public class ShopTests
             + "'count':1,'type':'MegaEquipment','craft':10,'items':[{'id':'itm_ess_01_fire','ccount':" + fire + ",'type':'Material'}]}],'size':30}" }.Concat(documents).ToArray());
         SceneBlacksmith smith = Room<SceneBlacksmith>(MapCityItemUI.Action.Blacksmith);
         Assert.Equal("2", smith.lb_ess_count[0].text);
-        Tap(smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().bt_craft.uiItem);
+        GameWorld.Tap(smith.scrollViewLearnedSchematics.scrollViewItemSample.GetComponent<BlacksmithCollectionUI>().bt_craft.uiItem);
         return smith;
     }
 
@@ -224,7 +217,7 @@ public class ShopTests
     public void TavernPutsARosterUnitInTheSelectedSquadPlaceAndSavesTheSlotsOnLeaving()
     {
         Map("20", Units("{'uid':'unit-0003','cid':'char_t1_monk','skin':'T012M-Monk','class':'Fighter','race':'Human','fract':'Unit','tier':'Tier1','lvl':2,'alive':true}"));
-        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Squad).uiItem);
+        GameWorld.Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Squad).uiItem);
         SceneTavern tavern = Entered<SceneTavern>();
         TavernUnitUI card = tavern.scrollUnits.scrollViewItemSample.GetComponent<TavernUnitUI>();
         Assert.Equal("unit-0003", card.unit.UnitID);
@@ -243,14 +236,14 @@ public class ShopTests
     public void SquadShowsItsUnitsAndLeavingTheUnitInfoGoesBackToTheSquad()
     {
         Map("20", Units(), "4", "{'units':" + JSON.Parse(Units())["units"] + ",'pal':[]}");
-        Tap(MapButton.FindByAction(MapButton.Action.Squad).uiItem);
+        GameWorld.Tap(MapButton.FindByAction(MapButton.Action.Squad).uiItem);
         SceneSquad squad = Entered<SceneSquad>();
         Assert.Contains("Elf", squad.unitSlots[1].unitRace.text);
         Assert.False(squad.unitSlots[2].gameObject.activeSelf);
 
-        Tap(squad.unitSlots[1].GetComponent<SquadSlotUIButton>().uiItem);
+        GameWorld.Tap(squad.unitSlots[1].GetComponent<SquadSlotUIButton>().uiItem);
         Assert.True(GameWorld.RunUntil(() => AEUnitInfo.self.gameObject.activeSelf && !squad.squadNode.activeSelf));
-        Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
+        GameWorld.Tap(AETopMenu.self.bt_back.GetComponent<tk2dUIItem>());
         Assert.True(GameWorld.RunUntil(() => squad.squadNode.activeSelf));
         Assert.Equal("Squad", Chamber.CurrentChamberID);
         Leave();
@@ -291,7 +284,7 @@ public class ShopTests
     {
         Vault("{'vcost':20,'vsize':10,'items':[]}");
         VaultItemUI potion = VaultItemUI.FindByIndex(0);
-        Tap(potion.uiItem);
+        GameWorld.Tap(potion.uiItem);
         tk2dUIManager.Instance.Click(potion.uiItem);
         Assert.Equal("1/10", VaultItemsAssambler.self.lb_slots.text);
         Assert.Equal("itm_pot_hp_01", VaultItemUI.FindVaultByIndex(0).Item.itemID);
@@ -307,13 +300,13 @@ public class ShopTests
     {
         Vault("{'vcost':30,'vsize':10,'items':[]}");
         GameWorld.ServerDocument("25", J("{'sc':15}"));
-        Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
-        Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
+        GameWorld.Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
+        GameWorld.Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 20));
         Assert.Equal("0/15", VaultItemsAssambler.self.lb_slots.text);
 
-        Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
-        Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
+        GameWorld.Tap(VaultButton.GetByAction(VaultButton.Action.Expand).uiItem);
+        GameWorld.Tap(VaultButton.GetByAction(VaultButton.Action.DoExpand).uiItem);
         Assert.True(AENoFunds.self.GetComponent<AEPopup>().Visible);
         Assert.False(UnifiedRequest.Instance.ContainsRequest(RequestMode.VaultAddSlots));
     }
@@ -322,9 +315,9 @@ public class ShopTests
     public void VaultSendsTheItemsBrokenThereOnLeaving()
     {
         Vault("{'vcost':20,'vsize':10,'items':[]}");
-        Tap(VaultItemUI.FindByIndex(0).uiItem);
-        Tap(VaultButton.GetByAction(VaultButton.Action.ItemBreak).uiItem);
-        Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
+        GameWorld.Tap(VaultItemUI.FindByIndex(0).uiItem);
+        GameWorld.Tap(VaultButton.GetByAction(VaultButton.Action.ItemBreak).uiItem);
+        GameWorld.Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
 
         Leave();
         Assert.Equal("inv-1", Sent(RequestMode.BreakItems)["breakItems"][0]["id"].Value);
@@ -345,9 +338,9 @@ public class ShopTests
         Assert.Equal(4, temple.items.Count);
         Assert.Equal("15", temple.items[0].lb_price.text);
 
-        Tap(temple.items[0].bt_apply.uiItem);
-        Tap(PopupButton<PurchaseConfirmPopupButton>(PurchaseConfirmPopup.self, b => b.action == PurchaseConfirmPopupButton.Action.Confirm));
-        Tap(PopupButton<TemplePopupEffectAppliedButton>(TemplePopupEffectApplied.self, b => true));
+        GameWorld.Tap(temple.items[0].bt_apply.uiItem);
+        GameWorld.Tap(PopupButton<PurchaseConfirmPopupButton>(PurchaseConfirmPopup.self, b => b.action == PurchaseConfirmPopupButton.Action.Confirm));
+        GameWorld.Tap(PopupButton<TemplePopupEffectAppliedButton>(TemplePopupEffectApplied.self, b => true));
         Assert.True(GameWorld.RunUntil(() => AETopMenuGems.self.Gems == 35));
 
         Leave();
@@ -365,18 +358,18 @@ public class ShopTests
             GameWorld.ServerDocument("49", J("{'chests':[{'ktype':'Bronze','price':1}],'keys':[{'id':'k1','itemId':'itm_key_b','count':2,'type':'Misc','misc':{'mia':0}}]}"));
             GameWorld.ServerDocument("50", J("{'items':[{'id':'l1','itemId':'itm_ess_02_wind','count':3,'type':'Material'}]}"));
         });
-        Tap(AETopMenu.self.notifyHandler.items[1].uiItem);      // the top menu's lottery notice
+        GameWorld.Tap(AETopMenu.self.notifyHandler.items[1].uiItem);      // the top menu's lottery notice
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Lottery" && SceneLottery.self.Active));
         SceneLottery lottery = SceneLottery.self;
         Assert.Equal("x1", lottery.items[0].bt_txt_count.text);
 
-        Tap(lottery.items[0].bt_apply.uiItem);
-        Tap(PopupButton<LotteryButton>(AEPopup.GetPopUpByID("lottery_open_chest"), b => b.action == LotteryButton.Action.OpenChest));
+        GameWorld.Tap(lottery.items[0].bt_apply.uiItem);
+        GameWorld.Tap(PopupButton<LotteryButton>(AEPopup.GetPopUpByID("lottery_open_chest"), b => b.action == LotteryButton.Action.OpenChest));
         Assert.True(GameWorld.RunUntil(() => lottery.KeysCount(MiscItemKeyType.Bronze) == 1));
         Assert.Equal("0", Sent(RequestMode.LotteryOpenChest)["ckt"].Value);
         Assert.Equal(3, PlayerData.Inventory.items.Find(i => i.itemID == "itm_ess_02_wind").itemCount);
 
-        Tap(LotteryChestAnimHandler.Instance.uiItem);     // the chest, tapped, opens
+        GameWorld.Tap(LotteryChestAnimHandler.Instance.uiItem);     // the chest, tapped, opens
         Assert.True(GameWorld.RunUntil(() => LotteryPopupLoot.Instance.Pop.Visible && LotteryPopupLootItemUI.items.Any(r => r.lb_count.text == "3")));
     }
 
@@ -394,7 +387,7 @@ public class ShopTests
         Map("20", units.ToString(), "3", "{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
             + "'items':[{'itemId':'itm_ess_01_fire','count':2,'type':'Material'}]},{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,"
             + "'equippment':{'etype':'WeaponRanged'}}" + bag + "],'size':30}");
-        Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Inventory).uiItem);
+        GameWorld.Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Inventory).uiItem);
         Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Inventory" && SceneInventory.self.Active && InventoryItemUI.FindByIndex(0)?.Item != null));
         return SceneInventory.self;
     }
@@ -405,7 +398,7 @@ public class ShopTests
         Inventory();
         InventoryItemUI sword = InventoryItemUI.FindByIndex(0);
         Assert.Equal("itm_sword", sword.Item.itemID);
-        Tap(sword.uiItem);
+        GameWorld.Tap(sword.uiItem);
         tk2dUIManager.Instance.Click(sword.uiItem);
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
         Assert.Equal("itm_sword", InventoryUnitUI.FindByIndex(0).slotLeft0.item.itemID);
@@ -434,9 +427,9 @@ public class ShopTests
     public void InventorySellsAnItemForItsCoinsAndSendsItOnLeaving()
     {
         SceneInventory inventory = Inventory();
-        Tap(InventoryItemUI.FindByIndex(0).uiItem);
-        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.SellItem).uiItem);
-        Tap(PopupButton<InventorySellPopupButton>(InventorySellPopUp.self, b => b.action == InventorySellPopUp.Action.Ok));
+        GameWorld.Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        GameWorld.Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.SellItem).uiItem);
+        GameWorld.Tap(PopupButton<InventorySellPopupButton>(InventorySellPopUp.self, b => b.action == InventorySellPopUp.Action.Ok));
         Assert.Equal(30, AETopMenuGold.self.Gold);
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
         Assert.True(GameWorld.RunUntil(() => !inventory.itemInfoBox.foreground.activeSelf));
@@ -451,7 +444,7 @@ public class ShopTests
         Inventory("eq-1");
         InventoryUnitSlot melee = InventoryUnitUI.FindByIndex(0).slotLeft0;
         Assert.Equal("itm_bow", InventoryItemUI.FindByIndex(0).Item.itemID);
-        Tap(melee.uiItem);
+        GameWorld.Tap(melee.uiItem);
         tk2dUIManager.Instance.Click(melee.uiItem);
         Assert.False(melee.HasItem);
         Assert.Equal("itm_sword", InventoryItemUI.FindByIndex(0).Item.itemID);
@@ -465,9 +458,9 @@ public class ShopTests
     {
         Inventory();
         GameWorld.ServerDocument("28", J("[{'cid':'itm_ess_01_fire','uid':'ess-9'}]"));
-        Tap(InventoryItemUI.FindByIndex(0).uiItem);
-        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.BreakItem).uiItem);
-        Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
+        GameWorld.Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        GameWorld.Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.BreakItem).uiItem);
+        GameWorld.Tap(PopupButton<InventoryBreakPopUpButton>(InventoryBreakPopUp.self, b => b.action == InventoryBreakPopUp.Action.Ok));
         Assert.True(GameWorld.RunUntil(() => LootPopup.self.Pop.Visible));
         Tap<LootPopupButton>(LootPopup.self);
         Assert.True(GameWorld.RunUntil(() => InventoryItemAssambler.self.FindItemByItemID("itm_ess_01_fire")?.itemCount == 2));
@@ -485,10 +478,10 @@ public class ShopTests
             + "'actions':[{'type':'Skill','eff':'Restore','sta':'HP','rate':'UNDEFINED','target':'AnySelected','relation':'Friendly','power':{'fix':true,'val':30}}]}}");
         BattleSlotBase gnome = BattleHandlerGenerator.self.BattleCalc.Slots.AtSlot(Slots.Front);
         Assert.Equal(50f, gnome.ActiveHealth);
-        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.ShowItemsCategory2).uiItem);
-        Tap(InventoryItemUI.FindByIndex(0).uiItem);
-        Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.UseItem).uiItem);
-        Tap(PopupButton<InventoryUsePopUpButton>(InventoryUsePopUp.self, b => b.action == InventoryUsePopUp.Action.Ok));
+        GameWorld.Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.ShowItemsCategory2).uiItem);
+        GameWorld.Tap(InventoryItemUI.FindByIndex(0).uiItem);
+        GameWorld.Tap(InventoryButton.GetButtonByAction(InventoryButton.Action.UseItem).uiItem);
+        GameWorld.Tap(PopupButton<InventoryUsePopUpButton>(InventoryUsePopUp.self, b => b.action == InventoryUsePopUp.Action.Ok));
         Assert.Equal(80f, gnome.ActiveHealth);
         Assert.Equal(1, InventoryItemUI.FindByIndex(0).Item.itemCount);
     }
