@@ -493,6 +493,10 @@ public static class Program
                 bars.monsterBar.AddComponent<RectTransform>();
                 bars.baloon.gameObject.AddComponent<RectTransform>();
                 bars.groupIsCharged.AddComponent<RendererOptionsAll>();
+                // the hits' numbers: the messages panel's spawner with its item sample
+                Engine.AddViewChildren(bars.messages.spawner.gameObject, 0);
+                bars.messages.spawner.prefab.SetActive(false);
+                Engine.AddViewChildren(bars.messages.spawner.prefab.AddComponent<UIPanelMessageItem>().gameObject, 0);
                 foreach (EffectsHelper effects in new[] { view.effectsHelper, bars.effectsHelper })
                 {
                     EffectHelper icon = effects.prefab.AddComponent<EffectHelper>();

@@ -158,8 +158,10 @@ public class BattleTests
         GameWorld.ServerDocument("10", MapTests.J("{'exp_coef':1,'leveling':[{'uid':'hero','lvl':2,'exp':150,'expmin':100,'expmax':300}]}"));
         BattleSlotBase hero = At(Relation.Player, Slots.Front), orc = At(Relation.Enemy, Slots.Front);
         BattlePanel panel = battle.battlePanel;
+        Assert.True(GameWorld.RunUntil(() => !LoadingScreen.Instance.parent_fullscreen.activeSelf));     // the cover goes
         StrikeByTaps(hero, orc);
         Assert.True(GameWorld.RunUntil(() => orc.ActiveHealth == 40f));
+        Assert.Equal("-60", ((BattleSlotMonster)orc).helper.messages.GetComponentInChildren<UIPanelMessageItem>(false).textValue.text);
 
         panel.buttonChangeTurn.OnPointerClick(null);
         Assert.False(panel.buttonChangeTurn.interactable);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -57,6 +58,23 @@ public static class GameWorld
     {
         Assert.True(RunUntil(() => tk2dUIManager.Instance.InputEnabled));
         tk2dUIManager.Instance.Click(item);
+    }
+
+    // The exceptions logged while `run` runs.
+    public static List<string> Exceptions(Action run)
+    {
+        var exceptions = new List<string>();
+        Action<string, string, LogType> listen = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += listen;
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+        }
+        return exceptions;
     }
 
     // Runs frames until done (or maxFrames), giving the server's worker threads time to answer.

@@ -128,19 +128,11 @@ public class MapTests
     [Fact]
     public void PlayersMapSceneWakesAndEntersTheMapChamberWithTheTopBarFilledForAPlayerPastTheTutorial()
     {
-        var exceptions = new List<string>();
-        Action<string, string, LogType> listen = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-        Application.logMessageReceived += listen;
-        try
+        Assert.Empty(GameWorld.Exceptions(() =>
         {
             PlayersMap();
             Engine.Run(60);
-        }
-        finally
-        {
-            Application.logMessageReceived -= listen;
-        }
-        Assert.Empty(exceptions);
+        }));
         Assert.Equal("Map", Chamber.CurrentChamberID);
         Assert.EndsWith(" 1", AETopMenuLevel.self.lb_level.text);
         Assert.Equal("20/20", AETopMenuStamina.self.lb_stamina.text);

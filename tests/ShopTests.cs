@@ -387,8 +387,12 @@ public class ShopTests
         Map("20", units.ToString(), "3", "{'items':[{'id':'eq-1','itemId':'itm_sword','count':1,'type':'Equipment','coins':30,'equippment':{'etype':'WeaponMelee'},"
             + "'items':[{'itemId':'itm_ess_01_fire','count':2,'type':'Material'}]},{'id':'eq-2','itemId':'itm_bow','count':1,'type':'Equipment','coins':25,"
             + "'equippment':{'etype':'WeaponRanged'}}" + bag + "],'size':30}");
-        GameWorld.Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Inventory).uiItem);
-        Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Inventory" && SceneInventory.self.Active && InventoryItemUI.FindByIndex(0)?.Item != null));
+        Assert.Empty(GameWorld.Exceptions(() =>
+        {
+            GameWorld.Tap(FastMenuButton.GetByAction(FastMenuButton.Action.Inventory).uiItem);
+            Assert.True(GameWorld.RunUntil(() => Chamber.CurrentChamberID == "Inventory" && SceneInventory.self.Active && InventoryItemUI.FindByIndex(0)?.Item != null));
+        }));
+        Assert.True(SceneInventory.self.unitInfoBox.Visible);     // the current unit's info, shown on entry
         return SceneInventory.self;
     }
 

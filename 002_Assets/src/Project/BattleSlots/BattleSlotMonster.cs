@@ -815,6 +815,7 @@ public class BattleSlotMonster : BattleSlotBase
         if (helper)
 		{
 			helper.shaker.startShaking();
+			helper.messages.addMessage(false, (flag & SkillPerformFlag.Evaded) != 0, (flag & SkillPerformFlag.Crit) != 0, false, (flag & SkillPerformFlag.Blocked) != 0, value);
 		}
         
     }

@@ -411,6 +411,7 @@ public class BattleScene : FlowgraphScene, IResourceAsyncLoaderListener
 				EventSystemHelper.Instance.eventSystem.enabled = true;
 				Input2D.Instance.enabled = true;
 				BattleController.Instance.gameObject.SendMessage("OnMonstersPlaced");
+				LoadingScreen.Instance.Hide(LoadingScreen.Mode.FullScreen, LoadingScreen.TransitionMode.Fade);
 			});
 		}
 		base.initDelayed();
