@@ -119,7 +119,7 @@ namespace UnityEngine
                 }
             // children start before their parents, so a parent that hides itself in its Start (a chamber) leaves its
             // panels started, as the game's scenes had them in Unity (whose order among a frame's Starts is its own)
-            foreach (MonoBehaviour mb in Behaviours().OrderByDescending(b => { int depth = 0; for (Transform t = b.transform.parent; t != null; t = t.parent) depth++; return depth; }))
+            foreach (MonoBehaviour mb in Behaviours().Where(b => !b.started).OrderByDescending(b => { int depth = 0; for (Transform t = b.transform.parent; t != null; t = t.parent) depth++; return depth; }))
                 if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed)
                 {
                     mb.started = true;
