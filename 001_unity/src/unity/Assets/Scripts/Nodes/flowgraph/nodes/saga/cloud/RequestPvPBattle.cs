@@ -35,9 +35,7 @@ namespace flowgraph.nodes.saga.cloud
 				else
 				{
 					SyncVia("OnFinished");
-					SyncVia("OnFailed");
 				}
-				SyncVia("OnFailed");
 			}
 		}
 
