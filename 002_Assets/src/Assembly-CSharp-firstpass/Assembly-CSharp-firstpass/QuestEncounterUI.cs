@@ -232,7 +232,10 @@ public class QuestEncounterUI : Button
 				UserPrefs.SetBoolWithKey(UserPrefsKey.key_tooltip_trap, true);
 				TutorialBehaviour.self.ShowTrapToolTip(this, SceneAdventures.self.Floor);
 			}
-			SceneAdventures.self.ShowTrap(si, AdventureSquadUnit.FindByUnitID(bs[0].Entity.UnitID), trans.position - Vector3.forward * 2.0f);
+			if (si != null && bs != null && bs.Count != 0)
+				SceneAdventures.self.ShowTrap(si, AdventureSquadUnit.FindByUnitID(bs[0].Entity.UnitID), trans.position - Vector3.forward * 2.0f);
+			else
+				SceneAdventures.self.CheckKeyAndClaim();
 			return false;
 		}, bt_cover.ps_trap_explosion_sample.duration*0.25f);
 	}
