@@ -36,7 +36,7 @@ public class WaterMesh : MonoBehaviour {
 		};
 
 		m.triangles = new int[] {
-			0, 1, 2,
+			0, 2, 1,
 			1, 2, 3
 		};
 		m.Optimize ();
