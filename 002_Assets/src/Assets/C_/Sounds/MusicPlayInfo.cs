@@ -56,6 +56,11 @@ public class MusicPlayInfo : MonoBehaviour {
     {
         if (playOnAwake)
         {
+            AudioClip clip = GetComponent<AudioSource>().clip;
+            if (clip != null)
+            {
+                setClip(clip);
+            }
             play();
         }
         else
