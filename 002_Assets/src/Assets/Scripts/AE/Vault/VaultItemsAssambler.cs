@@ -29,10 +29,10 @@ public class VaultItemsAssambler : MonoBehaviour
     {
         if (item.itemType == RewardItemType.Points)
         {
-            return items.Count + 1 < SlotsCount;
+            return items.Count + 1 <= SlotsCount;
         }
 
-        if (items.Count + 1 < SlotsCount)
+        if (items.Count + 1 <= SlotsCount)
             return true;
         else
             return itemsAll.Find(obj => obj.Id.Equals(item.Id)) != null;
