@@ -54,10 +54,10 @@ public class VaultPlayerItemsAssambler : MonoBehaviour
         }
         if (item.itemType == RewardItemType.Points)
         {
-            return (itemsCount + 1 < inventorySlotsCount);
+            return (itemsCount + 1 <= inventorySlotsCount);
         }
 
-        if (itemsCount + 1 < inventorySlotsCount)
+        if (itemsCount + 1 <= inventorySlotsCount)
             return true;
         else
             return itemsAll.Find(obj => obj.Id.Equals(item.Id)) != null;
@@ -194,7 +194,7 @@ public class VaultPlayerItemsAssambler : MonoBehaviour
             {
                 items.Add(ii);
             }
-            else if (category == VaultButton.Action.ShowItemsCategory3 && ((int)ii.itemType == (int)RewardItemType.Consumable || (int)ii.itemType != (int)RewardItemType.ConsumableV2))
+            else if (category == VaultButton.Action.ShowItemsCategory3 && (int)ii.itemType == (int)RewardItemType.Consumable)
             {
                 items.Add(ii);
             }
