@@ -119,6 +119,7 @@ public class UnlockHanlder : MonoBehaviour
 			yield return new WaitForSeconds(fadeTime);
 			panel.SetActive(false);
 			
+			routine = null;
 			pop.Hide();
 		} else {
 			showNext();
