@@ -9,6 +9,7 @@ public class ResourseAsyncLoader : MonoBehaviour
     public bool spawnInScene;
     public bool autoDestroy;
     private float t0;
+    private bool started;
 
     public static List<ResourseAsyncLoader> loaders = new List<ResourseAsyncLoader>();
 
@@ -26,6 +27,7 @@ public class ResourseAsyncLoader : MonoBehaviour
 
     void Start()
     {
+        started = true;
         t0 = Time.realtimeSinceStartup; //start the timer
 
         switch (resourceName)
@@ -62,6 +64,11 @@ public class ResourseAsyncLoader : MonoBehaviour
         }
 
         this.gameObject.SetActive(true);
+
+        if (started)
+        {
+            Start();
+        }
     }
 
     public void StartWithCallbackEx(OnSuccessCallback callback,
@@ -81,6 +88,11 @@ public class ResourseAsyncLoader : MonoBehaviour
         }
 
         this.gameObject.SetActive(true);
+
+        if (started)
+        {
+            Start();
+        }
     }
 
     public static ResourseAsyncLoader NewLoader(string resourceName,
