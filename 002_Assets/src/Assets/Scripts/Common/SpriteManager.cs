@@ -314,7 +314,7 @@ public class SpriteManager : MonoBehaviour {
             {
                 foreach (Sprite sprite in manager.sprites)
                 {
-                    if (sprite.name == spriteName)
+                    if (sprite != null && sprite.name == spriteName)
                     {
                         return sprite;
                     }
@@ -372,6 +372,7 @@ public class SpriteManager : MonoBehaviour {
         {
             var go = Instantiate(pref);
             go.transform.parent = SpriteManager.Root.transform;
+            go.name = pref.name;
             manager = go.GetComponent<SpriteManager>();
             if (manager)
             {
