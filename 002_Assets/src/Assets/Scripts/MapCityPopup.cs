@@ -73,7 +73,7 @@ public class MapCityPopup : MonoBehaviour
 	
 	public void Show()
 	{
-		MapCityItemUI.FindByAction(MapCityItemUI.Action.Blacksmith).comingSoon = AchievementsManager.Instance.IsUnlocked(AchievementIndex.UnlockBlacksmith);
+		MapCityItemUI.FindByAction(MapCityItemUI.Action.Blacksmith).comingSoon = !AchievementsManager.Instance.IsUnlocked(AchievementIndex.UnlockBlacksmith);
 
 		lb_title.text = LocalLang.findTextWithStringId("city_room_lb_city");
 		lb_desc.text = LocalLang.findTextWithStringId("txt_city_desc");
