@@ -460,8 +460,8 @@ namespace AE
 		public static float RandomSignValueBetween(float min, float max)
 		{
 			// min = 10, max = -5
-			float val1 = Mathf.Abs(Mathf.Min(min, max));
-			float val2 = Mathf.Abs(Mathf.Max(min, max));
+			float val1 = Mathf.Min(Mathf.Abs(min), Mathf.Abs(max));
+			float val2 = Mathf.Max(Mathf.Abs(min), Mathf.Abs(max));
 			return (UnityEngine.Random.value < .5f ? 1f : -1f) * Mathf.Clamp(UnityEngine.Random.value*val2, val1, val2);
 		}
 
