@@ -430,7 +430,7 @@ public class EffectList : List<Effect>
 	{
 		foreach (Effect e in this)
 		{
-			if (e.action.Effect == effect || e.action.HasCondition)
+			if (e.action.Effect == effect)
 			{
 				return true;
 			}
@@ -673,7 +673,7 @@ public class EffectList : List<Effect>
 	{
 		if (target.Alive || (!target.Alive && effect.action.Effect == Saga.Common.SkillEffects.REVIVE))
 		{
-			int casterLevel = effect.caster ? effect.caster.Entity.Level : target.Entity.Level;
+			int casterLevel = effect.caster ? effect.caster.Entity.Level : (effect.casterLevel >= 0 ? effect.casterLevel : target.Entity.Level);
 			float reduction = 0.0f;
 
 			if (effect.action.Stats == Saga.Common.SkillStats.VITAL_POINTS)
