@@ -9,8 +9,10 @@ namespace AE {
 			Vector3 result = Vector3.zero;
 			
 			int grade = points.Length;
+			float coeff = 1f;
 			for (int i = 0; i < grade; i++) {
-				result += Mathf.Pow(1f - t, grade - i - 1) * Mathf.Pow(t, i) * points[i];
+				result += coeff * Mathf.Pow(1f - t, grade - i - 1) * Mathf.Pow(t, i) * points[i];
+				coeff = coeff * (grade - 1 - i) / (i + 1);
 			}
 
 			return result;
@@ -21,12 +23,12 @@ namespace AE {
 		}
 
 		public static string Vector3ToString(Vector3 v) {
-			return System.String.Join(",", new string[] { v.x.ToString(), v.y.ToString(), v.z.ToString() });
+			return System.String.Join(",", new string[] { v.x.ToString(System.Globalization.CultureInfo.InvariantCulture), v.y.ToString(System.Globalization.CultureInfo.InvariantCulture), v.z.ToString(System.Globalization.CultureInfo.InvariantCulture) });
 		}
 
 		public static Vector3 Vector3FromString(this string sv) {
 			string[] values = sv.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
-			return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+			return new Vector3(float.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture));
 		}
 
         public static Vector3 Multiply(Vector3 v1, Vector3 v2) {
