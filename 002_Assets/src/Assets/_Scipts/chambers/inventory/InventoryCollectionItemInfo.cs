@@ -56,6 +56,7 @@ public class InventoryCollectionItemInfo : MonoBehaviour {
         } else {
             rarity.GetComponent<Renderer>().enabled = false;
         }
+        scrollCollectionItems.ReloadData();
     }
 
     public void Hide(){
