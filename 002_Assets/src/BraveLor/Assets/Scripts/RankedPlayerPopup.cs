@@ -186,19 +186,21 @@ public class RankedPlayerPopup : MonoBehaviour {
         if(category == Category.ByCountry) {
             UnifiedRequest.Instance.AppendInputField(InputParam.CountryCode, PlayerPrefs.GetString("CountryCode"));
         }
+        Category requestCategory = category;
         UnifiedRequest.Instance.Send (delegate (DBOutput data) {
-            pldata[category].hasMore = data.RankedPlayers.hasMoreRecords;
-            pldata[category].playerIndex = data.RankedPlayers.playerIndex;
-            pldata[category].currentPlayer = data.RankedPlayers.current;
+            DataSet requestData = pldata[requestCategory];
+            requestData.hasMore = data.RankedPlayers.hasMoreRecords;
+            requestData.playerIndex = data.RankedPlayers.playerIndex;
+            requestData.currentPlayer = data.RankedPlayers.current;
             for (int i=0;i<data.RankedPlayers.list.Count;i++) {
                 RankedPlayer rp = data.RankedPlayers.list[i];
-                if (pldata[category].players.Find(delegate (RankedPlayer obj) {
+                if (requestData.players.Find(delegate (RankedPlayer obj) {
                     return obj.pid.Equals (rp.pid);
                 }) == null) {
-                    pldata[category].players.Add (rp);
+                    requestData.players.Add (rp);
                 }
             }
-            pldata[category].players.Sort(delegate (RankedPlayer x, RankedPlayer y) {
+            requestData.players.Sort(delegate (RankedPlayer x, RankedPlayer y) {
                 if (x.createDate < y.createDate)
                 {
                     return 1;
@@ -209,7 +211,7 @@ public class RankedPlayerPopup : MonoBehaviour {
                 }
                 return 0;
             });
-            pldata[category].players.Sort(delegate (RankedPlayer x, RankedPlayer y) {
+            requestData.players.Sort(delegate (RankedPlayer x, RankedPlayer y) {
                 if (x.rank < y.rank)
                 {
                     return 1;
