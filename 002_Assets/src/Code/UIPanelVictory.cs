@@ -74,7 +74,7 @@ public class UIPanelVictory : PanelDialog{
 	}
 
 	public void init(BattleInfo battle){
-		CancelInvoke("makeButtonClosePopUp");
+		CancelInvoke("makeButtonClosePopUpDelayed");
 
 		int experiences = 0;
 		hasRewards = false;
@@ -174,7 +174,7 @@ public class UIPanelVictory : PanelDialog{
 					SpriteManager manager = SpriteManager.findManagerByNameOrAdd("inventory");				
 					manager.findSpriteAndMaskByName("itm_icon_curr_gem", out thumbnail, out alpha);
 					
-					item.init(thumbnail, alpha, Rarity.Common, desc, name, count);
+					item.init(thumbnail, alpha, Rarity.Common, name, desc, count);
 					item.gameObject.SetActive(false);
 				}
 			}
@@ -309,7 +309,11 @@ public class UIPanelVictory : PanelDialog{
 			}				
 		}
 
-		Invoke("makeButtonClosePopUp", 0.1f);
+		Invoke("makeButtonClosePopUpDelayed", 0.1f);
+	}
+
+	private void makeButtonClosePopUpDelayed(){
+		makeButtonClosePopUp(true);
 	}
 
 	void makeButtonClosePopUp(bool value){
