@@ -32,7 +32,7 @@ public class UnityFile {
 		}
 		else if (File.Exists(path))
 		{
-			buffer = null;
+			buffer = File.ReadAllText(path);
 		}
 		else{
 			GameConsole.LogError("FILE '" + path + "' WASN'T FOUND");
