@@ -43,6 +43,8 @@ public class VictoryAnimation : MonoBehaviour {
 			timeElapsed += Time.deltaTime;
 
 			if(timeElapsed >= delayedClose){
+				isDelaying = false;
+				timeElapsed = 0;
 				if(callback != null){
 					gameObject.SetActive(false);
 					callback();
