@@ -70,7 +70,7 @@ public class StaminaRefillPopup : MonoBehaviour
                                     AE.PlayerData.AppendRequestRewardVideoTimers();
                                 }
 
-                                Refill(success);
+                                if (success) Refill(true);
                                 pop.Hide();
                             },
                             RewardingVideoType.RestoreStamina);
