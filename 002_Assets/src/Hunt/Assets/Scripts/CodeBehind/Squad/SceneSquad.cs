@@ -69,24 +69,7 @@ public class SceneSquad : Chamber
                 ToogleScreen();
             }
             else if(hasUsedItem) {
-                //since items where used, we have to send back to server to remove from DB and sync
-                NotifyBattleData model = new NotifyBattleData();
-                model.PlayerId = PlayerInfo.sharedInstance.playerId.ToString();
-                model.Units = RequestTempleUpdateUnitStats.CreateNotifyBattleUnitDataList(battleSlots);
-
-                ItemRefList itemRefList = new ItemRefList();
-
-                foreach (KeyValuePair<string, int> pair in usedItems)
-                {
-                    itemRefList.Add(new ItemRef(pair.Key, pair.Value));
-                    GoogleAnaliticsComponent.Instance.LogEvent("consumable_use", "party", pair.Key, pair.Value);
-                }
-
-                model.ItemsUsed = itemRefList;
-
-                UnifiedRequest.Instance.AppendRequest (RequestMode.UseItems);
-                UnifiedRequest.Instance.AppendInputField(InputParam.NotifyBattleData, model);
-
+                SendUsedItems();
                 Utils.LoadLastLevel();
             }
             else {
@@ -168,6 +151,9 @@ public class SceneSquad : Chamber
     {
         switch(action) {
             case SquadButton.Action.LeaveScene:
+                if(hasUsedItem) {
+                    SendUsedItems();
+                }
                 Utils.LoadLastLevel();
                 break;
             case SquadButton.Action.EffectShow:
@@ -200,6 +186,27 @@ public class SceneSquad : Chamber
                 unitSlots[i].gameObject.SetActive(false);
             }
         }
+    }
+
+    private void SendUsedItems()
+    {
+        //since items where used, we have to send back to server to remove from DB and sync
+        NotifyBattleData model = new NotifyBattleData();
+        model.PlayerId = PlayerInfo.sharedInstance.playerId.ToString();
+        model.Units = RequestTempleUpdateUnitStats.CreateNotifyBattleUnitDataList(battleSlots);
+
+        ItemRefList itemRefList = new ItemRefList();
+
+        foreach (KeyValuePair<string, int> pair in usedItems)
+        {
+            itemRefList.Add(new ItemRef(pair.Key, pair.Value));
+            GoogleAnaliticsComponent.Instance.LogEvent("consumable_use", "party", pair.Key, pair.Value);
+        }
+
+        model.ItemsUsed = itemRefList;
+
+        UnifiedRequest.Instance.AppendRequest (RequestMode.UseItems);
+        UnifiedRequest.Instance.AppendInputField(InputParam.NotifyBattleData, model);
     }
 
     int EffectsItemsCount()
