@@ -110,6 +110,7 @@ public sealed class TweenEngine:UnityEngine.MonoBehaviour {
 	public void AddAnimation (BaseTween anim) {
 		if(delList.Contains(anim)) {
 			delList.Remove(anim);
+			if(anims.Contains(anim)) return;
 		}
 		addList.Add ( anim ); 
 	}
@@ -170,6 +171,11 @@ public class DelayedInvokation {
 
 	public void RemoveDelayedMethod( boolDel method ) {
 		foreach(var r in delayM) {
+			if( r.method == method) {
+				_RemoveDelayedMethod( r );
+			}
+		}
+		foreach(var r in delayMAdd) {
 			if( r.method == method) {
 				_RemoveDelayedMethod( r );
 			}
