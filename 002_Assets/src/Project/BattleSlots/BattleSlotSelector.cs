@@ -42,7 +42,7 @@ public class BattleSlotSelector : MonoBehaviour
             }
 
             this.image.color = Color.Lerp(colorA, colorB, progress);
-            if (progress == 1)
+            if (timeElapsed >= timeTotal)
             {
                 if (repeatCount <= -1 || repeatCount > 0)
                 {
