@@ -1098,7 +1098,7 @@ public class BattleConditionsController : MonoBehaviour
 
         public ConditionCasterAndAction addConditionCasterAndActionOrAppendCaster(ActionCondition condition, Saga.Database.Entities.Action action, BattleSlotBase owner)
         {
-            ConditionCasterAndAction cca = findByCasterAction(action);
+            ConditionCasterAndAction cca = this.Find((x) => { return x.action.Id == action.Id && x.owner == owner; });
             if (cca == null)
             {
                 cca = ConditionCasterAndAction.create(condition, action, owner);
