@@ -201,8 +201,9 @@ public class SceneTavern : Chamber {
 							return (filter != Filter.LevelDown) ? -1 : 1;
 						if (x.Level > y.Level)
 							return (filter != Filter.LevelDown) ? 1 : -1;
+						return 0;
 					}
-					return 0;
+					return ((int)x.Tier).CompareTo ((int)y.Tier);
 				}
 			);
 
@@ -320,6 +321,11 @@ public class SceneTavern : Chamber {
 			squad.Insert (s_index, rosterUnit);
 			nonsquad.Insert (r_index, squadUnit);
 		} else if (s_index < 0) {
+			nonsquad.Remove (rosterUnit);
+			Slots free = Slots.Front;
+			while (squad.Exists (u => u.Slot == free))
+				free = (Slots)((int)free << 1);
+			rosterUnit.Slot = free;
 			squad.Add(rosterUnit);
 		} else { // s_index >= 0 && r_index < 0
 			Utils.print ("Can't exclude unit from squad! Replace only!");
