@@ -413,7 +413,7 @@ public class BattleSlots : List<BattleSlotBase> {
     }
     // by keys
     if (selectedFraction != Fractions.None && selectedSlot != Slots.None && (casterAction.Target & Targets.Weak) == Targets.Weak) {
-      var item = createMoveChances(caster.Relation, casterAction.Relation, 0, casterAction.Effect == SkillEffects.Revive);
+      var item = slots.createMoveChances(caster.Relation, casterAction.Relation, 0, casterAction.Effect == SkillEffects.Revive);
       var flang = GetFlangIndex(selectedSlot, selectedFraction);
       var cflang = GetFlangIndex(caster.Slot, caster.Fraction);
       var hasFlangs = (casterAction.Target & Targets.Flangs) == Targets.Flangs;
