@@ -84,6 +84,7 @@ public class AEUnitInfoBox : MonoBehaviour {
 
     if( showDesc ){
       content_stats.SetActive( false );
+      content_stats_special.SetActive( false );
       content_desc.SetActive( true );
       unit_desc.text = LocalLang.findTextWithStringId( unit.Entity.Description );
       unit_desc.ForceMeshUpdate();
@@ -128,17 +129,17 @@ public class AEUnitInfoBox : MonoBehaviour {
 
       int tempInt;
 
-      tempInt = Mathf.RoundToInt( unit.statsBase.ActualSTR + 0.5f );
-      this.unit_str.text = SetAttributeValue( tempInt, Mathf.RoundToInt( unit.statsActual.ActualSTR - tempInt + 0.5f ) );
+      tempInt = Mathf.FloorToInt( unit.statsBase.ActualSTR + 0.5f );
+      this.unit_str.text = SetAttributeValue( tempInt, Mathf.FloorToInt( unit.statsActual.ActualSTR - tempInt + 0.5f ) );
 
-      tempInt = Mathf.RoundToInt( unit.statsBase.ActualINT + 0.5f );
-      this.unit_int.text = SetAttributeValue( tempInt, Mathf.RoundToInt( unit.statsActual.ActualINT - tempInt + 0.5f ) );
+      tempInt = Mathf.FloorToInt( unit.statsBase.ActualINT + 0.5f );
+      this.unit_int.text = SetAttributeValue( tempInt, Mathf.FloorToInt( unit.statsActual.ActualINT - tempInt + 0.5f ) );
 
-      tempInt = Mathf.RoundToInt( unit.statsBase.ActualVIT + 0.5f );
-      this.unit_vit.text = SetAttributeValue( tempInt, Mathf.RoundToInt( unit.statsActual.ActualVIT - tempInt + 0.5f ) );
+      tempInt = Mathf.FloorToInt( unit.statsBase.ActualVIT + 0.5f );
+      this.unit_vit.text = SetAttributeValue( tempInt, Mathf.FloorToInt( unit.statsActual.ActualVIT - tempInt + 0.5f ) );
 
-        tempInt = Mathf.RoundToInt(unit.statsBase.ActualDEX + 0.5f);
-        this.unit_dex.text = SetAttributeValue(tempInt, Mathf.RoundToInt(unit.statsActual.ActualDEX - tempInt + 0.5f));
+        tempInt = Mathf.FloorToInt(unit.statsBase.ActualDEX + 0.5f);
+        this.unit_dex.text = SetAttributeValue(tempInt, Mathf.FloorToInt(unit.statsActual.ActualDEX - tempInt + 0.5f));
 
         progress_hp.Ammount = ( float )hp / ( float )hp_max;
       unit_block.text   = Mathf.FloorToInt( 100 * unit.statsActual.BlCh ) + " %";
