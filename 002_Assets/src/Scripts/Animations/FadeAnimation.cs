@@ -80,7 +80,7 @@ public class FadeAnimation : MonoBehaviour {
 			foreach (KeyValuePair<Renderer, float> kvp in alphas) {
 				setAlpha(kvp.Key, kvp.Value*result);			
 			}
-			if (result == 1) {
+			if (timeElapsed >= timeTotal) {
 				animating = false;
 				timeElapsed = 0;
 				if (autoRemove) {
