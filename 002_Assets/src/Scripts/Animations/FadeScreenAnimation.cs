@@ -67,6 +67,7 @@ public class FadeScreenAnimation : MonoBehaviour {
 	public void startFadeFromTo(float nowValue, float newValue, float dt, OverlayFadeCallback started, OverlayFadeCallback finished, string aTag)
 	{
 		alphaFrom = nowValue;
+		image.color = new Color(baseColor.r, baseColor.g, baseColor.b, nowValue);
 		startFadeTo(newValue, dt, started, finished, aTag);
 	}
 
