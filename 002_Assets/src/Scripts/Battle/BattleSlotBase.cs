@@ -2778,6 +2778,7 @@ public class BattleSlotBase : MonoBehaviour, IPointerDownHandler,
 
                 if (BattleController.Instance)
                 {
+                    target.statsBase = BattleStats.statsForUnit(target.Entity, target.balance);
                     target.inintializePerksAndEquippment(BattleController.Instance.AllSlots);
                     target.applyGlobalEffects(BattleController.Instance.AllSlots, BattleController.Instance.battle.PersistentPlayerActions);
                 }
