@@ -102,8 +102,11 @@ public class SagaRequest : App42CallBack
 		{
 			GameConsole.LogWarningFormat("Request {0} FINISHED: {1}", request.Title, request.result != null ? request.result.ToString() : "<NO RESULT>");
 
-			int elapsedTime = Mathf.RoundToInt(request._timeRunning);
-			GoogleAnaliticsComponent.Instance.LogEvent("cloud", "succeed", request.Title, elapsedTime);
+			if (request.status == Status.Received)
+			{
+				int elapsedTime = Mathf.RoundToInt(request._timeRunning);
+				GoogleAnaliticsComponent.Instance.LogEvent("cloud", "succeed", request.Title, elapsedTime);
+			}
 
 			SagaRequestHandler.Instance.callRequestFinished(request);
 			if (OnRequestFinished != null)
