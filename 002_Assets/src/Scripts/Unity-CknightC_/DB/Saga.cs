@@ -42,8 +42,12 @@ public class KeyValueList
 
     public void Remove(string key)
     {
-        values.Remove(this[key]);
-        keys.Remove(key);
+        int index = keys.IndexOf(key);
+        if (index >= 0)
+        {
+            values.RemoveAt(index);
+            keys.RemoveAt(index);
+        }
     }
 
     public void Clear()
