@@ -137,7 +137,7 @@ public class FastMenu : MonoBehaviour
 
             case FastMenuButton.Action.Map:
                 if (del_OnLeave != null)
-                    del_OnLeave(action, () => { Utils.LoadLastLevel(); });
+                    del_OnLeave(action, () => { Utils.LoadLevelAsync("Map", putAsBackScene); });
                 else
                     Utils.LoadLevelAsync("Map", putAsBackScene);
                 break;
