@@ -29,7 +29,7 @@ public class AdventureSquadUnit : MonoBehaviour, IUnitUsePotion
 
 	public static AdventureSquadUnit FindByUnitID(string id)
 	{
-		return items.Find(obj => obj.unit.Entity.UnitID.Equals(id));
+		return items.Find(obj => obj.unit != null && obj.unit.Entity.UnitID.Equals(id));
 	}
 
 	private void Awake()
