@@ -9,6 +9,7 @@ public class TutorialPopup : MonoBehaviour {
 	public SpriteRenderer npc;
 	public static TutorialPopup self;
 	bool reShow;
+	string reTid = "id_dummy_character", reDid, reNpc;
 
 	public AEPopup pop { get; private set; }
 
@@ -23,13 +24,14 @@ public class TutorialPopup : MonoBehaviour {
 	void on_did_hide () {
 		if( reShow ) {
 			reShow = false;
-			Show("id_dummy_character",null,null);
+			Show(reTid,reDid,reNpc);
 		}
 	}
 
 	public void Show(string tid = "id_dummy_character",string did = null,string npc = null) {
 		if( pop.Visible ) {
 			reShow = true;
+			reTid = tid; reDid = did; reNpc = npc;
 			pop.Hide();
 			return;
 		}
