@@ -170,7 +170,7 @@ public class MapMatrixFogOfWar : MonoBehaviour {
                 }
             }
         }
-        else if (onFinish != null)
+        if (onFinish != null)
         {
             onFinish();
         }
