@@ -68,7 +68,7 @@ public class SceneBlacksmith : Chamber
 
 		scrollViewLearnedSchematics.ReloadData ();
 
-		string[] materials = { "itm_ess_01", "itm_ess_03", "itm_ess_02", "itm_ess_04", "itm_ess_05" };
+		string[] materials = { "itm_ess_01", "itm_ess_02", "itm_ess_03", "itm_ess_04", "itm_ess_05" };
 		for (int i = 0; i < lb_ess_count.Length; i ++)
 			Utils.SetSplitSprite (lb_ess_count [i].transform.GetChild (0).GetComponent<SpriteRenderer> (), Utils.GetSpriteIconByItemType (materials [i], Saga.Common.RewardItemType.Material));
 				
