@@ -130,12 +130,12 @@ namespace flowgraph.nodes.logic
 			switch (operation) {
 			case Operation.Equal:
 				{
-					result = a == b;
+					result = object.Equals (a, b);
 					break;
 				}
 			case Operation.Not:
 				{
-					result = a != b;
+					result = !object.Equals (a, b);
 					break;
 				}
 			}
@@ -189,7 +189,7 @@ namespace flowgraph.nodes.logic
 			case AnchorType.Integer:
 			case AnchorType.Float:
 				{
-					result = getResult ((float)A, (float)B, operation);
+					result = getResult (Convert.ToSingle (A), Convert.ToSingle (B), operation);
 					break;
 				}
 
