@@ -349,6 +349,7 @@ public class SceneAdventures: Chamber
 
 				if(Utils.Miliseconds > timerStart + timerLength)
 				{
+					UserPrefs.SetBoolWithKey(UserPrefsKey.key_dungeon_timer_ended, true);
 					lb_qtimer.GetComponent<Renderer>().enabled = false;
 					lb_quest_floor.gameObject.SetActive(true);
 					AEPopup.GetPopUpByID("alarm_end").Show();
@@ -592,7 +593,7 @@ public class SceneAdventures: Chamber
 
 	public void AddChestContent(InventoryItemInfoList ilist, Vector3 chestPosWorld, string encID)
 	{
-		UnityEngine.MonoBehaviour.print("CHEST ITEMS [" + encID + "] : " + ilist.ToJSON.ToString());
+		UnityEngine.MonoBehaviour.print("CHEST ITEMS [" + encID + "] : " + (ilist != null ? ilist.ToJSON.ToString() : "null"));
 		InventoryItemInfo ii;
 
 		int gemsCount = 0;
@@ -880,6 +881,7 @@ public class SceneAdventures: Chamber
 
 			// POP - DEFEAT
 		case AdventuresButton.Action.DismissDefeat_Leave:
+			AEPopup.GetPopUpByID("defeat").OnDidHide += pop_defeat_on_did_hide;
 			AEPopup.GetPopUpByID("defeat").Hide();
 			break;
 
