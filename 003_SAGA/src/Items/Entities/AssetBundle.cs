@@ -59,7 +59,7 @@ public class AssetBundleRefInfoList : DbTable<AssetBundleRefInfo>
 {
 }
 
-[TypeConverter(typeof(JSONClassConverter<AssetBundleInfo>))]
+[TypeConverter(typeof(JSONClassConverter<AssetInfo>))]
 public class AssetInfo : DbEntity
 {
     [Db("apath")] public string path { get; set; }
