@@ -24,6 +24,8 @@ namespace Saga.Database.Entities {
                 _Type = value;
                 switch(_Type) {
                     case RewardItemType.Currency:
+                        if(Currency == null)
+                            Currency = new CurrencyItemInfo();
                         Consumable = null;
                         Effect = null;
                         Token = null;
