@@ -56,7 +56,7 @@ namespace Saga.Database.Entities {
 
         [Db("friends")] public string Friends { get; set; }
 
-        [Db("inventory")] public string InventoryDocId { get; set; }
+        public string InventoryDocId { get { return InventoryDocumentId; } set { InventoryDocumentId = value; } }
 
         [Db("vault")] public string VaultDocId { get; set; }
 
