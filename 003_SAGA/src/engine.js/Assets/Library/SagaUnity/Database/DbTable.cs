@@ -93,9 +93,9 @@ namespace Saga.Database
             if (start >= this.Count) return scope;
 
             if (count < 0)
-                count = this.Count - start - 1;
+                count = this.Count - start;
 
-            int end = start + count;
+            int end = start + count - 1;
 
             if (end >= this.Count)
                 end = this.Count - 1;
