@@ -22,7 +22,7 @@ public class SceneShop : Chamber {
 	private Category category;
 
 	private string[] ess_ids = {"itm_ess_01_fire", "itm_ess_02_wind", "itm_ess_03_ice", "itm_ess_04_stone", "itm_ess_05_spirit"};
-	private string[] ics = {"itm_ess_01", "itm_ess_03", "itm_ess_02", "itm_ess_04", "itm_ess_05"};
+	private string[] ics = {"itm_ess_01", "itm_ess_02", "itm_ess_03", "itm_ess_04", "itm_ess_05"};
 	private MaterialIDCountList matList = new MaterialIDCountList();
 
 	public static bool showConsumablesFirst;
