@@ -182,7 +182,7 @@ public class QuestEncounterUI : Button
 				SceneAdventures.self.needInventoryCheck = true;
 				RefreshIconSprite();
 				AESoundManager.Instance.PlaySFX("chest_open");
-				if (HasCurrencyInChest(result.items))
+				if (result.items != null && HasCurrencyInChest(result.items))
 				{
 					ParticleSystem openChestEffect = (ParticleSystem)Instantiate(ps_open_chest_sample);
 					openChestEffect.transform.parent = icon.transform;
