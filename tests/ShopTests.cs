@@ -488,5 +488,11 @@ public class ShopTests
         GameWorld.Tap(PopupButton<InventoryUsePopUpButton>(InventoryUsePopUp.self, b => b.action == InventoryUsePopUp.Action.Ok));
         Assert.Equal(80f, gnome.ActiveHealth);
         Assert.Equal(1, InventoryItemUI.FindByIndex(0).Item.itemCount);
+
+        Leave();     // the potion used goes to the server with the units' health
+        JSONNode used = Sent(RequestMode.UseItems)["notifyBattle"];
+        Assert.Equal("pot-1", used["itemsUsed"][0]["itemId"].Value);
+        Assert.Equal(1, used["itemsUsed"][0]["count"].AsInt);
+        Assert.Equal(-20, used["units"][0]["stats"][0]["val"].AsInt);
     }
 }

@@ -147,9 +147,24 @@ public class SceneInventory : Chamber {
 		}
 	}
 
+	private void UseItems() {
+		if ( usedItems.Count != 0 ) {
+			NotifyBattleData model = new NotifyBattleData ();
+			model.PlayerId = PlayerInfo.sharedInstance.playerId.ToString ();
+			model.Units = RequestTempleUpdateUnitStats.CreateNotifyBattleUnitDataList ( BattleHandlerGenerator.self.BattleCalc.Slots );
+			ItemRefList itemRefList = new ItemRefList ();
+			foreach ( KeyValuePair< string, int > pair in usedItems )
+				itemRefList.Add ( new ItemRef ( pair.Key, pair.Value ) );
+			model.ItemsUsed = itemRefList;
+			UnifiedRequest.Instance.AppendRequest ( RequestMode.UseItems );
+			UnifiedRequest.Instance.AppendInputField ( InputParam.NotifyBattleData, model );
+		}
+	}
+
 	private void OnLeaveSceneDelegated() {
 		SellItems ();
 		BreakItems ();
+		UseItems ();
 		ToogleEquiped ();
 	}
 
