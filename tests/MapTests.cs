@@ -343,6 +343,19 @@ public class MapTests
     }
 
     [Fact]
+    public void ATrapWithoutADebuffHurtsNoOneAndThrowsNothing()
+    {
+        Adventures(Adventure("{'questId':'t10','encounterType':2}", "0 0 3 0", "1 0 0 2"));
+        Assert.Empty(GameWorld.Exceptions(() =>
+        {
+            Tap(Tile(1, 0).bt_cover);
+            Assert.True(GameWorld.RunUntil(() => Tile(1, 0).Encounter.status == Saga.Common.QuestStatus.Finished));
+            Engine.Run(60);
+        }));
+        Assert.Equal("50/50", SceneAdventures.self.squadUnits[0].lb_hp.text);
+    }
+
+    [Fact]
     public void ATrapsLastingDebuffStaysThroughTheSquadRefreshes()
     {
         Adventures(Adventure("{'questId':'t10','encounterType':2,'debuff':{'sid':'trp_weak','actions':[{'type':'DeBuff','eff':'Damage','sta':'STR','target':'All','relation':'Hostile','rate':0,'duration':'Realtime','ticks':36000000000,'power':{'fix':true,'val':10}}]}}",
