@@ -296,6 +296,16 @@ public class ShopTests
     }
 
     [Fact]
+    public void VaultTakesAnItemIntoItsLastFreeSlot()
+    {
+        Vault("{'vcost':20,'vsize':1,'items':[]}");
+        VaultItemUI potion = VaultItemUI.FindByIndex(0);
+        GameWorld.Tap(potion.uiItem);
+        tk2dUIManager.Instance.Click(potion.uiItem);
+        Assert.Equal("1/1", VaultItemsAssambler.self.lb_slots.text);
+    }
+
+    [Fact]
     public void VaultExpandsForItsCostInGemsOnlyWhileThePlayerHasThem()
     {
         Vault("{'vcost':30,'vsize':10,'items':[]}");
