@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Issue 8: the fight (D2, D3), in the Player's battle root entered from a monster tile of the Map scene: slots set up
+// The fight, in the Player's battle root entered from a monster tile of the Map scene: slots set up
 // by the game from the battle info, skills performed on targets, the rules behind them, every step told through
-// BattleHandler; issue 25: a battle fought by the player's taps to its end, won or lost. Randomness is driven through the data (chances of 0 or 1), never seeded.
+// BattleHandler; a battle fought by the player's taps to its end, won or lost. Randomness is driven through the data (chances of 0 or 1), never seeded.
 public class BattleTests
 {
     // The shipped balance at level 1: stat totals of 100, so a unit's str/dex/int/vit are its stats; 200 STR always blocks,

@@ -6,7 +6,7 @@ using AE;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the world map (B1), the city (B2), starting a quest (B3) and the adventures (C1), through the map scene's own
+// The world map, the city, starting a quest and the adventures, through the map scene's own
 // start (MapIScene syncs the player state and enters the map or the started quest).
 public class MapTests
 {

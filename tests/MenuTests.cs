@@ -7,7 +7,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the top menu, the fast menu, settings, stamina, level-up and daily rewards, profile, ranking, tournament,
+// The top menu, the fast menu, settings, stamina, level-up and daily rewards, profile, ranking, tournament,
 // tutorial, sound and analytics, through the Player's Map scene and its buttons.
 public class MenuTests
 {

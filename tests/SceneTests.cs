@@ -6,7 +6,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Scenes and the boot chain (issue 6): boot, scene changes through the loading panel, cutscenes, texts, preferences,
+// Scenes and the boot chain: boot, scene changes through the loading panel, cutscenes, texts, preferences,
 // resources. The scenes are the Player's (Program.AddScenes), the login graph among them.
 public class SceneTests
 {

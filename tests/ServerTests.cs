@@ -8,7 +8,7 @@ using SagaServer;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: talking to the game server (UnifiedRequest, SagaRequest retries, the error panel), player-state sync, login data.
+// Talking to the game server (UnifiedRequest, SagaRequest retries, the error panel), player-state sync, login data.
 public class ServerTests
 {
     [Fact]

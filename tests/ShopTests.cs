@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static GamePrefabs;
 
-// Issue 10: the chambers of the city (jobs E1-E11), entered from the map and left for it, as the player does.
+// The chambers of the city, entered from the map and left for it, as the player does.
 public class ShopTests
 {
     // The last call that carried `mode`, as the server received it.
