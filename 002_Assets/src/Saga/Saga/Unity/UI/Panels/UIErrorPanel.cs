@@ -100,8 +100,8 @@ public class UIErrorPanel : MonoBehaviour
 
 						// Check if we should give up
 						bool canRetry = (request.options & SagaRequest.Options.GiveUp) != 0 
-									&& errCode != 913
-									&& errCode != 880;
+									&& errCode != SagaRequest.HTTP_STATUS_REPEAT
+									&& errCode != SagaRequest.HTTP_STATUS_MAINTENANCE;
 			
 						setVisible(true);
 						showPanelError(true, request, canRetry);
@@ -211,11 +211,11 @@ public class UIErrorPanel : MonoBehaviour
 										errCode = 0;
 						}
 
-						if(errCode == 880) {
+						if(errCode == SagaRequest.HTTP_STATUS_MAINTENANCE) {
 							GoogleAnaliticsComponent.Instance.LogScreen("popUpError-Maintenance");
 								panelNetworkError.textDescription.text = LocalLang.findTextWithStringId("txt_msg_server_maintenance");
 						}
-						else if(errCode == 913) {
+						else if(errCode == SagaRequest.HTTP_STATUS_REPEAT) {
 							GoogleAnaliticsComponent.Instance.LogScreen("popUpError-Repeat");
 							panelNetworkError.textDescription.text = LocalLang.findTextWithStringId("txt_msg_request_restart");
 						}
