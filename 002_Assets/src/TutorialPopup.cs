@@ -9,7 +9,7 @@ public class TutorialPopup : MonoBehaviour {
 	public SpriteRenderer npc;
 	public static TutorialPopup self;
 	bool reShow;
-	string reTid = "id_dummy_character", reDid, reNpc;
+	string reTid, reDid, reNpc;
 
 	public AEPopup pop { get; private set; }
 
