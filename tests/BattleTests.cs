@@ -193,24 +193,26 @@ public class BattleTests
         Assert.Null(R.lastBattleResult);     // read back by the map's entry
     }
 
-    // The orc kills the squad's only unit on the monsters' turn: the defeat, whose OK leaves the quest and the battle.
+    // The orc kills the squad's only unit on the monsters' turn: the defeat, whose OK leaves the quest for the Map scene.
     [Fact]
-    public void ASquadThatAllDiesGetsTheDefeatWhoseOkSendsTheLeaveRequestAndLeavesTheBattleLost()
+    public void ASquadThatAllDiesGetsTheDefeatWhoseOkSendsTheLeaveRequestAndGoesBackToTheMapScene()
     {
         BattleController battle = NewBattle(Unit("hero", "Front"), Monster("orc", "Front", "", Strike.Replace("40", "400")));
         GameObject defeat = battle.battlePanel.animationDefeat.gameObject;
         battle.battlePanel.buttonChangeTurn.OnPointerClick(null);
         Assert.True(GameWorld.RunUntil(() => defeat.activeSelf));
         Assert.False(At(Relation.Player, Slots.Front).Alive);
+        Assert.Equal(BattleCompletionState.Lost, R.lastBattleResult.battleCompletionState);
 
         int calls = GameServer.Calls.Count;
         Engine.Run(15);     // the defeat plays
         defeat.GetComponentInChildren<UnityEngine.UI.Button>(true).OnPointerClick(null);
         Assert.True(GameWorld.RunUntil(() => GameServer.Calls.Count > calls));
         Assert.Contains(((int)AE.RequestMode.LeaveDungeonFailure).ToString(), GameServer.Calls[calls].Value["mode"].Value.Split(','));
-        Assert.True(GameWorld.RunUntil(() => BattleScene.self != null && !BattleScene.self.enabled));
-        Assert.Equal(BattleCompletionState.Lost, R.lastBattleResult.battleCompletionState);
-        Assert.True(GameWorld.RunUntil(() => !SceneBattle.self.Active && BattleScene.self == null));
+        SceneBattle inMap = SceneBattle.self;
+        Assert.True(GameWorld.RunUntil(() => SceneBattle.self != inMap));     // the Map scene loaded anew
+        Assert.Null(R.lastBattleResult);     // read back by the map's entry
+        Assert.False(SceneAdventures.self.Active);
     }
 
     [Fact]

@@ -18,7 +18,7 @@ namespace flowgraph.nodes.saga.scene
 			if (sceneNameField != null)
 			{
 				string sceneName = (string)sceneNameField.GetValue(null);
-				SceneBattle.self.Exit(SceneBattle.ExitMode.Win);
+				SceneManager.sharedManager.changeSceneAsync(sceneName, getInputValue("data", null));
 			}
 		}
 	}
