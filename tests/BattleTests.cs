@@ -100,6 +100,7 @@ public class BattleTests
         Assert.Equal(2, battle.AllSlots.AllNotEmpty().WithRelation(Relation.Player).Count);
         Assert.Equal(2, battle.AllSlots.AllNotEmpty().WithFraction(Fractions.Monster).Count);
         Assert.Equal(100f, orc.ActiveHealth);
+        Assert.False(((BattleSlotUnit)hero).helper.gameObjectCooldown.activeSelf);     // no cooldown: no overlay
 
         var damage = new List<float>();
         var killed = new List<string>();

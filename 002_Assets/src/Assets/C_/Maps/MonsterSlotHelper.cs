@@ -53,11 +53,11 @@ public class MonsterSlotHelper : MonoBehaviour {
         if (cooldown <= 0)
         {
             textCooldown.text = string.Empty;
-            gameObjectCooldown.SetActive(true);
+            gameObjectCooldown.SetActive(false);
         }
         else
         {
-            gameObjectCooldown.SetActive(false);
+            gameObjectCooldown.SetActive(true);
             textCooldown.text = Mathf.Clamp(cooldown,1,9).ToString();
         }
     }

@@ -64,11 +64,11 @@ public class SlotHelper : MonoBehaviour
         if (cooldown <= 0)
         {
             textCooldown.text = string.Empty;
-            gameObjectCooldown.SetActive(true);
+            gameObjectCooldown.SetActive(false);
         }
         else
         {
-            gameObjectCooldown.SetActive(false);
+            gameObjectCooldown.SetActive(true);
             textCooldown.text = Mathf.Clamp(cooldown, 1, 9).ToString();
         }
     }
