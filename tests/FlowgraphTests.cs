@@ -119,6 +119,25 @@ public class FlowgraphTests
     }
 
     [Fact]
+    public void WhileStepsTheFirstItemOfTheArrayWiredToItAndTellsItsLength()
+    {
+        var graph = ScriptableObject.CreateInstance<Graph>();
+        var start = graph.addNode<Start>();
+        var items = graph.addNode<Data>("items");
+        var loop = graph.addNode<While>();
+        var text = graph.addNode<ToString>();
+        start.Link(loop, "Sync", "Sync");
+        items.Link(loop, "Value", "Array");
+        loop.Link(text, "OnStep", "Sync");
+        loop.Link(text, "Item", "data");
+
+        graph.setDataValue("items", new[] { "a", "b" });
+        graph.startGraph("Sync");
+        Assert.Equal("a", text.getValue("result"));
+        Assert.Equal(2, loop.getValue("Length"));
+    }
+
+    [Fact]
     public void ASignalFiresAfterItsTimeAndAStopNodeEndsIt()
     {
         Engine.Reset();

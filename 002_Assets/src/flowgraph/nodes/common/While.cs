@@ -29,7 +29,7 @@ namespace flowgraph.nodes.common
 			currentElement = 0;
 			totalElements = 0;
 
-			object array = getValue("Array");
+			object array = getInputValue("Array");
 
 			if(array != null)
 			{
