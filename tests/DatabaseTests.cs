@@ -77,4 +77,16 @@ public class DatabaseTests
         Assert.Null(dq.NegativeTrapSkillRef);
         Assert.Equal(7, dq.X);
     }
+
+    [Fact]
+    public void AGameEventKeepsTheParametersSetOnItWhenWrittenAndReadBack()
+    {
+        var sent = new Saga.Database.Entities.Net.NetEvent();
+        sent.setParam("slot", "Front");
+        Assert.Equal("Front", sent.getParam("slot"));
+
+        var read = new Saga.Database.Entities.Net.NetEvent();
+        Assert.True(read.Parse(sent.ToJSON.ToString()));
+        Assert.Equal("Front", read.getParam("slot"));
+    }
 }

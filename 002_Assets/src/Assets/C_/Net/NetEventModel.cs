@@ -1,6 +1,7 @@
 #pragma warning disable 0618
 
 using Saga.Security;
+using System.ComponentModel;
 
 namespace Saga.Database.Entities.Net
 {
@@ -26,6 +27,7 @@ namespace Saga.Database.Entities.Net
             public string Value { get; set; }
         }
 
+        [TypeConverter(typeof(JSONTableConverter<NetParamList, NetParam>))]
         public class NetParamList : DbTable<NetParam>
         {
         }
@@ -45,6 +47,7 @@ namespace Saga.Database.Entities.Net
                 {
                     Id = key
                 };
+                values.Add(p);
             }
             p.Value = value;
             return p;
