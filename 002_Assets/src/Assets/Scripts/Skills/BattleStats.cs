@@ -669,7 +669,7 @@ public class BattleStats
 		};
 	}
 	
-	public static BattleStats operator - (BattleStats c1, BattleStats c2){
+	public static BattleStats operator - (BattleStats c2, BattleStats c1){
 		if (c1 == null){
 			return c2;
 		} else if (c2 == null){
