@@ -104,7 +104,7 @@ public class RequestStatusBarInfo : SagaRequest
 
         public bool AddExperience(int addExp) {
             bool leveledUp = false;
-            while (addExp > 0) {
+            while (addExp > 0 && level < level_max) {
                 int needed = (int)GetCurrentLevelData().exp_max;
                 int dif = needed - experienceCurrent;
                 if (dif > addExp) {
