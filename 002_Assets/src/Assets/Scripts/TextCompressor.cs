@@ -77,7 +77,7 @@ public static class TextCompressor {
 		JSONClass jSON = new JSONClass ();
 		
 		jSON [key_keys] = new string (charList.ToArray());
-		jSON [key_value] = Encoding.Unicode.GetString (words);
+		jSON [key_value] = System.Convert.ToBase64String (words);
 		jSON [key_string_length] = strChars.Length.ToString ();
 
 		if (debug && Debug.isDebugBuild)
@@ -102,7 +102,7 @@ public static class TextCompressor {
 
 		int bitUnit = (int)Mathf.Log (Mathf.NextPowerOfTwo (keys.Length), 2);
 		
-		byte[] words = Encoding.Unicode.GetBytes (value);
+		byte[] words = System.Convert.FromBase64String (value);
 		
 		bool[] importantBits = new bool[words.Length * 8];
 		
