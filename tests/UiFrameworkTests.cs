@@ -134,6 +134,21 @@ public class UiFrameworkTests
         Assert.Equal(ends, finished);
     }
 
+    [Fact]
+    public void ATweenBehaviourDisabledAfterItsTweenEndedLeavesTheTweenThatReusedItRunning()
+    {
+        Engine.Reset();
+        var badge = new GameObject("badge");
+        badge.AddComponent<TweenBehaviour>();
+        Engine.Run(45);     // its one-way tween of a second ends and goes back to the pool
+        var t = new GameObject("label").transform;
+        Tween.Create(t, TweenParam.Position, 1f).Range(Vector3.zero, new Vector3(10f, 0f, 0f)).Start();
+
+        badge.SetActive(false);
+        Engine.Run(45);
+        Assert.Equal(10f, t.localPosition.x, 3);
+    }
+
     [Theory]
     [InlineData(-250f, 1)]
     [InlineData(-40f, 0)]

@@ -43,7 +43,8 @@ public class TweenBehaviour:UnityEngine.MonoBehaviour {
 
 	void OnDisable() {
 		if (continueOnDisable == false) {
-			anim.Stop ();
+			if (anim.transform == transform)	// a one-way tween that ended went back to the pool, and may be another one now
+				anim.Stop ();
 			anim = null;
 		}
 	}
