@@ -548,6 +548,7 @@ public class UiFrameworkTests
         Engine.Run(3);
         Assert.True(tip.gameObject.activeSelf);
         Assert.InRange(tip.lb_desc.color.a, 0.01f, 0.99f);
+        tip.Show(Tooltip.Mode.Info);     // shown again while it still grows
         Engine.Run(10);
         Assert.Equal(1f, tip.lb_desc.color.a, 3);
         Assert.Equal(1f, tip.transform.localScale.x, 3);

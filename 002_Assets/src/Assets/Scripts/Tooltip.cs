@@ -32,6 +32,7 @@ public class Tooltip : MonoBehaviour {
 	TextContainer lb_desc_container;
 
 	static readonly float animTime = 0.3f;
+	float scaleShown;	// the scale that a running coScale ends at; 0 while none runs
 	
 	bool initiated;
 	Vector2 size;
@@ -236,6 +237,10 @@ public class Tooltip : MonoBehaviour {
 		});
 
 
+		if (scaleShown != 0f) {
+			StopCoroutine ("coScale");
+			scale = scaleShown;
+		}
 		StartCoroutine ("coScale");
 
 		if (autoDismissTime > 0f) {
@@ -266,6 +271,7 @@ public class Tooltip : MonoBehaviour {
 
 	IEnumerator coScale(){
 
+		scaleShown = scale;
 		float scale1 = 0.5f * scale;
 		float scale2 = 1.1f * scale;
 		float scale3 = 1f * scale;
@@ -297,6 +303,7 @@ public class Tooltip : MonoBehaviour {
 			
 			yield return new WaitForEndOfFrame();
 		}
+		scaleShown = 0f;
 	}
 
 	public enum Pivot{
