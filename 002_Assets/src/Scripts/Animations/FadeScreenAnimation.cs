@@ -73,7 +73,7 @@ public class FadeScreenAnimation : MonoBehaviour {
 
 	public void startFadeTo(float newValue, float dt, OverlayFadeCallback started, OverlayFadeCallback finished, string aTag)
 	{
-		if (gameObject.activeSelf) stopFade();
+		if (isFading) stopFade();
 		gameObject.SetActive(true);
 		fadeTag = aTag;
 		if (started != null) OnStarted += started;
