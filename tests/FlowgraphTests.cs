@@ -119,7 +119,7 @@ public class FlowgraphTests
     }
 
     [Fact]
-    public void WhileStepsTheFirstItemOfTheArrayWiredToItAndTellsItsLength()
+    public void WhileAndDestroyObjectTakeWhatIsWiredToTheirInputs()
     {
         var graph = ScriptableObject.CreateInstance<Graph>();
         var start = graph.addNode<Start>();
@@ -135,6 +135,18 @@ public class FlowgraphTests
         graph.startGraph("Sync");
         Assert.Equal("a", text.getValue("result"));
         Assert.Equal(2, loop.getValue("Length"));
+
+        Engine.Reset();
+        var banner = new GameObject("Banner");
+        graph = ScriptableObject.CreateInstance<Graph>();
+        var bannerData = graph.addNode<Prefab>();
+        bannerData.value = banner;
+        var destroy = graph.addNode<DestroyObject>();
+        graph.addNode<Start>().Link(destroy, "Sync", "Sync");
+        bannerData.Link(destroy, "Value", "Object");
+        graph.startGraph("Sync");
+        Engine.Run(1);
+        Assert.True(banner == null);
     }
 
     [Fact]

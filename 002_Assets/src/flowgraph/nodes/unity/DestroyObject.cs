@@ -15,7 +15,7 @@ namespace flowgraph.nodes.unity
 
         public void Sync ()
         {
-            GameObject obj = getValue("Object") as GameObject;
+            GameObject obj = getInputValue("Object") as GameObject;
 
             if(obj != null)
             {
