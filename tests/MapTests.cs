@@ -309,6 +309,19 @@ public class MapTests
     }
 
     [Fact]
+    public void ATileUncoveredAtTheHighestLevelGivesNoLevelUp()
+    {
+        Adventures(Adventure("", "0 0 3 0", "1 0 0 1"), () => GameWorld.ServerDocument("1",
+            File.ReadAllText(Path.Combine(GameWorld.ServerData, "1.StatusBarInfo.json"))
+                .Replace("\"exp\": 0,", "\"exp\": 448,").Replace("\"level\": 1,", "\"level\": 3,").Replace("\"level_max\": 50,", "\"level_max\": 3,")));
+
+        Tap(Tile(1, 0).bt_cover);     // its 5 experience fill the last level
+        Engine.Run(30);
+        Assert.Equal(3, AETopMenu.self.Info.level);
+        Assert.Equal(0, AETopMenu.self.Info.experienceCurrent);
+    }
+
+    [Fact]
     public void ANewPlayersMapStartPlaysTheFirstCutsceneWhoseSkipEntersTheFirstTutorialBattle()
     {
         CutSceneHandler handler = null;

@@ -1408,6 +1408,11 @@ public class SceneAdventures: Chamber
 			int exp_dif = (AETopMenu.self.Info.experienceCurrent - exp_max);
 			AETopMenu.self.Info.experienceCurrent -= exp_dif;
 			AETopMenu.self.Info.experienceCurrent = (AETopMenu.self.Info.level < AETopMenu.self.Info.level_max) ? exp_dif : 0;
+			if(AETopMenu.self.Info.level >= AETopMenu.self.Info.level_max)
+			{
+				AETopMenuLevel.self.UpdateData();
+				return false;
+			}
 
 			GoogleAnaliticsComponent.Instance.LogEvent("levelup", "player", "level_" + (AETopMenu.self.Info.level + 1), 0);
 
