@@ -211,9 +211,8 @@ public class BattleTests
         Assert.True(GameWorld.RunUntil(() => GameServer.Calls.Count > calls));
         Assert.Contains(((int)AE.RequestMode.LeaveDungeonFailure).ToString(), GameServer.Calls[calls].Value["mode"].Value.Split(','));
         SceneBattle inMap = SceneBattle.self;
-        Assert.True(GameWorld.RunUntil(() => SceneBattle.self != inMap));     // the Map scene loaded anew
+        Assert.True(GameWorld.RunUntil(() => SceneBattle.self != inMap && SceneMap.self != null && SceneMap.self.Active));     // the Map scene loaded anew
         Assert.Null(R.lastBattleResult);     // read back by the map's entry
-        Assert.False(SceneAdventures.self.Active);
     }
 
     [Fact]
