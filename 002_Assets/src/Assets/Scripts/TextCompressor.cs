@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Text;
 using SimpleJSON;
 using System.Collections.Generic;
 
